@@ -721,7 +721,7 @@ namespace Scripts.Client.GamePlay
 				{
 					// Online results are only reported to the server; no popup or music change
 					// happens locally on this path.
-					MyNetworkManager.Instance.client.Send(MyNetworkMsgs.MsgOnlineBattleEnd.MsgId, 
+					MyNetworkManager.Instance.client.Send((short)MyNetworkMsgs.MyMsgType.OnlineBattleEnd, 
                         new MyNetworkMsgs.MsgOnlineBattleEnd
                         {
                             WinnerPlayerNetId = RemotePlayer.netId,
@@ -736,7 +736,7 @@ namespace Scripts.Client.GamePlay
 
 					// for battle with element shard, the current campaign level won't be changed at this point so
 					// we check whether the level we fight is latest
-					bool newCampaignLevelUnlocked = CurrentFightRace >= GlobalCommon.CampaignRace.PvE_ElementShard ||
+					bool newCampaignLevelUnlocked = CurrentFightRace >= GlobalCommon.CampaignRace.DailyMonday ||
 					                                ClientUserDataManager.Instance.UserData.Campaign.Race == CurrentFightRace &&
 					                                ClientUserDataManager.Instance.UserData.Campaign.LevelOrder ==
 					                                CurrentFightLevelOrder;
@@ -755,7 +755,7 @@ namespace Scripts.Client.GamePlay
 
 				if (IsOnlineMode)
 				{
-					MyNetworkManager.Instance.client.Send(MyNetworkMsgs.MsgOnlineBattleEnd.MsgId, 
+					MyNetworkManager.Instance.client.Send((short)MyNetworkMsgs.MyMsgType.OnlineBattleEnd, 
 						new MyNetworkMsgs.MsgOnlineBattleEnd
 						{
 							WinnerPlayerNetId = LocalPlayer.netId,
@@ -845,7 +845,7 @@ namespace Scripts.Client.GamePlay
 
 		public void FireTurnVisualStartedEvent(IBattleUnitTurn turn)
 		{
-			Debug.LogWarning("[Turn] Turn visual start event called");
+			UnityEngine.Debug.LogWarning("[Turn] Turn visual start event called");
 			if (TurnVisualStarted != null)
 			{
 				TurnVisualStarted(turn);
@@ -1273,7 +1273,7 @@ namespace Scripts.Client.GamePlay
 		}
 
 		public void ActivateBattleFormationBuff(
-			bool isLocalPlayer, BattleFormationBuff.BattleFormationType formationType, int buffLevel)
+			bool isLocalPlayer, BattleFormationBuff.BattleFormationType formationType, int buffLevel = 0)
 		{
 		}
 

@@ -15,6 +15,7 @@ using UnityEngine;
 
 namespace Scripts.Client.GamePlay
 {
+    [RequireComponent(typeof(GemBoardDragHandler))]
     public class GemBoard : MonoBehaviour
     {
         public const float StartupYOffset = 30;
@@ -71,6 +72,17 @@ namespace Scripts.Client.GamePlay
         public GameObject CrosslineBombGemShockWavePrefab;
 
         public GameObject PrecisionBombGemBurstPrefab;
+
+        [Tooltip("The items gems can carry, one for each element")]
+        public List<GemItem> GemItemPrefabs = new List<GemItem>();
+
+        /// <summary>
+        /// The item prefab of the element, or null when the board has none for it.
+        /// </summary>
+        public GemItem GetGemItemPrefab(GlobalCommon.GemElement element)
+        {
+            return GemItemPrefabs.MyFirstOrDefault(item => item.Element == element);
+        }
 
         Timer _gemBoardHintCountDownTimer;
         GameObject _gemBoardHintAnimation;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Common.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Client.GamePlay.Gems;
-using Scripts.Client.Constants;
 using UnityEngine;
 using LinqReplacementMethods = Common.Assets.Scripts.Common.LinqReplacementMethods;
 

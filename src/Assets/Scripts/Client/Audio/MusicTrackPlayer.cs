@@ -83,7 +83,7 @@ namespace Assets.Scripts.Client.Audio
             return PlayingMusicTracks.Any(mt => mt.Group == group && mt.AudioClipName == clipName);
         }
 
-        public void FadeinMusic(MusicGroup group, string clipName, float fadeinDuration, bool loop, Action onMusicTrackFinished = null)
+        public void FadeinMusic(MusicGroup group, string clipName, float fadeinDuration, bool loop = true, Action onMusicTrackFinished = null)
         {
             if(!Ready)
             {
@@ -225,7 +225,7 @@ namespace Assets.Scripts.Client.Audio
         {
             // The list of tracks is copied first because stopping a track removes it from
             // PlayingMusicTracks during the loop.
-            var allpTracks = PlayingMusicTracks.MySelect(mt => new Tuple<MusicGroup, string>(mt.Group, mt.AudioClipName)).MyToList();
+            var allpTracks = PlayingMusicTracks.MySelect(mt => new global::Common.Assets.Scripts.Common.Tuple<MusicGroup, string>(mt.Group, mt.AudioClipName)).MyToList();
             foreach (var ptr in allpTracks)
             {
                 StopMusic(ptr.Item1, ptr.Item2);
@@ -235,7 +235,7 @@ namespace Assets.Scripts.Client.Audio
         public void FadeoutAll(float fadeoutDuration)
         {
             // Copied for the same reason: a zero duration removes tracks immediately.
-            var allpTracks = PlayingMusicTracks.MySelect(mt => new Tuple<MusicGroup, string>(mt.Group, mt.AudioClipName)).MyToList();
+            var allpTracks = PlayingMusicTracks.MySelect(mt => new global::Common.Assets.Scripts.Common.Tuple<MusicGroup, string>(mt.Group, mt.AudioClipName)).MyToList();
             foreach (var ptr in allpTracks)
             {
                 FadeoutMusic(ptr.Item1, ptr.Item2, fadeoutDuration);

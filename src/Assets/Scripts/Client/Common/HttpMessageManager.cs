@@ -22,6 +22,9 @@ namespace Assets.Scripts.Client.Common
 
         public const string PageNameExtension = ".ashx";
 
+        // The base URL pages are built on; the player and the tests set it to LocalServerBaseUrl.
+        public static string ServerBaseUrl = LiveServerBaseUrl;
+
         public static void SendHttpMessage<THttpRequestData, THttpResponseData>(HttpMessage<THttpRequestData, THttpResponseData> message)
             where THttpRequestData : IBinarySerializable
             where THttpResponseData : IBinarySerializable, new()
@@ -134,9 +137,9 @@ namespace Assets.Scripts.Client.Common
 
         public static string ConstructFullUrl(string pageName)
         {
-            // Pages are always built on the live base URL, e.g. "Login" becomes the live handlers
-            // path plus "Login.ashx".
-            return string.Format("{0}{1}{2}", LiveServerBaseUrl, pageName, PageNameExtension);
+            // Pages are built on ServerBaseUrl, e.g. "Login" becomes the handlers path plus
+            // "Login.ashx".
+            return string.Format("{0}{1}{2}", ServerBaseUrl, pageName, PageNameExtension);
         }
     }
 }

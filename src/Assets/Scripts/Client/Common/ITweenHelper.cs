@@ -86,7 +86,7 @@ namespace Assets.Scripts.Client.Common
 
         public static ITweenHelper MoveAlongPath(GameObject gameObject, Vector3[] path, 
             iTween.EaseType easeType, iTween.LoopType loopType, 
-            float duration, Action onCompelte, float delay = 0)
+            float duration, Action onCompelte = null, float delay = 0)
         {
             var name = CreateName();
             var helper = gameObject.AddComponent<ITweenHelper>();
@@ -132,7 +132,7 @@ namespace Assets.Scripts.Client.Common
         /// One pulse is a ping-pong pair, each half duration/2, so the callback runs only on every
         /// second completion.
         /// </summary>
-        public static ITweenHelper Pulse(GameObject gameObject, float xScale, float yScale, float zScale, iTween.EaseType easeType, float duration, bool loop, Action onComplete)
+        public static ITweenHelper Pulse(GameObject gameObject, float xScale, float yScale, float zScale, iTween.EaseType easeType, float duration, bool loop = false, Action onComplete = null)
         {
             var helper = gameObject.AddComponent<ITweenHelper>();
 
@@ -181,10 +181,10 @@ namespace Assets.Scripts.Client.Common
         /// </summary>
         public static ITweenHelper ValueTo(GameObject gameObject, 
             float fromValue, float toValue, float duration, 
-            iTween.LoopType loopType, 
-            iTween.EaseType easeType, 
-            Action<float> onUpdate, 
-            Action onComplete)
+            iTween.LoopType loopType = iTween.LoopType.none, 
+            iTween.EaseType easeType = iTween.EaseType.linear, 
+            Action<float> onUpdate = null, 
+            Action onComplete = null)
         {
             var name = CreateName();
             var helper = gameObject.AddComponent<ITweenHelper>();

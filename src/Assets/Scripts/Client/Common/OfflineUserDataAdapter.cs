@@ -2,7 +2,7 @@ using System;
 using SellaRo.Assets.Scripts.Common.User;
 using UnityEngine;
 using System.IO;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using Scripts.Client.GamePlay.Hero;
 
 namespace Assets.Scripts.Client.Common

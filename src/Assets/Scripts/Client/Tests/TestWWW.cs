@@ -25,7 +25,7 @@ namespace Assets.Scripts.Client.Tests
 					});
 
 				// The reply is only logged, so the label below keeps its previous text.
-				HttpMessageManager.SendHttpMessage(msg, response => Debug.Log("Need update is " + response.NeedUpdate), OnNetworkError, 15);
+				HttpMessageManager.SendHttpMessage(msg, response => UnityEngine.Debug.Log("Need update is " + response.NeedUpdate), OnNetworkError, 15);
 			}
 
 			GUILayout.Label(string.Format("Response is: {0}", _response));
@@ -33,8 +33,8 @@ namespace Assets.Scripts.Client.Tests
 
 		void OnNetworkError(string error, string errorDetails)
 		{
-			Debug.Log(error);
-			Debug.Log(errorDetails);
+			UnityEngine.Debug.Log(error);
+			UnityEngine.Debug.Log(errorDetails);
 		}
 
 		void OnLoginSuccess(LoginMessage.LoginMessageResponseData response)
@@ -46,12 +46,12 @@ namespace Assets.Scripts.Client.Tests
 		{
 			WWW www = new WWW(ServerUrl + page);
 
-			Debug.Log("Sending http request: " + www.url);
+			UnityEngine.Debug.Log("Sending http request: " + www.url);
 
 			// Yielding the WWW suspends this coroutine until the download finishes.
 			yield return www;
 
-			Debug.Log("Response: " + www.text);
+			UnityEngine.Debug.Log("Response: " + www.text);
 
 			_response = www.error;
 		}

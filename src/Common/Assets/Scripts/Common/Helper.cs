@@ -98,6 +98,18 @@ namespace Common.Assets.Scripts.Common
       return items[Math.Min(items.Count, index)];
     }
 
+    /// <summary>
+    /// Picks one item with the given generator; the list must not be empty.
+    /// </summary>
+    public static T SelectRandomElement<T>(this IList<T> items, System.Random random)
+    {
+      if (items == null || items.Count == 0)
+      {
+        throw new Exception("items should not be null and must have at least one item!");
+      }
+      return items[random.Next(0, items.Count)];
+    }
+
     public static string RemoveAllWhiteSpace(string input)
     {
       var filterdString = input;

@@ -76,7 +76,7 @@ namespace Common.Assets.Scripts.Common
             return returnValue;
         }
 
-        public static float NextFloat(bool onlineSyncedRandom)
+        public static float NextFloat(bool onlineSyncedRandom = false)
         {
             var selectedRandom = onlineSyncedRandom ? OnlineSyncedInstance : OfflineInstance;
             var returnValue = (float)selectedRandom.NextDouble();
@@ -87,7 +87,7 @@ namespace Common.Assets.Scripts.Common
             return returnValue;
         }
 
-        public static float NextFloat(float min, float max, bool onlineSyncedRandom)
+        public static float NextFloat(float min, float max, bool onlineSyncedRandom = false)
         {
             if (min >= max) throw new Exception("min must be smaller than max!");
             // Result lies in [min, max); min >= max throws.
@@ -98,7 +98,7 @@ namespace Common.Assets.Scripts.Common
         /// Draws 0 to 99 and succeeds when below the percentage, so 0 never triggers and 100 always
         /// does. Out-of-range input throws before any draw, leaving the sequence unchanged.
         /// </summary>
-        public static bool IsTrigger(int chancePercentage, bool onlineSyncedRandom)
+        public static bool IsTrigger(int chancePercentage, bool onlineSyncedRandom = false)
         {
             if (chancePercentage < 0 || chancePercentage > 100) throw new Exception("chancePercentage out of range [0, 100]" + chancePercentage);
             var selectedRandom = onlineSyncedRandom ? OnlineSyncedInstance : OfflineInstance;

@@ -33,4 +33,17 @@ namespace Common.Assets.Scripts.Common
             }
         }
     }
+
+    public static class UnboundListExtensions
+    {
+        /// <summary>
+        /// Copies the items, in order, into a new UnboundList.
+        /// </summary>
+        public static UnboundList<T> ToUnboundList<T>(this IEnumerable<T> items)
+        {
+            var list = new UnboundList<T>();
+            list.AddRange(items);
+            return list;
+        }
+    }
 }

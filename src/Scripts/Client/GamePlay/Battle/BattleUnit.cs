@@ -7,7 +7,6 @@ using Assets.Scripts.Client.Common.Helpers;
 using Assets.Scripts.Client.GamePlay.Abilities;
 using Assets.Scripts.Client.GamePlay.Abilities.PassiveAbilities.Auras;
 using Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs;
-using Assets.Scripts.Client.GamePlay.GemItems;
 using Common.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Client.Audio;
 using SellaRo.Assets.Scripts.Client.Common;
@@ -84,9 +83,9 @@ namespace Scripts.Client.GamePlay.Battle
             public HealthChangedArgs(
                 float initialChanges, 
                 GlobalCommon.GemElement element, 
-                bool isCriticalHit, 
-                bool isNormalAttack,
-                bool isMeleeAttack,
+                bool isCriticalHit = false, 
+                bool isNormalAttack = false,
+                bool isMeleeAttack = false,
                 BattleAbility.HitEffectType hitEffectType = BattleAbility.HitEffectType.HitBareHanded,
                 bool waitForHitEffect = false)
             {
@@ -697,8 +696,8 @@ namespace Scripts.Client.GamePlay.Battle
             var heroCard = GetComponent<HeroCard>();
             var attackPosition = transform.position + (isInOpponentTeam ? BattleSettings.Instance.OpponentHeroCardPrepareAttackPostion : IsInFrontRow ? BattleSettings.Instance.FrontRowHeroCardPrepareAttackPostion : BattleSettings.Instance.BackRowHeroCardPrepareAttackPostion);
 
-            Debug.LogWarning("[Turn] Hero card is going to move to attack position");
-            PendingAction.CreateNewWithGenericArg("Hero card move to attack position", heroCard.DoMoveToAttackPosition, a => { PrepareAttackAnimationFinished = true; Debug.LogWarning("[Turn] PrepareAttackAnimationFinished is set to True"); }, attackPosition);
+            UnityEngine.Debug.LogWarning("[Turn] Hero card is going to move to attack position");
+            PendingAction.CreateNewWithGenericArg("Hero card move to attack position", heroCard.DoMoveToAttackPosition, a => { PrepareAttackAnimationFinished = true; UnityEngine.Debug.LogWarning("[Turn] PrepareAttackAnimationFinished is set to True"); }, attackPosition);
 
             SFXPlayer.Instance.PlayOneShot(SFXPlayer.SfxGroup.GamePlayCards, "WhooshCardUp", 1f, false);
 
@@ -820,7 +819,7 @@ namespace Scripts.Client.GamePlay.Battle
             Alive = CurrentHealth > 0;
 
             // Fire battle unit health changed event.
-            GamePlayContext.Instance.FireUnitHealthChanged(this, args.Element, new HeroCard.HealthChangeDetails { InitialDamage = -healthChangeInfo.Item1, FinalDamage = -healthChangeInfo.Item2, IsCriticalHit = args.IsCriticalHit, RemoveDebuff = args.HitEffectType == BattleAbility.HitEffectType.Cure }, isBulkHitChange: false);
+            GamePlayContext.Instance.FireUnitHealthChanged(this, args.Element, new HeroCard.HealthChangeDetails { InitialDamage = -healthChangeInfo.Item1, FinalDamage = -healthChangeInfo.Item2, IsCriticalHit = args.IsCriticalHit, RemoveDebuff = args.HitEffectType == BattleAbility.HitEffectType.Cure }, canDelayDisplay: false);
 
             InGameDebugManager.Instance.Append(string.Format("The unit {0} health change from {1} to {2}", Id, originalHealth, CurrentHealth));
 
@@ -904,7 +903,7 @@ namespace Scripts.Client.GamePlay.Battle
             // Fire battle unit health changed event.
             for (int i = 0; i < initialChangeArgs.Count; i++)
             {
-                GamePlayContext.Instance.FireUnitHealthChanged(this, initialChangeArgs[i].Element, new HeroCard.HealthChangeDetails { InitialDamage = -healthChangesInformation[i].Item1, FinalDamage = -healthChangesInformation[i].Item2, IsCriticalHit = initialChangeArgs[i].IsCriticalHit, RemoveDebuff = initialChangeArgs[i].HitEffectType == BattleAbility.HitEffectType.Cure }, isBulkHitChange: true);
+                GamePlayContext.Instance.FireUnitHealthChanged(this, initialChangeArgs[i].Element, new HeroCard.HealthChangeDetails { InitialDamage = -healthChangesInformation[i].Item1, FinalDamage = -healthChangesInformation[i].Item2, IsCriticalHit = initialChangeArgs[i].IsCriticalHit, RemoveDebuff = initialChangeArgs[i].HitEffectType == BattleAbility.HitEffectType.Cure }, canDelayDisplay: true);
             }
 
             InGameDebugManager.Instance.Append(string.Format("The unit {0} health change from {1} to {2}", Id, originalHealth, CurrentHealth));

@@ -1,7 +1,6 @@
 using Assets.Scripts.Client.GamePlay.Abilities;
 using Assets.Scripts.Client.GamePlay.Abilities.PassiveAbilities.Auras;
 using Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs;
-using GemwarsShared;
 using System.Collections;
 using System.Collections.Generic;
 using Common.Assets.Scripts.Common;
@@ -10,7 +9,6 @@ using SellaRo.Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs;
 using SellaRo.Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs.BuffInterfaces;
 using System.Linq;
 using SellaRo.Assets.Scripts.Client.GamePlay.Battle;
-using SellaRo.Assets.Scripts.Client.GamePlay.LevelComponent;
 using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
 using UnityEngine;
 using Random = UnityEngine.Random;
@@ -168,9 +166,9 @@ namespace Scripts.Client.GamePlay.Battle
 			var dmgBuffs = Unit.StatusEffects.MyWhere(effect => effect is IInflictDamageEachTurnBeforeActionBuff).Cast<IInflictDamageEachTurnBeforeActionBuff>().MyToList();
 			foreach (var buff in dmgBuffs)
 			{
-				// Damage is passed as a negative amount. removeEvenWhenZero keeps the entry even
-				// when the damage is 0.
-				args.Add(new BattleUnit.HealthChangedArgs(-buff.DamageEachTurn, buff.GemElement, hitEffectType: BattleAbility.GetHitEffectTypeFromElement(buff.GemElement), removeEvenWhenZero: true));
+				// Damage is passed as a negative amount. HealthChange keeps the entry even when
+				// the damage is 0.
+				args.Add(new BattleUnit.HealthChangedArgs(-buff.DamageEachTurn, buff.GemElement, hitEffectType: BattleAbility.GetHitEffectTypeFromElement(buff.GemElement)));
 			}
 
 			var gainHpBuffs = Unit.StatusEffects.MyWhere(effect => effect is GainHPEachTurnBeforeActionBuff).Cast<GainHPEachTurnBeforeActionBuff>().MyToList();
@@ -180,7 +178,7 @@ namespace Scripts.Client.GamePlay.Battle
 				// example 5% of 90 gives 4.5, which becomes 4, and 1% of 50 gives 0.5, which is
 				// raised to 1.
 				int hpGain = UnityEngine.Mathf.Max(1, (int)(Unit.FinalHealth * buff.GainHPPercentage / 100f));
-				args.Add(new BattleUnit.HealthChangedArgs(hpGain, buff.GemElement, hitEffectType: BattleAbility.HitEffectType.Heal, removeEvenWhenZero: true));
+				args.Add(new BattleUnit.HealthChangedArgs(hpGain, buff.GemElement, hitEffectType: BattleAbility.HitEffectType.Heal));
 			}
 
             return Unit.HealthChange(args);
@@ -226,27 +224,27 @@ namespace Scripts.Client.GamePlay.Battle
 		/// </summary>
 		private System.Collections.IEnumerator DisplayTutorialBeforeFirstTurn()
 		{
-			if (GamePlayContext.CurrentFightRace == GamePlayContext.FightRace.HumanTraining && GamePlayContext.CurrentFightLevelOrder == 1 &&
+			if (GamePlayContext.CurrentFightRace == GlobalCommon.CampaignRace.Area1 && GamePlayContext.CurrentFightLevelOrder == 1 &&
 				!TutorialManager.Instance.TutorialViewed(TutorialManager.TutorialType.Tutorial_1_1))
 			{
 				yield return TutorialManager.Instance.DisplayTutorial(TutorialManager.TutorialType.Tutorial_1_1).Coroutine;
 			}
-			else if (GamePlayContext.CurrentFightRace == GamePlayContext.FightRace.HumanTraining && GamePlayContext.CurrentFightLevelOrder == 2 &&
+			else if (GamePlayContext.CurrentFightRace == GlobalCommon.CampaignRace.Area1 && GamePlayContext.CurrentFightLevelOrder == 2 &&
 				!TutorialManager.Instance.TutorialViewed(TutorialManager.TutorialType.Tutorial_1_2))
 			{
 				yield return TutorialManager.Instance.DisplayTutorial(TutorialManager.TutorialType.Tutorial_1_2).Coroutine;
 			}
-			else if (GamePlayContext.CurrentFightRace == GamePlayContext.FightRace.HumanTraining && GamePlayContext.CurrentFightLevelOrder == 3 &&
+			else if (GamePlayContext.CurrentFightRace == GlobalCommon.CampaignRace.Area1 && GamePlayContext.CurrentFightLevelOrder == 3 &&
 				!TutorialManager.Instance.TutorialViewed(TutorialManager.TutorialType.Tutorial_1_3))
 			{
 				yield return TutorialManager.Instance.DisplayTutorial(TutorialManager.TutorialType.Tutorial_1_3).Coroutine;
 			}
-			else if (GamePlayContext.CurrentFightRace == GamePlayContext.FightRace.HumanTraining && GamePlayContext.CurrentFightLevelOrder == 4 &&
+			else if (GamePlayContext.CurrentFightRace == GlobalCommon.CampaignRace.Area1 && GamePlayContext.CurrentFightLevelOrder == 4 &&
 				!TutorialManager.Instance.TutorialViewed(TutorialManager.TutorialType.Tutorial_1_4))
 			{
 				yield return TutorialManager.Instance.DisplayTutorial(TutorialManager.TutorialType.Tutorial_1_4).Coroutine;
 			}
-			else if (GamePlayContext.CurrentFightRace == GamePlayContext.FightRace.HumanTraining && GamePlayContext.CurrentFightLevelOrder == 7 &&
+			else if (GamePlayContext.CurrentFightRace == GlobalCommon.CampaignRace.Area1 && GamePlayContext.CurrentFightLevelOrder == 7 &&
 				!TutorialManager.Instance.TutorialViewed(TutorialManager.TutorialType.Tutorial_1_7_ElementShard))
 			{
 				yield return TutorialManager.Instance.DisplayTutorial(TutorialManager.TutorialType.Tutorial_1_7_ElementShard).Coroutine;

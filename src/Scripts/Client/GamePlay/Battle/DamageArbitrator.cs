@@ -5,7 +5,6 @@ using Assets.Scripts.Client.Common;
 using Assets.Scripts.Client.Common.Helpers;
 using Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs;
 using SellaRo.Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs.BuffInterfaces;
-using Assets.Scripts.Common;
 using Common.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Common.PlayerStats;

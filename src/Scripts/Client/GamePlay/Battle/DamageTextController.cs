@@ -3,7 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Client.Common;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using Common.Assets.Scripts.Common;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using SellaRo.Assets.Scripts.Client.GamePlay.Battle;
 using Scripts.Client.Common;
 using TMPro;
@@ -181,7 +182,7 @@ namespace Scripts.Client.GamePlay.Battle
                 });
         }
 
-        public void CreateBuffNotification(string buffText, bool positive)
+        public void CreateBuffNotification(string buffText, bool positive = false)
         {
             CreateDamageText(
                 new DebuffNotificationRequest

@@ -8,15 +8,12 @@ using Assets.Scripts.Client.GamePlay;
 using Assets.Scripts.Client.GamePlay.Abilities;
 using Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs;
 using Assets.Scripts.Client.GamePlay.Battle;
-using Assets.Scripts.Client.GamePlay.PendingActions;
-using Assets.Scripts.Client.GamePlay.Battle.BattleFormation;
 using Assets.Scripts.Client.GamePlay.Effects;
 using Assets.Scripts.Client.UI.BasicControls;
 using Assets.Scripts.Client.UI.Screens;
 using Assets.Scripts.Client.UI.Screens.InGameHUD;
-using Assets.Scripts.Common.PreviewLab;
 using Common.Assets.Scripts.Common;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -26,7 +23,6 @@ using SellaRo.Assets.Scripts.Client.GamePlay.Battle;
 using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
 using SellaRo.Assets.Scripts.Client.Network;
 using SellaRo.Assets.Scripts.Common.User;
-using BaseResourceManager;
 using Scripts.Client.Common;
 using Scripts.Client.GamePlay.Battle.BattleFormation;
 using Scripts.Client.UI.BasicControls;
@@ -270,7 +266,7 @@ namespace Scripts.Client.GamePlay.Battle
         /// Init must run before any health event. It caches the max health used by OnHealthChanged
         /// and fills the icon lists.
         /// </summary>
-        public void Init(BattleUnit unit, bool isAI)
+        public void Init(BattleUnit unit, bool isAI = false)
         {
             _maxHealth = unit.FinalHealth;
             HealthBar.Value = 1;

@@ -1,13 +1,10 @@
 using Assets.Scripts.Client.GamePlay.Abilities;
 using Assets.Scripts.Client.GamePlay.Configs;
 using SellaRo.Assets.Scripts.Client.Common;
-using SellaRo.Assets.Scripts.Client.Common.LogicHelper;
 using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
-using SellaRo.Assets.Scripts.Client.GamePlay.Services;
 using SellaRo.Assets.Scripts.Common.Hero;
 using SellaRo.Assets.Scripts.Common.User;
 using Scripts.Client.Common;
-using Scripts.Client.Common.Connection;
 using Scripts.Client.GamePlay.Battle;
 using System;
 using System.Collections.Generic;
@@ -297,15 +294,15 @@ namespace Scripts.Client.GamePlay.Hero
                                                 modifier.SecondaryAttackModifier);
             // Every element shares the base defence value; only the tier modifier differs for each
             // element.
-            battleUnit.DefenseValues[(int)ElementGem.Gold] = occupation.AttributesMap[battleUnit.Level].DefenceValue +
+            battleUnit.DefenseValues[(int)GlobalCommon.GemElement.Gold] = occupation.AttributesMap[battleUnit.Level].DefenceValue +
                                                              modifier.DefenceValueModifierGold;
-            battleUnit.DefenseValues[(int)ElementGem.Wood] = occupation.AttributesMap[battleUnit.Level].DefenceValue +
+            battleUnit.DefenseValues[(int)GlobalCommon.GemElement.Wood] = occupation.AttributesMap[battleUnit.Level].DefenceValue +
                                                              modifier.DefenceValueModifierWood;
-            battleUnit.DefenseValues[(int)ElementGem.Water] = occupation.AttributesMap[battleUnit.Level].DefenceValue +
+            battleUnit.DefenseValues[(int)GlobalCommon.GemElement.Water] = occupation.AttributesMap[battleUnit.Level].DefenceValue +
                                                              modifier.DefenceValueModifierWater;
-            battleUnit.DefenseValues[(int)ElementGem.Fire] = occupation.AttributesMap[battleUnit.Level].DefenceValue +
+            battleUnit.DefenseValues[(int)GlobalCommon.GemElement.Fire] = occupation.AttributesMap[battleUnit.Level].DefenceValue +
                                                              modifier.DefenceValueModifierFire;
-            battleUnit.DefenseValues[(int)ElementGem.Earth] = occupation.AttributesMap[battleUnit.Level].DefenceValue +
+            battleUnit.DefenseValues[(int)GlobalCommon.GemElement.Earth] = occupation.AttributesMap[battleUnit.Level].DefenceValue +
                                                              modifier.DefenceValueModifierEarth;
             // An empty name means there is no normal ability, and the slot is set to null.
             battleUnit.NormalAbility = occupation.NormalAbility == string.Empty

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using SellaRo.Assets.Scripts.Client.GamePlay.Abilities;
 using SellaRo.Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs.BattleFormationBuffs;
-using SellaRo.Assets.Scripts.Client.GamePlay.Attributes;
 using SellaRo.Assets.Scripts.Client.GamePlay.Battle;
 using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
-using SellaRo.Assets.Scripts.Client.GamePlay.Units.Hero;
 using SellaRo.Assets.Scripts.Client.Network;
 using SellaRo.Assets.Scripts.Client.UI;
 using SellaRo.Assets.Scripts.Client.UI.Common;
@@ -15,18 +13,15 @@ using SellaRo.Assets.Scripts.Client.UI.Controls;
 using SellaRo.Assets.Scripts.Client.UI.Screens.InGameHUD;
 using SellaRo.Assets.Scripts.Common;
 using Scripts.Client.Common;
-using Scripts.Client.Common.User;
 using Scripts.Client.GamePlay;
 using Scripts.Client.GamePlay.Battle;
-using Scripts.Client.GamePlay.Configs;
 using Scripts.Client.UI.BasicControls;
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Client.GamePlay.Abilities;
 using Assets.Scripts.Client.GamePlay.Configs;
-using Assets.Scripts.Client.MapConfig;
 using Assets.Scripts.Client.UI.Screens.InGameHUD;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 
 namespace Scripts.Client.UI.Screens
 {

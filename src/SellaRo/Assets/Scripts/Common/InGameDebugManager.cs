@@ -128,9 +128,9 @@ namespace SellaRo.Assets.Scripts.Common
 
             // Font size and button rect scale with the screen: a button one third of the screen
             // wide, centred at the top, with height width/15.
-            var debugButtonStyle = new GUIStyle(GUI.skin.button) { fontSize = Screen.height/60 };
+            var debugButtonStyle = new GUIStyle(GUI.skin.button) { fontSize = UnityEngine.Screen.height/60 };
             
-            if (GUI.Button(new Rect(Screen.width / 2 - Screen.width / 6, 0, Screen.width / 3, Screen.width / 15), "Open Debug Screen", debugButtonStyle))
+            if (GUI.Button(new Rect(UnityEngine.Screen.width / 2 - UnityEngine.Screen.width / 6, 0, UnityEngine.Screen.width / 3, UnityEngine.Screen.width / 15), "Open Debug Screen", debugButtonStyle))
             {
                 StartCoroutine(ScreenStack.Instance.PushScreenNew<Client.UI.Screens.InGameDebugScreen>("Screens/InGameDebugScreen/Screen"));
                 DebugScreenOpened = true;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Common.Assets.Scripts.Common;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using SellaRo.Assets.Scripts.Common.ClientRewards;
 
 namespace SellaRo.Assets.Scripts.Common

@@ -1,4 +1,3 @@
-using Assets.Scripts.Client.Common.ClientRewards;
 using SellaRo.Assets.Scripts.Common.ClientRewards;
 using SellaRo.Assets.Scripts.Common.User;
 using System;

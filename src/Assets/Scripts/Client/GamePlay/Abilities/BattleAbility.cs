@@ -145,7 +145,7 @@ namespace Assets.Scripts.Client.GamePlay.Abilities
                 // trigger an extra attack.
                 var followUpAttack = Unit.Abilities.FirstOrDefault(a => a.GetType() == typeof(FollowUpAttack)) as FollowUpAttack;
 
-                if (followUpAttack != null && followUpAttack.ChancePercentage.IsTrigger())
+                if (followUpAttack != null && global::Common.Assets.Scripts.Common.Random.IsTrigger(followUpAttack.ChancePercentage))
                 {
                     bool followUpIsCritical;
                     // The follow-up recomputes base damage and scales it by DamageMultiplier, then
@@ -373,7 +373,7 @@ namespace Assets.Scripts.Client.GamePlay.Abilities
             }
         }
 
-        protected void PlayHitSfx(bool isCritical, float volumeScale)
+        protected void PlayHitSfx(bool isCritical, float volumeScale = 1f)
         {
             // Any critical hit uses one fixed sound; otherwise the HitSfx enum name is the sound
             // key, so renaming an enum value breaks its sound lookup.

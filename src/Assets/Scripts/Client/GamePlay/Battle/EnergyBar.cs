@@ -1,6 +1,4 @@
-using Assets.Scripts.Client.GamePlay.Cards;
-using Common.Assets.Scripts.Common.GlobalCommon;
-using Src.Logic.Common.Exceptions;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using UnityEngine;
 using UnityEngine.UI;
 

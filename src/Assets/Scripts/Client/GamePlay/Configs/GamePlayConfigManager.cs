@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
 using Common.Assets.Scripts.Common;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using Scripts.Client.Common;
 using UnityEngine;
 

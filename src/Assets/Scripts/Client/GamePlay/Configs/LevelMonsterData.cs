@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using SellaRo.Assets.Scripts.Common.User;
 
 namespace Assets.Scripts.Client.GamePlay.Configs

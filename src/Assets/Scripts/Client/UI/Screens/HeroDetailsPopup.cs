@@ -13,7 +13,7 @@ using Assets.Scripts.Client.Common.User;
 using Assets.Scripts.Client.GamePlay.Configs;
 using Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs;
 using Common.Assets.Scripts.Common;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using SellaRo.Assets.Scripts.Common;
 using Scripts.Client.Common;
 using Scripts.Client.GamePlay;

@@ -42,7 +42,7 @@ namespace Scripts.Client.GamePlay.Battle.BattleFormation
 		/// occupied back slot waits until all front leaps finish. The returned action completes
 		/// when the back row is done, or when the front row is done if the back row is empty.
 		/// </summary>
-		public PendingAction CreateJumpInAction(PendingAction needToWait)
+		public PendingAction CreateJumpInAction(PendingAction needToWait = null)
 		{
 			var result = PendingAction.CreateEmpty(null);
 			var backRowAllDone = PendingAction.CreateEmpty(null);

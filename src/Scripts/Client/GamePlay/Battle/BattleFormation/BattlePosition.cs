@@ -1,10 +1,8 @@
 using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
 using UnityEngine;
 using Assets.Scripts.Client.Common;
-using SellaRo.Assets.Scripts.Client.Common.ResourceLoader;
 using Scripts.Client.Common;
 using System.Collections;
-using SellaRo.Assets.Scripts.Client.Common.AudioManager;
 using Scripts.Client.GamePlay;
 using System.Collections.Generic;
 

@@ -87,7 +87,7 @@ namespace SellaRo.Assets.Scripts.Client.Audio
         /// Does nothing if not initialized, if the group is unknown, or if the clip name is
         /// unknown. Switched off, effects still play, at volume 0.
         /// </summary>
-        public void PlayOneShot(SfxGroup group, string clipName, float volumeScale, bool scaleDownVolumeWhenConflict = false)
+        public void PlayOneShot(SfxGroup group, string clipName, float volumeScale = 1f, bool scaleDownVolumeWhenConflict = false)
         {
             if (!Ready)
             {
@@ -124,7 +124,7 @@ namespace SellaRo.Assets.Scripts.Client.Audio
         /// Searches every group for the name. Because names are unique across groups, the first
         /// match is the only one.
         /// </summary>
-        public void PlayOneShot(string clipName, float volumeScale, bool scaleDownVolumeWhenConflict = false)
+        public void PlayOneShot(string clipName, float volumeScale = 1f, bool scaleDownVolumeWhenConflict = false)
         {
             if (!Ready)
             {

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using Scripts.Client.GamePlay;
 using UnityEngine;
-using Common.Assets.Scripts.Common.GlobalCommon;
-using SellaRo.Assets.Scripts.Common.LevelData;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 
 namespace SellaRo.Assets.Scripts.Client.Common
 {

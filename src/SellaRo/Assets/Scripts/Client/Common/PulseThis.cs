@@ -21,7 +21,7 @@ namespace SellaRo.Assets.Scripts.Client.Common
             // The pulse starts with the values current at Start, so Setup affects it only if
             // called before Start runs.
             _itweenHelper = ITweenHelper.Pulse(gameObject, _xScale, _yScale, _zScale, _easeType, _duration, _loop,
-                _interval, null);
+                null);
         }
 
         private void OnDestroy()

@@ -36,7 +36,7 @@ namespace SellaRo.Assets.Scripts.Client.Common
 
         private void Start()
         {
-            _strenght = AvailableStrengths.PickRandom(false, StrengthWeigths);
+            _strenght = Helper.PickRandom(AvailableStrengths, false, StrengthWeigths);
             SetRain();
         }
 

@@ -54,9 +54,9 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay {
             List<LevelMonsterData> frontRow = GamePlayConfigManager.Instance.GetLevelMonsterConfigs(
                 Race, LevelOrder, WaveIndex, true);
 
-            // Races ordered at or after DailyCampaign_1 are treated as daily campaigns, so the
+            // Races ordered at or after DailyMonday are treated as daily campaigns, so the
             // order of the enum values matters.
-            if (Race >= CommonGlobal.CampaignRace.DailyCampaign_1)
+            if (Race >= CommonGlobal.CampaignRace.DailyMonday)
             {
                 monsterData = AdjustMonsterDataForDailyCampaign(
                     originalMonster:monsterData, 
@@ -99,7 +99,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay {
                 GameObject gameObject = Instantiate(heroPrefab.gameObject);
                 HeroCard hero = gameObject.GetComponent<HeroCard>();
 
-                if (Race >= CommonGlobal.CampaignRace.DailyCampaign_1)
+                if (Race >= CommonGlobal.CampaignRace.DailyMonday)
                 {
                     monsterData = AdjustMonsterDataForDailyCampaign(
                         originalMonster: monsterData,
@@ -133,7 +133,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay {
                 GameObject gameObject = Instantiate(heroPrefab.gameObject);
                 HeroCard hero = gameObject.GetComponent<HeroCard>();
 
-                if (Race >= CommonGlobal.CampaignRace.DailyCampaign_1)
+                if (Race >= CommonGlobal.CampaignRace.DailyMonday)
                 {
                     monsterData = AdjustMonsterDataForDailyCampaign(
                         originalMonster: monsterData,

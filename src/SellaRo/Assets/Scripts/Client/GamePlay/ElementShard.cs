@@ -1,4 +1,4 @@
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using SellaRo.Assets.Scripts.Client.Audio;
 using Scripts.Client.GamePlay;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Common.Assets.Scripts.Client.Common;
 using Common.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Common;
 using Scripts.Client.GamePlay;

@@ -85,7 +85,7 @@ namespace SellaRo.Assets.Scripts.Client.Tests
         {
             var matchChecked = false;
 
-            PendingAction.CreateNewWithGenericArg(
+            PendingAction.CreateNewWithGenericArg<NetworkManager, string, string, Action<bool>>(
                 string.Empty,
                 CheckIfMatchInArea,
                 null,
@@ -119,7 +119,7 @@ namespace SellaRo.Assets.Scripts.Client.Tests
             // The flag is reset before the next query, or the wait below would end at once on the
             // earlier answer.
             matchChecked = false;
-            PendingAction.CreateNewWithGenericArg(
+            PendingAction.CreateNewWithGenericArg<NetworkManager, string, string, Action<bool>>(
                 string.Empty,
                 CheckIfMatchInArea,
                 null,
@@ -149,7 +149,7 @@ namespace SellaRo.Assets.Scripts.Client.Tests
             }
 
             matchChecked = false;
-            PendingAction.CreateNewWithGenericArg(
+            PendingAction.CreateNewWithGenericArg<NetworkManager, string, string, Action<bool>>(
                 string.Empty,
                 CheckIfMatchInArea,
                 null,

@@ -1,8 +1,5 @@
 using Assets.Scripts.Client.Common;
-using SellaRo.Assets.Scripts.Client.Advertisement;
 using SellaRo.Assets.Scripts.Client.Common;
-using SellaRo.Assets.Scripts.Client.Common.Purchase;
-using SellaRo.Assets.Scripts.Client.Data;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;

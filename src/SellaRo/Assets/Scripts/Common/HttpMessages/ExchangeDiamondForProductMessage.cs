@@ -1,7 +1,7 @@
 using System.IO;
 using SellaRo.Assets.Scripts.Common.ClientRewards;
 using Common.Assets.Scripts.Common.HttpMessages;
-using PurchaseCommon;
+using static SellaRo.Assets.Scripts.Common.PurchaseCommon;
 
 namespace SellaRo.Assets.Scripts.Common.HttpMessages
 {

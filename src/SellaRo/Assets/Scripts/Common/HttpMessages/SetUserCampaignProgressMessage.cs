@@ -1,5 +1,5 @@
 using System.IO;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using Common.Assets.Scripts.Common.HttpMessages;
 
 namespace SellaRo.Assets.Scripts.Common.HttpMessages

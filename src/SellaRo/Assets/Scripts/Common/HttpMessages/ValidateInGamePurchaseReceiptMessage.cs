@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using Common.Assets.Scripts.Common.HttpMessages;
 using SellaRo.Assets.Scripts.Common.ClientRewards;
-using SellaRo.Assets.Scripts.Common.InAppStore;
 using UnityEngine;
 
 namespace SellaRo.Assets.Scripts.Common.HttpMessages

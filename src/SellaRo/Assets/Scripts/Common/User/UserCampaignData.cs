@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using Common.Assets.Scripts.Common;
-using Common.Assets.Scripts.Common.Resource;
 
 namespace SellaRo.Assets.Scripts.Common.User
 {

@@ -1,5 +1,4 @@
 using System;
-using Common.Assets.Scripts.Common.Resource;
 using System.IO;
 using Common.Assets.Scripts.Common;
 
@@ -24,7 +23,7 @@ namespace SellaRo.Assets.Scripts.Common.User
             Set( other);
         }
 
-        public UserHeroData(HeroData heroData, int experience)
+        public UserHeroData(HeroData heroData, int experience = 0)
         {
             OccupationName = heroData.OccupationName;
             HeroLevel = heroData.HeroLevel;

@@ -26,11 +26,11 @@ namespace Assets.Scripts.Client.GamePlay.Abilities.PassiveAbilities
         private void Start()
         {
             // A type of None turns off that slot, so either slot can be left unused on its own.
-            if (ExtraBuff1Type != UnitBuff.AvailableBuffTypes.None)
+            if (ExtraBuff1Type != UnitBuff.AvailableBuffTypes.NoBuff)
             {
                 UnitBuff.SetupBuff(Unit, this, ExtraBuff1Type, -1, ExtraBuff1Value);
             }
-            if (ExtraBuff2Type != UnitBuff.AvailableBuffTypes.None)
+            if (ExtraBuff2Type != UnitBuff.AvailableBuffTypes.NoBuff)
             {
                 UnitBuff.SetupBuff(Unit, this, ExtraBuff2Type, -1, ExtraBuff2Value);
             }
@@ -39,6 +39,13 @@ namespace Assets.Scripts.Client.GamePlay.Abilities.PassiveAbilities
         public override AbilityTriggerType TriggerType
         {
             get { return AbilityTriggerType.DontNeedToTrigger; }
+        }
+
+        protected override PendingAction UserInternal(object args, out bool triggered, out global::Common.Assets.Scripts.Common.IBinarySerializable onlineArgs)
+        {
+            triggered = false;
+            onlineArgs = null;
+            return PendingAction.CreateEmpty(null);
         }
     }
 }

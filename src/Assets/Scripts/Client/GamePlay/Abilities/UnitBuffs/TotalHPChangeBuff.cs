@@ -1,6 +1,5 @@
 using Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs;
 
-using SellaRo.Assets.Scripts.Client.GamePlay.BattleActions.Result;
 using Common.Assets.Scripts.Common;
 
 namespace Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs

@@ -103,12 +103,12 @@ namespace Assets.Scripts.Client.UI.Screens.InGameHUD
         {
             return ITweenHelper.ValueTo(
                 this.gameObject,
-                from: 0.5f,
-                to: 1,
-                scaleDuration: BattleSettings.Instance.HeroCardAbilityIconPulseDuration,
+                0.5f,
+                1,
+                BattleSettings.Instance.HeroCardAbilityIconPulseDuration,
                 loopType: iTween.LoopType.pingPong,
                 easeType: iTween.EaseType.linear,
-                onUpdated: value =>
+                onUpdate: value =>
                 {
                     this.EnergyCharge.color = new Color(value, value, value, 1);
                 });
@@ -190,7 +190,7 @@ namespace Assets.Scripts.Client.UI.Screens.InGameHUD
                     1,
                     BattleSettings.Instance.HeroCardPulseDuration,
                     easeType: iTween.EaseType.easeInOutSine,
-                    onUpdated: value =>
+                    onUpdate: value =>
                     {
                         transform.parent.localScale = new Vector3(value, value, 1);
                     });

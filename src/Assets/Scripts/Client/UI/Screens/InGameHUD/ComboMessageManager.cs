@@ -53,7 +53,7 @@ namespace Assets.Scripts.Client.UI.Screens.InGameHUD
                     new Vector3(canvasPos.x, canvasPos.y),
                     new Vector3(canvas.pixelRect.width / canvas.scaleFactor / 2, canvas.pixelRect.height / canvas.scaleFactor / 2)
                 };
-            ITweenHelper.MoveAlongPath(obj, path, iTween.EaseType.easeInOutQuart, iTween.LoopType.none, speed: 0.3f, delay: 0.4f);
+            ITweenHelper.MoveAlongPath(obj, path, iTween.EaseType.easeInOutQuart, iTween.LoopType.none, duration: 0.3f, delay: 0.4f);
         }
 
         /// <summary>

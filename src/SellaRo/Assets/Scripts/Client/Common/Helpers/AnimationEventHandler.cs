@@ -15,7 +15,7 @@ namespace SellaRo.Assets.Scripts.Client.Common.Helpers
     {
         private const float AnimationDifferenceTolerance = 0.01f;
 
-        private readonly Dictionary<int, Tuple<string, Action>> _actions = new Dictionary<int, Tuple<string, Action>>();
+        private readonly Dictionary<int, global::Common.Assets.Scripts.Common.Tuple<string, Action>> _actions = new Dictionary<int, global::Common.Assets.Scripts.Common.Tuple<string, Action>>();
         private static int _nextIndex;
 
         // called by animation event, do not delete
@@ -55,7 +55,7 @@ namespace SellaRo.Assets.Scripts.Client.Common.Helpers
             {
                 // Dictionary.Add throws if this handler already holds that index, as when the same
                 // clip time is registered twice on one animator.
-                eventHandler._actions.Add(existEvent.intParameter, new Tuple<string, Action>(clipName, action));
+                eventHandler._actions.Add(existEvent.intParameter, new global::Common.Assets.Scripts.Common.Tuple<string, Action>(clipName, action));
                 return;
             }
 
@@ -66,7 +66,7 @@ namespace SellaRo.Assets.Scripts.Client.Common.Helpers
                 time = clip.length * timeRatio
             };
             clip.AddEvent(addEvent);
-            eventHandler._actions.Add(_nextIndex, new Tuple<string, Action>(clipName, action));
+            eventHandler._actions.Add(_nextIndex, new global::Common.Assets.Scripts.Common.Tuple<string, Action>(clipName, action));
 
             // The index counter is static, so indices stay unique across all handlers that add
             // events to shared clips.
@@ -75,7 +75,7 @@ namespace SellaRo.Assets.Scripts.Client.Common.Helpers
 
         void OnDestroy()
         {
-            foreach (KeyValuePair<int, Tuple<string, Action>> pair in this._actions)
+            foreach (KeyValuePair<int, global::Common.Assets.Scripts.Common.Tuple<string, Action>> pair in this._actions)
             {
                 // Events are stripped from the clip so later animators using the same clip do not
                 // call an index bound to nothing.

@@ -1,6 +1,5 @@
 using Assets.Scripts.Client.Common;
 using Assets.Scripts.Client.Common.User;
-using SellaRo.Assets.Scripts.Client.UI.Components;
 using SellaRo.Assets.Scripts.Client.UI.Controls;
 using SellaRo.Assets.Scripts.Client.UI.Controls.MarketPlace;
 using SellaRo.Assets.Scripts.Client.UI.Screens;

@@ -1,4 +1,3 @@
-using SellaRo.Assets.Scripts.Client.UI.Components;
 using SellaRo.Assets.Scripts.Client.UI.Controls;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
 

@@ -2,7 +2,7 @@ using SellaRo.Assets.Scripts.Client.InGamePurchase;
 using SellaRo.Assets.Scripts.Client.UI.Controls;
 using SellaRo.Assets.Scripts.Client.UI.Controls.MarketPlace;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
-using SellaRo.Assets.Scripts.Common.PurchaseCommon;
+using static SellaRo.Assets.Scripts.Common.PurchaseCommon;
 using System.Linq;
 using UnityEngine.UI;
 

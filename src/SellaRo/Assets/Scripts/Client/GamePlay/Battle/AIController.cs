@@ -253,7 +253,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
                 return unit.NormalAbility;
             }
 
-            return targetAbilities.PickRandom();
+            return Helper.PickRandom(targetAbilities, false);
         }
     }
 }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Assets.Scripts.Client.Common;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using SellaRo.Assets.Plugins;
 using Scripts.Client.Common;
 using UnityEngine;

@@ -494,7 +494,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			{
 				int num = Mathf.Max(1, (int)((float)this.Unit.FinalHealth * gainHPEachTurnBeforeActionBuff.GainHPPercentage / 100f));
 				list.Add(new BattleUnit.HealthChangedArgs(num, gainHPEachTurnBeforeActionBuff.GemElement, false, false, false,
-				                                          BattleAbility.HitEffectType.Heal, gainHPEachTurnBeforeActionBuff.EffectPrefab));
+				                                          BattleAbility.HitEffectType.Heal, false));
 			}
 			return this.Unit.HealthChange(list, false);
 		}

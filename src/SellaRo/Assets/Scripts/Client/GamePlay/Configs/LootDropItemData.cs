@@ -1,6 +1,6 @@
 using System.IO;
 using Common.Assets.Scripts.Common;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 
 namespace SellaRo.Assets.Scripts.Client.GamePlay.Configs
 {

@@ -17,6 +17,11 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Gems
 
         private Color _originalMainColor;
 
+        protected virtual string ShockWavePrefabPath
+        {
+            get { return "Common/Prefabs/Gems/RowDestroyerShockWave"; }
+        }
+
         public override string ToString()
         {
             return string.Format("Row Destroyer Gem {2}[{0}, {1}]", LogicLocation.X, LogicLocation.Y, Element);
@@ -61,7 +66,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Gems
             // after this gem is hidden and pooled.
             explosion.transform.SetParent(Board.transform, true);
 
-            GameObject shockWave = global::Scripts.Client.Common.ResourceManager.InstantiatePrefab("GamePlay", "Common/Prefabs/Gems/RowDestroyerShockWave", null, transform.position, Quaternion.identity);
+            GameObject shockWave = global::Scripts.Client.Common.ResourceManager.InstantiatePrefab("GamePlay", ShockWavePrefabPath, null, transform.position, Quaternion.identity);
             shockWave.transform.SetParent(Board.transform, true);
             // Hidden rather than pooled here; the gem object must live until the coroutine ends,
             // and it is pooled only then.
@@ -126,7 +131,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Gems
         /// Returns the other gems in this gem's row. Empty slots, gems already affected and gems
         /// already bursting are left out, so the list may be empty.
         /// </summary>
-        private List<Gem> GetExplosionArea()
+        protected virtual List<Gem> GetExplosionArea()
         {
             var ret = new List<Gem>();
 

@@ -71,7 +71,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.PendingActions
         /// <summary>
         /// Static method used to create pending actions
         /// </summary>
-        public static PendingAction CreateNew(string name, Func<IEnumerator> performMethod, Action<PendingAction> onFinished)
+        public static PendingAction CreateNew(string name, Func<IEnumerator> performMethod, Action<PendingAction> onFinished = null)
         {
             // The shared parent is created lazily and kept across scene loads, so actions outlive
             // the scene that made them.
@@ -265,7 +265,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.PendingActions
         /// <summary>
         /// Subclasses use this and keep Perform null, so their DoThings override runs instead.
         /// </summary>
-        public static T CreateNew<T>(string name, Action<PendingAction> onFinished) where T : PendingAction
+        public static T CreateNew<T>(string name, Action<PendingAction> onFinished = null) where T : PendingAction
         {
             if (Manager == null)
             {

@@ -15,7 +15,6 @@ using SellaRo.Assets.Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
 using SellaRo.Assets.Scripts.Common.Hero;
 using SellaRo.Assets.Scripts.Common.HttpMessages;
-using SellaRo.Assets.Scripts.Common.SharedHeroData;
 using SellaRo.Assets.Scripts.Common.User;
 using Scripts.Client.Common;
 using Scripts.Client.GamePlay.Hero;

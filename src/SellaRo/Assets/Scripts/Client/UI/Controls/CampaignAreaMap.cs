@@ -36,9 +36,9 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
                     Vector2.zero);
             }
 
-            // Race values from DailyForest on are treated as daily campaigns, which rely on this
+            // Race values from DailyMonday on are treated as daily campaigns, which rely on this
             // enum's order.
-            if (Race >= GlobalCommon.CampaignRace.DailyForest)
+            if (Race >= GlobalCommon.CampaignRace.DailyMonday)
             {
                 // Level order 0 for the daily campaign hides the fog entirely.
                 if (global::Assets.Scripts.Client.Common.User.ClientUserDataManager.Instance.UserData.DailyCampaign.LevelOrder == 0)

@@ -1,4 +1,4 @@
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using UnityEngine;
 
 namespace SellaRo.Assets.Scripts.Client.UI.Controls

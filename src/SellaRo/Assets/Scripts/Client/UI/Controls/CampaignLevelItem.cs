@@ -3,7 +3,7 @@ using Assets.Scripts.Client.Common.User;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Client.GamePlay.Configs;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
 using SellaRo.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Common.Hero;

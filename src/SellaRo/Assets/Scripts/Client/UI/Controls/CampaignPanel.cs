@@ -9,7 +9,6 @@ using SellaRo.Assets.Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
 using SellaRo.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Common.ClientRewards;
-using SellaRo.Assets.Scripts.Common.GameStatistics;
 using SellaRo.Assets.Scripts.Common.User;
 using Scripts.Client.Common;
 using Scripts.Client.UI.BasicControls;

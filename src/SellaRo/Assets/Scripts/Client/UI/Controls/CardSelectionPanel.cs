@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Client.Common.User;
 using Assets.Scripts.Client.UI.Common;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using SellaRo.Assets.Scripts.Client.Common;
 using SellaRo.Assets.Scripts.Client.GamePlay;
 using SellaRo.Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs.BattleFormationBuffs;
@@ -11,7 +11,7 @@ using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
 using SellaRo.Assets.Scripts.Client.Network;
 using SellaRo.Assets.Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.UI.Common;
-using SellaRo.Assets.Scripts.Client.UI.Screens.MainScreen;
+using static SellaRo.Assets.Scripts.Client.UI.Screens.MainScreen;
 using SellaRo.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Common.Hero;
 using SellaRo.Assets.Scripts.Common.User;
@@ -442,10 +442,10 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
             }
             InventoryPanel.Refresh(ClientUserDataManager.Instance.UserData.InventoryHeroes, equippedHeroIds);
             // Undiscovered heroes are the playable, current occupations whose DropArea is at most
-            // Chapter2, ordered by DropArea, minus the occupations the player already owns. Except
+            // Area2, ordered by DropArea, minus the occupations the player already owns. Except
             // also drops duplicate names. For example, if occupations A, B and C qualify and the
             // player owns B, the list is A, C.
-            var unlockedHeroOccupations = HeroFactory.Instance.Occupations.Where(o => !o.IsMonster && !o.IsOutDated && o.DropArea <= CampaignRace.Chapter2)
+            var unlockedHeroOccupations = HeroFactory.Instance.Occupations.Where(o => !o.IsMonster && !o.IsOutDated && o.DropArea <= CampaignRace.Area2)
                 .OrderBy(o => o.DropArea).Select(o => o.Name)
                 .Except(ClientUserDataManager.Instance.UserData.InventoryHeroes.Select(ih => ih.OccupationName)).ToList();
             UncoveredInventoryPanel.Refresh(unlockedHeroOccupations, true);

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Assets.Scripts.Client.Common.Helpers;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using Scripts.Client.GamePlay;
 using TMPro;
 using UnityEngine;

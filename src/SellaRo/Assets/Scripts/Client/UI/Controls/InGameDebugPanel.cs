@@ -4,7 +4,7 @@ using Assets.Scripts.Client.Audio;
 using Assets.Scripts.Client.Common;
 using Assets.Scripts.Client.Common.User;
 using Assets.Scripts.Client.GamePlay.Configs;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using Common.Assets.Scripts.Common.HttpMessages;
 using SellaRo.Assets.Scripts.Client.Audio;
 using SellaRo.Assets.Scripts.Client.Common;

@@ -1,4 +1,4 @@
-using SellaRo.Assets.Scripts.Client.UI.Screens.MainScreen;
+using static SellaRo.Assets.Scripts.Client.UI.Screens.MainScreen;
 
 namespace SellaRo.Assets.Scripts.Client.UI.Controls
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SellaRo.Assets.Scripts.Client.UI.Controls;
 using Assets.Scripts.Client.Common.User;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using SellaRo.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Common.Hero;
 using Scripts.Client.Common;

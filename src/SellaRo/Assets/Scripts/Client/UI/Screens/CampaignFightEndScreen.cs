@@ -154,7 +154,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             ClientUserDataManager.Instance.ObtainRewards(responseData.Rewards);
 
             // Water level 2 raises every Original-tier inventory hero by one tier.
-            if (GamePlayContext.CurrentFightRace == Race.Water && GamePlayContext.CurrentFightLevelOrder == 2)
+            if (GamePlayContext.CurrentFightRace == GlobalCommon.CampaignRace.Area1 && GamePlayContext.CurrentFightLevelOrder == 2)
             {
                 foreach (var hero in ClientUserDataManager.Instance.UserData.InventoryHeroes.Where(h => h.Tier == HeroTier.Original))
                 {
@@ -162,7 +162,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                     ClientUserDataManager.Instance.UserData.UpdateHero(hero);
                 }
             }
-            else if (GamePlayContext.CurrentFightRace == Race.Water && GamePlayContext.CurrentFightLevelOrder == 3)
+            else if (GamePlayContext.CurrentFightRace == GlobalCommon.CampaignRace.Area1 && GamePlayContext.CurrentFightLevelOrder == 3)
             {
                 // Water levels 3 and 6 put the story hero from the rewards into a fixed back-row
                 // slot, 0 or 1. The slot is left untouched if it is already filled or the card is
@@ -176,7 +176,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                     ClientUserDataManager.Instance.UserData.Set1BackRowHeroes.Add(0, new UserHeroData(yiCard.HeroData));
                 }
             }
-            else if (GamePlayContext.CurrentFightRace == Race.Water && GamePlayContext.CurrentFightLevelOrder == 6)
+            else if (GamePlayContext.CurrentFightRace == GlobalCommon.CampaignRace.Area1 && GamePlayContext.CurrentFightLevelOrder == 6)
             {
                 var nicoleCard = responseData.Rewards.FirstOrDefault(r => r is ClientRewardHeroCard
                 && (r as ClientRewardHeroCard).HeroData.OccupationName == "Player Hero Nicole")
@@ -460,7 +460,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 
             // some tutorials
             if (!TutorialManager.Instance.TutorialViewed(TutorialManager.TutorialType.TutorialMythril)
-                && GamePlayContext.CurrentFightRace == Race.Water
+                && GamePlayContext.CurrentFightRace == GlobalCommon.CampaignRace.Area1
                 && GamePlayContext.CurrentFightLevelOrder == 4)
             {
                 TutorialManager.Instance.DisplayTutorial(TutorialManager.TutorialType.TutorialMythril);

@@ -7,14 +7,12 @@ using Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.Common;
 using SellaRo.Assets.Scripts.Client.UI.BasicControls;
 
-using Assets.Scripts.Common.Entities;
 using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
 using Assets.Scripts.Client.Common;
 using Assets.Scripts.Client.Common.User;
 
 using Common.Assets.Scripts.Common;
 using Common.Assets.Scripts.Common.HttpMessages;
-using ExecutableCodeGeneration;
 using SellaRo.Assets.Scripts.Common.User;
 
 namespace SellaRo.Assets.Scripts.Client.UI.Screens

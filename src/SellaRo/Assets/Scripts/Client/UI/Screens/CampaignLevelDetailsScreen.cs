@@ -1,7 +1,7 @@
 using Assets.Scripts.Client.Common;
 using Assets.Scripts.Client.Common.User;
 using Assets.Scripts.Client.GamePlay.Configs;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using SellaRo.Assets.Scripts.Client.Common;
 using SellaRo.Assets.Scripts.Client.GamePlay;
 using SellaRo.Assets.Scripts.Client.GamePlay.Configs;
@@ -99,7 +99,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             List<LevelMonsterData> monsterDatas = new List<LevelMonsterData>();
             // Event levels build their monster list wave by wave with daily campaign adjustments.
             // Regular levels read the static monster config directly.
-            if (race >= CampaignRace.EventLevel)
+            if (race >= CampaignRace.DailyMonday)
             {
                 int waveCount = GamePlayConfigManager.Instance.GetWaveCount(race, levelOrder);
                 for (int waveIndex = 0; waveIndex < waveCount; waveIndex++)
@@ -223,7 +223,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
         /// </summary>
         private void SetupTitleAndDescription(CampaignRace race, int levelOrder)
         {
-            if (race >= CampaignRace.EventLevel)
+            if (race >= CampaignRace.DailyMonday)
             {
                 Title.text = string.Format("{0} {1}", LanguageManager.Instance.GetTextValue("UI.Common.Level"), levelOrder);
             }
@@ -282,8 +282,8 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
         private void OnGoToShopClicked()
         {
             ScreenStack.Instance.RemoveScreen(this);
-            MainScreen.Instance.GetSubPanel<OnlineShopPanel>((int)MainScreen.SubPanelTypes.Shop).ResourcesToggle.isOn = true;
-            MainScreen.Instance.FocusOnSubPanel((int)MainScreen.SubPanelTypes.Shop);
+            MainScreen.Instance.GetSubPanel<OnlineShopPanel>(2).ResourcesToggle.isOn = true;
+            MainScreen.Instance.FocusOnSubPanel(2);
         }
 
         private void OnDialogueFinished()
@@ -311,9 +311,9 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             LoadingCircle.Create("Menu", "Common/Controls/LoadingCircle", pendingAction);
 
             // Marks whether an already-cleared level was replayed, so CampaignPanel knows which
-            // level to return to. Levels in races from Season12BeginRace onward are never treated
+            // level to return to. Levels in races from DailyMonday onward are never treated
             // as replays.
-            if (Race >= CampaignRace.Season12BeginRace || Race == ClientUserDataManager.Instance.UserData.Campaign.Race && LevelOrder == ClientUserDataManager.Instance.UserData.Campaign.LevelOrder)
+            if (Race >= CampaignRace.DailyMonday || Race == ClientUserDataManager.Instance.UserData.Campaign.Race && LevelOrder == ClientUserDataManager.Instance.UserData.Campaign.LevelOrder)
             {
                 CampaignPanel.PlayedOldLevel = false;
             }

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Client.Common.User;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using SellaRo.Assets.Scripts.Client.UI.Controls.DailyBonus;
 using SellaRo.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Common.ClientRewards;
-using SellaRo.Assets.Scripts.Common.DailyBonus;
+using static SellaRo.Assets.Scripts.Common.DailyBonus;
 using SellaRo.Assets.Scripts.Common.User;
 using Scripts.Client.Common;
 using Scripts.Client.UI.BasicControls;
@@ -75,7 +75,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                 var userData = ClientUserDataManager.Instance.UserData;
                 // Players still in the first six levels of the Race1 campaign count as being in
                 // the tutorial and are not offered the pack.
-                bool firstTimeTutorial = (userData.Campaign.Race == GlobalCommon.CampaignRace.Race1) && (userData.Campaign.LevelOrder <= 6);
+                bool firstTimeTutorial = (userData.Campaign.Race == CampaignRace.Area1) && (userData.Campaign.LevelOrder <= 6);
                 offerSpecialPack = userData.InventoryHeroes.All(ih => ih.OccupationName != "Player Hero HW2GO Robot") && !firstTimeTutorial;
             }
 

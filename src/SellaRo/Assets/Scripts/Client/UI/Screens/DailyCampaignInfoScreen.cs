@@ -4,10 +4,11 @@ using Scripts.Client.Common;
 using Scripts.Client.UI.BasicControls;
 using Assets.Scripts.Client.Common.User;
 using Assets.Scripts.Client.GamePlay.Configs;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using Common.Assets.Scripts.Common;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using SellaRo.Assets.Scripts.Client.UI.Controls.DailyBonus;
 using SellaRo.Assets.Scripts.Common;
-using SellaRo.Assets.Scripts.Common.DailyBonus;
+using static SellaRo.Assets.Scripts.Common.DailyBonus;
 using UnityEngine;
 using UnityEngine.UI;
 

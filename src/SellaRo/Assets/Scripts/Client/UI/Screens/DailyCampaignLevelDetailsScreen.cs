@@ -3,7 +3,8 @@ using System.Linq;
 using Assets.Scripts.Client.Common;
 using Assets.Scripts.Client.Common.User;
 using Assets.Scripts.Client.GamePlay.Configs;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using Common.Assets.Scripts.Common;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using Common.Assets.Scripts.Common.HttpMessages;
 using SellaRo.Assets.Scripts.Client.Common;
 using SellaRo.Assets.Scripts.Client.GamePlay;
@@ -12,7 +13,7 @@ using SellaRo.Assets.Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.UI.Controls;
 using SellaRo.Assets.Scripts.Client.UI.Controls.DailyBonus;
 using SellaRo.Assets.Scripts.Common;
-using SellaRo.Assets.Scripts.Common.DailyBonus;
+using static SellaRo.Assets.Scripts.Common.DailyBonus;
 using SellaRo.Assets.Scripts.Common.PlayerStats;
 using SellaRo.Assets.Scripts.Common.User;
 using Scripts.Client.Common;
@@ -145,7 +146,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 					// Loot types with no case get no item and only a log line, so the reward row
 					// simply shows fewer entries.
 					default:
-                        Debug.Log("OK, the daily rift rewards are not set correctly yet.");
+                        UnityEngine.Debug.Log("OK, the daily rift rewards are not set correctly yet.");
                         break;
                 }
             }
@@ -268,9 +269,9 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
         {
             // Closes this popup before switching the main screen to the shop's resources tab.
             ScreenStack.Instance.RemoveScreen(this);
-            MainScreen.Instance.GetSubPanel<OnlineShopPanel>(MenuPanel.OnlineShop)
+            MainScreen.Instance.GetSubPanel<OnlineShopPanel>(2)
                 .ResourcesToggle.isOn = true;
-            MainScreen.Instance.FocusOnSubPanel(MenuPanel.OnlineShop);
+            MainScreen.Instance.FocusOnSubPanel(2);
         }
 
         /// <summary>

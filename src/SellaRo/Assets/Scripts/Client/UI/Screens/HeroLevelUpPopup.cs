@@ -97,7 +97,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                 }
                 else
                 {
-                    Debug.LogError(response.ErrorMessage);
+                    UnityEngine.Debug.LogError(response.ErrorMessage);
                     // A server-side refusal gets a generic popup. Transport errors go to the
                     // handler below and show the network icon instead.
                     ScreenStack.Instance.PopupNoCloseButton("Hero Level Up Failed!", "OK");

@@ -6,7 +6,6 @@ using Assets.Scripts.Client.GamePlay.Configs;
 using Common.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Client.Audio;
 using SellaRo.Assets.Scripts.Client.Common.Helpers;
-using SellaRo.Assets.Scripts.Client.HttpService;
 using SellaRo.Assets.Scripts.Client.UI.Common;
 using SellaRo.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Common.Hero;

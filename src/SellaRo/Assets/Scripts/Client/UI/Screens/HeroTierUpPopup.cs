@@ -1,11 +1,9 @@
 using System.Linq;
 using Assets.Scripts.Client.Common;
 using Assets.Scripts.Client.Common.User;
-using Assets.Scripts.Client.UI.Controls;
 using Assets.Scripts.Client.UI.Screens;
 using Common.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Client.GamePlay;
-using SellaRo.Assets.Scripts.Client.HttpService;
 using SellaRo.Assets.Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.UI.Common;
 using SellaRo.Assets.Scripts.Client.UI.Controls;
@@ -92,7 +90,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 
 			// The loading circle below is bound to this pending request so it stays up until the
 			// response or network failure arrives.
-			PendingActions.PendingAction pendingAction = HttpMessageManager.SendHttpMessage<UpgradeHeroCardTierMessage.RequestData, UpgradeHeroCardTierMessage.ResponseData>(httpMessage, response =>
+			GamePlay.PendingActions.PendingAction pendingAction = HttpMessageManager.SendHttpMessage<UpgradeHeroCardTierMessage.RequestData, UpgradeHeroCardTierMessage.ResponseData>(httpMessage, response =>
 			{
 				if (response.Result)
 				{

@@ -2,7 +2,6 @@ using Common.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Client.Common;
 using SellaRo.Assets.Scripts.Common.User;
 using Scripts.Client.GamePlay;
-using Scripts.Client.Stages;
 using Scripts.Client.UI.BasicControls;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -12,9 +11,6 @@ using SellaRo.Assets.Scripts.Common.Hero;
 using TMPro;
 using UnityEngine.UI;
 using Assets.Scripts.Client.Common.User;
-using Assets.Scripts.Client.Subscription;
-using SellaRo.Assets.Scripts.Client.NetworkAccessor;
-using SellaRo.Assets.Scripts.Common.Hero.HeroAbility;
 using Scripts.Client.GamePlay.Hero;
 
 namespace SellaRo.Assets.Scripts.Client.UI.Screens

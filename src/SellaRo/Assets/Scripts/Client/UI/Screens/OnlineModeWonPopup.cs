@@ -4,15 +4,11 @@ using Assets.Scripts.Client.Audio;
 
 using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
 using SellaRo.Assets.Scripts.Common.User;
-using SellaRo.Assets.Scripts.Client.UI.PrefabManagers;
 
 using Scripts.Client.UI.BasicControls;
 
 using UnityEngine;
 using UnityEngine.UI;
-using Common.GameLogic;
-using Assets.Scripts.Common.Battle;
-using Scripts.Client.UI.Widgets;
 using SellaRo.Assets.Scripts.Client.UI.Common;
 using Assets.Scripts.Client.Common.User;
 

@@ -3,7 +3,6 @@ using System.Security.Cryptography.X509Certificates;
 using UnityEngine.UI;
 using SellaRo.Assets.Scripts.Client.Common;
 using SellaRo.Assets.Scripts.Client.Common.User;
-using SellaRo.Assets.Scripts.Client.Common.Worlds;
 using SellaRo.Assets.Scripts.Client.UI.BasicControls;
 using Scripts.Client.UI.BasicControls;
 using SmartLocalization;

@@ -16,13 +16,13 @@ using Assets.Scripts.Client.Common.Helpers;
 using AssetBundles;
 using SmartLocalization;
 using TMPro;
-using Common.Assets.Scripts.Common.HttpMessages.LoginMessage;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.HttpMessages.LoginMessage;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using Scripts.Client.GamePlay.Hero;
 using Assets.Scripts.Client.GamePlay.Configs;
 using Assets.Scripts.Client.Common.User;
 using SellaRo.Assets.Scripts.Common.ClientRewards;
-using SellaRo.Assets.Scripts.Common.HttpMessages.CheckForUpdateMessage;
+using static SellaRo.Assets.Scripts.Common.HttpMessages.CheckForUpdateMessage;
 
 namespace SellaRo.Assets.Scripts.Client.UI.Screens
 {
@@ -331,7 +331,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
         {
             // Check for tutorial
             if (FirstTimeEver() && 
-                ClientUserDataManager.Instance.UserData.Campaign.Race == CampaignRace.One && 
+                ClientUserDataManager.Instance.UserData.Campaign.Race == CampaignRace.Area1 && 
                 ClientUserDataManager.Instance.UserData.Campaign.LevelOrder == 1)
             {
                 yield return StartCoroutine(

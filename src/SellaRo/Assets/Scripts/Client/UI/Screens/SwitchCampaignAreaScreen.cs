@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Scripts.Client.UI.BasicControls;
 using Scripts.Client.Common;
-using Common.Assets.Scripts.Common.GlobalCommon;
+using static Common.Assets.Scripts.Common.GlobalCommon;
 using Assets.Scripts.Client.UI.BasicControls;
 using Assets.Scripts.Client.Common;
 using UnityEngine.UI;
@@ -12,7 +12,6 @@ using SellaRo.Assets.Scripts.Client.UI.Controls;
 using Assets.Scripts.Client.Audio;
 using Assets.Scripts.Client.Common.User;
 using SellaRo.Assets.Scripts.Client.UI;
-using SellaRo.Assets.Scripts.Client.UI.Components;
 using SellaRo.Assets.Scripts.Client.Audio;
 
 namespace SellaRo.Assets.Scripts.Client.UI.Screens
@@ -128,7 +127,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 
             if (AreaScrollView.CurrentItemIndex != (int)StarUpArea)
             {
-                MainScreen.Instance.GetSubPanel<CampaignPanel>(MainButtonType.Campaign).SwitchToArea((CampaignRace) AreaScrollView.CurrentItemIndex,
+                MainScreen.Instance.GetSubPanel<CampaignPanel>(0).SwitchToArea((CampaignRace) AreaScrollView.CurrentItemIndex,
                                                                                                      CampaignPanel.StartUpPosition.Bottom);
             }
         }

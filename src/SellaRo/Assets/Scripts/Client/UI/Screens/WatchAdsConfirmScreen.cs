@@ -4,7 +4,7 @@ using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
 using SellaRo.Assets.Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.UI.Controls;
 using SellaRo.Assets.Scripts.Client.UI.Controls.DailyBonus;
-using SellaRo.Assets.Scripts.Common.DailyBonus;
+using static SellaRo.Assets.Scripts.Common.DailyBonus;
 using SellaRo.Assets.Scripts.Common.HttpMessages;
 using Scripts.Client.UI.BasicControls;
 using UnityEngine;

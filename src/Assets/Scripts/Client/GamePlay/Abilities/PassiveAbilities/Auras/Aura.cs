@@ -40,6 +40,13 @@ namespace Assets.Scripts.Client.GamePlay.Abilities.PassiveAbilities.Auras
 
         public override AbilityTriggerType TriggerType { get { return AbilityTriggerType.DontNeedToTrigger; } }
 
+        protected override PendingAction UserInternal(object args, out bool triggered, out global::Common.Assets.Scripts.Common.IBinarySerializable onlineArgs)
+        {
+            triggered = false;
+            onlineArgs = null;
+            return PendingAction.CreateEmpty(null);
+        }
+
         /// <summary>
         /// Undoes every applied effect when the component is destroyed, so aura effects do not
         /// outlive their source.

@@ -130,8 +130,8 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
                 RealDamage = Mathf.Min(finalDamage, target.CurrentHealth),
                 Tendency =
                     willLethal
-                        ? BattleAbilityEvaluation.UseAbilityTendency.VeryEncouraged
-                        : BattleAbilityEvaluation.UseAbilityTendency.Encouraged
+                        ? BattleAbilityEvaluation.UseAbilityTendency.Yes
+                        : BattleAbilityEvaluation.UseAbilityTendency.Maybe
             };
         }
 

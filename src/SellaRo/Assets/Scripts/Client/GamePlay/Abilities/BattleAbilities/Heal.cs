@@ -99,7 +99,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
                 TotalDamage = (int)hps,
                 RealDamage = healPoint,
                 IsAbilityCauseDamage = false,
-                Tendency = healPoint == 0 ? BattleAbilityEvaluation.UseAbilityTendency.NotEncouraged : BattleAbilityEvaluation.UseAbilityTendency.VeryEncouraged
+                Tendency = healPoint == 0 ? BattleAbilityEvaluation.UseAbilityTendency.No : BattleAbilityEvaluation.UseAbilityTendency.Yes
             };
         }
 

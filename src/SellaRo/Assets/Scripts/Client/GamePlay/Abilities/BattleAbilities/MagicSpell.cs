@@ -141,7 +141,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
                 KillEnemyCount = killEnemyCount,
                 TotalDamage = totalDamage,
                 RealDamage = Mathf.Min(totalDamage, target.CurrentHealth),
-                Tendency = (killEnemyCount > 0) ? BattleAbilityEvaluation.UseAbilityTendency.KILL : BattleAbilityEvaluation.UseAbilityTendency.INEFFECTIVE
+                Tendency = (killEnemyCount > 0) ? BattleAbilityEvaluation.UseAbilityTendency.Yes : BattleAbilityEvaluation.UseAbilityTendency.No
             };
         }
 

@@ -1,6 +1,5 @@
 using Assets.Scripts.Client.Common;
 using Assets.Scripts.Client.GamePlay.Abilities;
-using Assets.Scripts.Client.GamePlay.Abilities.SpecialAbilityArgs;
 using Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs;
 using Scripts.Client.Common;
 using Scripts.Client.GamePlay.Battle;
@@ -90,14 +89,19 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
                 TotalDamage = totalDamage,
                 RealDamage = Mathf.Min(totalDamage, target.CurrentHealth),
                 Tendency = (killEnemyCount > 0)
-                    ? AI.BattleAbilityEvaluation.UseAbilityTendency.KillEnemy
-                    : AI.BattleAbilityEvaluation.UseAbilityTendency.Damage
+                    ? AI.BattleAbilityEvaluation.UseAbilityTendency.Yes
+                    : AI.BattleAbilityEvaluation.UseAbilityTendency.Maybe
             };
         }
 
         public override PendingAction AIUse()
         {
             return UseInternal();
+        }
+
+        public override PendingAction UseAsNormalAbility(float initialDamage, bool isCriticalHit)
+        {
+            throw new NotImplementedException();
         }
 
         public override PendingAction UseAsSpecialAbility(object args)

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Client.Common;
 using Assets.Scripts.Client.GamePlay.Abilities;
-using Assets.Scripts.Client.GamePlay.Abilities.SpecialAbilityArgs;
 using Common.Assets.Scripts.Common;
 using Scripts.Client.Common;
 using Scripts.Client.GamePlay.Battle;
@@ -64,8 +63,8 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
                 TotalDamage = totalDamage,
                 RealDamage = Mathf.Min(totalDamage, target.CurrentHealth),
                 Tendency = (killEnemyCount > 0)
-                    ? AI.BattleAbilityEvaluation.UseAbilityTendency.KillEnemy
-                    : AI.BattleAbilityEvaluation.UseAbilityTendency.Damage
+                    ? AI.BattleAbilityEvaluation.UseAbilityTendency.Yes
+                    : AI.BattleAbilityEvaluation.UseAbilityTendency.Maybe
             };
         }
 
@@ -94,6 +93,11 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
 
             var attack = DoMeleeAttack(Target, initialDamage, isCriticalHit);
             return attack;
+        }
+
+        public override PendingAction UseAsSpecialAbility(object args)
+        {
+            throw new NotImplementedException();
         }
 
         private PendingAction DoMeleeAttack(BattleUnit target, float initialDamage, bool isCriticalHit)

@@ -65,7 +65,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities {
                 Tendency =
                     killEnemyCount > 0
                         ? BattleAbilityEvaluation.UseAbilityTendency.Yes
-                        : BattleAbilityEvaluation.UseAbilityTendency.NoIfPossible
+                        : BattleAbilityEvaluation.UseAbilityTendency.No
             };
         }
 
@@ -83,6 +83,10 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities {
                 throw new UnityException("How can the target unit is null?!");
             }
             return DoRangeAttack(Target, initialDamage, isCriticalHit);
+        }
+
+        public override PendingAction UseAsSpecialAbility(object args) {
+            throw new NotImplementedException();
         }
 
         private PendingAction DoRangeAttack(BattleUnit target, float initialDamage, bool isCriticalHit) {

@@ -120,7 +120,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities {
                 Tendency =
                     killEnemyCount > 0
                         ? BattleAbilityEvaluation.UseAbilityTendency.Yes
-                        : BattleAbilityEvaluation.UseAbilityTendency.NoIfPossible
+                        : BattleAbilityEvaluation.UseAbilityTendency.No
             };
         }
 

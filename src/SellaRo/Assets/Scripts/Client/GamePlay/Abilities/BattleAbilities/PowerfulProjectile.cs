@@ -116,8 +116,8 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
                 TotalDamage = totalDamage,
                 RealDamage = Mathf.Min(totalDamage, target.CurrentHealth),
                 Tendency = killEnemyCount > 0
-                    ? BattleAbilityEvaluation.UseAbilityTendency.AttackOrBuildUp
-                    : BattleAbilityEvaluation.UseAbilityTendency.SupportAbility
+                    ? BattleAbilityEvaluation.UseAbilityTendency.Yes
+                    : BattleAbilityEvaluation.UseAbilityTendency.Maybe
             };
         }
 

@@ -1,6 +1,5 @@
 using Assets.Scripts.Client.GamePlay.Abilities;
 using Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs;
-using Assets.Scripts.Client.GamePlay.HeroSelection;
 using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
 using SellaRo.Assets.Scripts.Common;
 using Scripts.Client.GamePlay.Battle;
@@ -26,6 +25,13 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.PassiveAbilities
         public override AbilityTriggerType TriggerType
         {
             get { return AbilityTriggerType.OnGotHit; }
+        }
+
+        protected override PendingAction UserInternal(object args, out bool triggered, out global::Common.Assets.Scripts.Common.IBinarySerializable onlineArgs)
+        {
+            triggered = false;
+            onlineArgs = null;
+            return PendingAction.CreateEmpty(null);
         }
     }
 }

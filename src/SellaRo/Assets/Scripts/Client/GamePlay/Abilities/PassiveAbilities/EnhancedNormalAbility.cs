@@ -1,6 +1,5 @@
 using Assets.Scripts.Client.GamePlay.Abilities;
 using Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs;
-using Assets.Scripts.Client.GamePlay.HeroSelection;
 using Common.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
 using SellaRo.Assets.Scripts.Common;

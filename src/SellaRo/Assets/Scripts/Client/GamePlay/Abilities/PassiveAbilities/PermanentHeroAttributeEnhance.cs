@@ -20,5 +20,12 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.PassiveAbilities
         public BattleAbility.HeroAttributeType EnhanceAttributeType;
 
         public override AbilityTriggerType TriggerType { get { return AbilityTriggerType.DontNeedToTrigger;} }
+
+        protected override PendingAction UserInternal(object args, out bool triggered, out global::Common.Assets.Scripts.Common.IBinarySerializable onlineArgs)
+        {
+            triggered = false;
+            onlineArgs = null;
+            return PendingAction.CreateEmpty(null);
+        }
     }
 }

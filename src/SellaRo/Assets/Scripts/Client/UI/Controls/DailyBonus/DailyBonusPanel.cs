@@ -97,7 +97,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls.DailyBonus
         IEnumerator DoShowTick(Action onFinished)
         {
             // Tweens alpha from 0 to 1 over 0.5 seconds, linear, no loop.
-            gameObject.ValueTo(0.0f, 1.0f, 0.5f, iTween.LoopType.none, iTween.EaseType.linear, (value) =>
+            ITweenHelper.ValueTo(gameObject, 0.0f, 1.0f, 0.5f, iTween.LoopType.none, iTween.EaseType.linear, (value) =>
             {
                 Tick.color = new Color(1, 1, 1, value);
             });

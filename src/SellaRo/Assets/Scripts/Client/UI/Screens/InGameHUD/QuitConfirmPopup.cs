@@ -1,6 +1,5 @@
 using SellaRo.Assets.Scripts.Common;
 using Scripts.Client.GamePlay;
-using Scripts.Client.GamePlay.Configs;
 using Scripts.Client.UI.BasicControls;
 using Assets.Scripts.Client.GamePlay.Configs;
 using UnityEngine;

@@ -5,21 +5,14 @@ using SellaRo.Assets.Scripts.Client.Audio;
 using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
 using SellaRo.Assets.Scripts.Client.Network;
 using SellaRo.Assets.Scripts.Common;
-using Scripts.Client.Audio;
 using Scripts.Client.Common;
-using Scripts.Client.Common.User;
 using Scripts.Client.GamePlay;
-using Scripts.Client.GamePlay.Configs;
 using Scripts.Client.UI.BasicControls;
 using UnityEngine;
 using Assets.Scripts.Client.Common;
 using Assets.Scripts.Client.Common.User;
-using Assets.Scripts.Client.GamePlay.Configs.UnitsConfig;
 using System.Collections.Generic;
 using Assets.Scripts.Client.Audio;
-using Assets.Scripts.Client.GamePlay.Configs.RewardConfig;
-using Scripts.Client.UI.Controls.Common;
-using Scripts.Client.UI.Controls.Home;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
 
 namespace SellaRo.Assets.Scripts.Client.UI.Screens.InGameHUD
@@ -45,7 +38,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens.InGameHUD
             MainScreen.StartupPanelIndex = 0;
             ReportCampaignFightEnd();
             MusicTrackPlayer.Instance.FadeoutAll(1);
-            MusicTrackPlayer.Instance.FadeinMusic(MusicTrackPlayer.MusicGroup.GamePlay, "Victory1", 1, playNormalMusicOnTrackEnd: false);
+            MusicTrackPlayer.Instance.FadeinMusic(MusicTrackPlayer.MusicGroup.GamePlay, "Victory1", 1, loop: false);
         }
 
         protected override void OnAfterFadein()

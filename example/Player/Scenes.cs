@@ -1,0 +1,115 @@
+// Player host: what each scene of the build holds, as the scene files would give it.
+using System;
+using Assets.Scripts.Client.Audio;
+using Assets.Scripts.Client.Common.User;
+using Scripts.Client.UI.BasicControls;
+using SellaRo.Assets.Scripts.Client.Audio;
+using SellaRo.Assets.Scripts.Client.Common;
+using SellaRo.Assets.Scripts.Client.Common.App42Cloud;
+using SellaRo.Assets.Scripts.Client.Common.Helpers;
+using SellaRo.Assets.Scripts.Client.Common.User;
+using SellaRo.Assets.Scripts.Client.SceneStartup;
+using SellaRo.Assets.Scripts.Client.UI;
+using SellaRo.Assets.Scripts.Client.UI.Screens;
+using SellaRo.Assets.Scripts.Common;
+using SellaRo.Assets.Scripts.Common.PlayerStats;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+	public static class Scenes
+	{
+		public const string TitleScene = "TitleScene";
+		public const string LoadingScene = "LoadingScene";
+
+		/// <summary>
+		/// Registers the scenes of the build, in build order.
+		/// </summary>
+		public static void Register()
+		{
+			PlayerHost.RegisterScene(TitleScene, BuildTitleScene);
+			PlayerHost.RegisterScene(LoadingScene, BuildLoadingScene);
+		}
+
+		/// <summary>
+		/// The camera and one root object per manager; the managers keep themselves across scene
+		/// loads, so a later load of the scene leaves the first ones in place.
+		/// </summary>
+		static void BuildTitleScene()
+		{
+			GameObject cameraObject = new GameObject("Main Camera");
+			cameraObject.tag = "MainCamera";
+			Camera camera = cameraObject.AddComponent<Camera>();
+
+			new GameObject("TitleSceneStartup").AddComponent<TitleSceneStartup>();
+
+			ScreenStack screenStack = new GameObject("ScreenStack").AddComponent<ScreenStack>();
+			screenStack.MainCamera = camera;
+
+			new GameObject("InGameDebugManager").AddComponent<InGameDebugManager>();
+			new GameObject("SFXPlayer").AddComponent<SFXPlayer>();
+			new GameObject("MusicTrackPlayer").AddComponent<MusicTrackPlayer>();
+			new GameObject("ClientUserDataManager").AddComponent<ClientUserDataManager>();
+			new GameObject("App42ClientManager").AddComponent<App42ClientManager>();
+			BuildDialogueManager();
+			new GameObject("TutorialManager").AddComponent<TutorialManager>();
+			new GameObject("UserStaminaManager").AddComponent<UserStaminaManager>();
+			// The frame-rate display it switches sits on the same object, off until the debug panel turns it on.
+			GameObject playerStats = new GameObject("PlayerStatsManager");
+			playerStats.AddComponent<FpsDisplay>().enabled = false;
+			playerStats.AddComponent<PlayerStatsManager>();
+			new GameObject("UserFreeGiftManager").AddComponent<UserFreeGiftManager>();
+			new GameObject("UserDailyCampaignManager").AddComponent<UserDailyCampaignManager>();
+			BuildSideBars();
+		}
+
+		/// <summary>
+		/// The dialogue panel: a portrait, the speaker's name, the text and a touch area over it all.
+		/// </summary>
+		static void BuildDialogueManager()
+		{
+			GameObject root = new GameObject("DialogueManager", typeof(RectTransform), typeof(Canvas));
+			root.AddComponent<VIDE_Assign>();
+			DialogueManager manager = root.AddComponent<DialogueManager>();
+			manager.Portrait = Child(root, "Portrait").AddComponent<Image>();
+			manager.HeroNameText = Child(root, "HeroName").AddComponent<TMP_Text>();
+			manager.Contents = Child(root, "Contents").AddComponent<TMP_Text>();
+			manager.TouchArea = Child(root, "TouchArea").AddComponent<Button>();
+		}
+
+		/// <summary>
+		/// The two bars that fill the sides of a screen wider than the game's.
+		/// </summary>
+		static void BuildSideBars()
+		{
+			GameObject root = new GameObject("SideBars", typeof(RectTransform), typeof(Canvas));
+			Child(root, "LeftBar").AddComponent<Image>();
+			Child(root, "RightBar").AddComponent<Image>();
+			// The class is internal to the game's assembly, as in the scene file it is named by type.
+			root.AddComponent(typeof(TitleSceneStartup).Assembly.GetType("SellaRo.Assets.Scripts.Client.UI.SideBars", true));
+		}
+
+		/// <summary>
+		/// The screen shown between scenes: a turning circle and a tip.
+		/// </summary>
+		static void BuildLoadingScene()
+		{
+			GameObject root = new GameObject("LoadingScreenParent", typeof(RectTransform), typeof(Canvas));
+			LoadingScene loadingScene = root.AddComponent<LoadingScene>();
+			loadingScene.InnerCircleRotatingSpeed = 1f;
+			loadingScene.OuterCircleRotatingSpeed = 0.5f;
+			loadingScene.RotatingCircle = Child(root, "RotatingCircle").AddComponent<Image>();
+			LoadingScreen loadingScreen = root.AddComponent<LoadingScreen>();
+			loadingScreen.TipsTextBox = Child(root, "Tips").AddComponent<TMP_Text>();
+		}
+
+		static GameObject Child(GameObject parent, string name)
+		{
+			GameObject child = new GameObject(name, typeof(RectTransform));
+			child.transform.SetParent(parent.transform, false);
+			return child;
+		}
+	}
+}

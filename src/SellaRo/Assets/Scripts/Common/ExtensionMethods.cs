@@ -1,0 +1,132 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace SellaRo.Assets.Scripts.Common
+{
+	public static class ExtensionMethods
+	{
+		/// <summary>
+		/// Destroys every child of the object, at the end of the frame as Destroy does.
+		/// </summary>
+		public static void DestroyAllChildren(this GameObject gameObject)
+		{
+			foreach (Transform child in gameObject.transform)
+			{
+				Object.Destroy(child.gameObject);
+			}
+		}
+
+		/// <summary>
+		/// Midnight at the start of the same day, of the same kind (UTC or local).
+		/// </summary>
+		public static DateTime StartOfDay(this DateTime dateTime)
+		{
+			return dateTime.Date;
+		}
+
+		/// <summary>
+		/// The rect's pivot in viewport space: 0 to 1 from the bottom left to the top right of the
+		/// camera's view. With no camera (an overlay canvas) the world position is taken as screen
+		/// pixels.
+		/// </summary>
+		public static Vector3 ToViewPosition(this RectTransform rectTransform, Camera camera)
+		{
+			return WorldToViewport(rectTransform.position, camera);
+		}
+
+		/// <summary>
+		/// True when the rect and the view do not overlap at all on screen; a rect touching the
+		/// view's edge counts as inside.
+		/// </summary>
+		public static bool OutSideOfView(this RectTransform rectTransform, RectTransform view, Camera camera)
+		{
+			Vector2 min, max, viewMin, viewMax;
+			GetViewportBounds(rectTransform, camera, out min, out max);
+			GetViewportBounds(view, camera, out viewMin, out viewMax);
+			return max.x < viewMin.x || min.x > viewMax.x || max.y < viewMin.y || min.y > viewMax.y;
+		}
+
+		/// <summary>
+		/// The clip of that name in the animator's controller, or null when there is none.
+		/// </summary>
+		public static AnimationClip GetAnimationClipByName(this Animator animator, string clipName)
+		{
+			if (animator.runtimeAnimatorController == null)
+			{
+				return null;
+			}
+			return animator.runtimeAnimatorController.animationClips.FirstOrDefault(c => c.name == clipName);
+		}
+
+		/// <summary>
+		/// The ranks a reward tier covers, e.g. "1st" or "4th - 10th".
+		/// </summary>
+		public static string ToString(this LeaderboardRewards.LeaderboardRewardTier rewardTier)
+		{
+			switch (rewardTier)
+			{
+				case LeaderboardRewards.LeaderboardRewardTier.Rank1:
+					return Ordinal(1);
+				case LeaderboardRewards.LeaderboardRewardTier.Rank2:
+					return Ordinal(2);
+				case LeaderboardRewards.LeaderboardRewardTier.Rank3:
+					return Ordinal(3);
+				case LeaderboardRewards.LeaderboardRewardTier.Rank4To10:
+					return Ordinal(4) + " - " + Ordinal(10);
+				case LeaderboardRewards.LeaderboardRewardTier.Rank11To20:
+					return Ordinal(11) + " - " + Ordinal(20);
+				case LeaderboardRewards.LeaderboardRewardTier.Rank21To50:
+					return Ordinal(21) + " - " + Ordinal(50);
+				default:
+					throw new ArgumentOutOfRangeException("rewardTier");
+			}
+		}
+
+		private static string Ordinal(int number)
+		{
+			// 11th, 12th and 13th break the rule of their last digit.
+			if (number % 100 >= 11 && number % 100 <= 13)
+			{
+				return number + "th";
+			}
+			switch (number % 10)
+			{
+				case 1:
+					return number + "st";
+				case 2:
+					return number + "nd";
+				case 3:
+					return number + "rd";
+				default:
+					return number + "th";
+			}
+		}
+
+		private static Vector3 WorldToViewport(Vector3 worldPosition, Camera camera)
+		{
+			if (camera != null)
+			{
+				return camera.WorldToViewportPoint(worldPosition);
+			}
+			float width = Screen.width > 0 ? Screen.width : 1;
+			float height = Screen.height > 0 ? Screen.height : 1;
+			return new Vector3(worldPosition.x / width, worldPosition.y / height, 0f);
+		}
+
+		private static void GetViewportBounds(RectTransform rectTransform, Camera camera, out Vector2 min, out Vector2 max)
+		{
+			var corners = new Vector3[4];
+			rectTransform.GetWorldCorners(corners);
+			min = new Vector2(float.MaxValue, float.MaxValue);
+			max = new Vector2(float.MinValue, float.MinValue);
+			foreach (var corner in corners)
+			{
+				Vector3 point = WorldToViewport(corner, camera);
+				min = new Vector2(Mathf.Min(min.x, point.x), Mathf.Min(min.y, point.y));
+				max = new Vector2(Mathf.Max(max.x, point.x), Mathf.Max(max.y, point.y));
+			}
+		}
+	}
+}

@@ -1,0 +1,176 @@
+// Engine stand-in (replaces UnityEngine.UI): ScrollRect and InputField; they hold their position or text and raise onValueChanged / onEndEdit.
+using System;
+using System.Text;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+	{
+		[Serializable]
+		public class ScrollRectEvent : UnityEvent<Vector2> { }
+
+		[SerializeField] private RectTransform m_Content;
+		[SerializeField] private RectTransform m_Viewport;
+		[SerializeField] private bool m_Horizontal = true;
+		[SerializeField] private bool m_Vertical = true;
+		[SerializeField] private bool m_Inertia = true;
+		[SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
+		// Content starts at its top-left corner: horizontal 0, vertical 1.
+		private Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
+		private Vector2 m_Velocity;
+
+		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
+		public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
+		public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
+		public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
+		public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
+		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+
+		// 0..1 on each axis (0 left/bottom, 1 right/top); onValueChanged gets the new position
+		// when it changes.
+		public Vector2 normalizedPosition
+		{
+			get { return m_NormalizedPosition; }
+			set
+			{
+				if (m_NormalizedPosition.x == value.x && m_NormalizedPosition.y == value.y)
+				{
+					return;
+				}
+				m_NormalizedPosition = value;
+				m_OnValueChanged.Invoke(value);
+			}
+		}
+
+		public float horizontalNormalizedPosition
+		{
+			get { return m_NormalizedPosition.x; }
+			set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); }
+		}
+
+		public float verticalNormalizedPosition
+		{
+			get { return m_NormalizedPosition.y; }
+			set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); }
+		}
+
+		public void StopMovement()
+		{
+			m_Velocity = Vector2.zero;
+		}
+
+		public virtual void OnBeginDrag(PointerEventData eventData) { }
+
+		// Moves the content with the pointer, as far as it is larger than the viewport.
+		public virtual void OnDrag(PointerEventData eventData)
+		{
+			if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || m_Content == null)
+			{
+				return;
+			}
+			Rect view = (m_Viewport != null ? m_Viewport : (RectTransform)transform).rect;
+			Rect content = m_Content.rect;
+			Vector2 position = m_NormalizedPosition;
+			float hiddenWidth = content.width - view.width;
+			float hiddenHeight = content.height - view.height;
+			if (m_Horizontal && hiddenWidth > 0f)
+			{
+				position.x = Mathf.Clamp01(position.x - eventData.delta.x / hiddenWidth);
+			}
+			if (m_Vertical && hiddenHeight > 0f)
+			{
+				position.y = Mathf.Clamp01(position.y - eventData.delta.y / hiddenHeight);
+			}
+			normalizedPosition = position;
+		}
+
+		public virtual void OnEndDrag(PointerEventData eventData) { }
+	}
+
+	public class InputField : Selectable
+	{
+		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+
+		[Serializable]
+		public class SubmitEvent : UnityEvent<string> { }
+
+		[Serializable]
+		public class OnChangeEvent : UnityEvent<string> { }
+
+		[SerializeField] private string m_Text = "";
+		[SerializeField] private int m_CharacterLimit;
+		[SerializeField] private ContentType m_ContentType = ContentType.Standard;
+		[SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
+		[SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
+
+		public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }
+		public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; } }
+		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
+		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+		public bool isFocused { get; private set; }
+
+		// Characters the content type does not accept are dropped and the text is cut at
+		// characterLimit; onValueChanged is raised when the text changes.
+		public string text
+		{
+			get { return m_Text; }
+			set
+			{
+				string newText = InputText.Filter(value, m_CharacterLimit,
+					m_ContentType == ContentType.IntegerNumber,
+					m_ContentType == ContentType.DecimalNumber);
+				if (newText == m_Text)
+				{
+					return;
+				}
+				m_Text = newText;
+				m_OnValueChanged.Invoke(m_Text);
+			}
+		}
+
+		public void ActivateInputField()
+		{
+			isFocused = true;
+		}
+
+		// Editing ends: onEndEdit gets the text.
+		public void DeactivateInputField()
+		{
+			if (!isFocused)
+			{
+				return;
+			}
+			isFocused = false;
+			m_OnEndEdit.Invoke(m_Text);
+		}
+	}
+
+	internal static class InputText
+	{
+		public static string Filter(string value, int characterLimit, bool integer, bool decimalNumber)
+		{
+			value = value ?? "";
+			if (integer || decimalNumber)
+			{
+				StringBuilder kept = new StringBuilder();
+				foreach (char c in value)
+				{
+					if ((c >= '0' && c <= '9') || (c == '-' && kept.Length == 0)
+						|| (decimalNumber && c == '.' && kept.ToString().IndexOf('.') < 0))
+					{
+						kept.Append(c);
+					}
+				}
+				value = kept.ToString();
+			}
+			if (characterLimit > 0 && value.Length > characterLimit)
+			{
+				value = value.Substring(0, characterLimit);
+			}
+			return value;
+		}
+	}
+}
