@@ -12,19 +12,12 @@ namespace com.shephertz.app42.paas.sdk.csharp
 
 	public class App42Exception : Exception
 	{
-		private readonly int _httpErrorCode;
 		private readonly int _appErrorCode;
 
-		public App42Exception(string detailMessage, int httpErrorCode, int appErrorCode)
+		public App42Exception(string detailMessage, int appErrorCode)
 			: base(detailMessage)
 		{
-			_httpErrorCode = httpErrorCode;
 			_appErrorCode = appErrorCode;
-		}
-
-		public int GetHttpErrorCode()
-		{
-			return _httpErrorCode;
 		}
 
 		public int GetAppErrorCode()
@@ -80,11 +73,10 @@ namespace com.shephertz.app42.paas.sdk.csharp
 
 	/// <summary>
 	/// What every service shares: a call is answered at once with the App42 "not authorized"
-	/// error (HTTP 401, App42 code 1401).
+	/// error (App42 code 1401).
 	/// </summary>
 	public abstract class App42Service
 	{
-		private const int UnauthorizedHttpCode = 401;
 		private const int UnauthorizedAppCode = 1401;
 
 		private readonly string _apiKey;
@@ -100,7 +92,7 @@ namespace com.shephertz.app42.paas.sdk.csharp
 			App42Log.Write(message);
 			if (callBack != null)
 			{
-				callBack.OnException(new App42Exception(message, UnauthorizedHttpCode, UnauthorizedAppCode));
+				callBack.OnException(new App42Exception(message, UnauthorizedAppCode));
 			}
 		}
 	}

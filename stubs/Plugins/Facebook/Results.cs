@@ -14,7 +14,6 @@ namespace Facebook.Unity
 
 	public interface ILoginResult : IResult
 	{
-		AccessToken AccessToken { get; }
 	}
 
 	public interface IGraphResult : IResult
@@ -48,7 +47,6 @@ namespace Facebook.Unity
 		public IDictionary<string, object> ResultDictionary { get; private set; }
 		public string RawResult { get; private set; }
 		public bool Cancelled { get { return false; } }
-		public AccessToken AccessToken { get { return null; } }
 		public Texture2D Texture { get { return null; } }
 		public string PostId { get { return null; } }
 	}

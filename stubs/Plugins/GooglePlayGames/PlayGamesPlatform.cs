@@ -34,16 +34,6 @@ namespace GooglePlayGames
 			get { return _localUser; }
 		}
 
-		public bool IsAuthenticated()
-		{
-			return _localUser.authenticated;
-		}
-
-		public void SignOut()
-		{
-			_localUser.SignOut();
-		}
-
 		private class PlayGamesLocalUser : ILocalUser
 		{
 			private bool _authenticated;
@@ -51,7 +41,6 @@ namespace GooglePlayGames
 			public string userName { get { return _authenticated ? "Player" : string.Empty; } }
 			public string id { get { return string.Empty; } }
 			public UserState state { get { return _authenticated ? UserState.Online : UserState.Offline; } }
-			public bool authenticated { get { return _authenticated; } }
 
 			/// <summary>
 			/// No Play Games service answers, so the sign-in fails.
@@ -64,11 +53,6 @@ namespace GooglePlayGames
 				{
 					callback(_authenticated);
 				}
-			}
-
-			public void SignOut()
-			{
-				_authenticated = false;
 			}
 		}
 	}

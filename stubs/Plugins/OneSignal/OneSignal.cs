@@ -128,14 +128,10 @@ public class OSPermissionSubscriptionState
 
 public class OSPermissionStateChanges
 {
-	public OSPermissionState to;
-	public OSPermissionState from;
 }
 
 public class OSSubscriptionStateChanges
 {
-	public OSSubscriptionState to;
-	public OSSubscriptionState from;
 }
 
 public class OSNotificationPayload

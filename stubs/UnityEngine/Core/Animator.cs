@@ -6,8 +6,6 @@ namespace UnityEngine
 {
 	public class Animator : Behaviour
 	{
-		// Registered: state or trigger name -> method sent to the animator's object when it plays.
-		static readonly Dictionary<string, string> s_StateEvents = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		static readonly List<KeyValuePair<Animator, string>> s_Pending = new List<KeyValuePair<Animator, string>>();
 
 		readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
@@ -28,14 +26,10 @@ namespace UnityEngine
 			}
 		}
 
-		// The method the real clip of that state would call at its end, or null. Besides the registry, a
-		// name with "Fadein" gives "AfterFadein" and one with "Fadeout" gives "AfterFadeout" (screen fades).
-		public static void RegisterStateEvent(string stateOrTrigger, string methodName) { s_StateEvents[stateOrTrigger] = methodName; }
-
+		// The method the real clip of that state would call at its end, or null: a name with "Fadein"
+		// gives "AfterFadein" and one with "Fadeout" gives "AfterFadeout" (screen fades).
 		internal static string EventFor(string name)
 		{
-			string method;
-			if (s_StateEvents.TryGetValue(name, out method)) { return method; }
 			if (name.IndexOf("fadein", StringComparison.OrdinalIgnoreCase) >= 0) { return "AfterFadein"; }
 			if (name.IndexOf("fadeout", StringComparison.OrdinalIgnoreCase) >= 0) { return "AfterFadeout"; }
 			return null;
@@ -43,7 +37,6 @@ namespace UnityEngine
 
 		internal static void ResetEvents()
 		{
-			s_StateEvents.Clear();
 			s_Pending.Clear();
 		}
 
@@ -82,17 +75,7 @@ namespace UnityEngine
 
 		public void SetInteger(string name, int value) { m_Parameters[name] = value; }
 
-		public void SetFloat(string name, float value) { m_Parameters[name] = value; }
-
-		// Known states are those played so far, and those with a registered event.
-		public bool HasState(int layerIndex, int stateID)
-		{
-			if (m_States.Contains(stateID)) { return true; }
-			foreach (string name in s_StateEvents.Keys)
-			{
-				if (StringToHash(name) == stateID) { return true; }
-			}
-			return false;
-		}
+		// Known states are those played so far.
+		public bool HasState(int layerIndex, int stateID) { return m_States.Contains(stateID); }
 	}
 }

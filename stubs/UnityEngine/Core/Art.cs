@@ -1,4 +1,4 @@
-// Engine stand-in (replaces UnityEngine's art assets): blank Sprite, Texture, AudioClip, Material, Shader, Font, AnimationClip and controller placeholders that hold what is set on them; and ScriptableObject.
+// Engine stand-in (replaces UnityEngine's art assets): blank Sprite, Texture, AudioClip, Material, Shader, AnimationClip and controller placeholders that hold what is set on them; and ScriptableObject.
 using System;
 using System.Collections.Generic;
 
@@ -13,11 +13,6 @@ namespace UnityEngine
 			Engine.Call(so, "Awake");
 			Engine.Call(so, "OnEnable");
 			return so;
-		}
-
-		public static T CreateInstance<T>() where T : ScriptableObject
-		{
-			return (T)CreateInstance(typeof(T));
 		}
 	}
 
@@ -86,18 +81,10 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { m_Values[name] = value; }
 	}
 
-	public sealed class Font : Object
-	{
-		internal Font() { }
-	}
-
 	public sealed class AnimationEvent
 	{
 		public string functionName = string.Empty;
-		public string stringParameter = string.Empty;
-		public float floatParameter;
 		public int intParameter;
-		public Object objectReferenceParameter;
 		public float time;
 	}
 

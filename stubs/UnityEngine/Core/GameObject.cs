@@ -85,8 +85,6 @@ namespace UnityEngine
 
 		public int layer { get; set; }
 
-		public SceneManagement.Scene scene { get { return new SceneManagement.Scene(transform.root.gameObject.m_Scene); } }
-
 		// ---- components ----
 
 		public T AddComponent<T>() where T : Component
@@ -189,21 +187,12 @@ namespace UnityEngine
 			return result.ToArray();
 		}
 
-		public Component[] GetComponents(Type type) { return m_Components.FindAll(type.IsInstanceOfType).ToArray(); }
-
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			T[] all = GetComponentsInChildren<T>(includeInactive);
 			return all.Length > 0 ? all[0] : default(T);
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			List<Component> result = new List<Component>();
-			Collect(this, type, false, result);
-			return result.Count > 0 ? result[0] : null;
 		}
 
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -213,19 +202,6 @@ namespace UnityEngine
 			List<Component> found = new List<Component>();
 			Collect(this, typeof(T), includeInactive, found);
 			return found.ConvertAll(c => (T)(object)c).ToArray();
-		}
-
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
-		{
-			result.Clear();
-			result.AddRange(GetComponentsInChildren<T>(includeInactive));
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			List<Component> found = new List<Component>();
-			Collect(this, type, includeInactive, found);
-			return found.ToArray();
 		}
 
 		// Depth first, this object first; inactive objects only when asked for.
@@ -253,8 +229,6 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		// Reaches non-public methods of every MonoBehaviour on this object.
@@ -264,13 +238,6 @@ namespace UnityEngine
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
-		}
-
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool any = false;
-			foreach (Component c in GetComponentsInChildren<Component>(false)) { any |= Deliver(c.m_GameObject, methodName, parameter, c); }
-			if (!any && options == SendMessageOptions.RequireReceiver) { Debug.LogError("BroadcastMessage " + methodName + " has no receiver!"); }
 		}
 
 		static bool Deliver(GameObject go, string methodName, object value, Component only = null)

@@ -27,8 +27,6 @@ namespace UnityEngine
 	public sealed class GUISkin
 	{
 		public GUIStyle button { get; } = new GUIStyle();
-
-		public GUIStyle label { get; } = new GUIStyle();
 	}
 
 	public sealed class GUILayoutOption
@@ -41,11 +39,7 @@ namespace UnityEngine
 
 		public static GUISkin skin { get; } = new GUISkin();
 
-		public static void Label(Rect position, string text) { }
-
 		public static void Label(Rect position, string text, GUIStyle style) { }
-
-		public static bool Button(Rect position, string text) { return false; }
 
 		public static bool Button(Rect position, string text, GUIStyle style) { return false; }
 	}

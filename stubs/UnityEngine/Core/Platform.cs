@@ -22,13 +22,6 @@ namespace UnityEngine
 		WebGLPlayer = 17
 	}
 
-	public enum NetworkReachability
-	{
-		NotReachable = 0,
-		ReachableViaCarrierDataNetwork = 1,
-		ReachableViaLocalAreaNetwork = 2
-	}
-
 	public enum LogType
 	{
 		Error = 0,
@@ -56,8 +49,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static bool isEditor { get { return false; } }
-
 		// Set by the host; by default a folder under the system's temporary folder.
 		public static string persistentDataPath
 		{
@@ -82,19 +73,10 @@ namespace UnityEngine
 		// Not linked to a cloud project.
 		public static string cloudProjectId { get; } = string.Empty;
 
-		public static NetworkReachability internetReachability { get; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-
 		public static int targetFrameRate { get; set; } = -1;
 
 		// Recorded in PlayerHost.OpenedUrls; nothing is opened.
 		public static void OpenURL(string url) { PlayerHost.OpenedUrls.Add(url); }
-
-		// Recorded in PlayerHost.QuitRequested; OnApplicationQuit is sent and PlayerPrefs are saved.
-		public static void Quit()
-		{
-			PlayerHost.Quit();
-			PlayerPrefs.Save();
-		}
 
 		internal static void RaiseLog(string condition, string stackTrace, LogType type)
 		{
@@ -117,11 +99,7 @@ namespace UnityEngine
 
 	public class UnityException : Exception
 	{
-		public UnityException() { }
-
 		public UnityException(string message) : base(message) { }
-
-		public UnityException(string message, Exception innerException) : base(message, innerException) { }
 	}
 
 	// Prints to the console and raises Application.logMessageReceived.
@@ -140,15 +118,9 @@ namespace UnityEngine
 
 		public static void Log(object message) { Write(LogType.Log, Text(message), null); }
 
-		public static void Log(object message, Object context) { Log(message); }
-
 		public static void LogWarning(object message) { Write(LogType.Warning, Text(message), null); }
 
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
-
 		public static void LogError(object message) { Write(LogType.Error, Text(message), null); }
-
-		public static void LogError(object message, Object context) { LogError(message); }
 
 		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 
@@ -158,16 +130,6 @@ namespace UnityEngine
 		}
 
 		public static void LogException(Exception exception, Object context) { LogException(exception); }
-
-		public static void Assert(bool condition)
-		{
-			if (!condition) { Write(LogType.Assert, "Assertion failed", null); }
-		}
-
-		public static void Assert(bool condition, object message)
-		{
-			if (!condition) { Write(LogType.Assert, Text(message), null); }
-		}
 	}
 
 	public static class SleepTimeout
@@ -178,21 +140,12 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		static int s_Width = 720;
-		static int s_Height = 1280;
+		// A phone's portrait screen.
+		public static int width { get { return 720; } }
 
-		public static int width { get { return s_Width; } }
-
-		public static int height { get { return s_Height; } }
+		public static int height { get { return 1280; } }
 
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-
-		// The host sets the screen size with this (720 x 1280 by default).
-		public static void SetResolution(int width, int height, bool fullscreen)
-		{
-			s_Width = width;
-			s_Height = height;
-		}
 	}
 
 	public enum KeyCode
@@ -281,7 +234,7 @@ namespace UnityEngine
 		public static Gyroscope gyro { get { return s_Gyro; } }
 	}
 
-	// Kept in memory; Save (and Application.Quit) writes them to PlayerPrefs.txt in Application.persistentDataPath,
+	// Kept in memory; Save writes them to PlayerPrefs.txt in Application.persistentDataPath,
 	// which is read again when the host resets.
 	public static class PlayerPrefs
 	{
@@ -336,30 +289,12 @@ namespace UnityEngine
 
 		public static void DeleteKey(string key) { Values.Remove(key); }
 
-		public static void DeleteAll() { Values.Clear(); }
-
 		public static void SetInt(string key, int value) { Values[key] = value; }
 
 		public static int GetInt(string key, int defaultValue = 0)
 		{
 			object v;
 			return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
-		}
-
-		public static void SetFloat(string key, float value) { Values[key] = value; }
-
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			object v;
-			return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-		}
-
-		public static void SetString(string key, string value) { Values[key] = value ?? string.Empty; }
-
-		public static string GetString(string key, string defaultValue = "")
-		{
-			object v;
-			return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
 		}
 	}
 

@@ -45,8 +45,6 @@ namespace UnityEngine
 		// Exceptions thrown by scripts called by the engine (also logged, as the engine does).
 		public static IList<Exception> Exceptions { get { return Engine.Exceptions; } }
 
-		public static bool QuitRequested { get; private set; }
-
 		public static readonly List<string> OpenedUrls = new List<string>();
 
 		static string RepoSrc()
@@ -75,7 +73,6 @@ namespace UnityEngine
 			Assets.Clear();
 			PrefabBuilders.Clear();
 			PlayerPrefs.Reload();
-			QuitRequested = false;
 			OpenedUrls.Clear();
 		}
 
@@ -106,14 +103,6 @@ namespace UnityEngine
 				Step();
 			}
 			return condition();
-		}
-
-		// Application.Quit: recorded, and OnApplicationQuit sent to every behaviour once.
-		internal static void Quit()
-		{
-			if (QuitRequested) { return; }
-			QuitRequested = true;
-			Engine.Broadcast("OnApplicationQuit", null, false);
 		}
 
 		// The app goes to the background (true) or comes back (false).

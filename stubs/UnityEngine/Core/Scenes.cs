@@ -13,7 +13,6 @@ namespace UnityEngine.SceneManagement
 	internal sealed class SceneData
 	{
 		internal string Name;
-		internal int BuildIndex;
 		internal bool Loaded;
 	}
 
@@ -24,10 +23,6 @@ namespace UnityEngine.SceneManagement
 		internal Scene(SceneData data) { m_Data = data; }
 
 		public string name { get { return m_Data == null ? null : m_Data.Name; } }
-
-		public int buildIndex { get { return m_Data == null ? -1 : m_Data.BuildIndex; } }
-
-		public bool isLoaded { get { return m_Data != null && m_Data.Loaded; } }
 
 		public static bool operator ==(Scene a, Scene b) { return a.m_Data == b.m_Data; }
 
@@ -53,7 +48,7 @@ namespace UnityEngine.SceneManagement
 		internal static readonly List<KeyValuePair<string, Action>> Registry = new List<KeyValuePair<string, Action>>();
 		static readonly List<SceneData> s_Loaded = new List<SceneData>();
 		static readonly List<PendingLoad> s_Pending = new List<PendingLoad>();
-		static readonly SceneData s_DontDestroy = new SceneData { Name = "DontDestroyOnLoad", BuildIndex = -1, Loaded = true };
+		static readonly SceneData s_DontDestroy = new SceneData { Name = "DontDestroyOnLoad", Loaded = true };
 		static SceneData s_Active;
 		static SceneData s_Building;
 
@@ -71,7 +66,7 @@ namespace UnityEngine.SceneManagement
 			if (s_Building != null) { return s_Building; }
 			if (s_Active == null)
 			{
-				s_Active = new SceneData { Name = "Untitled", BuildIndex = -1, Loaded = true };
+				s_Active = new SceneData { Name = "Untitled", Loaded = true };
 				s_Loaded.Add(s_Active);
 			}
 			return s_Active;
@@ -152,7 +147,7 @@ namespace UnityEngine.SceneManagement
 			{
 				foreach (SceneData s in s_Loaded.ToArray()) { Unload(s); }
 			}
-			SceneData data = new SceneData { Name = Registry[index].Key, BuildIndex = index, Loaded = true };
+			SceneData data = new SceneData { Name = Registry[index].Key, Loaded = true };
 			s_Loaded.Add(data);
 			if (mode == LoadSceneMode.Single || s_Active == null) { s_Active = data; }
 			Build(data, Registry[index].Value);

@@ -4,7 +4,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		internal static double s_Time;
-		internal static double s_Unscaled;
 		static float s_DeltaTime = 1f / 30f;
 		static float s_TimeScale = 1f;
 		static int s_FrameCount;
@@ -12,7 +11,6 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			s_Time = 0;
-			s_Unscaled = 0;
 			s_TimeScale = 1f;
 			s_FrameCount = 0;
 			s_DeltaTime = PlayerHost.FrameStep;
@@ -23,23 +21,15 @@ namespace UnityEngine
 			s_FrameCount++;
 			s_DeltaTime = PlayerHost.FrameStep * s_TimeScale;
 			s_Time += s_DeltaTime;
-			s_Unscaled += PlayerHost.FrameStep;
 		}
 
 		public static float time { get { return (float)s_Time; } }
 
 		public static float deltaTime { get { return s_DeltaTime; } }
 
-		public static float unscaledTime { get { return (float)s_Unscaled; } }
-
-		public static float unscaledDeltaTime { get { return PlayerHost.FrameStep; } }
-
 		public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = value < 0f ? 0f : value; } }
 
 		public static int frameCount { get { return s_FrameCount; } }
-
-		// Simulated like the rest: unscaled frame time since the host's last reset.
-		public static float realtimeSinceStartup { get { return (float)s_Unscaled; } }
 
 		public static float fixedDeltaTime { get { return PlayerHost.FrameStep; } }
 	}

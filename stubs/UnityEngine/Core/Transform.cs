@@ -80,8 +80,6 @@ namespace UnityEngine
 
 		public Transform GetChild(int index) { return m_Children[index]; }
 
-		public int GetSiblingIndex() { return ReferenceEquals(m_Parent, null) ? 0 : m_Parent.m_Children.IndexOf(this); }
-
 		public void SetSiblingIndex(int index)
 		{
 			if (ReferenceEquals(m_Parent, null)) { return; }
@@ -93,11 +91,6 @@ namespace UnityEngine
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in m_Children.ToArray()) { child.SetParent(null, true); }
-		}
 
 		// A child by name, or by path "a/b/c"; inactive children included.
 		public Transform Find(string n)
@@ -128,8 +121,6 @@ namespace UnityEngine
 
 		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
 
-		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
-
 		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
 
 		// ---- world values ----
@@ -138,15 +129,9 @@ namespace UnityEngine
 
 		public Quaternion rotation { get { return ReferenceEquals(m_Parent, null) ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; } set { m_LocalRotation = ReferenceEquals(m_Parent, null) ? value : Quaternion.Inverse(m_Parent.rotation) * value; } }
 
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-
 		public Vector3 lossyScale { get { return ReferenceEquals(m_Parent, null) ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
 
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
-
-		public Vector3 right { get { return rotation * Vector3.right; } }
-
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -175,8 +160,6 @@ namespace UnityEngine
 			Vector3 forward = worldPosition - position;
 			if (forward.sqrMagnitude > 0f) { rotation = Quaternion.LookRotation(forward, Vector3.up); }
 		}
-
-		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 
 		public void Rotate(Vector3 eulers, Space relativeTo)
 		{

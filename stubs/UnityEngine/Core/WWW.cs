@@ -13,7 +13,6 @@ namespace UnityEngine
 		{
 			internal byte[] Bytes = new byte[0];
 			internal string Error;
-			internal Dictionary<string, string> Headers = new Dictionary<string, string>();
 		}
 
 		static readonly HttpClient s_Client = new HttpClient();
@@ -56,15 +55,6 @@ namespace UnityEngine
 				using (HttpResponseMessage response = await s_Client.SendAsync(request, cancel).ConfigureAwait(false))
 				{
 					answer.Bytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-					answer.Headers["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
-					foreach (KeyValuePair<string, IEnumerable<string>> h in response.Headers)
-					{
-						answer.Headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-					}
-					foreach (KeyValuePair<string, IEnumerable<string>> h in response.Content.Headers)
-					{
-						answer.Headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-					}
 					if (!response.IsSuccessStatusCode) { answer.Error = (int)response.StatusCode + " " + response.ReasonPhrase; }
 				}
 			}
@@ -87,10 +77,6 @@ namespace UnityEngine
 		public string text { get { return Result == null ? string.Empty : Encoding.UTF8.GetString(Result.Bytes); } }
 
 		public string error { get { return Result == null ? null : Result.Error; } }
-
-		public Dictionary<string, string> responseHeaders { get { return Result == null ? new Dictionary<string, string>() : Result.Headers; } }
-
-		public float progress { get { return isDone ? 1f : 0f; } }
 
 		public void Dispose()
 		{

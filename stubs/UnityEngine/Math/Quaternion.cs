@@ -40,41 +40,6 @@ namespace UnityEngine
 			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
 		}
 
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				// Inverse of Euler above (R = Ry * Rx * Rz).
-				float sinX = 2f * (w * x - y * z);
-				float ex;
-				float ey;
-				float ez;
-				if (Math.Abs(sinX) >= 0.99999f)
-				{
-					ex = (float)(Math.PI / 2 * Math.Sign(sinX));
-					ey = (float)Math.Atan2(2f * (x * y - w * z), 1f - 2f * (y * y + z * z));
-					ez = 0f;
-				}
-				else
-				{
-					ex = (float)Math.Asin(sinX);
-					ey = (float)Math.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y));
-					ez = (float)Math.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z));
-				}
-				return new Vector3(NormalizeAngle(ex * Mathf.Rad2Deg), NormalizeAngle(ey * Mathf.Rad2Deg), NormalizeAngle(ez * Mathf.Rad2Deg));
-			}
-			set
-			{
-				this = Euler(value);
-			}
-		}
-
-		private static float NormalizeAngle(float a)
-		{
-			a %= 360f;
-			return a < 0f ? a + 360f : a;
-		}
-
 		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
 		public static Quaternion Inverse(Quaternion q)
@@ -82,14 +47,6 @@ namespace UnityEngine
 			float n = Dot(q, q);
 			return n > 0f ? new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n) : q;
 		}
-
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-			return d > 1f - kEpsilon ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
-		}
-
-		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 
 		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
 		{
@@ -134,37 +91,6 @@ namespace UnityEngine
 		{
 			float m = (float)Math.Sqrt(Dot(this, this));
 			return m < Mathf.Epsilon ? identity : new Quaternion(x / m, y / m, z / m, w / m);
-		}
-
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float sign = Dot(a, b) < 0f ? -1f : 1f;
-			return new Quaternion(
-				a.x + (b.x * sign - a.x) * t,
-				a.y + (b.y * sign - a.y) * t,
-				a.z + (b.z * sign - a.z) * t,
-				a.w + (b.w * sign - a.w) * t).Normalized();
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float cos = Dot(a, b);
-			if (cos < 0f)
-			{
-				cos = -cos;
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			}
-			if (cos > 0.9995f)
-			{
-				return Lerp(a, b, t);
-			}
-			float theta = (float)Math.Acos(cos);
-			float sin = (float)Math.Sin(theta);
-			float wa = (float)Math.Sin((1f - t) * theta) / sin;
-			float wb = (float)Math.Sin(t * theta) / sin;
-			return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
 		}
 
 		public static Quaternion operator *(Quaternion a, Quaternion b)

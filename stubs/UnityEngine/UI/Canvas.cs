@@ -61,9 +61,7 @@ namespace UnityEngine
 
 	public sealed class CanvasRenderer : Component
 	{
-		private float m_Alpha = 1f;
-
-		public void SetAlpha(float alpha) { m_Alpha = alpha; }
-		public float GetAlpha() { return m_Alpha; }
+		// Nothing is drawn, so the alpha is not kept.
+		public void SetAlpha(float alpha) { }
 	}
 }

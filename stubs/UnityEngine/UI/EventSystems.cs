@@ -1,6 +1,4 @@
-// Engine stand-in (replaces UnityEngine.EventSystems): UIBehaviour, the event system's selection, pointer event data and the handler interfaces a test or host calls.
-using System;
-using System.Collections.Generic;
+// Engine stand-in (replaces UnityEngine.EventSystems): UIBehaviour, the event system, pointer event data and the handler interfaces a test or host calls.
 
 namespace UnityEngine.EventSystems
 {
@@ -53,32 +51,5 @@ namespace UnityEngine.EventSystems
 
 	public class EventSystem : UIBehaviour
 	{
-		private static readonly List<EventSystem> s_Systems = new List<EventSystem>();
-		[NonSerialized] private GameObject m_CurrentSelected;
-
-		// The most recently enabled event system, as in Unity.
-		public static EventSystem current
-		{
-			get { return s_Systems.Count > 0 ? s_Systems[s_Systems.Count - 1] : null; }
-		}
-
-		public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
-
-		public void SetSelectedGameObject(GameObject selected)
-		{
-			m_CurrentSelected = selected;
-		}
-
-		protected override void OnEnable()
-		{
-			base.OnEnable();
-			s_Systems.Add(this);
-		}
-
-		protected override void OnDisable()
-		{
-			s_Systems.Remove(this);
-			base.OnDisable();
-		}
 	}
 }

@@ -23,23 +23,7 @@ namespace UnityEngine.Events
 			m_Calls.Add(call);
 		}
 
-		protected void RemoveCall(Delegate call)
-		{
-			if (m_Calls != null)
-			{
-				m_Calls.RemoveAll(c => c.Equals(call));
-			}
-		}
-
-		public void RemoveAllListeners()
-		{
-			if (m_Calls != null)
-			{
-				m_Calls.Clear();
-			}
-		}
-
-		// A copy, so listeners added or removed while the event runs take effect on the next Invoke.
+		// A copy, so listeners added while the event runs take effect on the next Invoke.
 		protected Delegate[] GetCalls()
 		{
 			return m_Calls == null ? new Delegate[0] : m_Calls.ToArray();
@@ -50,7 +34,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { AddCall(call); }
-		public void RemoveListener(UnityAction call) { RemoveCall(call); }
 
 		public void Invoke()
 		{
@@ -65,7 +48,6 @@ namespace UnityEngine.Events
 	public abstract class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 
 		public void Invoke(T0 arg0)
 		{

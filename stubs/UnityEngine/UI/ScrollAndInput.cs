@@ -1,4 +1,4 @@
-// Engine stand-in (replaces UnityEngine.UI): ScrollRect and InputField; they hold their position or text and raise onValueChanged / onEndEdit.
+// Engine stand-in (replaces UnityEngine.UI): ScrollRect and InputField; they hold their position or text and raise onValueChanged.
 using System;
 using System.Text;
 using UnityEngine.Events;
@@ -19,14 +19,12 @@ namespace UnityEngine.UI
 		[SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 		// Content starts at its top-left corner: horizontal 0, vertical 1.
 		private Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
-		private Vector2 m_Velocity;
 
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
 		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
 		public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
 		public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
 		public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
-		public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
 		// 0..1 on each axis (0 left/bottom, 1 right/top); onValueChanged gets the new position
@@ -57,10 +55,8 @@ namespace UnityEngine.UI
 			set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); }
 		}
 
-		public void StopMovement()
-		{
-			m_Velocity = Vector2.zero;
-		}
+		// No inertia is simulated, so the content is never moving on its own.
+		public void StopMovement() { }
 
 		public virtual void OnBeginDrag(PointerEventData eventData) { }
 
@@ -90,12 +86,13 @@ namespace UnityEngine.UI
 		public virtual void OnEndDrag(PointerEventData eventData) { }
 	}
 
-	public class InputField : Selectable
+	public class InputField : InputFieldBase { }
+
+	// What InputField and TMP_InputField share (a base of this stand-in's own; in Unity they are
+	// separate classes): the text, its limit and content type, and onValueChanged.
+	public abstract class InputFieldBase : Selectable
 	{
 		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-
-		[Serializable]
-		public class SubmitEvent : UnityEvent<string> { }
 
 		[Serializable]
 		public class OnChangeEvent : UnityEvent<string> { }
@@ -103,14 +100,11 @@ namespace UnityEngine.UI
 		[SerializeField] private string m_Text = "";
 		[SerializeField] private int m_CharacterLimit;
 		[SerializeField] private ContentType m_ContentType = ContentType.Standard;
-		[SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
 		[SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
 		public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }
 		public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; } }
-		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
 		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-		public bool isFocused { get; private set; }
 
 		// Characters the content type does not accept are dropped and the text is cut at
 		// characterLimit; onValueChanged is raised when the text changes.
@@ -119,9 +113,7 @@ namespace UnityEngine.UI
 			get { return m_Text; }
 			set
 			{
-				string newText = InputText.Filter(value, m_CharacterLimit,
-					m_ContentType == ContentType.IntegerNumber,
-					m_ContentType == ContentType.DecimalNumber);
+				string newText = Filter(value ?? "");
 				if (newText == m_Text)
 				{
 					return;
@@ -131,28 +123,13 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public void ActivateInputField()
-		{
-			isFocused = true;
-		}
+		// Headless, there is no keyboard focus to take.
+		public void ActivateInputField() { }
 
-		// Editing ends: onEndEdit gets the text.
-		public void DeactivateInputField()
+		private string Filter(string value)
 		{
-			if (!isFocused)
-			{
-				return;
-			}
-			isFocused = false;
-			m_OnEndEdit.Invoke(m_Text);
-		}
-	}
-
-	internal static class InputText
-	{
-		public static string Filter(string value, int characterLimit, bool integer, bool decimalNumber)
-		{
-			value = value ?? "";
+			bool integer = m_ContentType == ContentType.IntegerNumber;
+			bool decimalNumber = m_ContentType == ContentType.DecimalNumber;
 			if (integer || decimalNumber)
 			{
 				StringBuilder kept = new StringBuilder();
@@ -166,9 +143,9 @@ namespace UnityEngine.UI
 				}
 				value = kept.ToString();
 			}
-			if (characterLimit > 0 && value.Length > characterLimit)
+			if (m_CharacterLimit > 0 && value.Length > m_CharacterLimit)
 			{
-				value = value.Substring(0, characterLimit);
+				value = value.Substring(0, m_CharacterLimit);
 			}
 			return value;
 		}

@@ -38,13 +38,8 @@ namespace UnityEngine.UI
 			return true;
 		}
 
-		public virtual void Select()
-		{
-			if (EventSystem.current != null)
-			{
-				EventSystem.current.SetSelectedGameObject(gameObject);
-			}
-		}
+		// Headless, there is no keyboard or controller navigation to keep a selection for.
+		public virtual void Select() { }
 
 		public virtual void OnPointerDown(PointerEventData eventData)
 		{
@@ -84,27 +79,6 @@ namespace UnityEngine.UI
 		[SerializeField] private bool m_IsOn;
 
 		public ToggleEvent onValueChanged = new ToggleEvent();
-
-		public ToggleGroup group
-		{
-			get { return m_Group; }
-			set
-			{
-				if (m_Group != null)
-				{
-					m_Group.UnregisterToggle(this);
-				}
-				m_Group = value;
-				if (m_Group != null && IsActive())
-				{
-					m_Group.RegisterToggle(this);
-					if (m_IsOn)
-					{
-						m_Group.NotifyToggleOn(this);
-					}
-				}
-			}
-		}
 
 		// Raises onValueChanged only when the value actually changes. In a group that does not
 		// allow switching off, the last toggle on stays on.
@@ -195,11 +169,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public bool AnyTogglesOn()
-		{
-			return AnyTogglesOn(null);
-		}
-
 		internal bool AnyTogglesOn(Toggle except)
 		{
 			return m_Toggles.Exists(t => t != except && t.isOn);
@@ -218,10 +187,6 @@ namespace UnityEngine.UI
 		[SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
 		public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
-		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
-		public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value); } }
 
 		// Assigned values are clamped to minValue..maxValue (and rounded with wholeNumbers);
 		// onValueChanged is raised when the stored value changes.

@@ -11,11 +11,9 @@ namespace TMPro
 	public class TMP_Text : MaskableGraphic, IHostText
 	{
 		[SerializeField] private string m_text = "";
-		[SerializeField] private float m_fontSize = 36f;
 		[SerializeField] private Color32 m_faceColor = new Color32(255, 255, 255, 255);
 
 		public virtual string text { get { return m_text; } set { m_text = value ?? ""; } }
-		public float fontSize { get { return m_fontSize; } set { m_fontSize = value; } }
 
 		// The face colour of the text's material, apart from the vertex colour (color).
 		public Color32 faceColor { get { return m_faceColor; } set { m_faceColor = value; } }
@@ -28,63 +26,8 @@ namespace TMPro
 		string IHostText.HostText { get { return m_text; } }
 	}
 
-	public class TMP_InputField : Selectable
-	{
-		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-
-		[Serializable]
-		public class SubmitEvent : UnityEvent<string> { }
-
-		[Serializable]
-		public class OnChangeEvent : UnityEvent<string> { }
-
-		[SerializeField] private string m_Text = "";
-		[SerializeField] private int m_CharacterLimit;
-		[SerializeField] private ContentType m_ContentType = ContentType.Standard;
-		[SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
-		[SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-
-		public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }
-		public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; } }
-		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-		public bool isFocused { get; private set; }
-
-		// Characters the content type does not accept are dropped and the text is cut at
-		// characterLimit; onValueChanged is raised when the text changes.
-		public string text
-		{
-			get { return m_Text; }
-			set
-			{
-				string newText = InputText.Filter(value, m_CharacterLimit,
-					m_ContentType == ContentType.IntegerNumber,
-					m_ContentType == ContentType.DecimalNumber);
-				if (newText == m_Text)
-				{
-					return;
-				}
-				m_Text = newText;
-				m_OnValueChanged.Invoke(m_Text);
-			}
-		}
-
-		public void ActivateInputField()
-		{
-			isFocused = true;
-		}
-
-		// Editing ends: onEndEdit gets the text.
-		public void DeactivateInputField()
-		{
-			if (!isFocused)
-			{
-				return;
-			}
-			isFocused = false;
-			m_OnEndEdit.Invoke(m_Text);
-		}
-	}
+	// Shares InputField's text, content type and onValueChanged.
+	public class TMP_InputField : InputFieldBase { }
 
 	public class TMP_Dropdown : Selectable
 	{

@@ -16,11 +16,6 @@ namespace UnityEngine.Networking.Types
 		Invalid = ulong.MaxValue
 	}
 
-	public enum AppID : ulong
-	{
-		Invalid = ulong.MaxValue
-	}
-
 	public enum NodeID : ushort
 	{
 		Invalid = 0
@@ -41,32 +36,6 @@ namespace UnityEngine.Networking.Types
 		{
 			this.array = array;
 		}
-
-		public NetworkAccessToken(string strArray)
-		{
-			array = Convert.FromBase64String(strArray);
-		}
-
-		public string GetByteString()
-		{
-			return Convert.ToBase64String(array);
-		}
-
-		public bool IsValid()
-		{
-			if (array == null || array.Length != NETWORK_ACCESS_TOKEN_SIZE)
-			{
-				return false;
-			}
-			foreach (byte b in array)
-			{
-				if (b != 0)
-				{
-					return true;
-				}
-			}
-			return false;
-		}
 	}
 }
 
@@ -76,7 +45,6 @@ namespace UnityEngine.Networking.Match
 	{
 		public string address;
 		public int port;
-		public int domain;
 		public NetworkID networkId = NetworkID.Invalid;
 		public NetworkAccessToken accessToken = new NetworkAccessToken();
 		public NodeID nodeId;
@@ -91,12 +59,9 @@ namespace UnityEngine.Networking.Match
 	public class MatchInfoSnapshot
 	{
 		public NetworkID networkId;
-		public NodeID hostNodeId;
 		public string name;
-		public int averageEloScore;
 		public int maxSize;
 		public int currentSize;
-		public bool isPrivate;
 	}
 
 	public class NetworkMatch : MonoBehaviour
@@ -136,8 +101,6 @@ namespace UnityEngine.Networking
 {
 	public static class Utility
 	{
-		private static readonly Dictionary<NetworkID, NetworkAccessToken> s_DictTokens = new Dictionary<NetworkID, NetworkAccessToken>();
-
 		// A stable id for this machine and user (FNV-1a of their names).
 		public static SourceID GetSourceID()
 		{
@@ -150,15 +113,7 @@ namespace UnityEngine.Networking
 			return (SourceID)(hash == ulong.MaxValue ? 0 : hash);
 		}
 
-		public static void SetAccessTokenForNetwork(NetworkID netId, NetworkAccessToken accessToken)
-		{
-			s_DictTokens[netId] = accessToken;
-		}
-
-		public static NetworkAccessToken GetAccessTokenForNetwork(NetworkID netId)
-		{
-			NetworkAccessToken token;
-			return s_DictTokens.TryGetValue(netId, out token) ? token : new NetworkAccessToken();
-		}
+		// There is no relay server to show the token to, so it is not kept.
+		public static void SetAccessTokenForNetwork(NetworkID netId, NetworkAccessToken accessToken) { }
 	}
 }

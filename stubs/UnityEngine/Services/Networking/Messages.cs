@@ -22,7 +22,6 @@ namespace UnityEngine.Networking
 		public short msgType;
 		public NetworkConnection conn;
 		public NetworkReader reader;
-		public int channelId;
 
 		public TMsg ReadMessage<TMsg>() where TMsg : MessageBase, new()
 		{
@@ -34,9 +33,6 @@ namespace UnityEngine.Networking
 	{
 		public const short Rpc = 2;
 		public const short Command = 5;
-		public const short Connect = 32;
-		public const short Disconnect = 33;
-		public const short Highest = 47;
 	}
 
 	[Serializable]
@@ -51,15 +47,6 @@ namespace UnityEngine.Networking
 
 		public uint Value { get { return m_Value; } }
 
-		public static NetworkInstanceId Invalid { get { return new NetworkInstanceId(uint.MaxValue); } }
-
-		public bool IsEmpty()
-		{
-			return m_Value == 0;
-		}
-
-		public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b) { return a.m_Value == b.m_Value; }
-		public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b) { return a.m_Value != b.m_Value; }
 		public bool Equals(NetworkInstanceId other) { return m_Value == other.m_Value; }
 		public override bool Equals(object obj) { return obj is NetworkInstanceId && Equals((NetworkInstanceId)obj); }
 		public override int GetHashCode() { return (int)m_Value; }
@@ -78,8 +65,6 @@ namespace UnityEngine.Networking
 			unetView = go.GetComponent<NetworkIdentity>();
 			this.playerControllerId = playerControllerId;
 		}
-
-		public bool IsValid { get { return playerControllerId != -1; } }
 	}
 
 	// One end of a connection. In this stand-in the only connections are the host's loopback pair.
@@ -128,32 +113,23 @@ namespace UnityEngine.Networking
 
 	public static class NetworkCRC
 	{
-		private static readonly Dictionary<string, int> s_Scripts = new Dictionary<string, int>();
-
-		public static Dictionary<string, int> scripts { get { return s_Scripts; } }
-
-		public static void RegisterBehaviour(string name, int channel)
-		{
-			s_Scripts[name] = channel;
-		}
+		// Both ends run the same build here, so there are no script CRCs to compare.
+		public static void RegisterBehaviour(string name, int channel) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public class SyncVarAttribute : Attribute
 	{
-		public string hook;
 	}
 
 	[AttributeUsage(AttributeTargets.Method)]
 	public class CommandAttribute : Attribute
 	{
-		public int channel;
 	}
 
 	[AttributeUsage(AttributeTargets.Method)]
 	public class ClientRpcAttribute : Attribute
 	{
-		public int channel;
 	}
 }
 

@@ -6,9 +6,6 @@ namespace UnityEngine.Networking
 {
 	public sealed class NetworkIdentity : MonoBehaviour
 	{
-		public bool localPlayerAuthority;
-		public bool serverOnly;
-
 		public NetworkInstanceId netId { get; internal set; }
 		public bool isServer { get; internal set; }
 		public bool isClient { get; internal set; }
@@ -66,22 +63,13 @@ namespace UnityEngine.Networking
 		public bool isClient { get { return myView.isClient; } }
 		public bool isLocalPlayer { get { return myView.isLocalPlayer; } }
 		public bool hasAuthority { get { return myView.hasAuthority; } }
-		public bool localPlayerAuthority { get { return myView.localPlayerAuthority; } }
 		public NetworkInstanceId netId { get { return myView.netId; } }
-		public short playerControllerId { get { return myView.playerControllerId; } }
-		public NetworkConnection connectionToServer { get { return myView.connectionToServer; } }
-		public NetworkConnection connectionToClient { get { return myView.connectionToClient; } }
 
 		protected uint syncVarDirtyBits { get { return m_SyncVarDirtyBits; } }
 
 		public void SetDirtyBit(uint dirtyBit)
 		{
 			m_SyncVarDirtyBits |= dirtyBit;
-		}
-
-		public void ClearAllDirtyBits()
-		{
-			m_SyncVarDirtyBits = 0u;
 		}
 
 		protected void SetSyncVar<T>(T value, ref T fieldValue, uint dirtyBit)

@@ -14,7 +14,6 @@ namespace UnityEngine.Networking
 		public int networkPort = 7777;
 		public string networkAddress = "localhost";
 		public bool dontDestroyOnLoad = true;
-		public string offlineScene = string.Empty;
 		public string onlineScene = string.Empty;
 		public GameObject playerPrefab;
 		public bool autoCreatePlayer = true;
@@ -48,17 +47,6 @@ namespace UnityEngine.Networking
 			}
 		}
 
-		public void StopMatchMaker()
-		{
-			if (matchMaker != null)
-			{
-				Destroy(matchMaker);
-				matchMaker = null;
-			}
-			matchInfo = null;
-			matches = null;
-		}
-
 		public bool StartServer()
 		{
 			if (!NetworkServer.Listen(networkPort))
@@ -72,12 +60,6 @@ namespace UnityEngine.Networking
 				ServerChangeScene(onlineScene);
 			}
 			return true;
-		}
-
-		public bool StartServer(MatchInfo info)
-		{
-			matchInfo = info;
-			return StartServer();
 		}
 
 		public virtual NetworkClient StartHost()

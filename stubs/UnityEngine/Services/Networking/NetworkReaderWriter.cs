@@ -15,8 +15,6 @@ namespace UnityEngine.Networking
 			m_Writer = new BinaryWriter(m_Stream);
 		}
 
-		public short Position { get { return (short)m_Stream.Position; } }
-
 		public byte[] ToArray()
 		{
 			m_Writer.Flush();
@@ -26,34 +24,11 @@ namespace UnityEngine.Networking
 		public void Write(bool value) { m_Writer.Write(value); }
 		public void Write(byte value) { m_Writer.Write(value); }
 		public void Write(short value) { m_Writer.Write(value); }
-		public void Write(ushort value) { m_Writer.Write(value); }
-		public void Write(int value) { m_Writer.Write(value); }
-		public void Write(uint value) { m_Writer.Write(value); }
-		public void Write(long value) { m_Writer.Write(value); }
-		public void Write(ulong value) { m_Writer.Write(value); }
 		public void Write(float value) { m_Writer.Write(value); }
-		public void Write(double value) { m_Writer.Write(value); }
-
-		public void Write(string value)
-		{
-			if (value == null)
-			{
-				m_Writer.Write((ushort)0);
-				return;
-			}
-			byte[] bytes = Encoding.UTF8.GetBytes(value);
-			m_Writer.Write((ushort)bytes.Length);
-			m_Writer.Write(bytes);
-		}
 
 		public void Write(NetworkInstanceId value)
 		{
 			WritePackedUInt32(value.Value);
-		}
-
-		public void Write(MessageBase msg)
-		{
-			msg.Serialize(this);
 		}
 
 		// Length as ushort, then the bytes (null writes length 0).
@@ -131,11 +106,6 @@ namespace UnityEngine.Networking
 	{
 		private readonly BinaryReader m_Reader;
 
-		public NetworkReader()
-			: this(new byte[0])
-		{
-		}
-
 		public NetworkReader(byte[] buffer)
 		{
 			m_Reader = new BinaryReader(new MemoryStream(buffer ?? new byte[0]));
@@ -146,30 +116,10 @@ namespace UnityEngine.Networking
 		{
 		}
 
-		public uint Position { get { return (uint)m_Reader.BaseStream.Position; } }
-		public int Length { get { return (int)m_Reader.BaseStream.Length; } }
-
-		public void SeekZero()
-		{
-			m_Reader.BaseStream.Position = 0;
-		}
-
 		public bool ReadBoolean() { return m_Reader.ReadBoolean(); }
 		public byte ReadByte() { return m_Reader.ReadByte(); }
 		public short ReadInt16() { return m_Reader.ReadInt16(); }
-		public ushort ReadUInt16() { return m_Reader.ReadUInt16(); }
-		public int ReadInt32() { return m_Reader.ReadInt32(); }
-		public uint ReadUInt32() { return m_Reader.ReadUInt32(); }
-		public long ReadInt64() { return m_Reader.ReadInt64(); }
-		public ulong ReadUInt64() { return m_Reader.ReadUInt64(); }
 		public float ReadSingle() { return m_Reader.ReadSingle(); }
-		public double ReadDouble() { return m_Reader.ReadDouble(); }
-
-		public string ReadString()
-		{
-			ushort count = m_Reader.ReadUInt16();
-			return count == 0 ? string.Empty : Encoding.UTF8.GetString(m_Reader.ReadBytes(count));
-		}
 
 		public NetworkInstanceId ReadNetworkId()
 		{
@@ -180,11 +130,6 @@ namespace UnityEngine.Networking
 		{
 			ushort count = m_Reader.ReadUInt16();
 			return count == 0 ? new byte[0] : ReadExactly(count);
-		}
-
-		public byte[] ReadBytes(int count)
-		{
-			return ReadExactly(count);
 		}
 
 		public TMsg ReadMessage<TMsg>() where TMsg : MessageBase, new()

@@ -48,11 +48,6 @@ namespace UnityEngine.Networking
 			s_Handlers[msgType] = handler;
 		}
 
-		public static void UnregisterHandler(short msgType)
-		{
-			s_Handlers.Remove(msgType);
-		}
-
 		public static bool SendToAll(short msgType, MessageBase msg)
 		{
 			bool result = true;
@@ -236,7 +231,6 @@ namespace UnityEngine.Networking
 		}
 
 		public static bool active { get; internal set; }
-		public static List<NetworkClient> allClients { get { return s_Clients; } }
 
 		public NetworkConnection connection { get; internal set; }
 		public string serverIp { get; private set; }
@@ -254,11 +248,6 @@ namespace UnityEngine.Networking
 		public void RegisterHandler(short msgType, NetworkMessageDelegate handler)
 		{
 			m_Handlers[msgType] = handler;
-		}
-
-		public void UnregisterHandler(short msgType)
-		{
-			m_Handlers.Remove(msgType);
 		}
 
 		public bool Send(short msgType, MessageBase msg)

@@ -22,11 +22,6 @@ namespace UnityEngine.Advertisements
 		public static bool TestAdsReady;
 		public static ShowResult TestShowResult = ShowResult.Finished;
 
-		public static bool IsReady()
-		{
-			return TestAdsReady;
-		}
-
 		public static bool IsReady(string placementId)
 		{
 			return TestAdsReady;

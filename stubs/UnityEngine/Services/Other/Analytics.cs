@@ -25,11 +25,6 @@ namespace UnityEngine.Analytics
 
 		public static readonly List<Event> Events = new List<Event>();
 
-		public static AnalyticsResult CustomEvent(string customEventName)
-		{
-			return CustomEvent(customEventName, null);
-		}
-
 		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
 		{
 			if (string.IsNullOrEmpty(customEventName))

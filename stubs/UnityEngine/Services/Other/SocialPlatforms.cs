@@ -22,20 +22,14 @@ namespace UnityEngine.SocialPlatforms
 	public interface ILocalUser : IUserProfile
 	{
 		void Authenticate(Action<bool> callback);
-		bool authenticated { get; }
 	}
 
 	public interface IAchievement
 	{
-		string id { get; set; }
-		double percentCompleted { get; set; }
-		bool completed { get; }
 	}
 
 	public interface IScore
 	{
-		string leaderboardID { get; set; }
-		long value { get; set; }
 	}
 
 	public interface ISocialPlatform
@@ -55,7 +49,6 @@ namespace UnityEngine.SocialPlatforms
 			public string userName { get { return string.Empty; } }
 			public string id { get { return string.Empty; } }
 			public UserState state { get { return UserState.Offline; } }
-			public bool authenticated { get { return false; } }
 
 			public void Authenticate(Action<bool> callback)
 			{
@@ -88,7 +81,5 @@ namespace UnityEngine
 			}
 			set { s_Active = value; }
 		}
-
-		public static ILocalUser localUser { get { return Active.localUser; } }
 	}
 }

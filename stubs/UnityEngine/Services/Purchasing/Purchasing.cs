@@ -54,20 +54,13 @@ namespace UnityEngine.Purchasing
 
 	public class ProductDefinition
 	{
-		public ProductDefinition(string id, string storeSpecificId, ProductType type)
+		public ProductDefinition(string id, ProductType type)
 		{
 			this.id = id;
-			this.storeSpecificId = storeSpecificId;
 			this.type = type;
 		}
 
-		public ProductDefinition(string id, ProductType type)
-			: this(id, id, type)
-		{
-		}
-
 		public string id { get; private set; }
-		public string storeSpecificId { get; private set; }
 		public ProductType type { get; private set; }
 	}
 
@@ -108,7 +101,6 @@ namespace UnityEngine.Purchasing
 		public bool availableToPurchase { get; internal set; }
 		public string transactionID { get; internal set; }
 		public string receipt { get; internal set; }
-		public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
 
 		public override string ToString()
 		{
@@ -126,16 +118,10 @@ namespace UnityEngine.Purchasing
 		}
 
 		public Product[] all { get { return m_Products; } }
-		public HashSet<Product> set { get { return new HashSet<Product>(m_Products); } }
 
 		public Product WithID(string id)
 		{
 			return m_Products.FirstOrDefault(p => p.definition.id == id);
-		}
-
-		public Product WithStoreSpecificID(string id)
-		{
-			return m_Products.FirstOrDefault(p => p.definition.storeSpecificId == id);
 		}
 	}
 
@@ -160,10 +146,7 @@ namespace UnityEngine.Purchasing
 	public interface IStoreController
 	{
 		ProductCollection products { get; }
-		void InitiatePurchase(Product product, string payload);
 		void InitiatePurchase(string productId, string payload);
-		void InitiatePurchase(Product product);
-		void InitiatePurchase(string productId);
 		void ConfirmPendingPurchase(Product product);
 	}
 
@@ -338,16 +321,6 @@ namespace UnityEngine.Purchasing
 				product = new Product(new ProductDefinition(productId, ProductType.Consumable), new ProductMetadata(), false);
 			}
 			InitiatePurchase(product, payload);
-		}
-
-		public void InitiatePurchase(string productId)
-		{
-			InitiatePurchase(productId, string.Empty);
-		}
-
-		public void InitiatePurchase(Product product)
-		{
-			InitiatePurchase(product, string.Empty);
 		}
 
 		public void InitiatePurchase(Product product, string payload)

@@ -7,16 +7,14 @@ namespace SellaRo.Assets.Scripts.Client.InGamePurchase
     /// Gold bought with diamonds; names come from the type, and amounts from the PurchaseCommon
     /// maps.
     /// </summary>
-    public class ProductGoldPack : IDiamondExchangeProduct, IMarketPlaceProduct
+    public class ProductGoldPack : DiamondExchangePack
     {
         public ProductGoldPack(PurchaseCommon.ExchangeProductType productType)
+            : base(productType)
         {
-            ProductType = productType;
         }
 
-        public PurchaseCommon.ExchangeProductType ProductType { get; private set; }
-
-        public string ProductName
+        public override string ProductName
         {
             get
             {
@@ -40,48 +38,9 @@ namespace SellaRo.Assets.Scripts.Client.InGamePurchase
             }
         }
 
-        public string ProductPrice { get { return PurchaseCommon.ExchangeProductPriceMap[ProductType].ToString(); } }
-
-        /// <summary>
-        /// The gold shown includes the bonus.
-        /// </summary>
-        public string ProductContents
+        protected override string ContentsName
         {
-            get
-            {
-                return string.Format("{0} Gold",
-                    PurchaseCommon.ExchangeProductContentMap[ProductType] + BonusAmount);
-            }
-        }
-
-        /// <summary>
-        /// The bonus as a whole percent of the base amount, rounded down; empty when there is none.
-        /// </summary>
-        public string BonusContents
-        {
-            get
-            {
-                if (BonusAmount == 0)
-                {
-                    return string.Empty;
-                }
-                int percent = (int)((float)BonusAmount / (float)PurchaseCommon.ExchangeProductContentMap[ProductType] * 100);
-                return string.Format("{0}% More", percent);
-            }
-        }
-
-        public string IconName
-        {
-            get { return ProductType.ToString(); }
-        }
-
-        private int BonusAmount
-        {
-            get
-            {
-                int bonus;
-                return PurchaseCommon.ExchangeProductBonusContentMap.TryGetValue(ProductType, out bonus) ? bonus : 0;
-            }
+            get { return "Gold"; }
         }
     }
 }

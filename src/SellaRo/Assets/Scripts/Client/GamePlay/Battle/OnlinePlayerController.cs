@@ -13,18 +13,9 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
     /// OnlineUseNormalAbility), so each side plays the same actions. The turn's count-down stops the
     /// controller (ForceStop) when the owner has not moved in time.
     /// </summary>
-    public class OnlinePlayerController : MonoBehaviour, IHumanBattleUnitController
+    public class OnlinePlayerController : HumanBattleUnitController
     {
-        public BattleUnit ControlledUnit { get; set; }
-
         public bool ForceStop { get; set; }
-
-        public bool PlayerMoveFinished { get; private set; }
-
-        public BattleAbility UseAbility { get; set; }
-
-        private GemBoardDragHandler _dragHandler;
-        private bool _gemsSwapped;
 
         private bool _normalAttackReceived;
         private long _normalAttackTargetId;
@@ -62,24 +53,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
             _normalAttackReceived = true;
         }
 
-        private void OnDestroy()
-        {
-            if (_dragHandler != null)
-            {
-                _dragHandler.GemsSwapped -= OnGemsSwapped;
-                if (!PlayerMoveFinished && GamePlayContext.Instance != null && GamePlayContext.Instance.GemBoard != null)
-                {
-                    GamePlayContext.Instance.GemBoard.Interactive = false;
-                }
-            }
-        }
-
-        private void OnGemsSwapped(Gem gem1, Gem gem2)
-        {
-            _gemsSwapped = true;
-        }
-
-        public IEnumerator DoThings()
+        public override IEnumerator DoThings()
         {
             var board = GamePlayContext.Instance.GemBoard;
             var turn = GetComponentInParent<OnlineBattleUnitTurn>();
@@ -87,14 +61,11 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
             var normalAttackSent = false;
             PlayerMoveFinished = false;
 
-            PlayerController.ChargeAbilitiesForNewTurn(ControlledUnit);
+            ChargeAbilitiesForNewTurn(ControlledUnit);
 
             if (isLocal)
             {
-                _gemsSwapped = false;
-                _dragHandler = board.GetComponent<GemBoardDragHandler>();
-                _dragHandler.GemsSwapped += OnGemsSwapped;
-                board.Interactive = true;
+                TakeMoves(board);
             }
 
             while (!ForceStop)
@@ -107,9 +78,9 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
                     {
                         board.Interactive = false;
                     }
-                    yield return PlayerController.UseSpecialAbility(ability).Coroutine;
+                    yield return UseSpecialAbility(ability).Coroutine;
 
-                    if (ability.EndTurn || !ControlledUnit.Alive || !PlayerController.HasLivingEnemy(ControlledUnit))
+                    if (ability.EndTurn || !ControlledUnit.Alive || !HasLivingEnemy(ControlledUnit))
                     {
                         break;
                     }
@@ -119,17 +90,17 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
                     }
                 }
 
-                if (isLocal && _gemsSwapped && !normalAttackSent)
+                if (isLocal && GemsSwapped && !normalAttackSent)
                 {
                     normalAttackSent = true;
-                    FinishMove(isLocal);
+                    FinishMove();
                     // The move is made in time, so the count-down must not stop it any more.
                     turn.PlayerFinishedTheTurn = true;
                     yield return board.BurstGem().Coroutine;
 
                     // Sent even when there is nothing to attack (target id -1), so that both sides
                     // end the turn.
-                    var target = PlayerController.ChooseNormalAttackTarget(ControlledUnit);
+                    var target = ChooseNormalAttackTarget(ControlledUnit);
                     if (target == null || !ControlledUnit.Alive)
                     {
                         turn.SetUseNormalAbility(-1, 0f, new byte[] { 0 });
@@ -159,17 +130,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
                 yield return null;
             }
 
-            FinishMove(isLocal);
-        }
-
-        private void FinishMove(bool isLocal)
-        {
-            PlayerMoveFinished = true;
-            if (isLocal && _dragHandler != null)
-            {
-                _dragHandler.GemsSwapped -= OnGemsSwapped;
-                GamePlayContext.Instance.GemBoard.Interactive = false;
-            }
+            FinishMove();
         }
     }
 }

@@ -1,9 +1,6 @@
-using System;
 using System.Collections;
 using System.Linq;
-using Assets.Scripts.Client.GamePlay.Abilities;
 using SellaRo.Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs;
-using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
 using Scripts.Client.GamePlay;
 using Scripts.Client.GamePlay.Battle;
 using UnityEngine;
@@ -16,37 +13,9 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
     /// move: the board bursts and the unit makes its normal attack with what burst. An ability
     /// that ends the turn, or a move that leaves no enemy alive, ends the turn early.
     /// </summary>
-    public class PlayerController : MonoBehaviour, IHumanBattleUnitController
+    public class PlayerController : HumanBattleUnitController
     {
-        public BattleUnit ControlledUnit { get; set; }
-
-        public bool PlayerMoveFinished { get; private set; }
-
-        public BattleAbility UseAbility { get; set; }
-
-        private GemBoardDragHandler _dragHandler;
-
-        private bool _gemsSwapped;
-
-        private void OnDestroy()
-        {
-            // A turn ended early (e.g. the player quit) must not leave the board taking moves.
-            if (_dragHandler != null)
-            {
-                _dragHandler.GemsSwapped -= OnGemsSwapped;
-                if (!PlayerMoveFinished && GamePlayContext.Instance != null && GamePlayContext.Instance.GemBoard != null)
-                {
-                    GamePlayContext.Instance.GemBoard.Interactive = false;
-                }
-            }
-        }
-
-        private void OnGemsSwapped(Gem gem1, Gem gem2)
-        {
-            _gemsSwapped = true;
-        }
-
-        public IEnumerator DoThings()
+        public override IEnumerator DoThings()
         {
             var board = GamePlayContext.Instance.GemBoard;
             PlayerMoveFinished = false;
@@ -63,12 +32,9 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 
             ChargeAbilitiesForNewTurn(ControlledUnit);
 
-            _gemsSwapped = false;
-            _dragHandler = board.GetComponent<GemBoardDragHandler>();
-            _dragHandler.GemsSwapped += OnGemsSwapped;
-            board.Interactive = true;
+            TakeMoves(board);
 
-            while (!_gemsSwapped)
+            while (!GemsSwapped)
             {
                 if (UseAbility != null)
                 {
@@ -98,85 +64,6 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
             ControlledUnit.NormalAbility.Target = target;
             // The burst results of the move (one list per cascade) decide the damage.
             yield return ControlledUnit.NormalAbility.Use(board.BurstResultsLists).Coroutine;
-        }
-
-        private void FinishMove()
-        {
-            PlayerMoveFinished = true;
-            _dragHandler.GemsSwapped -= OnGemsSwapped;
-            GamePlayContext.Instance.GemBoard.Interactive = false;
-        }
-
-        /// <summary>
-        /// Shows the ability's name, pays its charge (energy, or turns for a turn-charged one) and
-        /// uses it on the Target the ability button set.
-        /// </summary>
-        public static PendingAction UseSpecialAbility(BattleAbility ability)
-        {
-            return PendingAction.CreateNewWithGenericArg<BattleAbility>("Use special ability", DoUseSpecialAbility, null, ability);
-        }
-
-        private static IEnumerator DoUseSpecialAbility(BattleAbility ability)
-        {
-            yield return ability.ShowAbilityName(string.Empty).Coroutine;
-            GamePlayContext.Instance.FireUserUsedBattleAbilityEvent();
-            if (ability.CurrentEnergy == ability.RequiredEnergy)
-            {
-                yield return ability.StartUse(null).Coroutine;
-            }
-            else
-            {
-                ability.DeductTurnCharge();
-                yield return ability.Use(null).Coroutine;
-            }
-        }
-
-        /// <summary>
-        /// Players' abilities charge through energy (AI units' through turns): at the start of the
-        /// turn each ability gains its automatic energy charge, unless an energy jam blocks
-        /// charging.
-        /// </summary>
-        public static void ChargeAbilitiesForNewTurn(BattleUnit unit)
-        {
-            foreach (var ability in unit.Abilities.OfType<BattleAbility>())
-            {
-                ability.FullyChargedInThisTurn = false;
-            }
-
-            if (unit.GetAllBuffs().Any(b => b is EnergyJam))
-            {
-                return;
-            }
-
-            foreach (var ability in unit.Abilities.OfType<BattleAbility>())
-            {
-                if (ability.EnergyAutoChargeEachTurn > 0)
-                {
-                    ability.EnergyCharge(ability.EnergyAutoChargeEachTurn);
-                }
-            }
-        }
-
-        /// <summary>
-        /// Keeps the target the player picked while it lives; otherwise the first valid enemy, or
-        /// null when none is left.
-        /// </summary>
-        public static BattleUnit ChooseNormalAttackTarget(BattleUnit unit)
-        {
-            if (unit.TargetUnit != null && unit.TargetUnit.Alive)
-            {
-                return unit.TargetUnit;
-            }
-            var target = GamePlayContext.Instance.GetOpponentTeamFormation(unit).GetFirstValidUnit();
-            GamePlayContext.Instance.FireUnitSetAsTarget(unit.TargetUnit, false);
-            unit.TargetUnit = target;
-            GamePlayContext.Instance.FireUnitSetAsTarget(target, true);
-            return target;
-        }
-
-        public static bool HasLivingEnemy(BattleUnit unit)
-        {
-            return GamePlayContext.Instance.GetOpponentTeamFormation(unit).GetBattleUnits().Any(u => u.Alive);
         }
     }
 }
