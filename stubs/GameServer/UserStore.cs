@@ -95,13 +95,15 @@ namespace GameServer
 			user.Campaign.LevelOrder = 1;
 			user.EquippedSetIndex = 0;
 
-			// Starting heroes are of the Original tier, which the first Area1 levels raise.
-			int position = 0;
+			// Starting heroes are of the Original tier, which the first Area1 levels raise. They take the
+			// slots the client opens in set 0 for that many heroes: the two front ones, then the back ones.
+			int count = 0;
 			foreach (HeroOccupation occupation in PlayableOccupations.Take(StartHeroCount))
 			{
 				UserHeroData hero = NewHero(occupation, HeroTier.Original);
 				user.AddHero(hero);
-				user.EquipHero(hero, 0, true, position++);
+				user.EquipHero(hero, 0, count < 2, count < 2 ? count : count - 2);
+				count++;
 			}
 
 			m_Users.Add(user.UserId, user);

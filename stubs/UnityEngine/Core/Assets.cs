@@ -519,14 +519,14 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static void FillPlaceholders(Component c, int depth, ICollection<string> leaveEmpty = null)
+		internal static void FillPlaceholders(Component c, int depth)
 		{
 			if (c.GetType().Assembly == typeof(Object).Assembly) { return; }
 			foreach (System.Reflection.FieldInfo f in Cloner.SerializedFields(c.GetType()))
 			{
 				Type ft = f.FieldType;
 				// A [HideInInspector] field is set by the scripts, not by the prefab.
-				if (!typeof(Object).IsAssignableFrom(ft) || (Object)f.GetValue(c) != null || Cloner.HasAttribute(f, "HideInInspector") || (leaveEmpty != null && leaveEmpty.Contains(f.Name))) { continue; }
+				if (!typeof(Object).IsAssignableFrom(ft) || (Object)f.GetValue(c) != null || Cloner.HasAttribute(f, "HideInInspector")) { continue; }
 				Object value = PlaceholderFor(ft, f.Name, c.gameObject, depth);
 				if (value != null) { f.SetValue(c, value); }
 			}

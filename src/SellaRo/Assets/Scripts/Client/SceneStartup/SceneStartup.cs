@@ -16,7 +16,7 @@ namespace SellaRo.Assets.Scripts.Client.SceneStartup
 		{
 		}
 		
-		private void Awake()
+		protected void Awake()
 		{
 			// IsDone is reset on every Awake.
 			Instance = this;

@@ -28,8 +28,10 @@ namespace SellaRo.Assets.Scripts.Client.SceneStartup
 		{
 		}
 
-		private void Awake()
+		private new void Awake()
 		{
+			// The engine calls only this most derived Awake, so it runs the base one that sets Instance.
+			base.Awake();
 			// Creates the language manager once and keeps it across scene loads. Later loads reuse
 			// the existing instance.
 			if (!LanguageManager.HasInstance)

@@ -1,0 +1,88 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Assets.Scripts.Client.Common;
+using Assets.Scripts.Client.Common.User;
+using SellaRo.Assets.Scripts.Client.SceneStartup;
+using SellaRo.Assets.Scripts.Client.UI.Screens;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Tests
+{
+	/// <summary>
+	/// Starts the game as a new process of the player would: a fresh engine and data folder, the player's
+	/// own scenes, the server setting on this machine, then TitleScene.
+	/// </summary>
+	public static class GameStart
+	{
+		public static void Run(bool deviceStartedBefore)
+		{
+			PlayerHost.Reset();
+			PlayerHost.LogToConsole = false;
+			string data = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(data);
+			PlayerHost.PersistentDataPath = data;
+			RestoreStatics();
+			HttpMessageManager.ServerBaseUrl = HttpMessageManager.LocalServerBaseUrl;
+			if (deviceStartedBefore)
+			{
+				StartupScreen.SetFirstTimeEver(false);
+			}
+			Player.Scenes.Register();
+			SceneManager.LoadScene(Player.Scenes.TitleScene);
+		}
+
+		static List<Action> s_Restore;
+
+		/// <summary>
+		/// The scripts' static fields as a new process has them: taken before the first start, put back
+		/// (collections with their first contents) before each later one.
+		/// </summary>
+		static void RestoreStatics()
+		{
+			if (s_Restore != null)
+			{
+				s_Restore.ForEach(restore => restore());
+				return;
+			}
+			s_Restore = new List<Action>();
+			var assemblies = new[] { typeof(TitleSceneStartup).Assembly, typeof(iTween).Assembly };
+			foreach (var field in assemblies.SelectMany(a => a.GetTypes()).Where(t => !t.ContainsGenericParameters)
+				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				.Where(f => !f.IsLiteral))
+			{
+				var f = field;
+				object value = f.GetValue(null);
+				if (!f.IsInitOnly)
+				{
+					s_Restore.Add(() => f.SetValue(null, value));
+				}
+				var dictionary = value as IDictionary;
+				var list = value as IList;
+				if (dictionary != null && !dictionary.IsReadOnly)
+				{
+					var keys = dictionary.Keys.Cast<object>().ToList();
+					var values = keys.Select(k => dictionary[k]).ToList();
+					s_Restore.Add(() => { dictionary.Clear(); for (int i = 0; i < keys.Count; i++) dictionary.Add(keys[i], values[i]); });
+				}
+				else if (list != null && !list.IsFixedSize)
+				{
+					var items = list.Cast<object>().ToList();
+					s_Restore.Add(() => { list.Clear(); items.ForEach(i => list.Add(i)); });
+				}
+			}
+		}
+
+		public static GameServer.Server Server(out GameServer.UserStore store)
+		{
+			store = new GameServer.UserStore(GameServer.Program.SourceDirectory);
+			GameServer.Server server = GameServer.Program.Create("127.0.0.1", 50444, store);
+			server.Start();
+			return server;
+		}
+	}
+}

@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using Assets.Scripts.Client.Common.User;
+using Scripts.Client.UI.BasicControls;
+using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
+using SellaRo.Assets.Scripts.Client.SceneStartup;
+using SellaRo.Assets.Scripts.Client.UI.Screens;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	[Collection("Engine")]
+	public class StartTests
+	{
+		[Fact]
+		public void StartReachesTheMainScreenWithTheLoginsDataAndTheDailyBonus()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				GameStart.Run(true);
+				// The startup screen removes itself once the main screen and the bonus screen are up.
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance != null && ScreenStack.Instance.GetScreen<DailyBonusScreen>() != null
+					&& ScreenStack.Instance.GetScreen<StartupScreen>() == null, 3000));
+
+				var user = ClientUserDataManager.Instance.UserData;
+				var stored = store.Find(user.UserId);
+				Assert.NotNull(stored);
+				Assert.Equal(stored.InventoryHeroes.Count, user.InventoryHeroes.Count);
+				var main = ScreenStack.Instance.GetScreen<MainScreen>();
+				Assert.NotNull(main);
+				Assert.Equal(user.InventoryData.Gold.ToString(), main.GoldCount.text);
+				Assert.Equal(user.InventoryData.Diamond.ToString(), main.DiamondCount.text);
+				Assert.Equal(user.CurrentStamina + "/10", main.StaminaCount.text);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void ReloginGoesThroughTheStartupScreenAgainAndBackToTheMainScreen()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				GameStart.Run(true);
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance != null && ScreenStack.Instance.GetScreen<MainScreen>() != null
+					&& ScreenStack.Instance.GetScreen<StartupScreen>() == null, 3000));
+				long userId = ClientUserDataManager.Instance.UserData.UserId;
+
+				// As the settings screen does after connecting an account.
+				TitleSceneStartup.Relogin = true;
+				LevelTransition.LoadLevel("TitleScene", "LoadingScene", new List<string>(), new List<string>(), 10, true);
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<StartupScreen>() != null, 600));
+				Assert.True(PlayerHost.RunUntil(() => !TitleSceneStartup.Relogin && ScreenStack.Instance.GetScreen<MainScreen>() != null
+					&& ScreenStack.Instance.GetScreen<StartupScreen>() == null && GameObject.Find("LoadingScreenParent") == null, 3000));
+
+				Assert.Equal(userId, ClientUserDataManager.Instance.UserData.UserId);
+				Assert.Single(store.LastLoginDays);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void WithoutTheServerTheStartupScreenOffersARetry()
+		{
+			GameStart.Run(true);
+			Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance != null && ScreenStack.Instance.GetScreen<Popup>() != null, 3000));
+
+			Assert.Equal("Retry", ScreenStack.Instance.GetScreen<Popup>().ButtonCloseText.text);
+			Assert.NotNull(ScreenStack.Instance.GetScreen<StartupScreen>());
+			Assert.Null(ScreenStack.Instance.GetScreen<MainScreen>());
+		}
+	}
+}
