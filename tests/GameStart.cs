@@ -26,6 +26,8 @@ namespace Tests
 			string data = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(data);
 			PlayerHost.PersistentDataPath = data;
+			PlayerHost.ResourcesRoot = Path.Combine(GameServer.Program.SourceDirectory, "Resources");
+			PlayerHost.BundlesRoot = Path.Combine(GameServer.Program.SourceDirectory, "Bundles");
 			RestoreStatics();
 			HttpMessageManager.ServerBaseUrl = HttpMessageManager.LocalServerBaseUrl;
 			if (deviceStartedBefore)

@@ -1,10 +1,12 @@
 using System.Collections.Generic;
+using System.IO;
 using Assets.Scripts.Client.Common.User;
 using Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
 using SellaRo.Assets.Scripts.Client.SceneStartup;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Tests
@@ -61,14 +63,54 @@ namespace Tests
 		}
 
 		[Fact]
-		public void WithoutTheServerTheStartupScreenOffersARetry()
+		public void WithoutTheServerTheStartupScreenOffersARetryThatGoesOnOnceItIsUp()
 		{
 			GameStart.Run(true);
-			Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance != null && ScreenStack.Instance.GetScreen<Popup>() != null, 3000));
-
-			Assert.Equal("Retry", ScreenStack.Instance.GetScreen<Popup>().ButtonCloseText.text);
+			Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance != null && ScreenStack.Instance.GetScreen<Popup>() != null
+				&& ScreenStack.Instance.GetScreen<Popup>().ButtonCloseText.text == "Retry", 3000));
 			Assert.NotNull(ScreenStack.Instance.GetScreen<StartupScreen>());
 			Assert.Null(ScreenStack.Instance.GetScreen<MainScreen>());
+
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				ScreenStack.Instance.GetScreen<Popup>().ButtonClose.OnPointerClick(new PointerEventData(null));
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<MainScreen>() != null
+					&& ScreenStack.Instance.GetScreen<StartupScreen>() == null, 3000));
+				Assert.Single(store.LastLoginDays);
+			}
+		}
+
+		[Fact]
+		public void AClientOlderThanTheServerIsSentToTheStoreAndNeverLogsIn()
+		{
+			string resources = Path.Combine(Path.GetTempPath(), "GameTests", System.Guid.NewGuid().ToString("N"), "Resources");
+			CopyFolder(Path.Combine(GameServer.Program.SourceDirectory, "Resources"), resources);
+			File.WriteAllText(Path.Combine(resources, "ClientVersion.txt"), "0\n9\n0\n");
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				GameStart.Run(true);
+				PlayerHost.ResourcesRoot = resources;
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance != null && ScreenStack.Instance.GetScreen<Popup>() != null
+					&& ScreenStack.Instance.GetScreen<Popup>().ContentTextBox.text.Contains("too old"), 3000));
+
+				ScreenStack.Instance.GetScreen<Popup>().ButtonClose.OnPointerClick(new PointerEventData(null));
+				PlayerHost.RunFrames(300);
+				Assert.Single(PlayerHost.OpenedUrls);
+				Assert.Empty(store.LastLoginDays);
+				Assert.Null(ScreenStack.Instance.GetScreen<MainScreen>());
+			}
+		}
+
+		static void CopyFolder(string from, string to)
+		{
+			foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+			{
+				string target = Path.Combine(to, Path.GetRelativePath(from, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				File.Copy(file, target);
+			}
 		}
 	}
 }

@@ -345,17 +345,12 @@ namespace AssetBundles
     }
 
     /// <summary>
-    /// Why a bundle could not be had.
+    /// Why a bundle could not be had: its file could not be opened, or the scene asked for could
+    /// not be loaded from it.
     /// </summary>
     public enum AssetBundleLoadError
     {
-        /// <summary>
-        /// The engine could not open the bundle's file.
-        /// </summary>
         LoadFailed,
-        /// <summary>
-        /// The bundle is open, but the scene asked for could not be loaded from it.
-        /// </summary>
         LevelNotLoaded
     }
 
@@ -389,8 +384,7 @@ namespace AssetBundles
         }
 
         /// <summary>
-        /// Asks the bundle for the asset as soon as the bundle is loaded. True while it still waits
-        /// for the bundle.
+        /// Asks the bundle for the asset once the bundle is loaded; true while it still waits.
         /// </summary>
         public override bool Update ()
         {
@@ -488,10 +482,9 @@ namespace AssetBundles
     }
 
     /// <summary>
-    /// Keeps the loaded asset bundles, by lower-case name, with a count of the holders of each, and
-    /// moves the load operations on every frame from the object it makes for that.
-    /// Bundles are files in the local bundle directory; the local manifest lists them and their
-    /// dependencies, which load along with them.
+    /// Keeps the loaded asset bundles by lower-case name, with a count of the holders of each, and
+    /// moves the load operations on every frame. Bundles are files in the local bundle directory;
+    /// the local manifest lists their dependencies, which load along with them.
     /// </summary>
     public class AssetBundleManager : MonoBehaviour
     {
@@ -508,7 +501,6 @@ namespace AssetBundles
 
         private static AssetBundleManager _instance;
         private static string _localBundleDirectory;
-        private static string _serverBundleUrl = string.Empty;
 
         private static readonly Dictionary<string, LoadedAssetBundle> LoadedAssetBundles = new Dictionary<string, LoadedAssetBundle>();
         private static readonly Dictionary<string, LoadingBundle> LoadingBundles = new Dictionary<string, LoadingBundle>();
@@ -521,15 +513,8 @@ namespace AssetBundles
         /// </summary>
         public static AssetBundleManifest LocalAssetBundleManifestObject { get; set; }
 
-        /// <summary>
-        /// The manifest of the bundles on the bundle server, when one has been read.
-        /// </summary>
         public static AssetBundleManifest RemoteAssetBundleManifestObject { get; set; }
 
-        /// <summary>
-        /// The folder the bundle files are read from; by default "AssetBundles" in the streaming
-        /// assets.
-        /// </summary>
         private static string LocalBundleDirectory
         {
             get
@@ -551,17 +536,15 @@ namespace AssetBundles
         }
 
         /// <summary>
-        /// Where bundles missing from this device would be downloaded from. Every bundle this build
-        /// loads ships with it (see IsBundleCached), so the address is only kept.
+        /// Every bundle this build loads ships with it, so nothing is downloaded from the url.
         /// </summary>
         public static void SetServerBundleUrl(string url)
         {
-            _serverBundleUrl = url;
         }
 
         /// <summary>
-        /// Loads the manifest bundle, named after the bundle directory (as the build names it), and
-        /// reads the local manifest from it.
+        /// Loads the manifest bundle, named after the bundle directory, and reads the local manifest
+        /// from it.
         /// </summary>
         public static AssetBundleLoadManifestOperation Initialize()
         {
@@ -592,8 +575,7 @@ namespace AssetBundles
         }
 
         /// <summary>
-        /// Loads an asset from a bundle, loading the bundle first if nobody has (without adding a
-        /// holder to a bundle that is already in).
+        /// Loads the bundle first if nobody has, without adding a holder to one already in.
         /// </summary>
         public static AssetBundleLoadAssetOperation LoadAssetAsync(string assetBundleName, string assetName, System.Type type)
         {
@@ -692,8 +674,7 @@ namespace AssetBundles
         }
 
         /// <summary>
-        /// Whether the bundle is on this device, so loading it needs no download: loaded already, or
-        /// listed by the local manifest.
+        /// Whether the bundle is on this device: loaded already, or listed by the local manifest.
         /// </summary>
         public static bool IsBundleCached(string assetBundleName)
         {
@@ -830,13 +811,13 @@ namespace AssetBundles
             // Finished reads become loaded bundles, or errors.
             foreach (var pair in LoadingBundles.ToList())
             {
-                if (pair.Value.Request != null && !pair.Value.Request.isDone)
+                if (!pair.Value.Request.isDone)
                 {
                     continue;
                 }
 
                 LoadingBundles.Remove(pair.Key);
-                AssetBundle assetBundle = pair.Value.Request != null ? pair.Value.Request.assetBundle : null;
+                AssetBundle assetBundle = pair.Value.Request.assetBundle;
                 if (assetBundle == null)
                 {
                     DownloadingErrors[pair.Key] = new Common.Assets.Scripts.Common.Tuple<AssetBundleLoadError, string>(

@@ -9,9 +9,8 @@ using Object = UnityEngine.Object;
 namespace Scripts.Client.Common
 {
     /// <summary>
-    /// One way to load assets and prefabs, by bundle name and path inside the bundle. The bundle
-    /// name "assets/resources" (any case) means the Resources folder; other names are asset bundles
-    /// (any case), read through AssetBundleManager. The synchronous loads need the bundle loaded
+    /// Loads assets and prefabs by bundle name and path inside the bundle; the bundle name
+    /// "assets/resources" means the Resources folder. The synchronous loads need the bundle loaded
     /// already; the asynchronous ones load it when nobody has.
     /// </summary>
     public static class ResourceManager
@@ -36,17 +35,10 @@ namespace Scripts.Client.Common
         }
 
         /// <summary>
-        /// Loads a bundle (one more holder of it). onProgress hears the bundle's progress, 0 to 1,
-        /// each frame while it loads.
+        /// Loads a bundle (one more holder of it). onProgress hears its progress, 0 to 1, each frame.
         /// </summary>
         public static PendingAction LoadAssetBundle(string assetBundleName, Action<PendingAction> onFinished = null, Action<float> onProgress = null)
         {
-            if (IsResourcesFolder(assetBundleName))
-            {
-                // The Resources folder is always there.
-                return PendingAction.CreateEmpty(onFinished);
-            }
-
             var action = PendingAction.CreateNew<LoadAssetBundle>("Load asset bundle " + assetBundleName, onFinished);
             action.AssetBundleName = assetBundleName;
             action.ProgressUpdated = onProgress;
@@ -59,11 +51,6 @@ namespace Scripts.Client.Common
         /// </summary>
         public static void UnloadAssetBundle(string assetBundleName, bool unloadAllLoadedObjects)
         {
-            if (IsResourcesFolder(assetBundleName))
-            {
-                return;
-            }
-
             AssetBundleManager.UnloadAssetBundle(assetBundleName, unloadAllLoadedObjects);
         }
 
@@ -86,11 +73,6 @@ namespace Scripts.Client.Common
         /// </summary>
         public static T[] LoadSubAssets<T>(string assetBundleName, string assetName) where T : Object
         {
-            if (IsResourcesFolder(assetBundleName))
-            {
-                return Resources.LoadAll<T>(assetName);
-            }
-
             AssetBundle bundle = GetLoadedBundle(assetBundleName);
             return bundle != null ? bundle.LoadAssetWithSubAssets<T>(assetName) : new T[0];
         }
@@ -98,7 +80,7 @@ namespace Scripts.Client.Common
         /// <summary>
         /// onLoaded gets the asset when it is in; a missing asset is logged and onLoaded not called.
         /// </summary>
-        public static PendingAction LoadAssetAsync<T>(string assetBundleName, string assetName, Action<T> onLoaded = null) where T : Object
+        public static PendingAction LoadAssetAsync<T>(string assetBundleName, string assetName, Action<T> onLoaded) where T : Object
         {
             var action = PendingAction.CreateNew<LoadAssetAsync>("Load asset " + assetName, finished =>
             {
@@ -110,10 +92,7 @@ namespace Scripts.Client.Common
                     return;
                 }
 
-                if (onLoaded != null)
-                {
-                    onLoaded(asset);
-                }
+                onLoaded(asset);
             });
             action.AssetBundleName = assetBundleName;
             action.AssetName = assetName;
@@ -124,7 +103,7 @@ namespace Scripts.Client.Common
         /// <summary>
         /// All assets of the type in the bundle, or under relativePath when it is not empty.
         /// </summary>
-        public static PendingAction LoadAllAssetsAsync<T>(string assetBundleName, string relativePath, Action<T[]> onLoaded = null) where T : Object
+        public static PendingAction LoadAllAssetsAsync<T>(string assetBundleName, string relativePath, Action<T[]> onLoaded) where T : Object
         {
             var action = PendingAction.CreateNew<LoadAllAssetsAsync>("Load all assets " + relativePath, finished =>
             {
@@ -135,10 +114,7 @@ namespace Scripts.Client.Common
                     return;
                 }
 
-                if (onLoaded != null)
-                {
-                    onLoaded(load.LoadedAssets.OfType<T>().ToArray());
-                }
+                onLoaded(load.LoadedAssets.OfType<T>().ToArray());
             });
             action.AssetBundleName = assetBundleName;
             action.RelativePath = relativePath;
@@ -147,8 +123,8 @@ namespace Scripts.Client.Common
         }
 
         /// <summary>
-        /// A copy of the prefab, under parent when one is given (keeping the prefab's local
-        /// position). dontDestroyOnLoad keeps a copy with no parent across scene loads.
+        /// A copy of the prefab, under parent when one is given; dontDestroyOnLoad (with no parent)
+        /// keeps it across scene loads.
         /// </summary>
         public static GameObject InstantiatePrefab(string assetBundleName, string prefabPath, GameObject parent = null, bool dontDestroyOnLoad = false)
         {
@@ -159,7 +135,7 @@ namespace Scripts.Client.Common
             }
 
             GameObject instance = Instantiate(prefab, parent);
-            if (dontDestroyOnLoad && parent == null)
+            if (dontDestroyOnLoad)
             {
                 Object.DontDestroyOnLoad(instance);
             }
@@ -211,17 +187,9 @@ namespace Scripts.Client.Common
             });
         }
 
-        public static PendingAction InstantiateRectTransformPrefabAsync(string assetBundleName, string prefabPath, GameObject parent = null, Vector2? anchoredPosition = null, Action<GameObject> onInstantiated = null)
+        public static PendingAction InstantiateRectTransformPrefabAsync(string assetBundleName, string prefabPath)
         {
-            return LoadAssetAsync<GameObject>(assetBundleName, prefabPath, prefab =>
-            {
-                GameObject instance = Instantiate(prefab, parent);
-                PlaceRectTransform(instance, anchoredPosition);
-                if (onInstantiated != null)
-                {
-                    onInstantiated(instance);
-                }
-            });
+            return LoadAssetAsync<GameObject>(assetBundleName, prefabPath, prefab => Object.Instantiate(prefab));
         }
 
         private static bool IsResourcesFolder(string assetBundleName)

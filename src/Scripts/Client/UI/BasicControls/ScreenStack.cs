@@ -63,12 +63,11 @@ namespace Scripts.Client.UI.BasicControls
 		}
 
 		/// <summary>
-		/// Loads the screen's prefab (path in its [ScreenLogic.AssetBundle] bundle, else in the
-		/// Resources folder; by default "&lt;type name&gt;/Screen"), puts a copy on top of the stack
-		/// and ends when it has faded in. init runs on the copy before its Start. Over other screens
-		/// the copy gets a black overlay under it, which closes it when touched if
-		/// closeWhenOverlayTouched; keepPreviousScreens false removes the screens under it instead,
-		/// and keepPreviousUnityScenes false unloads the scenes other than the active one.
+		/// Puts a copy of the screen's prefab (in its [ScreenLogic.AssetBundle] bundle, else in
+		/// Resources; path by default "&lt;type name&gt;/Screen") on top and ends when it has faded in.
+		/// init runs before its Start. Over other screens it gets a black overlay (touching it closes
+		/// the screen if closeWhenOverlayTouched), unless keepPreviousScreens is false, which removes
+		/// them; keepPreviousUnityScenes false unloads the scenes other than the active one.
 		/// </summary>
 		public IEnumerator PushScreenNew<T>(string path = null, Action<T> init = null,
 			ScreenFade.FadeinTypes fadeinType = ScreenFade.FadeinTypes.Scale, bool keepPreviousScreens = true,
@@ -183,11 +182,11 @@ namespace Scripts.Client.UI.BasicControls
 		/// onExtraButtonClicked.
 		/// </summary>
 		public Coroutine PopupExtraButton(string contents, string closeText, string extraButtonText,
-			Action onClose = null, Action onExtraButtonClicked = null, Action<Popup> init = null, Action onAfterFadein = null)
+			Action onClose = null, Action onExtraButtonClicked = null, Action<Popup> init = null)
 		{
 			return StartCoroutine(PushScreenNew<PopupOneExtraButton>(null, popup =>
 			{
-				SetupPopup(popup, contents, closeText, onClose, onAfterFadein);
+				SetupPopup(popup, contents, closeText, onClose, null);
 				popup.ExtraButtonText = extraButtonText;
 				if (onExtraButtonClicked != null)
 				{

@@ -35,33 +35,19 @@ namespace SellaRo.Assets.Scripts.Common
 
         public static void LevelComplete(GlobalCommon.CampaignRace race, int levelOrder, bool farthestLevel, int stars)
         {
-            Send("level_complete", new Dictionary<string, object>
-            {
-                { "race", race.ToString() },
-                { "level_order", levelOrder },
-                { "farthest_level", farthestLevel },
-                { "stars", stars }
-            });
+            Dictionary<string, object> eventData = LevelData(race, levelOrder, farthestLevel);
+            eventData.Add("stars", stars);
+            Send("level_complete", eventData);
         }
 
         public static void LevelFail(GlobalCommon.CampaignRace race, int levelOrder, bool farthestLevel)
         {
-            Send("level_fail", new Dictionary<string, object>
-            {
-                { "race", race.ToString() },
-                { "level_order", levelOrder },
-                { "farthest_level", farthestLevel }
-            });
+            Send("level_fail", LevelData(race, levelOrder, farthestLevel));
         }
 
         public static void LevelQuit(GlobalCommon.CampaignRace race, int levelOrder, bool farthestLevel)
         {
-            Send("level_quit", new Dictionary<string, object>
-            {
-                { "race", race.ToString() },
-                { "level_order", levelOrder },
-                { "farthest_level", farthestLevel }
-            });
+            Send("level_quit", LevelData(race, levelOrder, farthestLevel));
         }
 
         public static void AdOffer(GlobalCommon.CampaignRace race, int levelOrder, bool farthestLevel,
@@ -156,17 +142,23 @@ namespace SellaRo.Assets.Scripts.Common
             }
         }
 
-        private static Dictionary<string, object> AdData(GlobalCommon.CampaignRace race, int levelOrder, bool farthestLevel,
-            ClientRewardBase.RewardType rewardType, int quantity)
+        private static Dictionary<string, object> LevelData(GlobalCommon.CampaignRace race, int levelOrder, bool farthestLevel)
         {
             return new Dictionary<string, object>
             {
                 { "race", race.ToString() },
                 { "level_order", levelOrder },
-                { "farthest_level", farthestLevel },
-                { "reward_type", rewardType.ToString() },
-                { "quantity", quantity }
+                { "farthest_level", farthestLevel }
             };
+        }
+
+        private static Dictionary<string, object> AdData(GlobalCommon.CampaignRace race, int levelOrder, bool farthestLevel,
+            ClientRewardBase.RewardType rewardType, int quantity)
+        {
+            Dictionary<string, object> eventData = LevelData(race, levelOrder, farthestLevel);
+            eventData.Add("reward_type", rewardType.ToString());
+            eventData.Add("quantity", quantity);
+            return eventData;
         }
 
         private static void Send(string eventName, Dictionary<string, object> eventData)

@@ -68,39 +68,19 @@ namespace SellaRo.Assets.Scripts.Common
 			switch (rewardTier)
 			{
 				case LeaderboardRewards.LeaderboardRewardTier.Rank1:
-					return Ordinal(1);
+					return "1st";
 				case LeaderboardRewards.LeaderboardRewardTier.Rank2:
-					return Ordinal(2);
+					return "2nd";
 				case LeaderboardRewards.LeaderboardRewardTier.Rank3:
-					return Ordinal(3);
+					return "3rd";
 				case LeaderboardRewards.LeaderboardRewardTier.Rank4To10:
-					return Ordinal(4) + " - " + Ordinal(10);
+					return "4th - 10th";
 				case LeaderboardRewards.LeaderboardRewardTier.Rank11To20:
-					return Ordinal(11) + " - " + Ordinal(20);
+					return "11th - 20th";
 				case LeaderboardRewards.LeaderboardRewardTier.Rank21To50:
-					return Ordinal(21) + " - " + Ordinal(50);
+					return "21st - 50th";
 				default:
 					throw new ArgumentOutOfRangeException("rewardTier");
-			}
-		}
-
-		private static string Ordinal(int number)
-		{
-			// 11th, 12th and 13th break the rule of their last digit.
-			if (number % 100 >= 11 && number % 100 <= 13)
-			{
-				return number + "th";
-			}
-			switch (number % 10)
-			{
-				case 1:
-					return number + "st";
-				case 2:
-					return number + "nd";
-				case 3:
-					return number + "rd";
-				default:
-					return number + "th";
 			}
 		}
 
