@@ -11,8 +11,6 @@ namespace Tech.Input
 
 		bool IsTouching();
 
-		bool IsTouchRelease();
-
 		Vector3 TouchPosition { get; }
 	}
 }

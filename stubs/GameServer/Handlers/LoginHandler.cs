@@ -80,7 +80,7 @@ namespace GameServer
 					{
 						return null;
 					}
-					HeroOccupation occupation = occupations[m_Random.Next(occupations.Count)];
+					HeroOccupation occupation = occupations.SelectRandomElement(m_Random);
 					return new ClientRewardHeroCard
 					{
 						HeroData = m_Store.NewHero(occupation, HeroTier.Common),

@@ -208,24 +208,34 @@ namespace Scripts.Client.GamePlay
         /// </summary>
         public virtual IEnumerator Burst(int comboCount)
         {
-            Bursting = true;
-            Board.Gems.Remove(this);
-
-            GameObject explosion = Instantiate(Board.GemBurstPrefabMap[Element]);
-            explosion.transform.position = transform.position;
-            explosion.transform.SetParent(Board.transform, true);
-            Hide();
-
             // Every gem of a group plays the combo's sound; the copies are played quieter.
-            PlaySFX burstSfx = PendingAction.CreateNew<PlaySFX>("Play burst gem sfx");
-            burstSfx.ClipName = "BurstCombo" + Mathf.Min(comboCount + 1, 10);
-            burstSfx.ScaleDownWhenConflict = true;
-
-            GamePlayContext.Instance.FireBurstingGemEvent(this);
+            StartBurst(Board.GemBurstPrefabMap[Element], "BurstCombo" + Mathf.Min(comboCount + 1, 10), 1f);
 
             yield return new WaitForSeconds(GemBoardSettings.Instance.GemBurstDefaultDuration);
 
             Board.SendGemToPool(this);
+        }
+
+        /// <summary>
+        /// The start of every burst: the gem leaves the board's gem list, the burst effect plays
+        /// where it is, the gem hides, its sound plays and the burst event fires.
+        /// </summary>
+        protected void StartBurst(GameObject burstPrefab, string clipName, float volumeScale)
+        {
+            Bursting = true;
+            Board.Gems.Remove(this);
+
+            GameObject explosion = Instantiate(burstPrefab);
+            explosion.transform.position = transform.position;
+            explosion.transform.SetParent(Board.transform, true);
+            Hide();
+
+            PlaySFX burstSfx = PendingAction.CreateNew<PlaySFX>("Play burst sfx");
+            burstSfx.ClipName = clipName;
+            burstSfx.VolmeScale = volumeScale;
+            burstSfx.ScaleDownWhenConflict = true;
+
+            GamePlayContext.Instance.FireBurstingGemEvent(this);
         }
 
         /// <summary>

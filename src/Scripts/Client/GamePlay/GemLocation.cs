@@ -41,10 +41,5 @@ namespace Scripts.Client.GamePlay
         {
             return !left.Equals(right);
         }
-
-        public override string ToString()
-        {
-            return string.Format("[{0}, {1}]", X, Y);
-        }
     }
 }

@@ -1,6 +1,5 @@
 using Scripts.Client.GamePlay.Battle;
 using SellaRo.Assets.Scripts.Client.GamePlay.Battle;
-using UnityEngine;
 
 namespace Scripts.Client.GamePlay
 {
@@ -13,8 +12,6 @@ namespace Scripts.Client.GamePlay
         BattleUnit Unit { get; }
 
         IBattleUnitController Controller { get; }
-
-        GameObject GetGameObject();
 
         /// <summary>
         /// Ends the turn at once, e.g. when the player quits or the other side disconnects.

@@ -48,7 +48,7 @@ namespace Assets.Scripts.Client.UI.BasicControls
 		}
 
 		/// <summary>
-		/// An index of -1 means the last child; any other index outside the children throws.
+		/// An index outside the children throws.
 		/// </summary>
 		public void RemoveChild(int index)
 		{
@@ -56,21 +56,13 @@ namespace Assets.Scripts.Client.UI.BasicControls
 		}
 
 		/// <summary>
-		/// An index of -1 means the last child; any other index outside the children throws.
+		/// An index outside the children throws.
 		/// </summary>
 		public GameObject GetChild(int index)
 		{
-			if (_content.childCount == 0)
-			{
-				throw new Exception("GetChild failed! There is no child in this scroll view!");
-			}
-			if (index < -1 || index >= _content.childCount)
+			if (index < 0 || index >= _content.childCount)
 			{
 				throw new Exception("GetChild failed! Index out of range!");
-			}
-			if (index == -1)
-			{
-				index = _content.childCount - 1;
 			}
 			return _content.GetChild(index).gameObject;
 		}

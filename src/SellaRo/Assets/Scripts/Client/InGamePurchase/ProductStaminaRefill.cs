@@ -4,38 +4,23 @@ namespace SellaRo.Assets.Scripts.Client.InGamePurchase
 {
     /// <summary>
     /// A stamina refill bought with diamonds; its price and contents come from the PurchaseCommon
-    /// maps.
+    /// maps, where it has no bonus.
     /// </summary>
-    public class ProductStaminaRefill : IDiamondExchangeProduct, IMarketPlaceProduct
+    public class ProductStaminaRefill : DiamondExchangePack
     {
-        public PurchaseCommon.ExchangeProductType ProductType
+        public ProductStaminaRefill()
+            : base(PurchaseCommon.ExchangeProductType.StaminaRefill)
         {
-            get { return PurchaseCommon.ExchangeProductType.StaminaRefill; }
         }
 
-        public string ProductName
+        public override string ProductName
         {
             get { return "Stamina Refill"; }
         }
 
-        public string ProductPrice { get { return PurchaseCommon.ExchangeProductPriceMap[ProductType].ToString(); } }
-
-        public string ProductContents
+        protected override string ContentsName
         {
-            get { return string.Format("{0} x Stamina Refill", PurchaseCommon.ExchangeProductContentMap[ProductType]); }
-        }
-
-        /// <summary>
-        /// A refill has no bonus.
-        /// </summary>
-        public string BonusContents
-        {
-            get { return string.Empty; }
-        }
-
-        public string IconName
-        {
-            get { return ProductType.ToString(); }
+            get { return "x Stamina Refill"; }
         }
     }
 }

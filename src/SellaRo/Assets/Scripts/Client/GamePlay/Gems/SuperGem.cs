@@ -26,24 +26,11 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Gems
         }
 
         /// <summary>
-        /// The start of every super gem burst: the gem leaves the board's gem list, its burst
-        /// effect plays where it is, it hides, and the burst event fires.
+        /// The start of every super gem burst (Gem.StartBurst), with the bomb's sound.
         /// </summary>
         protected void StartExplosion(GameObject burstPrefab)
         {
-            Bursting = true;
-            Board.Gems.Remove(this);
-
-            GameObject explosion = Instantiate(burstPrefab);
-            explosion.transform.position = transform.position;
-            explosion.transform.SetParent(Board.transform, true);
-            Hide();
-
-            PlaySFX explosionSfx = PendingAction.CreateNew<PlaySFX>("Play explosion sfx");
-            explosionSfx.ClipName = "BombGemExplosion";
-            explosionSfx.VolmeScale = 0.5f;
-            explosionSfx.ScaleDownWhenConflict = true;
-            GamePlayContext.Instance.FireBurstingGemEvent(this);
+            StartBurst(burstPrefab, "BombGemExplosion", 0.5f);
         }
 
         /// <summary>

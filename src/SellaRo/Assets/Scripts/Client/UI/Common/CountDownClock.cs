@@ -28,21 +28,19 @@ namespace SellaRo.Assets.Scripts.Client.UI.Common
             }
         }
 
-        public int CurrentSecondsLeft { get; private set; }
-
         /// <summary>
         /// Shows the seconds left, kept between 0 and the total.
         /// </summary>
         public void SetCurrentSecondsLeft(int secondsLeft)
         {
-            CurrentSecondsLeft = Mathf.Clamp(secondsLeft, 0, _totalSecondsLeft);
+            int shown = Mathf.Clamp(secondsLeft, 0, _totalSecondsLeft);
             if (SecondsText != null)
             {
-                SecondsText.text = CurrentSecondsLeft.ToString();
+                SecondsText.text = shown.ToString();
             }
             if (Dial != null)
             {
-                Dial.fillAmount = _totalSecondsLeft > 0 ? (float)CurrentSecondsLeft / _totalSecondsLeft : 0f;
+                Dial.fillAmount = _totalSecondsLeft > 0 ? (float)shown / _totalSecondsLeft : 0f;
             }
         }
     }
