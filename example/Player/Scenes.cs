@@ -1,5 +1,6 @@
 // Player host: what each scene of the build holds, as the scene files would give it.
 using System;
+using System.Linq;
 using Assets.Scripts.Client.Audio;
 using Assets.Scripts.Client.Common.User;
 using Scripts.Client.UI.BasicControls;
@@ -23,6 +24,7 @@ namespace Player
 	{
 		public const string TitleScene = "TitleScene";
 		public const string LoadingScene = "LoadingScene";
+		public const string GamePlayScene = "GamePlay";
 
 		/// <summary>
 		/// Registers the scenes of the build, in build order.
@@ -31,6 +33,7 @@ namespace Player
 		{
 			PlayerHost.RegisterScene(TitleScene, BuildTitleScene);
 			PlayerHost.RegisterScene(LoadingScene, BuildLoadingScene);
+			PlayerHost.RegisterScene(GamePlayScene, BuildGamePlayScene);
 		}
 
 		/// <summary>
@@ -103,6 +106,32 @@ namespace Player
 			loadingScene.RotatingCircle = Child(root, "RotatingCircle").AddComponent<Image>();
 			LoadingScreen loadingScreen = root.AddComponent<LoadingScreen>();
 			loadingScreen.TipsTextBox = Child(root, "Tips").AddComponent<TMP_Text>();
+		}
+
+		/// <summary>
+		/// The campaign fight's scene, loaded out of its bundle Levels/GamePlay: a camera looking down on
+		/// the gem board (which lies in the x/z plane), the UI camera, the environment, the startup, and
+		/// the bundle's GamePlay prefab with the battle's context and the gem board.
+		/// </summary>
+		static void BuildGamePlayScene()
+		{
+			GameObject gamePlayCamera = new GameObject("GamePlayCamera");
+			gamePlayCamera.tag = "GamePlayCamera";
+			Camera camera = gamePlayCamera.AddComponent<Camera>();
+			camera.orthographic = true;
+			camera.orthographicSize = 10f;
+			gamePlayCamera.transform.position = new Vector3(0, 20, 0);
+			gamePlayCamera.transform.rotation = Quaternion.Euler(90, 0, 0);
+
+			GameObject uiCamera = new GameObject("UICamera");
+			uiCamera.tag = "UICamera";
+			uiCamera.AddComponent<Camera>();
+
+			new GameObject("Environment");
+			new GameObject("GamePlaySceneStartup").AddComponent<GamePlaySceneStartup>();
+
+			AssetBundle level = AssetBundle.GetAllLoadedAssetBundles().First(b => b.name == "levels/gameplay");
+			UnityEngine.Object.Instantiate(level.LoadAsset<GameObject>("GamePlay")).name = "GamePlay";
 		}
 
 		static GameObject Child(GameObject parent, string name)

@@ -34,6 +34,10 @@ namespace GameServer
 			server.Register(new CheckForUpdateHandler(store));
 			server.Register(new LoginHandler(store));
 			server.Register(new ClientReportErrorHandler());
+			server.Register(new JoinCampaignFightHandler(store));
+			server.Register(new ReportCampaignFightEndHandler(store));
+			server.Register(new UploadUserGamePlayStatsHandler(store));
+			server.Register(new WatchAdsAfterFightHandler(store));
 			return server;
 		}
 

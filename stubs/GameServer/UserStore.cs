@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Assets.Scripts.Client.GamePlay.Configs;
 using Common.Assets.Scripts.Common;
 using Scripts.Client.GamePlay.Hero;
 using SellaRo.Assets.Scripts.Common.Hero;
@@ -27,6 +28,25 @@ namespace GameServer
 		/// </summary>
 		public readonly HeroFactory Heroes = new HeroFactory();
 		/// <summary>
+		/// The campaign levels and their monsters of ConfigFiles, read with the game's own GamePlayConfigManager.
+		/// </summary>
+		public readonly GamePlayConfigManager Levels = new GamePlayConfigManager();
+		/// <summary>
+		/// The fights joined and not yet reported, by fight id.
+		/// </summary>
+		public readonly Dictionary<long, CampaignFight> Fights = new Dictionary<long, CampaignFight>();
+		/// <summary>
+		/// The extra reward each fight's end offered for watching an ad, by its id.
+		/// </summary>
+		public readonly Dictionary<int, KeyValuePair<long, SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardBase>> ExtraRewards =
+			new Dictionary<int, KeyValuePair<long, SellaRo.Assets.Scripts.Common.ClientRewards.ClientRewardBase>>();
+		/// <summary>
+		/// The stats of each user's last game.
+		/// </summary>
+		public readonly Dictionary<long, SellaRo.Assets.Scripts.Common.PlayerStats.GamePlayStatsData> LastGameStats =
+			new Dictionary<long, SellaRo.Assets.Scripts.Common.PlayerStats.GamePlayStatsData>();
+		public readonly System.Random Random = new System.Random();
+		/// <summary>
 		/// The day of each user's last login.
 		/// </summary>
 		public readonly Dictionary<long, DateTime> LastLoginDays = new Dictionary<long, DateTime>();
@@ -34,7 +54,7 @@ namespace GameServer
 
 		/// <summary>
 		/// Reads src/Resources/ClientVersion (major, minor, build, one a line) and, when there,
-		/// src/Bundles/ConfigFiles/HeroFactory.
+		/// src/Bundles/ConfigFiles/HeroFactory and GamePlayConfigs.
 		/// </summary>
 		public UserStore(string srcDirectory)
 		{
@@ -46,6 +66,15 @@ namespace GameServer
 			string[] version = File.ReadAllLines(versionFile);
 			MajorVersion = int.Parse(version[0]);
 			MinorVersion = int.Parse(version[1]);
+
+			string levelFile = FindFile(Path.Combine(srcDirectory, "Bundles", "ConfigFiles"), "GamePlayConfigs");
+			if (levelFile != null)
+			{
+				using (BinaryReader reader = new BinaryReader(File.OpenRead(levelFile)))
+				{
+					Levels.Deserialize(reader);
+				}
+			}
 
 			string heroFile = FindFile(Path.Combine(srcDirectory, "Bundles", "ConfigFiles"), "HeroFactory");
 			if (heroFile == null)
@@ -95,12 +124,13 @@ namespace GameServer
 			user.Campaign.LevelOrder = 1;
 			user.EquippedSetIndex = 0;
 
-			// Starting heroes are of the Original tier, which the first Area1 levels raise. They take the
-			// slots the client opens in set 0 for that many heroes: the two front ones, then the back ones.
+			// Starting heroes are of the Common tier, the first whose ability slot is open, so each has its
+			// special ability. They take the slots the client opens in set 0 for that many heroes: the two
+			// front ones, then the back ones.
 			int count = 0;
 			foreach (HeroOccupation occupation in PlayableOccupations.Take(StartHeroCount))
 			{
-				UserHeroData hero = NewHero(occupation, HeroTier.Original);
+				UserHeroData hero = NewHero(occupation, HeroTier.Common);
 				user.AddHero(hero);
 				user.EquipHero(hero, 0, count < 2, count < 2 ? count : count - 2);
 				count++;

@@ -136,6 +136,8 @@ namespace UnityEngine
 
 		public static AssetBundle LoadFromFile(string path, uint crc) { return LoadFromFile(path); }
 
+		public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() { return s_Loaded.ToArray(); }
+
 		public static AssetBundleCreateRequest LoadFromFileAsync(string path)
 		{
 			AssetBundleCreateRequest request = new AssetBundleCreateRequest { m_Bundle = LoadFromFile(path) };
@@ -519,14 +521,15 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static void FillPlaceholders(Component c, int depth)
+		internal static void FillPlaceholders(Component c, int depth, ICollection<string> keepEmpty = null)
 		{
 			if (c.GetType().Assembly == typeof(Object).Assembly) { return; }
 			foreach (System.Reflection.FieldInfo f in Cloner.SerializedFields(c.GetType()))
 			{
 				Type ft = f.FieldType;
 				// A [HideInInspector] field is set by the scripts, not by the prefab.
-				if (!typeof(Object).IsAssignableFrom(ft) || (Object)f.GetValue(c) != null || Cloner.HasAttribute(f, "HideInInspector")) { continue; }
+				if (!typeof(Object).IsAssignableFrom(ft) || (Object)f.GetValue(c) != null || Cloner.HasAttribute(f, "HideInInspector")
+					|| (keepEmpty != null && keepEmpty.Contains(f.Name))) { continue; }
 				Object value = PlaceholderFor(ft, f.Name, c.gameObject, depth);
 				if (value != null) { f.SetValue(c, value); }
 			}

@@ -198,7 +198,7 @@ namespace Scripts.Client.GamePlay
         private bool TryGetBoardPoint(out Vector3 point)
         {
             point = Vector3.zero;
-            Camera camera = Camera.main;
+            Camera camera = GamePlayContext.Instance != null ? GamePlayContext.Instance.GamePlayMainCamera : null;
             if (camera == null)
             {
                 return false;

@@ -1,0 +1,96 @@
+// Server stand-in (replaces the game server's JoinCampaignFight page): takes the stamina, keeps the fight and its formation, draws the shard drops.
+using System.Collections.Generic;
+using Assets.Scripts.Client.GamePlay.Configs;
+using Common.Assets.Scripts.Common;
+using Common.Assets.Scripts.Common.HttpMessages;
+using SellaRo.Assets.Scripts.Common.User;
+
+namespace GameServer
+{
+	/// <summary>
+	/// A fight joined and not yet reported: its level, the formation the client sent, and which
+	/// monsters drop a shard.
+	/// </summary>
+	public class CampaignFight
+	{
+		public long FightId;
+		public long UserId;
+		public GlobalCommon.CampaignRace Race;
+		public int LevelOrder;
+		public int UsedSetIndex;
+		public Dictionary<int, long> FrontRowHeroes;
+		public Dictionary<int, long> BackRowHeroes;
+		public List<bool> ElementShardDrops = new List<bool>();
+		public GlobalCommon.GemElement ElementShardElement;
+	}
+
+	public class JoinCampaignFightHandler : PageHandler<JoinCampaignFightMessage.RequestData, JoinCampaignFightMessage.ResponseData>
+	{
+		readonly UserStore m_Store;
+		long m_LastFightId;
+
+		public JoinCampaignFightHandler(UserStore store)
+			: base(new JoinCampaignFightMessage(null))
+		{
+			m_Store = store;
+		}
+
+		/// <summary>
+		/// Refused for an unknown user, a level the data lacks, a level past the user's campaign, or no
+		/// stamina. Each monster of the level drops a shard at the level's rate, the first-time rate
+		/// while the level is the user's current one.
+		/// </summary>
+		protected override JoinCampaignFightMessage.ResponseData Answer(JoinCampaignFightMessage.RequestData request)
+		{
+			JoinCampaignFightMessage.ResponseData response = new JoinCampaignFightMessage.ResponseData();
+			UserData user = m_Store.Find(request.UserId);
+			Dictionary<int, CampaignLevelConfigData> levels;
+			CampaignLevelConfigData level = null;
+			if (user != null && m_Store.Levels.CampaignLevelConfigs.TryGetValue(request.LevelRace, out levels))
+			{
+				levels.TryGetValue(request.LevelOrder, out level);
+			}
+			bool reached = user != null && (request.LevelRace >= GlobalCommon.CampaignRace.DailyMonday || request.LevelRace < user.Campaign.Race
+				|| request.LevelRace == user.Campaign.Race && request.LevelOrder <= user.Campaign.LevelOrder);
+			if (level == null || !reached)
+			{
+				response.Result = false;
+				response.ErrorMessage = "This level is not open.";
+				return response;
+			}
+			if (user.CurrentStamina <= 0)
+			{
+				response.Result = false;
+				response.ErrorMessage = "You don't have enough stamina to start the battle";
+				return response;
+			}
+
+			user.CurrentStamina--;
+			user.EquippedSetIndex = request.UsedSetIndex;
+			bool firstTime = user.Campaign.Race == request.LevelRace && user.Campaign.LevelOrder == request.LevelOrder;
+			int rate = firstTime ? level.FirstTimeElementShardDropRateOf10000 : level.ElementShardDropRateOf10000;
+			CampaignFight fight = new CampaignFight
+			{
+				FightId = ++m_LastFightId,
+				UserId = user.UserId,
+				Race = request.LevelRace,
+				LevelOrder = request.LevelOrder,
+				UsedSetIndex = request.UsedSetIndex,
+				FrontRowHeroes = request.FrontRowHeroes,
+				BackRowHeroes = request.BackRowHeroes,
+				ElementShardElement = level.ElementShardDropElement
+			};
+			int monsters = m_Store.Levels.GetMonsterCount(request.LevelRace, request.LevelOrder);
+			for (int i = 0; i < monsters; i++)
+			{
+				fight.ElementShardDrops.Add(m_Store.Random.Next(10000) < rate);
+			}
+			m_Store.Fights[fight.FightId] = fight;
+
+			response.FightId = fight.FightId;
+			response.ElementShardElement = fight.ElementShardElement;
+			response.MonsterElementShardDrops.AddRange(fight.ElementShardDrops);
+			return response;
+		}
+	}
+}

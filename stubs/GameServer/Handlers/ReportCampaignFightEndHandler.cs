@@ -1,0 +1,165 @@
+// Server stand-in (replaces the game server's ReportCampaignFightEnd page): checks the fight, moves the campaign on and gives the level's loot.
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Scripts.Client.GamePlay.Configs;
+using Common.Assets.Scripts.Common;
+using Common.Assets.Scripts.Common.HttpMessages;
+using SellaRo.Assets.Scripts.Client.GamePlay.Configs;
+using SellaRo.Assets.Scripts.Common.ClientRewards;
+using SellaRo.Assets.Scripts.Common.Hero;
+using SellaRo.Assets.Scripts.Common.User;
+
+namespace GameServer
+{
+	public class ReportCampaignFightEndHandler : PageHandler<ReportCampaignFightEndMessage.RequestData, ReportCampaignFightEndMessage.ResponseData>
+	{
+		readonly UserStore m_Store;
+		int m_LastExtraRewardId;
+
+		public ReportCampaignFightEndHandler(UserStore store)
+			: base(new ReportCampaignFightEndMessage(null))
+		{
+			m_Store = store;
+		}
+
+		/// <summary>
+		/// The client reports only won fights. The fight must be one the user joined, at the level
+		/// reported, and each shard it burst one that a monster dropped. A win at the user's current
+		/// level gives the first-time loot and moves the campaign on; a replay gives the later loot.
+		/// The level's mythril and the burst shards come on top; the extra reward, the gold again, is
+		/// kept for an ad watched after the fight.
+		/// </summary>
+		protected override ReportCampaignFightEndMessage.ResponseData Answer(ReportCampaignFightEndMessage.RequestData request)
+		{
+			ReportCampaignFightEndMessage.ResponseData response = new ReportCampaignFightEndMessage.ResponseData();
+			CampaignFight fight;
+			UserData user = m_Store.Find(request.UserId);
+			if (user == null || !m_Store.Fights.TryGetValue(request.FightId, out fight) || fight.UserId != user.UserId
+				|| fight.Race != request.CurrentRace || fight.LevelOrder != request.CurrentLevelOrder)
+			{
+				return Refuse(response, ReportCampaignFightEndMessage.ErrorType.FightNotFound, "The fight is not found.");
+			}
+			if (request.BurstedElementShards.Distinct().Count() != request.BurstedElementShards.Count
+				|| request.BurstedElementShards.Any(i => i < 0 || i >= fight.ElementShardDrops.Count || !fight.ElementShardDrops[i]))
+			{
+				return Refuse(response, ReportCampaignFightEndMessage.ErrorType.BadElementShardDrops, "The element shards do not match the fight.");
+			}
+			m_Store.Fights.Remove(fight.FightId);
+
+			CampaignLevelConfigData level = m_Store.Levels.CampaignLevelConfigs[fight.Race][fight.LevelOrder];
+			Dictionary<int, int> stars;
+			if (!user.Campaign.StarCountMap.TryGetValue(fight.Race, out stars))
+			{
+				stars = new Dictionary<int, int>();
+				user.Campaign.StarCountMap.Add(fight.Race, stars);
+			}
+			int starCount = GlobalCommon.GetCampaignLevelStarCount(request.AllHeroAlive, request.AllHero50PlusPercentHpLeft);
+			int oldStars;
+			stars[fight.LevelOrder] = stars.TryGetValue(fight.LevelOrder, out oldStars) ? System.Math.Max(oldStars, starCount) : starCount;
+
+			bool firstTime = user.Campaign.Race == fight.Race && user.Campaign.LevelOrder == fight.LevelOrder;
+			foreach (LootDropItemData drop in firstTime ? level.LootDropsFirstTime : level.LootDropsAfterwards)
+			{
+				if (m_Store.Random.Next(100) < drop.ProbabilityPercentage)
+				{
+					ClientRewardBase reward = CreateReward(user, fight.Race, drop.LootType, drop.LootTypeStringArg, m_Store.Random.Next(drop.MinDropCount, drop.MaxDropCount + 1));
+					if (reward != null)
+					{
+						response.Rewards.Add(reward);
+					}
+				}
+			}
+			if (level.MythrilDrop > 0)
+			{
+				response.Rewards.Add(new ClientRewardMythril { Quantity = level.MythrilDrop });
+			}
+			if (request.BurstedElementShards.Count > 0)
+			{
+				response.Rewards.Add(new ClientRewardElementShard { Element = fight.ElementShardElement, Quantity = request.BurstedElementShards.Count });
+			}
+			foreach (ClientRewardBase reward in response.Rewards)
+			{
+				reward.Reward(user);
+			}
+
+			ClientRewardGold gold = response.Rewards.OfType<ClientRewardGold>().FirstOrDefault();
+			if (gold != null)
+			{
+				response.ExtraRewards = new ClientRewardGold { Quantity = gold.Quantity };
+				response.DbExtraRewardId = ++m_LastExtraRewardId;
+				m_Store.ExtraRewards[response.DbExtraRewardId] = new KeyValuePair<long, ClientRewardBase>(user.UserId, response.ExtraRewards);
+			}
+
+			if (firstTime)
+			{
+				GlobalCommon.CampaignRace nextRace;
+				int nextLevelOrder;
+				response.FinishedAllLevels = m_Store.Levels.ProceedToNextLevel(fight.Race, fight.LevelOrder, out nextRace, out nextLevelOrder);
+				user.Campaign.Race = nextRace;
+				user.Campaign.LevelOrder = nextLevelOrder;
+			}
+			response.CampaignData = UserStore.Copy(user.Campaign);
+			response.PendingRewards.AddRange(user.UserPendingRewards);
+			return response;
+		}
+
+		static ReportCampaignFightEndMessage.ResponseData Refuse(ReportCampaignFightEndMessage.ResponseData response, ReportCampaignFightEndMessage.ErrorType error, string message)
+		{
+			response.Result = false;
+			response.ErrorType = error;
+			response.ErrorMessage = message;
+			return response;
+		}
+
+		/// <summary>
+		/// Null for a hero card when no hero fits (an area with no hero of its own, a user with none).
+		/// </summary>
+		ClientRewardBase CreateReward(UserData user, GlobalCommon.CampaignRace race, GlobalCommon.LootDropType type, string argument, int quantity)
+		{
+			IEnumerable<HeroOccupation> heroes;
+			switch (type)
+			{
+				case GlobalCommon.LootDropType.Gold:
+					return new ClientRewardGold { Quantity = quantity };
+				case GlobalCommon.LootDropType.Diamond:
+					return new ClientRewardDiamond { Quantity = quantity };
+				case GlobalCommon.LootDropType.Mythril:
+					return new ClientRewardMythril { Quantity = quantity };
+				case GlobalCommon.LootDropType.FixedHeroCard:
+					heroes = m_Store.Heroes.Occupations.Where(o => o.Name == argument);
+					break;
+				case GlobalCommon.LootDropType.RandomOwnedHeroCard:
+					heroes = m_Store.PlayableOccupations.Where(o => user.GetInventoryHeroCard(o.Name) != null);
+					break;
+				case GlobalCommon.LootDropType.RandomAreaHeroCard:
+					heroes = m_Store.PlayableOccupations.Where(o => o.DropArea == race);
+					break;
+				case GlobalCommon.LootDropType.RandomNewHeroCard:
+					heroes = m_Store.PlayableOccupations.Where(o => user.GetInventoryHeroCard(o.Name) == null);
+					break;
+				case GlobalCommon.LootDropType.RandomHeroCard:
+					heroes = m_Store.PlayableOccupations;
+					break;
+				default:
+					// The shard types follow the elements' order: Gold, Wood, Water, Fire, Earth.
+					return new ClientRewardElementShard
+					{
+						Element = (GlobalCommon.GemElement)(type - GlobalCommon.LootDropType.ElementShardGold),
+						Quantity = quantity
+					};
+			}
+			List<HeroOccupation> candidates = heroes.ToList();
+			if (candidates.Count == 0)
+			{
+				return null;
+			}
+			HeroOccupation occupation = candidates.SelectRandomElement(m_Store.Random);
+			return new ClientRewardHeroCard
+			{
+				HeroData = m_Store.NewHero(occupation, HeroTier.Common),
+				Quantity = quantity,
+				IsNew = user.GetInventoryHeroCard(occupation.Name) == null
+			};
+		}
+	}
+}
