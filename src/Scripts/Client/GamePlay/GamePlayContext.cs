@@ -1272,9 +1272,37 @@ namespace Scripts.Client.GamePlay
 			yield return wait.Coroutine;
 		}
 
+		/// <summary>
+		/// Level 0 gives each unit of the team the formation's buff at its first phase; each later
+		/// level moves the buff to that phase, and levels past 3 keep the phase 3 bonus. A formation
+		/// with no buff (NoFormation) gives nothing.
+		/// </summary>
 		public void ActivateBattleFormationBuff(
 			bool isLocalPlayer, BattleFormationBuff.BattleFormationType formationType, int buffLevel = 0)
 		{
+			var buffType = BattleFormationBuff.FindBattleFormationBuffType(formationType);
+			if (buffType == null)
+			{
+				return;
+			}
+
+			foreach (var unit in isLocalPlayer ? MyUnits : EnemyUnits)
+			{
+				var buff = unit.GetAllBuffs().OfType<BattleFormationBuff>().FirstOrDefault();
+				if (buff == null)
+				{
+					buff = (BattleFormationBuff)typeof(BattleUnit).GetMethod("AddUnitBuff").MakeGenericMethod(buffType)
+						.Invoke(unit, new object[] { null });
+					buff.Apply(0);
+					buff.OnAdded();
+				}
+				if (buffLevel > 0)
+				{
+					buff.Apply(Mathf.Min(buffLevel, 3));
+				}
+			}
+
+			FireBattleFormationBuffActivatedEvent(isLocalPlayer, formationType, buffLevel);
 		}
 
 		public void SwitchInGameBlackOverlay(bool on, bool instant, Action onComplete = null)
