@@ -1,6 +1,7 @@
 // Engine stand-in host API (not part of Unity): what the player and the tests use to register scenes, run frames, feed input and read the scene as text.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -69,6 +70,7 @@ namespace UnityEngine
 			SceneManagement.SceneManager.Clear();
 			Time.Reset();
 			Input.Reset();
+			EventSystems.EventSystem.Reset();
 			Animator.ResetEvents();
 			Assets.Clear();
 			PrefabBuilders.Clear();
@@ -124,6 +126,161 @@ namespace UnityEngine
 
 		public static void ReleaseKey(KeyCode key) { Input.Release(key); }
 
+		// How many frames a drag takes from the finger's first move to its lift.
+		public static int DragFrames = 6;
+
+		// A finger down and up on the active object the path names (see FindObject), a frame apart, the
+		// press, release and click going through the event system; then a frame. False if there is no such object.
+		public static bool Tap(string path)
+		{
+			GameObject target = FindObject(path);
+			if (target == null) { return false; }
+			Vector3 point = ScreenPoint(target);
+			FingerDown(target, point);
+			Step();
+			FingerUp(target, point);
+			Step();
+			return true;
+		}
+
+		// A finger down on the first object's screen point (or at "X,Y" in pixels, with no object under it),
+		// moved over DragFrames frames to the second, then lifted. False if either is not there.
+		public static bool Drag(string from, string to)
+		{
+			GameObject fromObject, toObject;
+			Vector3 start, end;
+			if (!Aim(from, out fromObject, out start) || !Aim(to, out toObject, out end)) { return false; }
+			FingerDown(fromObject, start);
+			Step();
+			for (int i = 1; i <= DragFrames; i++)
+			{
+				Vector3 point = Vector3.Lerp(start, end, (float)i / DragFrames);
+				Input.s_MousePosition = point;
+				EventSystems.EventSystem.Move(point);
+				Step();
+			}
+			FingerUp(toObject, end);
+			Step();
+			return true;
+		}
+
+		// A key (a KeyCode name; Escape is the device's back button) down for a frame, then up for one.
+		public static bool Key(string name)
+		{
+			KeyCode key;
+			if (!Enum.TryParse(name, true, out key) || !Enum.IsDefined(typeof(KeyCode), key) || char.IsDigit(name[0])) { return false; }
+			PressKey(key);
+			Step();
+			ReleaseKey(key);
+			Step();
+			return true;
+		}
+
+		static void FingerDown(GameObject target, Vector3 point)
+		{
+			Input.s_MousePosition = point;
+			Input.Press(Input.MouseKey(0));
+			EventSystems.EventSystem.Press(target, point);
+		}
+
+		static void FingerUp(GameObject target, Vector3 point)
+		{
+			Input.s_MousePosition = point;
+			Input.Release(Input.MouseKey(0));
+			EventSystems.EventSystem.Release(target, point);
+		}
+
+		static bool Aim(string spec, out GameObject target, out Vector3 point)
+		{
+			string[] xy = spec.Split(',');
+			float x, y;
+			if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+				&& float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+			{
+				target = null;
+				point = new Vector3(x, y, 0f);
+				return true;
+			}
+			target = FindObject(spec);
+			point = target == null ? Vector3.zero : ScreenPoint(target);
+			return target != null;
+		}
+
+		// The active object a path names: names joined by '/', each a child of the one before, the first
+		// anywhere in the scene dump's order; "NAME:N" takes the N-th (from 1) of the objects that fit so far.
+		public static GameObject FindObject(string path)
+		{
+			List<GameObject> found = new List<GameObject>();
+			string[] parts = path.Split('/');
+			for (int i = 0; i < parts.Length; i++)
+			{
+				string name = parts[i];
+				int n = 0;
+				int colon = name.LastIndexOf(':');
+				if (colon > 0 && int.TryParse(name.Substring(colon + 1), NumberStyles.Integer, CultureInfo.InvariantCulture, out n)) { name = name.Substring(0, colon); }
+				List<GameObject> next = new List<GameObject>();
+				IEnumerable<GameObject> candidates = i == 0 ? ActiveObjects() : ChildrenOf(found);
+				foreach (GameObject go in candidates)
+				{
+					if (go.name == name) { next.Add(go); }
+				}
+				if (n > 0) { next = n <= next.Count ? new List<GameObject> { next[n - 1] } : new List<GameObject>(); }
+				found = next;
+			}
+			return found.Count > 0 ? found[0] : null;
+		}
+
+		static IEnumerable<GameObject> ChildrenOf(List<GameObject> parents)
+		{
+			foreach (GameObject parent in parents)
+			{
+				foreach (Transform child in parent.m_Transform.m_Children)
+				{
+					if (Shown(child.m_GameObject)) { yield return child.m_GameObject; }
+				}
+			}
+		}
+
+		// The shown objects, depth first, in the order DumpActiveScene lists them.
+		static IEnumerable<GameObject> ActiveObjects()
+		{
+			List<GameObject> stack = new List<GameObject>(Roots());
+			stack.Reverse();
+			while (stack.Count > 0)
+			{
+				GameObject go = stack[stack.Count - 1];
+				stack.RemoveAt(stack.Count - 1);
+				if (!Shown(go)) { continue; }
+				yield return go;
+				for (int i = go.m_Transform.m_Children.Count - 1; i >= 0; i--) { stack.Add(go.m_Transform.m_Children[i].m_GameObject); }
+			}
+		}
+
+		static bool Shown(GameObject go) { return go.activeInHierarchy && !go.m_WakeDeferred; }
+
+		// Where the object is on the screen, in pixels from the bottom left: the middle of a UI object's
+		// rectangle (an overlay canvas fills the screen around its own position), or a world object's
+		// position as its camera (the canvas's, else the main one) sees it.
+		public static Vector3 ScreenPoint(GameObject go)
+		{
+			Transform t = go.transform;
+			RectTransform rt = t as RectTransform;
+			Vector3 world = rt == null ? t.position : rt.TransformPoint(new Vector3(rt.rect.x + rt.rect.width / 2f, rt.rect.y + rt.rect.height / 2f, 0f));
+			Canvas canvas = null;
+			for (Transform p = t; p != null; p = p.parent)
+			{
+				Canvas c = p.GetComponent<Canvas>();
+				if (c != null) { canvas = c; }
+			}
+			Camera camera = canvas == null ? Camera.main : canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
+			if (camera == null)
+			{
+				Vector3 local = canvas == null ? world : canvas.transform.InverseTransformPoint(world);
+				return new Vector3(Screen.width / 2f + local.x, Screen.height / 2f + local.y, 0f);
+			}
+			return camera.WorldToScreenPoint(world);
+		}
+
 		// ---- text view ----
 
 		// The loaded scenes (and the objects kept by DontDestroyOnLoad) as a tree of active objects,
@@ -131,34 +288,66 @@ namespace UnityEngine
 		public static string DumpActiveScene()
 		{
 			StringBuilder sb = new StringBuilder();
+			SceneManagement.SceneData scene = null;
+			foreach (GameObject go in Roots())
+			{
+				if (go.m_Scene != scene)
+				{
+					scene = go.m_Scene;
+					sb.Append("Scene ").Append(scene.Name).Append('\n');
+				}
+				Dump(go, 1, sb);
+			}
+			return sb.ToString();
+		}
+
+		// The root objects of the loaded scenes, scene by scene.
+		static List<GameObject> Roots()
+		{
 			List<SceneManagement.SceneData> scenes = new List<SceneManagement.SceneData>();
 			foreach (GameObject go in Engine.Objects)
 			{
 				if (ReferenceEquals(go.m_Transform.m_Parent, null) && go.m_Scene != null && !scenes.Contains(go.m_Scene)) { scenes.Add(go.m_Scene); }
 			}
+			List<GameObject> roots = new List<GameObject>();
 			foreach (SceneManagement.SceneData scene in scenes)
 			{
-				sb.Append("Scene ").Append(scene.Name).Append('\n');
 				foreach (GameObject go in Engine.Objects)
 				{
-					if (ReferenceEquals(go.m_Transform.m_Parent, null) && go.m_Scene == scene) { Dump(go, 1, sb); }
+					if (ReferenceEquals(go.m_Transform.m_Parent, null) && go.m_Scene == scene) { roots.Add(go); }
 				}
 			}
-			return sb.ToString();
+			return roots;
 		}
 
 		static void Dump(GameObject go, int depth, StringBuilder sb)
 		{
-			if (!go.activeInHierarchy || go.m_WakeDeferred) { return; }
+			if (!Shown(go)) { return; }
 			sb.Append(' ', depth * 2).Append(go.name);
+			bool drawnByCamera = false;
 			foreach (Component c in go.m_Components)
 			{
+				UI.Image image = c as UI.Image;
+				SpriteRenderer spriteRenderer = c as SpriteRenderer;
+				Sprite sprite = image != null && image.enabled ? image.overrideSprite : spriteRenderer != null && spriteRenderer.enabled ? spriteRenderer.sprite : null;
+				if (sprite != null && !string.IsNullOrEmpty(sprite.name)) { sb.Append(" sprite=").Append(sprite.name); }
+				Renderer renderer = c as Renderer;
+				drawnByCamera |= renderer != null && renderer.enabled && go.GetComponentInParent<Canvas>() == null && Camera.main != null;
+				UI.Toggle toggle = c as UI.Toggle;
+				if (toggle != null) { sb.Append(toggle.isOn ? " [on]" : " [off]"); }
+				UI.Button button = c as UI.Button;
+				if (button != null && !button.IsInteractable()) { sb.Append(" [disabled]"); }
 				IHostText text = c as IHostText;
 				Behaviour b = c as Behaviour;
 				if (text != null && (b == null || b.enabled) && !string.IsNullOrEmpty(text.HostText))
 				{
 					sb.Append(" \"").Append(text.HostText.Replace("\n", "\\n")).Append('"');
 				}
+			}
+			if (drawnByCamera)
+			{
+				Vector3 p = ScreenPoint(go);
+				sb.Append(" @").Append(Mathf.RoundToInt(p.x)).Append(',').Append(Mathf.RoundToInt(p.y));
 			}
 			sb.Append('\n');
 			foreach (Transform child in go.m_Transform.m_Children) { Dump(child.m_GameObject, depth + 1, sb); }
