@@ -88,12 +88,18 @@ namespace UnityEngine
 		public float time;
 	}
 
-	// A placeholder clip lasts one second and keeps the events added to it.
+	// A placeholder clip lasts one second; a view gives a clip its length, what plays it and its events
+	// (see Animator.clips). It keeps the events added to it.
 	public sealed class AnimationClip : Object
 	{
 		AnimationEvent[] m_Events = new AnimationEvent[0];
+		internal float m_Length = 1f;
+		// Played when its animator is enabled (the controller's default state).
+		internal bool m_Default;
+		// The states and triggers that play it, each with its condition ("PARAM=VALUE") or null.
+		internal readonly List<KeyValuePair<string, string>> m_PlayedBy = new List<KeyValuePair<string, string>>();
 
-		public float length { get { return 1f; } }
+		public float length { get { return m_Length; } }
 
 		public AnimationEvent[] events { get { return (AnimationEvent[])m_Events.Clone(); } set { m_Events = value == null ? new AnimationEvent[0] : (AnimationEvent[])value.Clone(); } }
 
