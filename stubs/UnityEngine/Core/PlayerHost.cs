@@ -260,7 +260,7 @@ namespace UnityEngine
 
 		// Where the object is on the screen, in pixels from the bottom left: the middle of a UI object's
 		// rectangle (an overlay canvas fills the screen around its own position), or a world object's
-		// position as its camera (the canvas's, else the main one) sees it.
+		// position as its camera (the canvas's, else the world's) sees it.
 		public static Vector3 ScreenPoint(GameObject go)
 		{
 			Transform t = go.transform;
@@ -272,13 +272,26 @@ namespace UnityEngine
 				Canvas c = p.GetComponent<Canvas>();
 				if (c != null) { canvas = c; }
 			}
-			Camera camera = canvas == null ? Camera.main : canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
+			Camera camera = canvas == null ? WorldCamera() : canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
 			if (camera == null)
 			{
 				Vector3 local = canvas == null ? world : canvas.transform.InverseTransformPoint(world);
 				return new Vector3(Screen.width / 2f + local.x, Screen.height / 2f + local.y, 0f);
 			}
 			return camera.WorldToScreenPoint(world);
+		}
+
+		// The camera that draws the world: the main one, else (in a scene with no camera tagged MainCamera,
+		// such as the gameplay scene) the first enabled one.
+		static Camera WorldCamera()
+		{
+			if (Camera.main != null) { return Camera.main; }
+			foreach (GameObject go in ActiveObjects())
+			{
+				Camera c = go.GetComponent<Camera>();
+				if (c != null && c.enabled) { return c; }
+			}
+			return null;
 		}
 
 		// ---- text view ----
@@ -332,7 +345,7 @@ namespace UnityEngine
 				Sprite sprite = image != null && image.enabled ? image.overrideSprite : spriteRenderer != null && spriteRenderer.enabled ? spriteRenderer.sprite : null;
 				if (sprite != null && !string.IsNullOrEmpty(sprite.name)) { sb.Append(" sprite=").Append(sprite.name); }
 				Renderer renderer = c as Renderer;
-				drawnByCamera |= renderer != null && renderer.enabled && go.GetComponentInParent<Canvas>() == null && Camera.main != null;
+				drawnByCamera |= renderer != null && renderer.enabled && go.GetComponentInParent<Canvas>() == null && WorldCamera() != null;
 				UI.Toggle toggle = c as UI.Toggle;
 				if (toggle != null) { sb.Append(toggle.isOn ? " [on]" : " [off]"); }
 				UI.Button button = c as UI.Button;
