@@ -1,0 +1,259 @@
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Scripts.Client.Common.User;
+using Common.Assets.Scripts.Common;
+using Scripts.Client.GamePlay;
+using Scripts.Client.UI.BasicControls;
+using SellaRo.Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs.BattleFormationBuffs;
+using SellaRo.Assets.Scripts.Client.UI.Controls;
+using SellaRo.Assets.Scripts.Client.UI.Screens;
+using SellaRo.Assets.Scripts.Client.UI.Screens.InGameHUD;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// The campaign fight through the player's scenes and input: a level's Fight, the gem board's drags,
+	/// the battle's end and the way back to the main screen.
+	/// </summary>
+	[Collection("Engine")]
+	public class CampaignFightTests
+	{
+		[Fact]
+		public void FightFromALevelReachesTheGameplaySceneWithAFullBoardAndTheFormationBuff()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				StartAtMainScreen();
+				var user = store.Find(ClientUserDataManager.Instance.UserData.UserId);
+				int stamina = user.CurrentStamina;
+
+				Fight(1);
+				var board = WaitForMyMove();
+
+				Assert.NotNull(board);
+				for (int x = 0; x < board.Columns; x++)
+				{
+					for (int y = 0; y < board.Rows; y++)
+					{
+						Assert.NotNull(board[x, y]);
+					}
+				}
+				Assert.Equal(stamina - 1, user.CurrentStamina);
+				Assert.Equal(stamina - 1, ClientUserDataManager.Instance.UserData.CurrentStamina);
+				Assert.Equal(GamePlayContext.CurrentFightId, store.Fights.Keys.Single());
+				// The first turn gives every hero of the user the buff of the formation it stands in.
+				var formation = ClientUserDataManager.Instance.UserData.UsedBattleFormationType;
+				Assert.NotEqual(BattleFormationBuff.BattleFormationType.NoFormation, formation);
+				Assert.All(GamePlayContext.Instance.MyUnits, u => Assert.IsType(BattleFormationBuff.FindBattleFormationBuffType(formation),
+					u.GetAllBuffs().OfType<BattleFormationBuff>().Single()));
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void ADragThatMakesNoLineSwapsBackAndOneThatMakesALineBurstsItAndTheBoardRefills()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				StartAtMainScreen();
+				Fight(1);
+				var board = WaitForMyMove();
+
+				var good = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).Select(s => Key(s.Swap.First, s.Swap.Second)).ToList();
+				var bad = Neighbours(board).First(p => !good.Contains(Key(p.Key, p.Value)));
+				Gem first = board[bad.Key.X, bad.Key.Y], second = board[bad.Value.X, bad.Value.Y];
+				DragGem(board, bad.Key, bad.Value);
+				Assert.True(PlayerHost.RunUntil(() => board.GetComponent<GemBoardDragHandler>().AllowNewDrag, 300));
+				Assert.Same(first, board[bad.Key.X, bad.Key.Y]);
+				Assert.Same(second, board[bad.Value.X, bad.Value.Y]);
+
+				var before = board.Gems.ToDictionary(g => g, g => g.LogicLocation);
+				var burst = new List<Gem>();
+				GamePlayContext.Instance.BurstingGem += g => burst.Add(g);
+				var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
+				DragGem(board, swap.First, swap.Second);
+				Assert.True(PlayerHost.RunUntil(() => burst.Count > 0, 300));
+				var line = burst.ToList();
+				WaitForMyMove();
+
+				// The line's gems burst; the gems above them in their columns fell, and the board is full again.
+				Assert.True(line.Count >= 3);
+				Assert.Single(line.Select(g => g.Element).Distinct());
+				foreach (var fallen in before.Keys.Where(g => !burst.Contains(g) && g.LogicLocation.X != swap.First.X && g.LogicLocation.X != swap.Second.X
+					&& line.Any(b => before[b].X == before[g].X && before[b].Y < before[g].Y)))
+				{
+					Assert.True(fallen.LogicLocation.Y < before[fallen].Y);
+				}
+				Assert.Equal(board.Columns * board.Rows, Enumerable.Range(0, board.Columns).Sum(x => Enumerable.Range(0, board.Rows).Count(y => board[x, y] != null)));
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void AWeakLevelWonWithDragsMovesTheCampaignOnAndHomeShowsTheNextLevelWithTheRewards()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				StartAtMainScreen();
+				var user = store.Find(ClientUserDataManager.Instance.UserData.UserId);
+				int gold = user.InventoryData.Gold;
+				int clientGold = ClientUserDataManager.Instance.UserData.InventoryData.Gold;
+
+				Fight(1);
+				for (int move = 0; move < 60 && ScreenStack.Instance.GetScreen<VictoryPopup>() == null; move++)
+				{
+					var board = WaitForMyMove();
+					if (board != null)
+					{
+						var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
+						DragGem(board, swap.First, swap.Second);
+					}
+				}
+				Assert.NotNull(ScreenStack.Instance.GetScreen<VictoryPopup>());
+				// Home shows once the stars and the rewards have been shown.
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<CampaignFightEndScreen>() != null, 600));
+				PlayerHost.Step();
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("HomeButton") != null, 1500));
+
+				Assert.Equal(GlobalCommon.CampaignRace.Area1, user.Campaign.Race);
+				Assert.Equal(2, user.Campaign.LevelOrder);
+				Assert.True(user.InventoryData.Gold >= gold + 120);
+				Assert.Empty(store.Fights);
+				Assert.Equal(user.InventoryData.Gold - gold, ClientUserDataManager.Instance.UserData.InventoryData.Gold - clientGold);
+
+				Assert.True(PlayerHost.Tap("HomeButton"));
+				Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && PlayerHost.FindObject("Level2/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 1500));
+				Assert.Equal(ClientUserDataManager.Instance.UserData.InventoryData.Gold.ToString(), MainScreen.Instance.GoldCount.text);
+				Assert.NotNull(PlayerHost.FindObject("Level1/CampaignLevelItem(Clone)/FinishedLevel"));
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void RetreatFromTheHudEndsTheFightAndReturnsToTheMainScreenAtTheSameLevel()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				StartAtMainScreen();
+				var user = store.Find(ClientUserDataManager.Instance.UserData.UserId);
+				Fight(1);
+				WaitForMyMove();
+
+				Assert.True(PlayerHost.Tap("ButtonExit"));
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonRetreat") != null, 300));
+				Assert.True(PlayerHost.Tap("ButtonRetreat"));
+				Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && GamePlayContext.Instance == null
+					&& PlayerHost.FindObject("Level1/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 1500));
+				Assert.Equal(1, user.Campaign.LevelOrder);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void AtZeroStaminaFightOffersTheShopAndSendsNothing()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				StartAtMainScreen();
+				var user = store.Find(ClientUserDataManager.Instance.UserData.UserId);
+				user.CurrentStamina = 0;
+				ClientUserDataManager.Instance.UserData.CurrentStamina = 0;
+
+				Fight(1);
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<Popup>() != null, 300));
+				PlayerHost.RunFrames(60);
+				Assert.Contains("stamina", ScreenStack.Instance.GetScreen<Popup>().ContentTextBox.text);
+				Assert.Empty(store.Fights);
+				Assert.Equal(0, user.CurrentStamina);
+				Assert.Null(GamePlayContext.Instance);
+			}
+		}
+
+		[Fact]
+		public void AUserInALaterAreaSeesThatAreasMapAtItsLevel()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				StartAtMainScreen();
+				var user = store.Find(ClientUserDataManager.Instance.UserData.UserId);
+				user.Campaign.Race = GlobalCommon.CampaignRace.Area2;
+				user.Campaign.LevelOrder = 5;
+
+				TitleSceneRelogin();
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("CampaignArea2(Clone)/Level5/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 3000));
+				Assert.NotNull(PlayerHost.FindObject("ButtonSwitchArea"));
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		static void StartAtMainScreen()
+		{
+			GameStart.Run(true);
+			Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && ScreenStack.Instance.GetScreen<StartupScreen>() == null
+				&& PlayerHost.FindObject("Level1/CampaignLevelItem(Clone)/TouchArea") != null, 3000));
+		}
+
+		static void TitleSceneRelogin()
+		{
+			SellaRo.Assets.Scripts.Client.SceneStartup.TitleSceneStartup.Relogin = true;
+			SellaRo.Assets.Scripts.Client.GamePlay.PendingActions.LevelTransition.LoadLevel("TitleScene", "LoadingScene", new List<string>(), new List<string>(), 10, true);
+			Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<StartupScreen>() != null, 600));
+		}
+
+		/// <summary>
+		/// The level's button on the campaign map, then Fight on its details screen.
+		/// </summary>
+		static void Fight(int levelOrder)
+		{
+			Assert.True(PlayerHost.Tap("Level" + levelOrder + "/CampaignLevelItem(Clone)/TouchArea"));
+			Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonFight") != null, 300));
+			Assert.True(PlayerHost.Tap("ButtonFight"));
+		}
+
+		/// <summary>
+		/// The board once a drag would start a move of the user, or null when the fight has ended.
+		/// </summary>
+		static GemBoard WaitForMyMove()
+		{
+			Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<VictoryPopup>() != null || ScreenStack.Instance.GetScreen<DefeatPopup>() != null
+				|| (GamePlayContext.Instance != null && GamePlayContext.Instance.TurnManager != null && GamePlayContext.Instance.GemBoard.Interactive
+					&& GamePlayContext.Instance.GemBoard.GetComponent<GemBoardDragHandler>().AllowNewDrag), 3000));
+			return GamePlayContext.Instance.GemBoard.Interactive ? GamePlayContext.Instance.GemBoard : null;
+		}
+
+		/// <summary>
+		/// A finger's drag from one gem to the other, where the dump shows them.
+		/// </summary>
+		static void DragGem(GemBoard board, GemLocation from, GemLocation to)
+		{
+			Vector3 a = PlayerHost.ScreenPoint(board[from.X, from.Y].gameObject);
+			Vector3 b = PlayerHost.ScreenPoint(board[to.X, to.Y].gameObject);
+			Assert.True(PlayerHost.Drag(a.x + "," + a.y, b.x + "," + b.y));
+		}
+
+		static IEnumerable<KeyValuePair<GemLocation, GemLocation>> Neighbours(GemBoard board)
+		{
+			for (int x = 0; x < board.Columns; x++)
+			{
+				for (int y = 0; y < board.Rows; y++)
+				{
+					if (x + 1 < board.Columns) { yield return new KeyValuePair<GemLocation, GemLocation>(new GemLocation(x, y), new GemLocation(x + 1, y)); }
+					if (y + 1 < board.Rows) { yield return new KeyValuePair<GemLocation, GemLocation>(new GemLocation(x, y), new GemLocation(x, y + 1)); }
+				}
+			}
+		}
+
+		static string Key(GemLocation a, GemLocation b)
+		{
+			return a.X < b.X || a.X == b.X && a.Y < b.Y ? a.X + "," + a.Y + "-" + b.X + "," + b.Y : b.X + "," + b.Y + "-" + a.X + "," + a.Y;
+		}
+	}
+}
