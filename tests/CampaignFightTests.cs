@@ -26,8 +26,7 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				StartAtMainScreen();
-				var user = store.Find(ClientUserDataManager.Instance.UserData.UserId);
+				var user = StartAtMainScreen(store);
 				int stamina = user.CurrentStamina;
 
 				Fight(1);
@@ -99,8 +98,7 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				StartAtMainScreen();
-				var user = store.Find(ClientUserDataManager.Instance.UserData.UserId);
+				var user = StartAtMainScreen(store);
 				int gold = user.InventoryData.Gold;
 				int clientGold = ClientUserDataManager.Instance.UserData.InventoryData.Gold;
 
@@ -140,8 +138,7 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				StartAtMainScreen();
-				var user = store.Find(ClientUserDataManager.Instance.UserData.UserId);
+				var user = StartAtMainScreen(store);
 				Fight(1);
 				WaitForMyMove();
 
@@ -161,8 +158,7 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				StartAtMainScreen();
-				var user = store.Find(ClientUserDataManager.Instance.UserData.UserId);
+				var user = StartAtMainScreen(store);
 				user.CurrentStamina = 0;
 				ClientUserDataManager.Instance.UserData.CurrentStamina = 0;
 
@@ -177,21 +173,45 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AUserInALaterAreaSeesThatAreasMapAtItsLevel()
+		public void AUserFarOnSeesItsAreasMapAndLosesItsStrongLevelThenOkReturnsToTheMainScreen()
 		{
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				StartAtMainScreen();
-				var user = store.Find(ClientUserDataManager.Instance.UserData.UserId);
-				user.Campaign.Race = GlobalCommon.CampaignRace.Area2;
-				user.Campaign.LevelOrder = 5;
-
+				var user = StartAtMainScreen(store);
+				user.Campaign.Race = GlobalCommon.CampaignRace.Area3;
+				user.Campaign.LevelOrder = 20;
 				TitleSceneRelogin();
-				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("CampaignArea2(Clone)/Level5/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 3000));
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("CampaignArea3(Clone)/Level20/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 3000));
 				Assert.NotNull(PlayerHost.FindObject("ButtonSwitchArea"));
+
+				Fight(20);
+				for (int move = 0; move < 60 && ScreenStack.Instance.GetScreen<DefeatPopup>() == null; move++)
+				{
+					var board = WaitForMyMove();
+					if (board != null)
+					{
+						var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
+						DragGem(board, swap.First, swap.Second);
+					}
+				}
+				// The OK and shop buttons show a moment after the popup.
+				Assert.NotNull(ScreenStack.Instance.GetScreen<DefeatPopup>());
+				PlayerHost.Step();
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonOk") != null, 300));
+				Assert.True(PlayerHost.Tap("ButtonOk"));
+				Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && GamePlayContext.Instance == null
+					&& PlayerHost.FindObject("CampaignArea3(Clone)/Level20/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 1500));
+				Assert.Equal(20, user.Campaign.LevelOrder);
+				Assert.True(store.LastGameStats.ContainsKey(user.UserId));
 				Assert.Empty(PlayerHost.Exceptions);
 			}
+		}
+
+		static SellaRo.Assets.Scripts.Common.User.UserData StartAtMainScreen(GameServer.UserStore store)
+		{
+			StartAtMainScreen();
+			return store.Find(ClientUserDataManager.Instance.UserData.UserId);
 		}
 
 		static void StartAtMainScreen()
