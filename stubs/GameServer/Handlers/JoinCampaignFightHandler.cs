@@ -65,6 +65,11 @@ namespace GameServer
 				return response;
 			}
 
+			// As the client's UserStaminaManager does: leaving full stamina starts the refill countdown.
+			if (user.CurrentStamina >= GlobalCommon.UserFullStamina)
+			{
+				user.StaminaRefillCountDown = GlobalCommon.StaminaRefillTime;
+			}
 			user.CurrentStamina--;
 			user.EquippedSetIndex = request.UsedSetIndex;
 			bool firstTime = user.Campaign.Race == request.LevelRace && user.Campaign.LevelOrder == request.LevelOrder;
