@@ -93,6 +93,58 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheKnightsChargedSpecialAbilityTappedThenItsTargetTappedStrikesIt()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				// Area2's first level: monsters strong enough to live through the strike, which then gives its buff
+				// (a strike with no buff gives none).
+				var user = StartAtMainScreen(store);
+				user.Campaign.Race = GlobalCommon.CampaignRace.Area2;
+				TitleSceneRelogin();
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("CampaignArea2(Clone)/Level1/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 3000));
+				// The fight's draws (turn order, gems, hits) as in every run.
+				global::Common.Assets.Scripts.Common.Random.InitializeOfflineSeed(3);
+				Fight(1);
+				var board = WaitForMyMove();
+				while (board != null && GamePlayContext.Instance.TurnManager.CurrentTurn.Unit.Type != HeroType.Warrior)
+				{
+					var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
+					DragGem(board, swap.First, swap.Second);
+					board = WaitForMyMove();
+				}
+				Assert.NotNull(board);
+
+				// The knight's special ability (its starting tier opens the slot), charged as bursts charge it.
+				var unit = GamePlayContext.Instance.TurnManager.CurrentTurn.Unit;
+				var ability = unit.Abilities.OfType<Assets.Scripts.Client.GamePlay.Abilities.BattleAbility>().First(a => a != unit.NormalAbility);
+				ability.EnergyCharge(ability.RequiredEnergy);
+				var icon = unit.GetComponent<Scripts.Client.GamePlay.Battle.HeroCard>().BattleAbilityIcons.Single(i => i.Ability == ability);
+				Assert.True(PlayerHost.Tap(CardPath(unit) + "/Canvas/" + icon.transform.parent.name + "/BattleAbilityIcon(Clone)/AbilityButton"));
+				// With a choice of targets, they are picked once the black overlay has come over the battle.
+				var target = GamePlayContext.Instance.TurnManager.GetUnits().Where(ability.IsTargetOptional).OrderBy(u => u.CurrentHealth).Last();
+				int health = target.CurrentHealth;
+				Assert.True(PlayerHost.RunUntil(() => GamePlayContext.Instance.InGameBlackOverlayParent.GetComponent<CanvasGroup>().alpha >= 1
+					|| ability.CurrentEnergy == 0, 300));
+				if (ability.CurrentEnergy != 0)
+				{
+					Assert.True(PlayerHost.Tap(CardPath(target) + "/Canvas/CardBase"));
+				}
+
+				Assert.True(PlayerHost.RunUntil(() => ability.CurrentEnergy == 0 && target.CurrentHealth < health, 600));
+				Assert.True(target.Alive);
+				WaitForMyMove();
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		static string CardPath(Scripts.Client.GamePlay.Battle.BattleUnit unit)
+		{
+			return unit.Position.transform.parent.name + "/" + unit.Position.name + "/" + unit.name;
+		}
+
+		[Fact]
 		public void AWeakLevelWonWithDragsMovesTheCampaignOnAndHomeShowsTheNextLevelWithTheRewards()
 		{
 			GameServer.UserStore store;

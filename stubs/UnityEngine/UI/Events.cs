@@ -1,4 +1,4 @@
-// Engine stand-in (replaces UnityEngine.Events): UnityEvent and UnityAction; runtime listeners are called in the order they were added.
+// Engine stand-in (replaces UnityEngine.Events): UnityEvent and UnityAction; the persistent calls a prefab's view sets, then the runtime listeners in the order they were added.
 using System;
 using System.Collections.Generic;
 
@@ -7,9 +7,29 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 
+	// A call set in the editor (here, by a view): a method without arguments of the target.
+	[Serializable]
+	internal class PersistentCall
+	{
+		public Object Target;
+		public string MethodName;
+
+		internal void Invoke()
+		{
+			if (Target != null)
+			{
+				Target.GetType().GetMethod(MethodName, Type.EmptyTypes).Invoke(Target, null);
+			}
+		}
+	}
+
 	[Serializable]
 	public abstract class UnityEventBase
 	{
+		// Copied with the event when its object is cloned, the target pointing into the clone.
+		[SerializeField]
+		internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
 		// Runtime listeners are not serialized: a cloned event starts with none, as in Unity.
 		[NonSerialized]
 		private List<Delegate> m_Calls;
@@ -37,6 +57,7 @@ namespace UnityEngine.Events
 
 		public void Invoke()
 		{
+			m_PersistentCalls.ForEach(c => c.Invoke());
 			foreach (Delegate call in GetCalls())
 			{
 				((UnityAction)call)();
@@ -51,6 +72,7 @@ namespace UnityEngine.Events
 
 		public void Invoke(T0 arg0)
 		{
+			m_PersistentCalls.ForEach(c => c.Invoke());
 			foreach (Delegate call in GetCalls())
 			{
 				((UnityAction<T0>)call)(arg0);
