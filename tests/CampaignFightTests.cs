@@ -107,14 +107,7 @@ namespace Tests
 				// The fight's draws (turn order, gems, hits) as in every run.
 				global::Common.Assets.Scripts.Common.Random.InitializeOfflineSeed(3);
 				Fight(1);
-				var board = WaitForMyMove();
-				while (board != null && GamePlayContext.Instance.TurnManager.CurrentTurn.Unit.Type != HeroType.Warrior)
-				{
-					var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
-					DragGem(board, swap.First, swap.Second);
-					board = WaitForMyMove();
-				}
-				Assert.NotNull(board);
+				Assert.NotNull(MoveUntil(() => GamePlayContext.Instance.TurnManager.CurrentTurn.Unit.Type == HeroType.Warrior));
 
 				// The knight's special ability (its starting tier opens the slot), charged as bursts charge it.
 				var unit = GamePlayContext.Instance.TurnManager.CurrentTurn.Unit;
@@ -155,15 +148,7 @@ namespace Tests
 				int clientGold = ClientUserDataManager.Instance.UserData.InventoryData.Gold;
 
 				Fight(1);
-				for (int move = 0; move < 60 && ScreenStack.Instance.GetScreen<VictoryPopup>() == null; move++)
-				{
-					var board = WaitForMyMove();
-					if (board != null)
-					{
-						var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
-						DragGem(board, swap.First, swap.Second);
-					}
-				}
+				Assert.Null(MoveUntil(() => false));
 				Assert.NotNull(ScreenStack.Instance.GetScreen<VictoryPopup>());
 				// Home shows once the stars and the rewards have been shown.
 				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<CampaignFightEndScreen>() != null, 600));
@@ -238,15 +223,7 @@ namespace Tests
 				Assert.NotNull(PlayerHost.FindObject("ButtonSwitchArea"));
 
 				Fight(20);
-				for (int move = 0; move < 60 && ScreenStack.Instance.GetScreen<DefeatPopup>() == null; move++)
-				{
-					var board = WaitForMyMove();
-					if (board != null)
-					{
-						var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
-						DragGem(board, swap.First, swap.Second);
-					}
-				}
+				Assert.Null(MoveUntil(() => false));
 				// The OK and shop buttons show a moment after the popup.
 				Assert.NotNull(ScreenStack.Instance.GetScreen<DefeatPopup>());
 				PlayerHost.Step();
@@ -299,6 +276,22 @@ namespace Tests
 				|| (GamePlayContext.Instance != null && GamePlayContext.Instance.TurnManager != null && GamePlayContext.Instance.GemBoard.Interactive
 					&& GamePlayContext.Instance.GemBoard.GetComponent<GemBoardDragHandler>().AllowNewDrag), 3000));
 			return GamePlayContext.Instance.GemBoard.Interactive ? GamePlayContext.Instance.GemBoard : null;
+		}
+
+		/// <summary>
+		/// The user's moves, each the first drag that makes a line, until the condition holds on a move of
+		/// the user (then the board) or the fight has ended (then null).
+		/// </summary>
+		static GemBoard MoveUntil(System.Func<bool> condition)
+		{
+			var board = WaitForMyMove();
+			for (int move = 0; move < 60 && board != null && !condition(); move++)
+			{
+				var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
+				DragGem(board, swap.First, swap.Second);
+				board = WaitForMyMove();
+			}
+			return board;
 		}
 
 		/// <summary>
