@@ -237,6 +237,40 @@ namespace Tests
 			}
 		}
 
+		[Fact]
+		public void TheAreaSwitchShowsAnAreaReachedAndLocksTheOnesAfterIt()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				var user = StartAtMainScreen(store);
+				user.Campaign.Race = GlobalCommon.CampaignRace.Area2;
+				user.Campaign.LevelOrder = 3;
+				TitleSceneRelogin();
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("CampaignArea2(Clone)/Level3/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 3000));
+
+				Assert.True(PlayerHost.Tap("ButtonSwitchArea"));
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<SwitchCampaignAreaScreen>() != null, 300));
+				PlayerHost.RunFrames(10);
+				var enter = ScreenStack.Instance.GetScreen<SwitchCampaignAreaScreen>().ButtonEnter;
+				Vector3 middle = PlayerHost.ScreenPoint(PlayerHost.FindObject("AreaScrollView"));
+				// A swipe to the left shows Area3, which the user has not reached.
+				Assert.True(PlayerHost.Drag("AreaScrollView", (middle.x - 300) + "," + middle.y));
+				PlayerHost.RunFrames(30);
+				Assert.False(enter.interactable);
+				Assert.True(PlayerHost.Drag("AreaScrollView", (middle.x + 300) + "," + middle.y));
+				PlayerHost.RunFrames(30);
+				Assert.True(PlayerHost.Drag("AreaScrollView", (middle.x + 300) + "," + middle.y));
+				PlayerHost.RunFrames(30);
+				Assert.True(enter.interactable);
+
+				Assert.True(PlayerHost.Tap("ButtonEnter"));
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("CampaignArea1(Clone)/Level11/CampaignLevelItem(Clone)/FinishedLevel") != null, 600));
+				Assert.Null(PlayerHost.FindObject("CampaignArea2(Clone)"));
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
 		static SellaRo.Assets.Scripts.Common.User.UserData StartAtMainScreen(GameServer.UserStore store)
 		{
 			StartAtMainScreen();
