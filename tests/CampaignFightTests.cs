@@ -101,9 +101,7 @@ namespace Tests
 				// Area2's first level: monsters strong enough to live through the strike, which then gives its buff
 				// (a strike with no buff gives none).
 				var user = StartAtMainScreen(store);
-				user.Campaign.Race = GlobalCommon.CampaignRace.Area2;
-				TitleSceneRelogin();
-				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("CampaignArea2(Clone)/Level1/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 3000));
+				ReloginAt(user, GlobalCommon.CampaignRace.Area2, 1);
 				// The fight's draws (turn order, gems, hits) as in every run.
 				global::Common.Assets.Scripts.Common.Random.InitializeOfflineSeed(3);
 				Fight(1);
@@ -216,10 +214,7 @@ namespace Tests
 			using (GameStart.Server(out store))
 			{
 				var user = StartAtMainScreen(store);
-				user.Campaign.Race = GlobalCommon.CampaignRace.Area3;
-				user.Campaign.LevelOrder = 20;
-				TitleSceneRelogin();
-				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("CampaignArea3(Clone)/Level20/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 3000));
+				ReloginAt(user, GlobalCommon.CampaignRace.Area3, 20);
 				Assert.NotNull(PlayerHost.FindObject("ButtonSwitchArea"));
 
 				Fight(20);
@@ -244,10 +239,7 @@ namespace Tests
 			using (GameStart.Server(out store))
 			{
 				var user = StartAtMainScreen(store);
-				user.Campaign.Race = GlobalCommon.CampaignRace.Area2;
-				user.Campaign.LevelOrder = 3;
-				TitleSceneRelogin();
-				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("CampaignArea2(Clone)/Level3/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 3000));
+				ReloginAt(user, GlobalCommon.CampaignRace.Area2, 3);
 
 				Assert.True(PlayerHost.Tap("ButtonSwitchArea"));
 				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<SwitchCampaignAreaScreen>() != null, 300));
@@ -284,11 +276,18 @@ namespace Tests
 				&& PlayerHost.FindObject("Level1/CampaignLevelItem(Clone)/TouchArea") != null, 3000));
 		}
 
-		static void TitleSceneRelogin()
+		/// <summary>
+		/// The server's user moved on to the level, then a relogin (as the settings screen does) and the
+		/// main screen with that level's map.
+		/// </summary>
+		static void ReloginAt(SellaRo.Assets.Scripts.Common.User.UserData user, GlobalCommon.CampaignRace race, int levelOrder)
 		{
+			user.Campaign.Race = race;
+			user.Campaign.LevelOrder = levelOrder;
 			SellaRo.Assets.Scripts.Client.SceneStartup.TitleSceneStartup.Relogin = true;
 			SellaRo.Assets.Scripts.Client.GamePlay.PendingActions.LevelTransition.LoadLevel("TitleScene", "LoadingScene", new List<string>(), new List<string>(), 10, true);
 			Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<StartupScreen>() != null, 600));
+			Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("Campaign" + race + "(Clone)/Level" + levelOrder + "/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 3000));
 		}
 
 		/// <summary>
