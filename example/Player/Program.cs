@@ -105,6 +105,7 @@ namespace Player
 				Console.WriteLine("---- " + PlayerHost.Exceptions.Count + " exception(s) in scripts, the first: ----");
 				Console.WriteLine(PlayerHost.Exceptions[0]);
 			}
+			PlayerHost.Quit();
 			return 0;
 		}
 

@@ -117,11 +117,15 @@ namespace UnityEngine
 
 		internal static void ClearLoaded() { s_Loaded.Clear(); }
 
-		// The bundle named by the file name of path is the folder BundlesRoot/<name> (any case); a bundle
-		// without a folder holds only placeholders.
+		// A bundle is named by its whole path under the player's bundle folder (Application.streamingAssetsPath/
+		// AssetBundles, which stands for BundlesRoot), e.g. "levels/gameplay", and is the folder BundlesRoot/<name>
+		// (any case); a path elsewhere names it by its file name. A bundle without a folder holds only placeholders.
 		public static AssetBundle LoadFromFile(string path)
 		{
-			string bundleName = Path.GetFileName(path.TrimEnd('/', '\\')).ToLowerInvariant();
+			string full = Path.GetFullPath(path.TrimEnd('/', '\\'));
+			string home = Path.GetFullPath(Path.Combine(Application.streamingAssetsPath, "AssetBundles")) + Path.DirectorySeparatorChar;
+			string bundleName = (full.StartsWith(home, StringComparison.OrdinalIgnoreCase) ? full.Substring(home.Length) : Path.GetFileName(full))
+				.Replace('\\', '/').ToLowerInvariant();
 			if (s_Loaded.Exists(b => b.name == bundleName))
 			{
 				Debug.LogError("The AssetBundle '" + path + "' can't be loaded because another AssetBundle with the same files is already loaded.");
@@ -129,7 +133,12 @@ namespace UnityEngine
 			}
 			AssetBundle bundle = new AssetBundle();
 			bundle.name = bundleName;
-			bundle.m_Folder = Assets.FindEntry(PlayerHost.BundlesRoot, bundleName, true) ?? Path.Combine(PlayerHost.BundlesRoot, bundleName);
+			string folder = PlayerHost.BundlesRoot;
+			foreach (string part in bundleName.Split('/'))
+			{
+				folder = folder == null ? null : Assets.FindEntry(folder, part, true);
+			}
+			bundle.m_Folder = folder ?? Path.Combine(PlayerHost.BundlesRoot, bundleName);
 			s_Loaded.Add(bundle);
 			return bundle;
 		}
@@ -519,14 +528,15 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static void FillPlaceholders(Component c, int depth)
+		internal static void FillPlaceholders(Component c, int depth, ICollection<string> keepEmpty = null)
 		{
 			if (c.GetType().Assembly == typeof(Object).Assembly) { return; }
 			foreach (System.Reflection.FieldInfo f in Cloner.SerializedFields(c.GetType()))
 			{
 				Type ft = f.FieldType;
 				// A [HideInInspector] field is set by the scripts, not by the prefab.
-				if (!typeof(Object).IsAssignableFrom(ft) || (Object)f.GetValue(c) != null || Cloner.HasAttribute(f, "HideInInspector")) { continue; }
+				if (!typeof(Object).IsAssignableFrom(ft) || (Object)f.GetValue(c) != null || Cloner.HasAttribute(f, "HideInInspector")
+					|| (keepEmpty != null && keepEmpty.Contains(f.Name))) { continue; }
 				Object value = PlaceholderFor(ft, f.Name, c.gameObject, depth);
 				if (value != null) { f.SetValue(c, value); }
 			}

@@ -65,7 +65,7 @@ namespace UnityEngine
 			}
 		}
 
-		// Bundles are read from PlayerHost.BundlesRoot by their file name, whatever folder a path names.
+		// Its AssetBundles folder stands for PlayerHost.BundlesRoot (see AssetBundle.LoadFromFile).
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 
 		public static string identifier { get; } = "net.example.puzzlegame";
@@ -234,8 +234,8 @@ namespace UnityEngine
 		public static Gyroscope gyro { get { return s_Gyro; } }
 	}
 
-	// Kept in memory; Save writes them to PlayerPrefs.txt in Application.persistentDataPath,
-	// which is read again when the host resets.
+	// Kept in memory; Save, and the player's quitting (PlayerHost.Quit), write them to PlayerPrefs.txt in
+	// Application.persistentDataPath, which is read again when the host resets.
 	public static class PlayerPrefs
 	{
 		static readonly Dictionary<string, object> s_Values = new Dictionary<string, object>();

@@ -57,7 +57,8 @@ namespace UnityEngine
 			return Path.Combine(AppContext.BaseDirectory, "src");
 		}
 
-		// Destroys everything, forgets scenes, prefab builders, loaded assets and time; PlayerPrefs reload from their file.
+		// Destroys everything, forgets scenes, prefab builders, loaded assets and time; PlayerPrefs reload from their
+		// file; the billing test store and the ads are cleared.
 		public static void Reset()
 		{
 			foreach (GameObject go in Engine.Objects.ToArray())
@@ -76,6 +77,9 @@ namespace UnityEngine
 			PrefabBuilders.Clear();
 			PlayerPrefs.Reload();
 			OpenedUrls.Clear();
+			Purchasing.UnityPurchasing.TestStore = null;
+			Advertisements.Advertisement.TestAdsReady = false;
+			Advertisements.Advertisement.TestShowResult = Advertisements.ShowResult.Finished;
 		}
 
 		public static void RegisterScene(string name, Action build)
@@ -106,6 +110,9 @@ namespace UnityEngine
 			}
 			return condition();
 		}
+
+		// The player quits: PlayerPrefs are written to their file, as Unity does.
+		public static void Quit() { PlayerPrefs.Save(); }
 
 		// The app goes to the background (true) or comes back (false).
 		public static void Pause(bool paused)

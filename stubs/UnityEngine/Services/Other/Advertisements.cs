@@ -18,7 +18,7 @@ namespace UnityEngine.Advertisements
 
 	public static class Advertisement
 	{
-		// Test hooks: whether ads are ready, and what a shown ad reports.
+		// Test hooks, cleared by PlayerHost.Reset: whether ads are ready, and what a shown ad reports.
 		public static bool TestAdsReady;
 		public static ShowResult TestShowResult = ShowResult.Finished;
 
