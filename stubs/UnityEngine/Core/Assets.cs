@@ -145,6 +145,8 @@ namespace UnityEngine
 
 		public static AssetBundle LoadFromFile(string path, uint crc) { return LoadFromFile(path); }
 
+		public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() { return s_Loaded.ToArray(); }
+
 		public static AssetBundleCreateRequest LoadFromFileAsync(string path)
 		{
 			AssetBundleCreateRequest request = new AssetBundleCreateRequest { m_Bundle = LoadFromFile(path) };
