@@ -34,6 +34,14 @@ namespace GameServer
 			server.Register(new CheckForUpdateHandler(store));
 			server.Register(new LoginHandler(store));
 			server.Register(new ClientReportErrorHandler());
+			server.Register(new UpgradeHeroCardHandler(store));
+			server.Register(new UpgradeHeroCardTierHandler(store));
+			server.Register(new UpgradeHeroAbilityHandler(store));
+			server.Register(new SellHeroCardHandler(store));
+			server.Register(new CheatHeroQuickLevelUpHandler(store));
+			server.Register(new ExchangeDiamondForProductHandler(store));
+			server.Register(new ValidateInGamePurchaseReceiptHandler(store));
+			server.Register(new GetRewardsAfterWatchingAdsHandler(store));
 			return server;
 		}
 

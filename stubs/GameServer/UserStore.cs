@@ -3,7 +3,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Assets.Scripts.Client.Common;
 using Common.Assets.Scripts.Common;
+using Common.Assets.Scripts.Common.HttpMessages;
 using Scripts.Client.GamePlay.Hero;
 using SellaRo.Assets.Scripts.Common.Hero;
 using SellaRo.Assets.Scripts.Common.User;
@@ -27,6 +29,10 @@ namespace GameServer
 		/// </summary>
 		public readonly HeroFactory Heroes = new HeroFactory();
 		/// <summary>
+		/// The experience (hero cards) each level needs, from ConfigFiles/UserHeroExpTable, read with the game's own class.
+		/// </summary>
+		public readonly UserHeroExperienceManager HeroExperience = new UserHeroExperienceManager();
+		/// <summary>
 		/// The day of each user's last login.
 		/// </summary>
 		public readonly Dictionary<long, DateTime> LastLoginDays = new Dictionary<long, DateTime>();
@@ -34,7 +40,7 @@ namespace GameServer
 
 		/// <summary>
 		/// Reads src/Resources/ClientVersion (major, minor, build, one a line) and, when there,
-		/// src/Bundles/ConfigFiles/HeroFactory.
+		/// src/Bundles/ConfigFiles/HeroFactory and UserHeroExpTable.
 		/// </summary>
 		public UserStore(string srcDirectory)
 		{
@@ -46,6 +52,15 @@ namespace GameServer
 			string[] version = File.ReadAllLines(versionFile);
 			MajorVersion = int.Parse(version[0]);
 			MinorVersion = int.Parse(version[1]);
+
+			string expFile = FindFile(Path.Combine(srcDirectory, "Bundles", "ConfigFiles"), "UserHeroExpTable");
+			if (expFile != null)
+			{
+				using (BinaryReader reader = new BinaryReader(File.OpenRead(expFile)))
+				{
+					HeroExperience.Deserialize(reader);
+				}
+			}
 
 			string heroFile = FindFile(Path.Combine(srcDirectory, "Bundles", "ConfigFiles"), "HeroFactory");
 			if (heroFile == null)
@@ -123,6 +138,25 @@ namespace GameServer
 			UserHeroData hero = new UserHeroData(data, 0);
 			hero.HeroId = ++m_LastHeroId;
 			return hero;
+		}
+
+		/// <summary>
+		/// The user's hero card of that id, or null.
+		/// </summary>
+		public static UserHeroData FindHero(UserData user, long heroId)
+		{
+			return user == null ? null : user.InventoryHeroes.FirstOrDefault(h => h.HeroId == heroId);
+		}
+
+		/// <summary>
+		/// A refusal: Result false with the message the client shows or logs.
+		/// </summary>
+		public static T Refuse<T>(string message) where T : ResponseDataBase, new()
+		{
+			T response = new T();
+			response.Result = false;
+			response.ErrorMessage = message;
+			return response;
 		}
 
 		/// <summary>

@@ -66,8 +66,10 @@ namespace Scripts.Client.UI.BasicControls
 		/// Puts a copy of the screen's prefab (in its [ScreenLogic.AssetBundle] bundle, else in
 		/// Resources; path by default "&lt;type name&gt;/Screen") on top and ends when it has faded in.
 		/// init runs before its Start. Over other screens it gets a black overlay (touching it closes
-		/// the screen if closeWhenOverlayTouched), unless keepPreviousScreens is false, which removes
-		/// them; keepPreviousUnityScenes false unloads the scenes other than the active one.
+		/// the screen if closeWhenOverlayTouched), unless keepPreviousScreens is false: a whole screen
+		/// that covers them without one, and they stay on the stack under it (after an ad's rewards
+		/// the main screen is still there); keepPreviousUnityScenes false unloads the scenes other
+		/// than the active one.
 		/// </summary>
 		public IEnumerator PushScreenNew<T>(string path = null, Action<T> init = null,
 			ScreenFade.FadeinTypes fadeinType = ScreenFade.FadeinTypes.Scale, bool keepPreviousScreens = true,
@@ -101,14 +103,6 @@ namespace Scripts.Client.UI.BasicControls
 			screen.BlackOverlay = keepPreviousScreens && previousScreens.Count > 0
 				? CreateBlackOverlay(screenLogic, closeWhenOverlayTouched)
 				: null;
-			if (!keepPreviousScreens)
-			{
-				for (int i = previousScreens.Count - 1; i >= 0; i--)
-				{
-					RemoveScreen(previousScreens[i], ScreenFade.FadeoutTypes.None);
-				}
-			}
-
 			_screens.Add(screenLogic);
 			SetSortingLayer(screenLogic, screen, SortingLayerPrefix + (_screens.Count - 1));
 

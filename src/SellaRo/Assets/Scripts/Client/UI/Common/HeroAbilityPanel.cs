@@ -109,18 +109,17 @@ namespace SellaRo.Assets.Scripts.Client.UI.Common
             List<string> abilityNames = HeroFactory.Instance.GetHeroAbilityNames(heroData);
 
             HeroOccupation occupation = HeroFactory.Instance.OccupationMap[heroData.OccupationName];
-            // CanUpgrade runs before the slot-exists check below. It indexes AbilityLevels and
-            // AbilitySlots with abilityIndex, so an index past the slots can throw before the
-            // panel gets a chance to hide.
-            _canUpgrade = CanUpgrade(heroData, abilityIndex);
-            UpgradeIcon.gameObject.SetActive(_canUpgrade);
-
             if (abilityIndex >= occupation.AbilitySlots.Count || 
                 occupation.AbilitySlots[abilityIndex].Abilities.Count == 0)
             {
                 gameObject.SetActive(false);
                 return;
             }
+
+            // CanUpgrade indexes AbilityLevels and AbilitySlots with abilityIndex, so it runs once
+            // the slot is known to exist.
+            _canUpgrade = CanUpgrade(heroData, abilityIndex);
+            UpgradeIcon.gameObject.SetActive(_canUpgrade);
 
             // undiscovered state only applies if you are not higher tier
             EntirePanelButton.VisuallyDisable(abilityIndex >= (int)heroData.Tier && !_undiscovered);

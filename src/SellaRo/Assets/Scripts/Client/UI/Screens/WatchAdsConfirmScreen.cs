@@ -39,9 +39,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 
         private void OnButtonWatchAdsClicked()
         {
-            // Readiness is checked for "rewardedVideo" but "freeGiftVideo" is shown; the two
-            // placement names differ.
-            if (UnityEngine.Advertisements.Advertisement.IsReady("rewardedVideo"))
+            if (UnityEngine.Advertisements.Advertisement.IsReady("freeGiftVideo"))
             {
                 UnityEngine.Advertisements.ShowOptions options = new UnityEngine.Advertisements.ShowOptions
                 {

@@ -1,0 +1,258 @@
+// Server stand-in (replaces the game server's shop pages: ExchangeDiamondForProduct, ValidateInGamePurchaseReceipt, GetRewardsAfterWatchingAds): prices and contents from PurchaseCommon, rewards applied to the stored user.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Common.Assets.Scripts.Common;
+using SellaRo.Assets.Scripts.Common;
+using SellaRo.Assets.Scripts.Common.ClientRewards;
+using SellaRo.Assets.Scripts.Common.Hero;
+using SellaRo.Assets.Scripts.Common.HttpMessages;
+using SellaRo.Assets.Scripts.Common.User;
+
+namespace GameServer
+{
+	/// <summary>
+	/// Rewards the shop pages make, as the client's reward classes carry them.
+	/// </summary>
+	public static class ShopRewards
+	{
+		static readonly System.Random s_Random = new System.Random();
+
+		/// <summary>
+		/// count cards of random playable heroes, one reward per hero: a hero the user doesn't own
+		/// comes new, at level 1 of the Common tier, the cards past the first as its experience.
+		/// </summary>
+		public static List<ClientRewardBase> HeroCards(UserStore store, UserData user, int count)
+		{
+			List<HeroOccupation> occupations = store.PlayableOccupations.ToList();
+			List<ClientRewardBase> cards = new List<ClientRewardBase>();
+			if (occupations.Count == 0)
+			{
+				return cards;
+			}
+			foreach (var group in Enumerable.Range(0, count).Select(i => occupations.SelectRandomElement(s_Random)).GroupBy(o => o))
+			{
+				bool isNew = user.GetInventoryHeroCard(group.Key.Name) == null;
+				UserHeroData hero = store.NewHero(group.Key, HeroTier.Common);
+				hero.Experience = isNew ? group.Count() - 1 : 0;
+				cards.Add(new ClientRewardHeroCard { HeroData = hero, Quantity = group.Count(), IsNew = isNew });
+			}
+			return cards;
+		}
+
+		public static GlobalCommon.GemElement RandomElement()
+		{
+			return (GlobalCommon.GemElement)s_Random.Next(GlobalCommon.ElementCount);
+		}
+
+		/// <summary>
+		/// Applies the rewards to the stored user as the client does; a copy, so that the answer
+		/// keeps its own objects.
+		/// </summary>
+		public static void Apply(UserData user, IEnumerable<ClientRewardBase> rewards)
+		{
+			foreach (ClientRewardBase reward in rewards)
+			{
+				ClientRewardBase copy = ClientRewardBase.CreateReward(reward.GetType().Name);
+				System.IO.MemoryStream stream = new System.IO.MemoryStream();
+				System.IO.BinaryWriter writer = new System.IO.BinaryWriter(stream);
+				reward.Serialize(writer);
+				writer.Flush();
+				stream.Position = 0;
+				copy.Deserialize(new System.IO.BinaryReader(stream));
+				copy.Reward(user);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Diamonds for a pack of PurchaseCommon: its price, its contents plus bonus. Refused when the
+	/// price isn't there or the user's diamonds don't reach it.
+	/// </summary>
+	public class ExchangeDiamondForProductHandler : PageHandler<ExchangeDiamondForProductMessage.RequestData, ExchangeDiamondForProductMessage.ResponseData>
+	{
+		readonly UserStore m_Store;
+
+		public ExchangeDiamondForProductHandler(UserStore store)
+			: base(new ExchangeDiamondForProductMessage(null))
+		{
+			m_Store = store;
+		}
+
+		protected override ExchangeDiamondForProductMessage.ResponseData Answer(ExchangeDiamondForProductMessage.RequestData request)
+		{
+			UserData user = m_Store.Find(request.UserId);
+			PurchaseCommon.ExchangeProductType type = request.ProductType;
+			int price, contents, bonus;
+			if (user == null || !PurchaseCommon.ExchangeProductPriceMap.TryGetValue(type, out price) ||
+				!PurchaseCommon.ExchangeProductContentMap.TryGetValue(type, out contents))
+			{
+				return UserStore.Refuse<ExchangeDiamondForProductMessage.ResponseData>("This product can't be bought.");
+			}
+			if (user.InventoryData.Diamond < price)
+			{
+				return UserStore.Refuse<ExchangeDiamondForProductMessage.ResponseData>("You don't have enough diamond.");
+			}
+			PurchaseCommon.ExchangeProductBonusContentMap.TryGetValue(type, out bonus);
+			int quantity = contents + bonus;
+
+			ClientRewardBase reward;
+			string name = type.ToString();
+			if (name.StartsWith("GoldPack"))
+			{
+				reward = new PurchasedItemGoldPack { Quantity = quantity, DiamondCost = price };
+			}
+			else if (name.StartsWith("CardPack"))
+			{
+				reward = new PurchasedItemHeroCardPack { HeroCards = ShopRewards.HeroCards(m_Store, user, quantity), DiamondCost = price };
+			}
+			else if (name.StartsWith("ElementShardPack"))
+			{
+				// The shards are shared evenly among the elements, the rest to the first ones.
+				PurchasedItemElementShardPack pack = new PurchasedItemElementShardPack { DiamondCost = price };
+				for (int element = 0; element < GlobalCommon.ElementCount; element++)
+				{
+					int share = quantity / GlobalCommon.ElementCount + (element < quantity % GlobalCommon.ElementCount ? 1 : 0);
+					pack.ElementShards.Add(new ClientRewardElementShard { Element = (GlobalCommon.GemElement)element, Quantity = share });
+				}
+				reward = pack;
+			}
+			else
+			{
+				// A refill, times the pack's count, fills the stamina up to full.
+				reward = new PurchasedItemStamina
+				{
+					Stamina = Math.Max(0, GlobalCommon.UserFullStamina * quantity - user.CurrentStamina),
+					DiamondCost = price
+				};
+			}
+
+			// The stamina pack's own Reward goes through the client's stamina manager; here the
+			// stamina reward and the cost apply to the stored user.
+			PurchasedItemStamina stamina = reward as PurchasedItemStamina;
+			if (stamina != null)
+			{
+				new ClientRewardStamina { Stamina = stamina.Stamina }.Reward(user);
+				user.InventoryData.Diamond -= price;
+			}
+			else
+			{
+				ShopRewards.Apply(user, new[] { reward });
+			}
+			return new ExchangeDiamondForProductMessage.ResponseData { Reward = reward };
+		}
+	}
+
+	/// <summary>
+	/// A store purchase: the product must be one of PurchaseCommon's, the transaction not seen before,
+	/// and the receipt must name that transaction. A diamond pack gives its diamonds, the starter pack
+	/// its robot hero card.
+	/// </summary>
+	public class ValidateInGamePurchaseReceiptHandler : PageHandler<ValidateInGamePurchaseReceiptMessage.RequestData, ValidateInGamePurchaseReceiptMessage.ResponseData>
+	{
+		/// <summary>
+		/// Diamonds in each pack: a base of 100 per step, and the bonus the shop names for the pack.
+		/// </summary>
+		static readonly Dictionary<PurchaseCommon.RealMoneyProductType, int> DiamondPacks = new Dictionary<PurchaseCommon.RealMoneyProductType, int>
+		{
+			{ PurchaseCommon.RealMoneyProductType.DiamondPack1, 100 },
+			{ PurchaseCommon.RealMoneyProductType.DiamondPack2, 220 },
+			{ PurchaseCommon.RealMoneyProductType.DiamondPack3, 345 },
+			{ PurchaseCommon.RealMoneyProductType.DiamondPack4, 480 },
+			{ PurchaseCommon.RealMoneyProductType.DiamondPack5, 625 },
+			{ PurchaseCommon.RealMoneyProductType.DiamondPack6, 780 },
+		};
+
+		const string StarterRobotOccupation = "Player Hero HW2GO Robot";
+
+		readonly UserStore m_Store;
+		readonly HashSet<string> m_Transactions = new HashSet<string>();
+
+		public ValidateInGamePurchaseReceiptHandler(UserStore store)
+			: base(new ValidateInGamePurchaseReceiptMessage(null))
+		{
+			m_Store = store;
+		}
+
+		protected override ValidateInGamePurchaseReceiptMessage.ResponseData Answer(ValidateInGamePurchaseReceiptMessage.RequestData request)
+		{
+			UserData user = m_Store.Find(request.UserId);
+			PurchaseCommon.RealMoneyProductType product = Enum.GetValues(typeof(PurchaseCommon.RealMoneyProductType)).Cast<PurchaseCommon.RealMoneyProductType>()
+				.FirstOrDefault(p => PurchaseCommon.GetProductIdentifier(p) == request.ProductIdentifier);
+			if (user == null || PurchaseCommon.GetProductIdentifier(product) != request.ProductIdentifier || request.Quantity < 1)
+			{
+				return UserStore.Refuse<ValidateInGamePurchaseReceiptMessage.ResponseData>("Unknown product.");
+			}
+			if (string.IsNullOrEmpty(request.TransactionIdentifier) || m_Transactions.Contains(request.TransactionIdentifier) ||
+				!request.ReceiptPayload.Contains("\"" + request.TransactionIdentifier + "\""))
+			{
+				return UserStore.Refuse<ValidateInGamePurchaseReceiptMessage.ResponseData>("The receipt is not valid.");
+			}
+
+			List<ClientRewardBase> items = new List<ClientRewardBase>();
+			if (product == PurchaseCommon.RealMoneyProductType.StarterRobotCardPack)
+			{
+				HeroOccupation robot = m_Store.Heroes.Occupations.FirstOrDefault(o => o.Name == StarterRobotOccupation);
+				if (robot == null)
+				{
+					return UserStore.Refuse<ValidateInGamePurchaseReceiptMessage.ResponseData>("The starter pack's hero is not in the hero data.");
+				}
+				UserHeroData hero = m_Store.NewHero(robot, HeroTier.Common);
+				items.Add(new ClientRewardHeroCard { HeroData = hero, Quantity = 1, IsNew = user.GetInventoryHeroCard(robot.Name) == null });
+			}
+			else
+			{
+				items.Add(new PurchasedItemDiamondPack { Quantity = DiamondPacks[product] * request.Quantity });
+			}
+
+			m_Transactions.Add(request.TransactionIdentifier);
+			ShopRewards.Apply(user, items);
+			return new ValidateInGamePurchaseReceiptMessage.ResponseData { PurchasedItems = items };
+		}
+	}
+
+	/// <summary>
+	/// The free gift of a watched ad: a random hero card, element shards and Mythril, once per
+	/// GlobalCommon.FreeGiftInterval; the answer gives the count-down to the next one.
+	/// </summary>
+	public class GetRewardsAfterWatchingAdsHandler : PageHandler<GetRewardsAfterWatchingAdsMessage.RequestData, GetRewardsAfterWatchingAdsMessage.ResponseData>
+	{
+		const int ElementShards = 2;
+		const int Mythril = 2;
+
+		readonly UserStore m_Store;
+		readonly Dictionary<long, DateTime> m_NextFreeGifts = new Dictionary<long, DateTime>();
+
+		public Func<DateTime> Now = () => DateTime.UtcNow;
+
+		public GetRewardsAfterWatchingAdsHandler(UserStore store)
+			: base(new GetRewardsAfterWatchingAdsMessage(null))
+		{
+			m_Store = store;
+		}
+
+		protected override GetRewardsAfterWatchingAdsMessage.ResponseData Answer(GetRewardsAfterWatchingAdsMessage.RequestData request)
+		{
+			UserData user = m_Store.Find(request.UserId);
+			if (user == null)
+			{
+				return UserStore.Refuse<GetRewardsAfterWatchingAdsMessage.ResponseData>("Unknown user.");
+			}
+			DateTime now = Now();
+			DateTime next;
+			if (m_NextFreeGifts.TryGetValue(user.UserId, out next) && next > now)
+			{
+				return UserStore.Refuse<GetRewardsAfterWatchingAdsMessage.ResponseData>("The free gift is not ready yet.");
+			}
+
+			List<ClientRewardBase> rewards = ShopRewards.HeroCards(m_Store, user, 1);
+			rewards.Add(new ClientRewardElementShard { Element = ShopRewards.RandomElement(), Quantity = ElementShards });
+			rewards.Add(new ClientRewardMythril { Quantity = Mythril });
+			ShopRewards.Apply(user, rewards);
+
+			m_NextFreeGifts[user.UserId] = now + GlobalCommon.FreeGiftInterval;
+			user.FreeGiftCountDown = GlobalCommon.FreeGiftInterval;
+			return new GetRewardsAfterWatchingAdsMessage.ResponseData { NextFreeGiftCountDown = GlobalCommon.FreeGiftInterval, Rewards = rewards };
+		}
+	}
+}
