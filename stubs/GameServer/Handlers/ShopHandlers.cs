@@ -119,12 +119,8 @@ namespace GameServer
 			}
 			else
 			{
-				// A refill, times the pack's count, fills the stamina up to full.
-				reward = new PurchasedItemStamina
-				{
-					Stamina = Math.Max(0, GlobalCommon.UserFullStamina * quantity - user.CurrentStamina),
-					DiamondCost = price
-				};
+				// A refill is a full stamina bar, added to what the user has (it may go above full).
+				reward = new PurchasedItemStamina { Stamina = GlobalCommon.UserFullStamina * quantity, DiamondCost = price };
 			}
 
 			// The stamina pack's own Reward goes through the client's stamina manager; here the
