@@ -370,6 +370,7 @@ namespace Assets.Scripts.Client.UI.Screens
                 false,
                 false);
 
+            TierText.text = string.Format("Tier {0}", (int)HeroData.Tier);
             RefreshAttributeItems();
             RefreshAbilities(Buffs, IsInFrontRow);
 
