@@ -38,6 +38,14 @@ namespace GameServer
 			server.Register(new ReportCampaignFightEndHandler(store));
 			server.Register(new UploadUserGamePlayStatsHandler(store));
 			server.Register(new WatchAdsAfterFightHandler(store));
+			server.Register(new UpgradeHeroCardHandler(store));
+			server.Register(new UpgradeHeroCardTierHandler(store));
+			server.Register(new UpgradeHeroAbilityHandler(store));
+			server.Register(new SellHeroCardHandler(store));
+			server.Register(new CheatHeroQuickLevelUpHandler(store));
+			server.Register(new ExchangeDiamondForProductHandler(store));
+			server.Register(new ValidateInGamePurchaseReceiptHandler(store));
+			server.Register(new GetRewardsAfterWatchingAdsHandler(store));
 			return server;
 		}
 

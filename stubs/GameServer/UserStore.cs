@@ -4,7 +4,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Assets.Scripts.Client.GamePlay.Configs;
+using Assets.Scripts.Client.Common;
 using Common.Assets.Scripts.Common;
+using Common.Assets.Scripts.Common.HttpMessages;
 using Scripts.Client.GamePlay.Hero;
 using SellaRo.Assets.Scripts.Common.Hero;
 using SellaRo.Assets.Scripts.Common.User;
@@ -46,6 +48,9 @@ namespace GameServer
 		public readonly Dictionary<long, SellaRo.Assets.Scripts.Common.PlayerStats.GamePlayStatsData> LastGameStats =
 			new Dictionary<long, SellaRo.Assets.Scripts.Common.PlayerStats.GamePlayStatsData>();
 		public readonly System.Random Random = new System.Random();
+		/// The experience (hero cards) each level needs, from ConfigFiles/UserHeroExpTable, read with the game's own class.
+		/// </summary>
+		public readonly UserHeroExperienceManager HeroExperience = new UserHeroExperienceManager();
 		/// <summary>
 		/// The day of each user's last login.
 		/// </summary>
@@ -54,7 +59,7 @@ namespace GameServer
 
 		/// <summary>
 		/// Reads src/Resources/ClientVersion (major, minor, build, one a line) and, when there,
-		/// src/Bundles/ConfigFiles/HeroFactory and GamePlayConfigs.
+		/// src/Bundles/ConfigFiles/HeroFactory, GamePlayConfigs and UserHeroExpTable.
 		/// </summary>
 		public UserStore(string srcDirectory)
 		{
@@ -73,6 +78,15 @@ namespace GameServer
 				using (BinaryReader reader = new BinaryReader(File.OpenRead(levelFile)))
 				{
 					Levels.Deserialize(reader);
+				}
+			}
+
+			string expFile = FindFile(Path.Combine(srcDirectory, "Bundles", "ConfigFiles"), "UserHeroExpTable");
+			if (expFile != null)
+			{
+				using (BinaryReader reader = new BinaryReader(File.OpenRead(expFile)))
+				{
+					HeroExperience.Deserialize(reader);
 				}
 			}
 
@@ -153,6 +167,25 @@ namespace GameServer
 			UserHeroData hero = new UserHeroData(data, 0);
 			hero.HeroId = ++m_LastHeroId;
 			return hero;
+		}
+
+		/// <summary>
+		/// The user's hero card of that id, or null.
+		/// </summary>
+		public static UserHeroData FindHero(UserData user, long heroId)
+		{
+			return user == null ? null : user.InventoryHeroes.FirstOrDefault(h => h.HeroId == heroId);
+		}
+
+		/// <summary>
+		/// A refusal: Result false with the message the client shows or logs.
+		/// </summary>
+		public static T Refuse<T>(string message) where T : ResponseDataBase, new()
+		{
+			T response = new T();
+			response.Result = false;
+			response.ErrorMessage = message;
+			return response;
 		}
 
 		/// <summary>
