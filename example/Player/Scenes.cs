@@ -8,6 +8,7 @@ using SellaRo.Assets.Scripts.Client.Common;
 using SellaRo.Assets.Scripts.Client.Common.App42Cloud;
 using SellaRo.Assets.Scripts.Client.Common.Helpers;
 using SellaRo.Assets.Scripts.Client.Common.User;
+using SellaRo.Assets.Scripts.Client.FacebookUtils;
 using SellaRo.Assets.Scripts.Client.SceneStartup;
 using SellaRo.Assets.Scripts.Client.UI;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
@@ -62,6 +63,9 @@ namespace Player
 			playerStats.AddComponent<PlayerStatsManager>();
 			new GameObject("UserFreeGiftManager").AddComponent<UserFreeGiftManager>();
 			new GameObject("UserDailyCampaignManager").AddComponent<UserDailyCampaignManager>();
+			// The Android player's Facebook manager (MyFacebookManager.Instance) and the push notifications.
+			new GameObject("FacebookManager").AddComponent<MyFacebookManagerAndroid>();
+			new GameObject("PushNotificationManager").AddComponent<PushNotificationManager>();
 			BuildSideBars();
 		}
 

@@ -34,6 +34,15 @@ namespace GameServer
 			server.Register(new CheckForUpdateHandler(store));
 			server.Register(new LoginHandler(store));
 			server.Register(new ClientReportErrorHandler());
+			server.Register(new ClaimPendingUserRewardHandler(store));
+			server.Register(new SetUserNicknameHandler(store));
+			server.Register(new SetUserPortraitHandler(store));
+			server.Register(new SubmitUserFeedbackHandler(store));
+			server.Register(new RateTheAppHandler(store));
+			server.Register(new ConnectFacebookHandler(store));
+			server.Register(new PlayerInviteFacebookFriendsHandler(store));
+			server.Register(new StoreDevicePushNotificationTokenHandler(store));
+			server.Register(new CheckForExistingPlatformSpecificUserHandler(store));
 			return server;
 		}
 

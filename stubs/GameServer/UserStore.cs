@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using Common.Assets.Scripts.Common;
 using Scripts.Client.GamePlay.Hero;
+using SellaRo.Assets.Scripts.Common.ClientRewards;
 using SellaRo.Assets.Scripts.Common.Hero;
 using SellaRo.Assets.Scripts.Common.User;
 
@@ -31,6 +32,14 @@ namespace GameServer
 		/// </summary>
 		public readonly Dictionary<long, DateTime> LastLoginDays = new Dictionary<long, DateTime>();
 		public Func<DateTime> Today = () => DateTime.Today;
+		/// <summary>
+		/// What each user sent as feedback, oldest first.
+		/// </summary>
+		public readonly Dictionary<long, List<string>> Feedback = new Dictionary<long, List<string>>();
+		/// <summary>
+		/// The Facebook account each user connected.
+		/// </summary>
+		public readonly Dictionary<long, string> FacebookIds = new Dictionary<long, string>();
 
 		/// <summary>
 		/// Reads src/Resources/ClientVersion (major, minor, build, one a line) and, when there,
@@ -71,6 +80,18 @@ namespace GameServer
 		{
 			UserData user;
 			return m_Users.TryGetValue(userId, out user) ? user : null;
+		}
+
+		/// <summary>
+		/// The user that signed in with this Game Center or Google Play account; null for an empty id.
+		/// </summary>
+		public UserData FindByPlatformId(string platformSpecificUserId)
+		{
+			if (string.IsNullOrEmpty(platformSpecificUserId))
+			{
+				return null;
+			}
+			return m_Users.Values.FirstOrDefault(u => u.PlatformSpecificUserId == platformSpecificUserId);
 		}
 
 		/// <summary>
@@ -123,6 +144,20 @@ namespace GameServer
 			UserHeroData hero = new UserHeroData(data, 0);
 			hero.HeroId = ++m_LastHeroId;
 			return hero;
+		}
+
+		/// <summary>
+		/// A hero card reward: a new card of the Common tier when the user has none of the occupation,
+		/// else that many cards more for the one the user has.
+		/// </summary>
+		public ClientRewardHeroCard HeroCardReward(UserData user, HeroOccupation occupation, int quantity)
+		{
+			return new ClientRewardHeroCard
+			{
+				HeroData = NewHero(occupation, HeroTier.Common),
+				Quantity = quantity,
+				IsNew = user.GetInventoryHeroCard(occupation.Name) == null
+			};
 		}
 
 		/// <summary>

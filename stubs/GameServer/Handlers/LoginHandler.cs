@@ -1,4 +1,4 @@
-// Server stand-in (replaces the game server's Login page): finds or creates the user and grants the day's daily bonus.
+// Server stand-in (replaces the game server's Login page): finds or creates the user, grants the day's daily bonus and opens the day's daily rift.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,11 +25,22 @@ namespace GameServer
 		/// <summary>
 		/// A user id of -1, or one the store does not know, gets a new user. The first login of a
 		/// day advances the consecutive day count (a missed day, or the end of the bonus table,
-		/// starts it again at 1) and brings that day's bonus; later logins that day bring none.
+		/// starts it again at 1) and brings that day's bonus and daily rift (Monday's race on a
+		/// Monday); later logins that day bring no bonus. The user's pending rewards travel in
+		/// UserData.
 		/// </summary>
 		protected override LoginMessage.LoginMessageResponseData Answer(LoginMessage.LoginMessageRequestData request)
 		{
-			UserData user = m_Store.Find(request.UserId) ?? m_Store.CreateUser(request.PlatformSpecificUserId);
+			// The account the platform signed in comes first; a user without one takes it on.
+			UserData user = m_Store.FindByPlatformId(request.PlatformSpecificUserId) ?? m_Store.Find(request.UserId);
+			if (user == null)
+			{
+				user = m_Store.CreateUser(request.PlatformSpecificUserId);
+			}
+			else if (user.PlatformSpecificUserId == string.Empty)
+			{
+				user.PlatformSpecificUserId = request.PlatformSpecificUserId ?? string.Empty;
+			}
 			DateTime today = m_Store.Today();
 			DateTime lastDay;
 			bool loggedInBefore = m_Store.LastLoginDays.TryGetValue(user.UserId, out lastDay);
@@ -46,7 +57,15 @@ namespace GameServer
 						bonus.Add(reward);
 					}
 				}
+				// Each day has its own daily rift, from its first level.
+				user.DailyCampaign = new DailyCampaignData
+				{
+					Race = GlobalCommon.CampaignRace.DailyMonday + ((int)today.DayOfWeek + 6) % 7,
+					LevelOrder = 1
+				};
 			}
+			// The rift closes at midnight.
+			user.DailyCampaign.CountDown = TimeSpan.FromDays(1) - DateTime.Now.TimeOfDay;
 			m_Store.LastLoginDays[user.UserId] = today;
 
 			LoginMessage.LoginMessageResponseData response = new LoginMessage.LoginMessageResponseData();
@@ -80,13 +99,7 @@ namespace GameServer
 					{
 						return null;
 					}
-					HeroOccupation occupation = occupations.SelectRandomElement(m_Random);
-					return new ClientRewardHeroCard
-					{
-						HeroData = m_Store.NewHero(occupation, HeroTier.Common),
-						Quantity = quantity,
-						IsNew = user.GetInventoryHeroCard(occupation.Name) == null
-					};
+					return m_Store.HeroCardReward(user, occupations.SelectRandomElement(m_Random), quantity);
 				default:
 					// The shard types follow the elements' order: Gold, Wood, Water, Fire, Earth.
 					return new ClientRewardElementShard

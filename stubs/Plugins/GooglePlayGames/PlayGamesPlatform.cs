@@ -1,4 +1,4 @@
-// Plug-in stand-in (replaces Google Play Games for Unity): Activate makes it Social.Active, but there is no Play Games service here, so sign-in always fails.
+// Plug-in stand-in (replaces Google Play Games for Unity): Activate makes it Social.Active, but there is no Play Games service here, so sign-in fails unless a test has signed an account in (TestAccountId).
 using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -8,6 +8,12 @@ namespace GooglePlayGames
 	public class PlayGamesPlatform : ISocialPlatform
 	{
 		private static PlayGamesPlatform _instance;
+
+		/// <summary>
+		/// Not part of the plug-in: the account id a test signs in with; while it is empty, every
+		/// sign-in fails.
+		/// </summary>
+		public static string TestAccountId = string.Empty;
 
 		private readonly PlayGamesLocalUser _localUser = new PlayGamesLocalUser();
 
@@ -34,24 +40,40 @@ namespace GooglePlayGames
 			get { return _localUser; }
 		}
 
+		public bool IsAuthenticated()
+		{
+			return _localUser.Authenticated;
+		}
+
+		public void SignOut()
+		{
+			_localUser.Authenticated = false;
+		}
+
 		private class PlayGamesLocalUser : ILocalUser
 		{
-			private bool _authenticated;
+			internal bool Authenticated;
+			private string _id = string.Empty;
 
-			public string userName { get { return _authenticated ? "Player" : string.Empty; } }
-			public string id { get { return string.Empty; } }
-			public UserState state { get { return _authenticated ? UserState.Online : UserState.Offline; } }
+			public string userName { get { return Authenticated ? "Player" : string.Empty; } }
+			public string id { get { return Authenticated ? _id : string.Empty; } }
+			public UserState state { get { return Authenticated ? UserState.Online : UserState.Offline; } }
 
 			/// <summary>
-			/// No Play Games service answers, so the sign-in fails.
+			/// Signs in as the test's account; with none, no Play Games service answers and the
+			/// sign-in fails.
 			/// </summary>
 			public void Authenticate(Action<bool> callback)
 			{
-				_authenticated = false;
-				Debug.Log("PlayGamesPlatform: sign-in failed, no Google Play Games service is available.");
+				_id = TestAccountId;
+				Authenticated = !string.IsNullOrEmpty(_id);
+				if (!Authenticated)
+				{
+					Debug.Log("PlayGamesPlatform: sign-in failed, no Google Play Games service is available.");
+				}
 				if (callback != null)
 				{
-					callback(_authenticated);
+					callback(Authenticated);
 				}
 			}
 		}

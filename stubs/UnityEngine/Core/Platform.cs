@@ -1,9 +1,8 @@
-// Engine stand-in (replaces UnityEngine.Application, Debug, UnityException, Screen, Input, PlayerPrefs and Gizmos): a headless desktop player; input is fed by the host, PlayerPrefs persist in a file in Application.persistentDataPath.
+// Engine stand-in (replaces UnityEngine.Application, Debug, UnityException, Screen, Input, PlayerPrefs and Gizmos): a headless Android player; input is fed by the host, PlayerPrefs persist in a file in Application.persistentDataPath.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Text;
 
 namespace UnityEngine
@@ -39,14 +38,10 @@ namespace UnityEngine
 
 		static string s_PersistentDataPath;
 
-		// The desktop player of the machine it runs on.
+		// The game's Android player, the build the scripts are compiled for (UNITY_ANDROID).
 		public static RuntimePlatform platform
 		{
-			get
-			{
-				if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows)) { return RuntimePlatform.WindowsPlayer; }
-				return RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-			}
+			get { return RuntimePlatform.Android; }
 		}
 
 		// Set by the host; by default a folder under the system's temporary folder.

@@ -29,8 +29,9 @@ namespace SellaRo.Assets.Scripts.Common
         public const int PlacesPerLevelDrop = 3;
 
         /// <summary>
-        /// For example rift level 3, wave 1, place 4, no boss: 3 + 2 * 3 + 1 - 1 = 9, which is Rare
-        /// (tier up at 6) with skill levels 3, 1, 1, 1. The level stays within 1 and MaxHeroLevel.
+        /// Waves count from 1, places from 0. For example rift level 3, wave 1, place 4 (index 3),
+        /// no boss: 3 + 2 * 3 + 0 - 1 = 8, which is Rare (tier up at 6) with skill levels 3, 1, 1,
+        /// 1. The level stays within 1 and MaxHeroLevel.
         /// </summary>
         public static void GetTargetMonsterAdjustement(
             GlobalCommon.CampaignRace race,
@@ -45,7 +46,7 @@ namespace SellaRo.Assets.Scripts.Common
         {
             int level = FirstMonsterLevel
                         + (Math.Max(1, levelOrder) - 1) * LevelsPerRiftLevel
-                        + Math.Max(0, waveIdx) * LevelsPerWave
+                        + Math.Max(0, waveIdx - 1) * LevelsPerWave
                         + (isBoss ? BossExtraLevels : 0)
                         - Math.Max(0, totalIndexInThisWave) / PlacesPerLevelDrop;
             targetLevel = Math.Min(HeroConstants.MaxHeroLevel, Math.Max(1, level));

@@ -106,7 +106,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                 {
                     List<LevelMonsterData> frontRowMonsters = GamePlayConfigManager.Instance.GetLevelMonsterConfigs(race, levelOrder, waveIndex, true);
                     int frontRowMonsterCount = frontRowMonsters.Count;
-                    List<LevelMonsterData> backRowMonsters = GamePlayConfigManager.Instance.GetLevelMonsterConfigs(race, levelOrder, waveIndex, true);
+                    List<LevelMonsterData> backRowMonsters = GamePlayConfigManager.Instance.GetLevelMonsterConfigs(race, levelOrder, waveIndex, false);
 
                     // The slot index passed for the back row continues after the front row (j +
                     // frontRowMonsterCount), so each monster in a wave gets its own slot number

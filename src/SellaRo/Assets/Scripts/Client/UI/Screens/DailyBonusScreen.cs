@@ -15,7 +15,7 @@ using UnityEngine.UI;
 namespace SellaRo.Assets.Scripts.Client.UI.Screens
 {
     /// <summary>
-    /// Shows one panel per daily bonus table entry, ticks today's panel and grants the first reward
+    /// Shows one panel per daily bonus table entry, ticks today's panel and grants today's rewards
     /// when the player closes the screen.
     /// </summary>
     public class DailyBonusScreen : ScreenLogic
@@ -67,9 +67,12 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 
             if (_rewards.Any())
             {
-                // Only the first reward in the list is granted here, and only once the player
-                // closes the screen.
-                _rewards[0].Reward(ClientUserDataManager.Instance.UserData);
+                // All of today's rewards are granted, as the server does, once the player closes the
+                // screen.
+                foreach (var reward in _rewards)
+                {
+                    reward.Reward(ClientUserDataManager.Instance.UserData);
+                }
                 ClientUserDataManager.Instance.FireUserInventoryDataRefreshedEvent();
 
                 var userData = ClientUserDataManager.Instance.UserData;

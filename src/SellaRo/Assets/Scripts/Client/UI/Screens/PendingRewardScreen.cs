@@ -108,8 +108,8 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             {
                 string resourceName;
 
-                // Only these five reward types have a prefab; any other type throws and stops
-                // building the remaining items.
+                // Only these reward types have a prefab (the five shards share one); any other type
+                // throws and stops building the remaining items.
                 switch (_rewards[i].RewardType)
                 {
                     case ClientRewardBase.RewardType.Gold:
@@ -127,6 +127,10 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                             resourceName = "ClientRewardMythril";
                             break;
                         }
+                    case ClientRewardBase.RewardType.ElementShardGold:
+                    case ClientRewardBase.RewardType.ElementShardWood:
+                    case ClientRewardBase.RewardType.ElementShardWater:
+                    case ClientRewardBase.RewardType.ElementShardFire:
                     case ClientRewardBase.RewardType.ElementShardEarth:
                         {
                             resourceName = "ClientRewardElementShard";

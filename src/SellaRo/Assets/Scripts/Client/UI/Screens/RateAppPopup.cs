@@ -28,7 +28,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 		{
 			// RatedUs is set only when the server response arrives, which can be after this screen
 			// is gone.
-			HttpMessageManager.SendHttpMessage(new RateTheAppMessage(new RateTheAppMessage.RequestData()), OnRateAppFinished);
+			HttpMessageManager.SendHttpMessage(new RateTheAppMessage(new RateTheAppMessage.RequestData { UserId = ClientUserDataManager.Instance.UserData.UserId }), OnRateAppFinished);
 
             Application.OpenURL("http://play.google.com/store/apps/details?id=net.example.puzzlegame");
             ScreenStack.Instance.RemoveScreen(this);
