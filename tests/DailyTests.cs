@@ -1,0 +1,120 @@
+using System;
+using Assets.Scripts.Client.Common.User;
+using Scripts.Client.UI.BasicControls;
+using SellaRo.Assets.Scripts.Client.UI.Screens;
+using SellaRo.Assets.Scripts.Common;
+using SellaRo.Assets.Scripts.Common.ClientRewards;
+using SellaRo.Assets.Scripts.Common.User;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	[Collection("Engine")]
+	public class DailyTests
+	{
+		/// <summary>
+		/// Starts the game on a device that last logged in as this user of the store, and waits for
+		/// the main screen.
+		/// </summary>
+		internal static void StartAs(UserData user)
+		{
+			GameStart.Run(true);
+			PlayerPrefs.SetInt("UserIdPlayerPref", user.UserId);
+			Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance != null && ScreenStack.Instance.GetScreen<MainScreen>() != null
+				&& ScreenStack.Instance.GetScreen<StartupScreen>() == null, 3000));
+		}
+
+		internal static void Press(Button button)
+		{
+			button.OnPointerClick(new PointerEventData(null));
+		}
+
+		/// <summary>
+		/// Presses the button and waits for the screen it opens to be up and started.
+		/// </summary>
+		internal static T Open<T>(Button button) where T : ScreenLogic
+		{
+			Press(button);
+			Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<T>() != null, 600));
+			PlayerHost.RunFrames(30);
+			return ScreenStack.Instance.GetScreen<T>();
+		}
+
+		/// <summary>
+		/// A user of the store that logged in today already, so the login brings no daily bonus.
+		/// </summary>
+		internal static UserData LoggedInToday(GameServer.UserStore store)
+		{
+			UserData user = store.CreateUser(string.Empty);
+			store.LastLoginDays[user.UserId] = store.Today();
+			return user;
+		}
+
+		[Fact]
+		public void ACollectedPendingRewardReachesTheUserAndTheServerAndLeavesTheList()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				UserData stored = LoggedInToday(store);
+				stored.UserPendingRewards.Add(new UserPendingRewardData { Id = 7, RewardType = ClientRewardBase.RewardType.Gold, Quantity = 300,
+					RewardSource = ClientRewardBase.RewardSource.LeaderboardWeeklyWinFight, RewardSourceExtra = "2nd" });
+				stored.UserPendingRewards.Add(new UserPendingRewardData { Id = 8, RewardType = ClientRewardBase.RewardType.ElementShardWood, Quantity = 4,
+					RewardSource = ClientRewardBase.RewardSource.LeaderboardWeeklyWinFight, RewardSourceExtra = "2nd" });
+				int gold = stored.InventoryData.Gold;
+				short wood = stored.InventoryData.ElementShardWood;
+				StartAs(stored);
+				Assert.True(MainScreen.Instance.LeaderboardNoticeIcon.activeSelf);
+
+				// The social panel shows its leaderboard, then the pending rewards.
+				MainScreen.Instance.NavigationButtons[3].isOn = true;
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<PendingRewardScreen>() != null, 600));
+				PlayerHost.RunFrames(30);
+				PendingRewardScreen screen = ScreenStack.Instance.GetScreen<PendingRewardScreen>();
+				Assert.Equal(2, screen.RewardsAnchor.transform.childCount);
+				Press(screen.ButtonCollect);
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<PendingRewardScreen>() == null, 600));
+
+				UserData user = ClientUserDataManager.Instance.UserData;
+				Assert.Equal(gold + 300, user.InventoryData.Gold);
+				Assert.Equal(wood + 4, user.InventoryData.ElementShardWood);
+				Assert.Equal(user.InventoryData.Gold, stored.InventoryData.Gold);
+				Assert.Equal(user.InventoryData.ElementShardWood, stored.InventoryData.ElementShardWood);
+				Assert.Empty(user.UserPendingRewards);
+				Assert.Empty(stored.UserPendingRewards);
+				Assert.False(MainScreen.Instance.LeaderboardNoticeIcon.activeSelf);
+				Assert.Equal("Victory", MainScreen.Instance.GetSubPanel<SellaRo.Assets.Scripts.Client.UI.Controls.SocialPanel>(3).LeaderboardName.text);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void ADayOfSeveralBonusRewardsLeavesTheClientAsTheServerKeepsIt()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				// Day 7 gives diamonds and hero cards.
+				UserData stored = store.CreateUser(string.Empty);
+				stored.ConsequtiveLoginDayCount = 6;
+				store.LastLoginDays[stored.UserId] = store.Today().AddDays(-1);
+				StartAs(stored);
+				DailyBonusScreen bonus = ScreenStack.Instance.GetScreen<DailyBonusScreen>();
+				Assert.NotNull(bonus);
+				Assert.True(PlayerHost.RunUntil(() => bonus.ButtonClose.interactable, 600));
+				Press(bonus.ButtonClose);
+				PlayerHost.RunFrames(60);
+
+				UserData user = ClientUserDataManager.Instance.UserData;
+				Assert.Equal(7, user.ConsequtiveLoginDayCount);
+				Assert.Equal(stored.InventoryData.Diamond, user.InventoryData.Diamond);
+				Assert.Equal(stored.InventoryHeroes.Count, user.InventoryHeroes.Count);
+				Assert.Equal(stored.InventoryData.Diamond.ToString(), MainScreen.Instance.DiamondCount.text);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+	}
+}

@@ -1,0 +1,125 @@
+using System.Collections.Generic;
+using Assets.Scripts.Client.Common.User;
+using GooglePlayGames;
+using Scripts.Client.UI.BasicControls;
+using SellaRo.Assets.Scripts.Client.SceneStartup;
+using SellaRo.Assets.Scripts.Client.UI.Controls;
+using SellaRo.Assets.Scripts.Client.UI.Screens;
+using SellaRo.Assets.Scripts.Common.User;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	[Collection("Engine")]
+	public class SocialSettingsTests
+	{
+		static SettingsScreen StartInSettings(UserData user)
+		{
+			DailyTests.StartAs(user);
+			return DailyTests.Open<SettingsScreen>(MainScreen.Instance.ButtonSettings);
+		}
+
+		[Fact]
+		public void TheNicknameReachesTheServerAndTheUserAndSettingsCloses()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				UserData stored = DailyTests.LoggedInToday(store);
+				SettingsScreen settings = StartInSettings(stored);
+				UserNicknamePopup popup = DailyTests.Open<UserNicknamePopup>(settings.ButtonSetNickname);
+				popup.InputField.text = "Ana";
+				DailyTests.Press(popup.ButtonOk);
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<UserNicknamePopup>() == null, 600));
+
+				Assert.Equal("Ana", stored.PlayerNickname);
+				Assert.Equal("Ana", ClientUserDataManager.Instance.UserData.PlayerNickname);
+				Assert.Equal("Ana", settings.PlayerNickname.text);
+				DailyTests.Press(settings.ButtonClose);
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<SettingsScreen>() == null, 300));
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void ChoosingThePortraitAlreadySetSendsNothing()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				UserData stored = DailyTests.LoggedInToday(store);
+				SettingsScreen settings = StartInSettings(stored);
+				// Changed behind the client's back: a request from the popup would put it back.
+				stored.PortraitId = 3;
+				SetUserPortraitPopup popup = DailyTests.Open<SetUserPortraitPopup>(settings.ButtonSetPortrait);
+				foreach (UserPortraitControl control in popup.PortraitsParent.GetComponentsInChildren<UserPortraitControl>())
+				{
+					if (control.UserPortraitId == ClientUserDataManager.Instance.UserData.PortraitId)
+					{
+						DailyTests.Press(control.ClickButton);
+					}
+				}
+				DailyTests.Press(popup.ButtonConfirm);
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<SetUserPortraitPopup>() == null, 300));
+				PlayerHost.RunFrames(60);
+
+				Assert.Equal(3, stored.PortraitId);
+				Assert.Equal(0, ClientUserDataManager.Instance.UserData.PortraitId);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void ConnectingFacebookWithoutASignInEndsOnTheScreensErrorPath()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				SettingsScreen settings = StartInSettings(DailyTests.LoggedInToday(store));
+				List<string> warnings = new List<string>();
+				Application.LogCallback log = (condition, stackTrace, type) => { if (type == LogType.Warning) { warnings.Add(condition); } };
+				Application.logMessageReceived += log;
+				try
+				{
+					DailyTests.Press(settings.ButtonFacebook);
+					PlayerHost.RunFrames(60);
+				}
+				finally
+				{
+					Application.logMessageReceived -= log;
+				}
+
+				Assert.Contains(warnings, w => w.StartsWith("Facebook login error"));
+				Assert.Equal("Disconnected", settings.ButtonFacebookText.text);
+				Assert.Empty(store.FacebookIds);
+				Assert.Null(ScreenStack.Instance.GetScreen<Popup>());
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void GooglePlayConnectWithAnAccountTheServerDoesNotKnowLogsInAgainAsThatAccount()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				UserData stored = DailyTests.LoggedInToday(store);
+				SettingsScreen settings = StartInSettings(stored);
+				Assert.True(settings.GooglePlayPanel.activeSelf);
+				Assert.Equal("Disconnected", settings.ButtonGooglePlayGamesText.text);
+
+				PlayGamesPlatform.TestAccountId = "g-2048";
+				DailyTests.Press(settings.ButtonGooglePlayGames);
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<StartupScreen>() != null, 600));
+				Assert.True(PlayerHost.RunUntil(() => !TitleSceneStartup.Relogin && ScreenStack.Instance.GetScreen<MainScreen>() != null
+					&& ScreenStack.Instance.GetScreen<StartupScreen>() == null, 3000));
+
+				Assert.Equal(stored.UserId, ClientUserDataManager.Instance.UserData.UserId);
+				Assert.Equal("g-2048", ClientUserDataManager.Instance.UserData.PlatformSpecificUserId);
+				Assert.Equal("g-2048", stored.PlatformSpecificUserId);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+	}
+}
