@@ -1,6 +1,10 @@
 using System;
+using System.Linq;
+using Common.Assets.Scripts.Common;
 using Assets.Scripts.Client.Common.User;
 using Scripts.Client.UI.BasicControls;
+using SellaRo.Assets.Scripts.Client.UI.Controls;
+using SellaRo.Assets.Scripts.Client.UI.Controls.DailyBonus;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
 using SellaRo.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Common.ClientRewards;
@@ -86,7 +90,47 @@ namespace Tests
 				Assert.Empty(user.UserPendingRewards);
 				Assert.Empty(stored.UserPendingRewards);
 				Assert.False(MainScreen.Instance.LeaderboardNoticeIcon.activeSelf);
-				Assert.Equal("Victory", MainScreen.Instance.GetSubPanel<SellaRo.Assets.Scripts.Client.UI.Controls.SocialPanel>(3).LeaderboardName.text);
+				Assert.Equal("Victory", MainScreen.Instance.GetSubPanel<SocialPanel>(3).LeaderboardName.text);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void ARiftLevelsDetailsShowTheAdjustedMonstersAndTheLootCount()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				// Two levels of the rift cleared today.
+				UserData stored = LoggedInToday(store);
+				stored.DailyCampaign = new DailyCampaignData { Race = GlobalCommon.CampaignRace.DailyTuesday, LevelOrder = 3 };
+				StartAs(stored);
+				CampaignPanel campaign = MainScreen.Instance.GetSubPanel<CampaignPanel>(0);
+				Assert.StartsWith("End in ", campaign.DailyCampaignCoundDown.text);
+				DailyCampaignInfoScreen info = Open<DailyCampaignInfoScreen>(campaign.DailyCampaignEntry);
+				Press(info.ButtonEnter);
+				Assert.True(PlayerHost.RunUntil(() => campaign.AreaNameText.text == "Daily Rift"
+					&& campaign.GetComponentsInChildren<CampaignLevelItem>().Length == 5, 600));
+				PlayerHost.RunFrames(60);
+				Assert.Equal("Quit Rift", campaign.DailyCampaignEntryText.text);
+
+				CampaignLevelItem level = campaign.GetComponentsInChildren<CampaignLevelItem>()
+					.Single(i => i.GetComponentInParent<CampaignLevelAnchor>().LevelOrder == 3);
+				DailyCampaignLevelDetailsScreen details = Open<DailyCampaignLevelDetailsScreen>(level.TouchArea);
+
+				// Rift level 3: 3 + 2 * 3, one more in wave 2, the strongest of each kind shown.
+				Assert.Equal(new[] { "Lv.10", "Lv.10", "Lv.9" }, details.MonstersParent.GetComponentsInChildren<CampaignMonsterHeroCard>()
+					.Select(c => c.HeroCardUICommon.LevelText.text).OrderBy(t => t));
+				// 160 gold, and 10% more for each level cleared.
+				Assert.Equal("x192", details.RewardsParent.GetComponentInChildren<DailyBonusItemGold>().QuantityText.text);
+
+				// Quitting the rift brings back the area shown before.
+				Press(details.ButtonCancel);
+				PlayerHost.RunFrames(30);
+				Press(campaign.DailyCampaignEntry);
+				Assert.True(PlayerHost.RunUntil(() => campaign.AreaNameText.text == "The Green Valley"
+					&& campaign.GetComponentsInChildren<CampaignLevelItem>().Length == 11, 600));
+				Assert.Equal("Daily Rift", campaign.DailyCampaignEntryText.text);
 				Assert.Empty(PlayerHost.Exceptions);
 			}
 		}
