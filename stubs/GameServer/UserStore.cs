@@ -32,6 +32,11 @@ namespace GameServer
 		/// </summary>
 		public readonly Dictionary<long, DateTime> LastLoginDays = new Dictionary<long, DateTime>();
 		public Func<DateTime> Today = () => DateTime.Today;
+		public Func<DateTime> Now = () => DateTime.Now;
+		/// <summary>
+		/// When each user's stamina was last brought up to date.
+		/// </summary>
+		readonly Dictionary<long, DateTime> m_StaminaTimes = new Dictionary<long, DateTime>();
 		/// <summary>
 		/// What each user sent as feedback, oldest first.
 		/// </summary>
@@ -144,6 +149,26 @@ namespace GameServer
 			UserHeroData hero = new UserHeroData(data, 0);
 			hero.HeroId = ++m_LastHeroId;
 			return hero;
+		}
+
+		/// <summary>
+		/// Brings the user's stamina up to now, as the client's UserStaminaManager counts it: below a
+		/// full bar a point comes back each time the refill count-down runs out, and the count-down
+		/// starts again from StaminaRefillTime; a full bar has none.
+		/// </summary>
+		public void RefillStamina(UserData user)
+		{
+			DateTime now = Now();
+			DateTime last;
+			TimeSpan elapsed = m_StaminaTimes.TryGetValue(user.UserId, out last) ? now - last : TimeSpan.Zero;
+			m_StaminaTimes[user.UserId] = now;
+			while (user.CurrentStamina < GlobalCommon.UserFullStamina && elapsed >= user.StaminaRefillCountDown)
+			{
+				elapsed -= user.StaminaRefillCountDown;
+				user.CurrentStamina++;
+				user.StaminaRefillCountDown = GlobalCommon.StaminaRefillTime;
+			}
+			user.StaminaRefillCountDown = user.CurrentStamina < GlobalCommon.UserFullStamina ? user.StaminaRefillCountDown - elapsed : TimeSpan.Zero;
 		}
 
 		/// <summary>

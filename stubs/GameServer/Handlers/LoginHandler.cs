@@ -26,8 +26,8 @@ namespace GameServer
 		/// A user id of -1, or one the store does not know, gets a new user. The first login of a
 		/// day advances the consecutive day count (a missed day, or the end of the bonus table,
 		/// starts it again at 1) and brings that day's bonus and daily rift (Monday's race on a
-		/// Monday); later logins that day bring no bonus. The user's pending rewards travel in
-		/// UserData.
+		/// Monday); later logins that day bring no bonus. The stamina is brought up to now; the
+		/// user's pending rewards travel in UserData.
 		/// </summary>
 		protected override LoginMessage.LoginMessageResponseData Answer(LoginMessage.LoginMessageRequestData request)
 		{
@@ -64,6 +64,7 @@ namespace GameServer
 					LevelOrder = 1
 				};
 			}
+			m_Store.RefillStamina(user);
 			// The rift closes at midnight.
 			user.DailyCampaign.CountDown = TimeSpan.FromDays(1) - DateTime.Now.TimeOfDay;
 			m_Store.LastLoginDays[user.UserId] = today;
