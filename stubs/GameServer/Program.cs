@@ -46,6 +46,15 @@ namespace GameServer
 			server.Register(new ExchangeDiamondForProductHandler(store));
 			server.Register(new ValidateInGamePurchaseReceiptHandler(store));
 			server.Register(new GetRewardsAfterWatchingAdsHandler(store));
+			server.Register(new ClaimPendingUserRewardHandler(store));
+			server.Register(new SetUserNicknameHandler(store));
+			server.Register(new SetUserPortraitHandler(store));
+			server.Register(new SubmitUserFeedbackHandler(store));
+			server.Register(new RateTheAppHandler(store));
+			server.Register(new ConnectFacebookHandler(store));
+			server.Register(new PlayerInviteFacebookFriendsHandler(store));
+			server.Register(new StoreDevicePushNotificationTokenHandler(store));
+			server.Register(new CheckForExistingPlatformSpecificUserHandler(store));
 			return server;
 		}
 

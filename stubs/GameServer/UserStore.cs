@@ -8,6 +8,7 @@ using Assets.Scripts.Client.Common;
 using Common.Assets.Scripts.Common;
 using Common.Assets.Scripts.Common.HttpMessages;
 using Scripts.Client.GamePlay.Hero;
+using SellaRo.Assets.Scripts.Common.ClientRewards;
 using SellaRo.Assets.Scripts.Common.Hero;
 using SellaRo.Assets.Scripts.Common.User;
 
@@ -56,6 +57,19 @@ namespace GameServer
 		/// </summary>
 		public readonly Dictionary<long, DateTime> LastLoginDays = new Dictionary<long, DateTime>();
 		public Func<DateTime> Today = () => DateTime.Today;
+		public Func<DateTime> Now = () => DateTime.Now;
+		/// <summary>
+		/// When each user's stamina was last brought up to date.
+		/// </summary>
+		readonly Dictionary<long, DateTime> m_StaminaTimes = new Dictionary<long, DateTime>();
+		/// <summary>
+		/// What each user sent as feedback, oldest first.
+		/// </summary>
+		public readonly Dictionary<long, List<string>> Feedback = new Dictionary<long, List<string>>();
+		/// <summary>
+		/// The Facebook account each user connected.
+		/// </summary>
+		public readonly Dictionary<long, string> FacebookIds = new Dictionary<long, string>();
 
 		/// <summary>
 		/// Reads src/Resources/ClientVersion (major, minor, build, one a line) and, when there,
@@ -114,6 +128,18 @@ namespace GameServer
 		{
 			UserData user;
 			return m_Users.TryGetValue(userId, out user) ? user : null;
+		}
+
+		/// <summary>
+		/// The user that signed in with this Game Center or Google Play account; null for an empty id.
+		/// </summary>
+		public UserData FindByPlatformId(string platformSpecificUserId)
+		{
+			if (string.IsNullOrEmpty(platformSpecificUserId))
+			{
+				return null;
+			}
+			return m_Users.Values.FirstOrDefault(u => u.PlatformSpecificUserId == platformSpecificUserId);
 		}
 
 		/// <summary>
@@ -186,6 +212,40 @@ namespace GameServer
 			response.Result = false;
 			response.ErrorMessage = message;
 			return response;
+		}
+
+		/// <summary>
+		/// Brings the user's stamina up to now, as the client's UserStaminaManager counts it: below a
+		/// full bar a point comes back each time the refill count-down runs out, and the count-down
+		/// starts again from StaminaRefillTime; a full bar has none.
+		/// </summary>
+		public void RefillStamina(UserData user)
+		{
+			DateTime now = Now();
+			DateTime last;
+			TimeSpan elapsed = m_StaminaTimes.TryGetValue(user.UserId, out last) ? now - last : TimeSpan.Zero;
+			m_StaminaTimes[user.UserId] = now;
+			while (user.CurrentStamina < GlobalCommon.UserFullStamina && elapsed >= user.StaminaRefillCountDown)
+			{
+				elapsed -= user.StaminaRefillCountDown;
+				user.CurrentStamina++;
+				user.StaminaRefillCountDown = GlobalCommon.StaminaRefillTime;
+			}
+			user.StaminaRefillCountDown = user.CurrentStamina < GlobalCommon.UserFullStamina ? user.StaminaRefillCountDown - elapsed : TimeSpan.Zero;
+		}
+
+		/// <summary>
+		/// A hero card reward: a new card of the Common tier when the user has none of the occupation,
+		/// else that many cards more for the one the user has.
+		/// </summary>
+		public ClientRewardHeroCard HeroCardReward(UserData user, HeroOccupation occupation, int quantity)
+		{
+			return new ClientRewardHeroCard
+			{
+				HeroData = NewHero(occupation, HeroTier.Common),
+				Quantity = quantity,
+				IsNew = user.GetInventoryHeroCard(occupation.Name) == null
+			};
 		}
 
 		/// <summary>
