@@ -34,6 +34,12 @@ namespace GameServer
 			server.Register(new CheckForUpdateHandler(store));
 			server.Register(new LoginHandler(store));
 			server.Register(new ClientReportErrorHandler());
+			server.Register(new SetUserCampaignProgressHandler(store));
+			server.Register(new CheatGetSomeResourcesHandler(store));
+			server.Register(new CheatAwardHeroCardHandler(store));
+			server.Register(new CheatRefillStaminaHandler(store));
+			server.Register(new CheatJoinDailyCampaignHandler(store));
+			server.Register(new ResetUserHandler(store));
 			return server;
 		}
 

@@ -13,9 +13,11 @@ namespace GameServer
 	public class UserStore
 	{
 		/// <summary>
-		/// How many heroes a new user gets, all equipped in the front row of the first set.
+		/// How many heroes a new user gets, equipped in the front row of the first set: one, as the
+		/// client's first-run tutorials expect (Area1 level 1 brings the second card, and the
+		/// inventory tutorial goes on once exactly two heroes are equipped).
 		/// </summary>
-		const int StartHeroCount = 3;
+		const int StartHeroCount = 1;
 
 		readonly Dictionary<long, UserData> m_Users = new Dictionary<long, UserData>();
 		long m_LastHeroId = DateTime.Now.Ticks;
@@ -79,8 +81,25 @@ namespace GameServer
 		/// </summary>
 		public UserData CreateUser(string platformSpecificUserId)
 		{
+			UserData user = NewUser(m_Users.Count + 1, platformSpecificUserId);
+			m_Users.Add(user.UserId, user);
+			return user;
+		}
+
+		/// <summary>
+		/// Puts a new user's data in place of the known user's (same id and platform id).
+		/// </summary>
+		public UserData ResetUser(int userId)
+		{
+			UserData user = NewUser(userId, m_Users[userId].PlatformSpecificUserId);
+			m_Users[userId] = user;
+			return user;
+		}
+
+		UserData NewUser(int userId, string platformSpecificUserId)
+		{
 			UserData user = new UserData();
-			user.UserId = m_Users.Count + 1;
+			user.UserId = userId;
 			user.Type = GlobalCommon.UserType.NormalUser;
 			user.PlatformSpecificUserId = platformSpecificUserId ?? string.Empty;
 			user.CurrentStamina = GlobalCommon.UserFullStamina;
@@ -105,8 +124,6 @@ namespace GameServer
 				user.EquipHero(hero, 0, count < 2, count < 2 ? count : count - 2);
 				count++;
 			}
-
-			m_Users.Add(user.UserId, user);
 			return user;
 		}
 

@@ -249,6 +249,9 @@ namespace UnityEngine
 			Coroutines.Run(Coroutines.Phase.Normal);
 			CallAll("LateUpdate");
 			Animator.FlushEvents();
+			GUI.BeginFrame();
+			CallAll("OnGUI");
+			GUI.EndFrame();
 			Coroutines.Run(Coroutines.Phase.EndOfFrame);
 			FlushDestroys();
 			Input.EndFrame();

@@ -70,6 +70,7 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			Animator.ResetEvents();
+			GUI.Reset();
 			Assets.Clear();
 			PrefabBuilders.Clear();
 			PlayerPrefs.Reload();
@@ -124,6 +125,18 @@ namespace UnityEngine
 
 		public static void ReleaseKey(KeyCode key) { Input.Release(key); }
 
+		// The labels of the GUI buttons (GUI.Button, GUILayout.Button) that OnGUI drew in the last frame.
+		public static IList<string> GuiButtonLabels { get { return GUI.s_Drawn.AsReadOnly(); } }
+
+		// Presses the GUI button drawn in the last frame with this label: the next frame's OnGUI gets
+		// true from it. False (and nothing pressed) when no such button was drawn.
+		public static bool PressGuiButton(string label)
+		{
+			if (!GUI.s_Drawn.Contains(label)) { return false; }
+			GUI.s_Pressed = label;
+			return true;
+		}
+
 		// ---- text view ----
 
 		// The loaded scenes (and the objects kept by DontDestroyOnLoad) as a tree of active objects,
@@ -144,6 +157,8 @@ namespace UnityEngine
 					if (ReferenceEquals(go.m_Transform.m_Parent, null) && go.m_Scene == scene) { Dump(go, 1, sb); }
 				}
 			}
+			// What OnGUI draws over the scene: its buttons, by label.
+			foreach (string label in GUI.s_Drawn) { sb.Append("GUI button \"").Append(label).Append("\"\n"); }
 			return sb.ToString();
 		}
 
