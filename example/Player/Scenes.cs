@@ -72,6 +72,8 @@ namespace Player
 		{
 			GameObject root = new GameObject("DialogueManager", typeof(RectTransform), typeof(Canvas));
 			root.AddComponent<VIDE_Assign>();
+			// Plays its "Fadein" and "Fadeout" triggers as a dialogue starts and ends.
+			root.AddComponent<Animator>();
 			DialogueManager manager = root.AddComponent<DialogueManager>();
 			manager.Portrait = Child(root, "Portrait").AddComponent<Image>();
 			manager.HeroNameText = Child(root, "HeroName").AddComponent<TMP_Text>();
