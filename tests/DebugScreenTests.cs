@@ -1,9 +1,6 @@
-using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Client.Common.User;
 using Common.Assets.Scripts.Common;
-using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
-using SellaRo.Assets.Scripts.Client.SceneStartup;
 using Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.UI.Controls;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
@@ -86,11 +83,7 @@ namespace Tests
 				Assert.Equal(5, stored.Campaign.LevelOrder);
 
 				// The next login's campaign map opens the levels up to the fifth.
-				TitleSceneStartup.Relogin = true;
-				LevelTransition.LoadLevel("TitleScene", "LoadingScene", new List<string>(), new List<string>(), 10, true);
-				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<StartupScreen>() != null, 600));
-				Assert.True(PlayerHost.RunUntil(() => !TitleSceneStartup.Relogin && ScreenStack.Instance.GetScreen<MainScreen>() != null
-					&& ScreenStack.Instance.GetScreen<StartupScreen>() == null, 3000));
+				GameStart.Relogin();
 				PlayerHost.RunFrames(10);
 				var items = ScreenStack.Instance.GetScreen<MainScreen>().GetComponentsInChildren<CampaignLevelItem>()
 					.ToDictionary(item => item.GetComponentInParent<CampaignLevelAnchor>().LevelOrder);

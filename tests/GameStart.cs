@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Client.Common;
 using Assets.Scripts.Client.Common.User;
+using Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.SceneStartup;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
 using UnityEngine;
@@ -77,6 +78,18 @@ namespace Tests
 					s_Restore.Add(() => { list.Clear(); items.ForEach(i => list.Add(i)); });
 				}
 			}
+		}
+
+		/// <summary>
+		/// Logs in again through the title and loading scenes, as the settings screen does, and waits for the main screen.
+		/// </summary>
+		public static void Relogin()
+		{
+			TitleSceneStartup.Relogin = true;
+			SellaRo.Assets.Scripts.Client.GamePlay.PendingActions.LevelTransition.LoadLevel("TitleScene", "LoadingScene", new List<string>(), new List<string>(), 10, true);
+			Xunit.Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<StartupScreen>() != null, 600));
+			Xunit.Assert.True(PlayerHost.RunUntil(() => !TitleSceneStartup.Relogin && ScreenStack.Instance.GetScreen<MainScreen>() != null
+				&& ScreenStack.Instance.GetScreen<StartupScreen>() == null, 3000));
 		}
 
 		public static GameServer.Server Server(out GameServer.UserStore store)

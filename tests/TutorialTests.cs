@@ -1,9 +1,6 @@
-using System.Collections.Generic;
 using Assets.Scripts.Client.Common.User;
 using Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.Common;
-using SellaRo.Assets.Scripts.Client.GamePlay.PendingActions;
-using SellaRo.Assets.Scripts.Client.SceneStartup;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
 using UnityEngine;
 using Xunit;
@@ -59,11 +56,7 @@ namespace Tests
 				Assert.Equal(2, store.Find(user.UserId).InventoryHeroes.Count);
 				Tap("ButtonCloseText");
 				Tap("ButtonClose");
-				TitleSceneStartup.Relogin = true;
-				LevelTransition.LoadLevel("TitleScene", "LoadingScene", new List<string>(), new List<string>(), 10, true);
-				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<StartupScreen>() != null, 600));
-				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<MainScreen>() != null
-					&& ScreenStack.Instance.GetScreen<StartupScreen>() == null, 3000));
+				GameStart.Relogin();
 				PlayerHost.RunFrames(30);
 
 				Tap("NavigationBar/Heroes");
