@@ -73,6 +73,7 @@ namespace UnityEngine
 			Input.Reset();
 			EventSystems.EventSystem.Reset();
 			Animator.ResetEvents();
+			GUI.Reset();
 			Assets.Clear();
 			PrefabBuilders.Clear();
 			PlayerPrefs.Reload();
@@ -133,15 +134,33 @@ namespace UnityEngine
 
 		public static void ReleaseKey(KeyCode key) { Input.Release(key); }
 
+		// The labels of the GUI buttons (GUI.Button, GUILayout.Button) that OnGUI drew in the last frame.
+		public static IList<string> GuiButtonLabels { get { return GUI.s_Drawn.AsReadOnly(); } }
+
+		// Presses the GUI button drawn in the last frame with this label: the next frame's OnGUI gets
+		// true from it. False (and nothing pressed) when no such button was drawn.
+		public static bool PressGuiButton(string label)
+		{
+			if (!GUI.s_Drawn.Contains(label)) { return false; }
+			GUI.s_Pressed = label;
+			return true;
+		}
+
 		// How many frames a drag takes from the finger's first move to its lift.
 		public static int DragFrames = 6;
 
 		// A finger down and up on the active object the path names (see FindObject), a frame apart, the
-		// press, release and click going through the event system; then a frame. False if there is no such object.
+		// press, release and click going through the event system; then a frame. With no such object, the GUI button
+		// drawn with that label is pressed, and a frame runs. False if there is neither.
 		public static bool Tap(string path)
 		{
 			GameObject target = FindObject(path);
-			if (target == null) { return false; }
+			if (target == null)
+			{
+				if (!PressGuiButton(path)) { return false; }
+				Step();
+				return true;
+			}
 			Vector3 point = ScreenPoint(target);
 			FingerDown(target, point);
 			Step();
@@ -318,6 +337,8 @@ namespace UnityEngine
 				}
 				Dump(go, 1, sb);
 			}
+			// What OnGUI draws over the scene: its buttons, by label.
+			foreach (string label in GUI.s_Drawn) { sb.Append("GUI button \"").Append(label).Append("\"\n"); }
 			return sb.ToString();
 		}
 
