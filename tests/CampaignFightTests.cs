@@ -93,6 +93,51 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheKnightsChargedSpecialAbilityTappedThenItsTargetTappedStrikesIt()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				// Area2's first level: monsters strong enough to live through the strike, which then gives its buff
+				// (a strike with no buff gives none).
+				var user = StartAtMainScreen(store);
+				user.Campaign.Race = GlobalCommon.CampaignRace.Area2;
+				TitleSceneRelogin();
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("CampaignArea2(Clone)/Level1/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 3000));
+				// The fight's draws (turn order, gems, hits) as in every run.
+				global::Common.Assets.Scripts.Common.Random.InitializeOfflineSeed(3);
+				Fight(1);
+				Assert.NotNull(MoveUntil(() => GamePlayContext.Instance.TurnManager.CurrentTurn.Unit.Type == HeroType.Warrior));
+
+				// The knight's special ability (its starting tier opens the slot), charged as bursts charge it.
+				var unit = GamePlayContext.Instance.TurnManager.CurrentTurn.Unit;
+				var ability = unit.Abilities.OfType<Assets.Scripts.Client.GamePlay.Abilities.BattleAbility>().First(a => a != unit.NormalAbility);
+				ability.EnergyCharge(ability.RequiredEnergy);
+				var icon = unit.GetComponent<Scripts.Client.GamePlay.Battle.HeroCard>().BattleAbilityIcons.Single(i => i.Ability == ability);
+				Assert.True(PlayerHost.Tap(CardPath(unit) + "/Canvas/" + icon.transform.parent.name + "/BattleAbilityIcon(Clone)/AbilityButton"));
+				// With a choice of targets, they are picked once the black overlay has come over the battle.
+				var target = GamePlayContext.Instance.TurnManager.GetUnits().Where(ability.IsTargetOptional).OrderBy(u => u.CurrentHealth).Last();
+				int health = target.CurrentHealth;
+				Assert.True(PlayerHost.RunUntil(() => GamePlayContext.Instance.InGameBlackOverlayParent.GetComponent<CanvasGroup>().alpha >= 1
+					|| ability.CurrentEnergy == 0, 300));
+				if (ability.CurrentEnergy != 0)
+				{
+					Assert.True(PlayerHost.Tap(CardPath(target) + "/Canvas/CardBase"));
+				}
+
+				Assert.True(PlayerHost.RunUntil(() => ability.CurrentEnergy == 0 && target.CurrentHealth < health, 600));
+				Assert.True(target.Alive);
+				WaitForMyMove();
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		static string CardPath(Scripts.Client.GamePlay.Battle.BattleUnit unit)
+		{
+			return unit.Position.transform.parent.name + "/" + unit.Position.name + "/" + unit.name;
+		}
+
+		[Fact]
 		public void AWeakLevelWonWithDragsMovesTheCampaignOnAndHomeShowsTheNextLevelWithTheRewards()
 		{
 			GameServer.UserStore store;
@@ -103,15 +148,7 @@ namespace Tests
 				int clientGold = ClientUserDataManager.Instance.UserData.InventoryData.Gold;
 
 				Fight(1);
-				for (int move = 0; move < 60 && ScreenStack.Instance.GetScreen<VictoryPopup>() == null; move++)
-				{
-					var board = WaitForMyMove();
-					if (board != null)
-					{
-						var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
-						DragGem(board, swap.First, swap.Second);
-					}
-				}
+				Assert.Null(MoveUntil(() => false));
 				Assert.NotNull(ScreenStack.Instance.GetScreen<VictoryPopup>());
 				// Home shows once the stars and the rewards have been shown.
 				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<CampaignFightEndScreen>() != null, 600));
@@ -186,15 +223,7 @@ namespace Tests
 				Assert.NotNull(PlayerHost.FindObject("ButtonSwitchArea"));
 
 				Fight(20);
-				for (int move = 0; move < 60 && ScreenStack.Instance.GetScreen<DefeatPopup>() == null; move++)
-				{
-					var board = WaitForMyMove();
-					if (board != null)
-					{
-						var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
-						DragGem(board, swap.First, swap.Second);
-					}
-				}
+				Assert.Null(MoveUntil(() => false));
 				// The OK and shop buttons show a moment after the popup.
 				Assert.NotNull(ScreenStack.Instance.GetScreen<DefeatPopup>());
 				PlayerHost.Step();
@@ -204,6 +233,40 @@ namespace Tests
 					&& PlayerHost.FindObject("CampaignArea3(Clone)/Level20/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 1500));
 				Assert.Equal(20, user.Campaign.LevelOrder);
 				Assert.True(store.LastGameStats.ContainsKey(user.UserId));
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void TheAreaSwitchShowsAnAreaReachedAndLocksTheOnesAfterIt()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				var user = StartAtMainScreen(store);
+				user.Campaign.Race = GlobalCommon.CampaignRace.Area2;
+				user.Campaign.LevelOrder = 3;
+				TitleSceneRelogin();
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("CampaignArea2(Clone)/Level3/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 3000));
+
+				Assert.True(PlayerHost.Tap("ButtonSwitchArea"));
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<SwitchCampaignAreaScreen>() != null, 300));
+				PlayerHost.RunFrames(10);
+				var enter = ScreenStack.Instance.GetScreen<SwitchCampaignAreaScreen>().ButtonEnter;
+				Vector3 middle = PlayerHost.ScreenPoint(PlayerHost.FindObject("AreaScrollView"));
+				// A swipe to the left shows Area3, which the user has not reached.
+				Assert.True(PlayerHost.Drag("AreaScrollView", (middle.x - 300) + "," + middle.y));
+				PlayerHost.RunFrames(30);
+				Assert.False(enter.interactable);
+				Assert.True(PlayerHost.Drag("AreaScrollView", (middle.x + 300) + "," + middle.y));
+				PlayerHost.RunFrames(30);
+				Assert.True(PlayerHost.Drag("AreaScrollView", (middle.x + 300) + "," + middle.y));
+				PlayerHost.RunFrames(30);
+				Assert.True(enter.interactable);
+
+				Assert.True(PlayerHost.Tap("ButtonEnter"));
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("CampaignArea1(Clone)/Level11/CampaignLevelItem(Clone)/FinishedLevel") != null, 600));
+				Assert.Null(PlayerHost.FindObject("CampaignArea2(Clone)"));
 				Assert.Empty(PlayerHost.Exceptions);
 			}
 		}
@@ -247,6 +310,22 @@ namespace Tests
 				|| (GamePlayContext.Instance != null && GamePlayContext.Instance.TurnManager != null && GamePlayContext.Instance.GemBoard.Interactive
 					&& GamePlayContext.Instance.GemBoard.GetComponent<GemBoardDragHandler>().AllowNewDrag), 3000));
 			return GamePlayContext.Instance.GemBoard.Interactive ? GamePlayContext.Instance.GemBoard : null;
+		}
+
+		/// <summary>
+		/// The user's moves, each the first drag that makes a line, until the condition holds on a move of
+		/// the user (then the board) or the fight has ended (then null).
+		/// </summary>
+		static GemBoard MoveUntil(System.Func<bool> condition)
+		{
+			var board = WaitForMyMove();
+			for (int move = 0; move < 60 && board != null && !condition(); move++)
+			{
+				var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
+				DragGem(board, swap.First, swap.Second);
+				board = WaitForMyMove();
+			}
+			return board;
 		}
 
 		/// <summary>
