@@ -6,7 +6,6 @@ using System.Linq;
 using Assets.Scripts.Client.GamePlay.Configs;
 using Assets.Scripts.Client.Common;
 using Common.Assets.Scripts.Common;
-using Common.Assets.Scripts.Common.HttpMessages;
 using Scripts.Client.GamePlay.Hero;
 using SellaRo.Assets.Scripts.Common.ClientRewards;
 using SellaRo.Assets.Scripts.Common.Hero;
@@ -193,25 +192,6 @@ namespace GameServer
 			UserHeroData hero = new UserHeroData(data, 0);
 			hero.HeroId = ++m_LastHeroId;
 			return hero;
-		}
-
-		/// <summary>
-		/// The user's hero card of that id, or null.
-		/// </summary>
-		public static UserHeroData FindHero(UserData user, long heroId)
-		{
-			return user == null ? null : user.InventoryHeroes.FirstOrDefault(h => h.HeroId == heroId);
-		}
-
-		/// <summary>
-		/// A refusal: Result false with the message the client shows or logs.
-		/// </summary>
-		public static T Refuse<T>(string message) where T : ResponseDataBase, new()
-		{
-			T response = new T();
-			response.Result = false;
-			response.ErrorMessage = message;
-			return response;
 		}
 
 		/// <summary>

@@ -1,5 +1,6 @@
 // Server stand-in (replaces the game server's hero card pages: UpgradeHeroCard, UpgradeHeroCardTier, UpgradeHeroAbility, SellHeroCard, DebugHandlers/CheatHeroQuickLevelUp): applies to the stored user the rules the client shows (the experience table, HeroConstants).
 using System;
+using System.Linq;
 using Common.Assets.Scripts.Common;
 using Common.Assets.Scripts.Common.HttpMessages;
 using SellaRo.Assets.Scripts.Common.Hero;
@@ -9,30 +10,53 @@ using SellaRo.Assets.Scripts.Common.User;
 namespace GameServer
 {
 	/// <summary>
-	/// A page about one of the user's hero cards: a hero the user doesn't own is refused; changes go
-	/// to a copy that replaces the stored card (in the inventory and in the sets) and is answered.
+	/// A page of rules about the request's user: the page fills the reply, or gives the message of a
+	/// refusal, which the reply carries with Result false.
 	/// </summary>
-	public abstract class HeroPageHandler<TRequest, TResponse> : PageHandler<TRequest, TResponse>
+	public abstract class UserRulePageHandler<TRequest, TResponse> : UserPageHandler<TRequest, TResponse>
 		where TRequest : RequestDataBase, new()
 		where TResponse : ResponseDataBase, new()
 	{
-		protected readonly UserStore Store;
+		protected UserRulePageHandler(HttpMessage<TRequest, TResponse> message, UserStore store)
+			: base(message, store)
+		{
+		}
+
+		protected abstract string Apply(TRequest request, UserData user, TResponse response);
+
+		protected override void Answer(TRequest request, UserData user, TResponse response)
+		{
+			string refusal = Apply(request, user, response);
+			if (refusal != null)
+			{
+				response.Result = false;
+				response.ErrorMessage = refusal;
+			}
+		}
+	}
+
+	/// <summary>
+	/// A page about one of the user's hero cards: a hero the user doesn't own is refused; changes go
+	/// to a copy that replaces the stored card (in the inventory and in the sets) and is answered.
+	/// </summary>
+	public abstract class HeroPageHandler<TRequest, TResponse> : UserRulePageHandler<TRequest, TResponse>
+		where TRequest : RequestDataBase, new()
+		where TResponse : ResponseDataBase, new()
+	{
 		readonly Func<TRequest, long> m_HeroId;
 
 		protected HeroPageHandler(HttpMessage<TRequest, TResponse> message, UserStore store, Func<TRequest, long> heroId)
-			: base(message)
+			: base(message, store)
 		{
-			Store = store;
 			m_HeroId = heroId;
 		}
 
-		protected abstract TResponse Answer(TRequest request, UserData user, UserHeroData hero);
+		protected abstract string Apply(TRequest request, UserData user, UserHeroData hero, TResponse response);
 
-		protected override TResponse Answer(TRequest request)
+		protected override string Apply(TRequest request, UserData user, TResponse response)
 		{
-			UserData user = Store.Find(request.UserId);
-			UserHeroData hero = UserStore.FindHero(user, m_HeroId(request));
-			return hero == null ? UserStore.Refuse<TResponse>("You don't own this hero.") : Answer(request, user, hero);
+			UserHeroData hero = user.InventoryHeroes.FirstOrDefault(h => h.HeroId == m_HeroId(request));
+			return hero == null ? "You don't own this hero." : Apply(request, user, hero, response);
 		}
 
 		protected static UserHeroData Upgrade(UserData user, UserHeroData hero, Action<UserHeroData> change)
@@ -43,6 +67,7 @@ namespace GameServer
 			return upgraded;
 		}
 	}
+
 	/// <summary>
 	/// One level up: the gold of HeroConstants for the next level and the hero cards (experience) that
 	/// the table asks for it; the cards are counted, not spent, since experience is their total.
@@ -54,25 +79,26 @@ namespace GameServer
 		{
 		}
 
-		protected override UpgradeHeroCardMessage.ResponseData Answer(UpgradeHeroCardMessage.RequestData request, UserData user, UserHeroData hero)
+		protected override string Apply(UpgradeHeroCardMessage.RequestData request, UserData user, UserHeroData hero, UpgradeHeroCardMessage.ResponseData response)
 		{
 			if (hero.HeroLevel >= HeroConstants.MaxHeroLevel)
 			{
-				return UserStore.Refuse<UpgradeHeroCardMessage.ResponseData>("The hero is at its highest level.");
+				return "The hero is at its highest level.";
 			}
 			int gold = HeroConstants.GetHeroLevelUpRequiredGold(hero.HeroLevel);
 			if (user.InventoryData.Gold < gold)
 			{
-				return UserStore.Refuse<UpgradeHeroCardMessage.ResponseData>("You don't have enough gold.");
+				return "You don't have enough gold.";
 			}
 			if (hero.Experience < Store.HeroExperience.GetRequiredExpForLevel(hero.HeroLevel + 1))
 			{
-				return UserStore.Refuse<UpgradeHeroCardMessage.ResponseData>("You don't have enough hero cards.");
+				return "You don't have enough hero cards.";
 			}
 
 			user.InventoryData.Gold -= gold;
-			UserHeroData upgraded = Upgrade(user, hero, h => h.HeroLevel++);
-			return new UpgradeHeroCardMessage.ResponseData { UpgradedHero = upgraded, Gold = user.InventoryData.Gold };
+			response.UpgradedHero = Upgrade(user, hero, h => h.HeroLevel++);
+			response.Gold = user.InventoryData.Gold;
+			return null;
 		}
 	}
 
@@ -87,33 +113,30 @@ namespace GameServer
 		{
 		}
 
-		protected override UpgradeHeroCardTierMessage.ResponseData Answer(UpgradeHeroCardTierMessage.RequestData request, UserData user, UserHeroData hero)
+		protected override string Apply(UpgradeHeroCardTierMessage.RequestData request, UserData user, UserHeroData hero, UpgradeHeroCardTierMessage.ResponseData response)
 		{
 			int level;
 			short shards;
 			if (!HeroConstants.HeroTierUpLevelMap.TryGetValue(hero.Tier, out level) ||
 				!HeroConstants.HeroTierUpRequiredElementShard.TryGetValue(hero.Tier, out shards))
 			{
-				return UserStore.Refuse<UpgradeHeroCardTierMessage.ResponseData>("This hero can't be raised to a higher tier.");
+				return "This hero can't be raised to a higher tier.";
 			}
 			if (hero.HeroLevel < level)
 			{
-				return UserStore.Refuse<UpgradeHeroCardTierMessage.ResponseData>(string.Format("The hero must be at level {0}.", level));
+				return string.Format("The hero must be at level {0}.", level);
 			}
 			GlobalCommon.GemElement element = Store.Heroes.GetHeroOccupation(hero.OccupationName).Element;
 			if (user.InventoryData.GetElementShardCount(element) < shards)
 			{
-				return UserStore.Refuse<UpgradeHeroCardTierMessage.ResponseData>("You don't have enough element shards.");
+				return "You don't have enough element shards.";
 			}
 
 			user.InventoryData.SetElementShardCount(element, (short)(user.InventoryData.GetElementShardCount(element) - shards));
-			UserHeroData upgraded = Upgrade(user, hero, h => h.Tier++);
-			return new UpgradeHeroCardTierMessage.ResponseData
-			{
-				UpgradedHero = upgraded,
-				ElementShardCount = user.InventoryData.GetElementShardCount(element),
-				Element = element
-			};
+			response.UpgradedHero = Upgrade(user, hero, h => h.Tier++);
+			response.ElementShardCount = user.InventoryData.GetElementShardCount(element);
+			response.Element = element;
+			return null;
 		}
 	}
 
@@ -128,32 +151,33 @@ namespace GameServer
 		{
 		}
 
-		protected override UpgradeHeroAbilityMessage.ResponseData Answer(UpgradeHeroAbilityMessage.RequestData request, UserData user, UserHeroData hero)
+		protected override string Apply(UpgradeHeroAbilityMessage.RequestData request, UserData user, UserHeroData hero, UpgradeHeroAbilityMessage.ResponseData response)
 		{
 			int index = request.AbilityIndex;
 			HeroOccupation occupation = Store.Heroes.GetHeroOccupation(hero.OccupationName);
 			if (index < 0 || index >= hero.AbilityLevels.Count || index >= occupation.AbilitySlots.Count || index >= (int)hero.Tier)
 			{
-				return UserStore.Refuse<UpgradeHeroAbilityMessage.ResponseData>("This ability is locked.");
+				return "This ability is locked.";
 			}
 			int abilityLevel = hero.AbilityLevels[index];
 			if (abilityLevel >= occupation.AbilitySlots[index].Abilities.Count || abilityLevel > HeroConstants.AbilityUpgradeMythrilRequirements.GetLength(1))
 			{
-				return UserStore.Refuse<UpgradeHeroAbilityMessage.ResponseData>("This skill level is already maxed out.");
+				return "This skill level is already maxed out.";
 			}
 			if (hero.HeroLevel < HeroConstants.HeroSkillUpgradeRequireLevelMap[index, abilityLevel])
 			{
-				return UserStore.Refuse<UpgradeHeroAbilityMessage.ResponseData>("The hero's level is too low.");
+				return "The hero's level is too low.";
 			}
 			short mythril = HeroConstants.AbilityUpgradeMythrilRequirements[index, abilityLevel - 1];
 			if (user.InventoryData.Mythril < mythril)
 			{
-				return UserStore.Refuse<UpgradeHeroAbilityMessage.ResponseData>("You don't have enough Mythril.");
+				return "You don't have enough Mythril.";
 			}
 
 			user.InventoryData.Mythril -= mythril;
-			UserHeroData upgraded = Upgrade(user, hero, h => h.AbilityLevels[index]++);
-			return new UpgradeHeroAbilityMessage.ResponseData { UpgradedHero = upgraded, Mythril = user.InventoryData.Mythril };
+			response.UpgradedHero = Upgrade(user, hero, h => h.AbilityLevels[index]++);
+			response.Mythril = user.InventoryData.Mythril;
+			return null;
 		}
 	}
 
@@ -168,16 +192,17 @@ namespace GameServer
 		{
 		}
 
-		protected override SellHeroCardMessage.ResponseData Answer(SellHeroCardMessage.RequestData request, UserData user, UserHeroData hero)
+		protected override string Apply(SellHeroCardMessage.RequestData request, UserData user, UserHeroData hero, SellHeroCardMessage.ResponseData response)
 		{
 			if (!HeroConstants.HeroBaseValueMap.ContainsKey(hero.Tier))
 			{
-				return UserStore.Refuse<SellHeroCardMessage.ResponseData>("This hero can't be sold.");
+				return "This hero can't be sold.";
 			}
 
 			user.InventoryData.Gold += HeroConstants.GetHeroCardPrice(hero.Tier, hero.HeroLevel, Math.Min(hero.AbilityLevels.Count, (int)hero.Tier));
 			user.DeleteHero(hero.HeroId);
-			return new SellHeroCardMessage.ResponseData { Gold = user.InventoryData.Gold };
+			response.Gold = user.InventoryData.Gold;
+			return null;
 		}
 	}
 
@@ -191,19 +216,19 @@ namespace GameServer
 		{
 		}
 
-		protected override CheatHeroQuickLevelUpMessage.ResponseData Answer(CheatHeroQuickLevelUpMessage.RequestData request, UserData user, UserHeroData hero)
+		protected override string Apply(CheatHeroQuickLevelUpMessage.RequestData request, UserData user, UserHeroData hero, CheatHeroQuickLevelUpMessage.ResponseData response)
 		{
 			if (hero.HeroLevel >= HeroConstants.MaxHeroLevel)
 			{
-				return UserStore.Refuse<CheatHeroQuickLevelUpMessage.ResponseData>("The hero is at its highest level.");
+				return "The hero is at its highest level.";
 			}
 
-			UserHeroData upgraded = Upgrade(user, hero, h =>
+			response.UpgradedHero = Upgrade(user, hero, h =>
 			{
 				h.HeroLevel++;
 				h.Experience = Math.Max(h.Experience, Store.HeroExperience.GetRequiredExpForLevel(h.HeroLevel));
 			});
-			return new CheatHeroQuickLevelUpMessage.ResponseData { UpgradedHero = upgraded };
+			return null;
 		}
 	}
 }

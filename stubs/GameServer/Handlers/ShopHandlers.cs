@@ -19,25 +19,17 @@ namespace GameServer
 		static readonly System.Random s_Random = new System.Random();
 
 		/// <summary>
-		/// count cards of random playable heroes, one reward per hero: a hero the user doesn't own
-		/// comes new, at level 1 of the Common tier, the cards past the first as its experience.
+		/// count cards of random playable heroes, one reward per hero (new to the user or more cards).
 		/// </summary>
 		public static List<ClientRewardBase> HeroCards(UserStore store, UserData user, int count)
 		{
 			List<HeroOccupation> occupations = store.PlayableOccupations.ToList();
-			List<ClientRewardBase> cards = new List<ClientRewardBase>();
 			if (occupations.Count == 0)
 			{
-				return cards;
+				return new List<ClientRewardBase>();
 			}
-			foreach (var group in Enumerable.Range(0, count).Select(i => occupations.SelectRandomElement(s_Random)).GroupBy(o => o))
-			{
-				bool isNew = user.GetInventoryHeroCard(group.Key.Name) == null;
-				UserHeroData hero = store.NewHero(group.Key, HeroTier.Common);
-				hero.Experience = isNew ? group.Count() - 1 : 0;
-				cards.Add(new ClientRewardHeroCard { HeroData = hero, Quantity = group.Count(), IsNew = isNew });
-			}
-			return cards;
+			return Enumerable.Range(0, count).Select(i => occupations.SelectRandomElement(s_Random)).GroupBy(o => o)
+				.Select(group => (ClientRewardBase)store.HeroCardReward(user, group.Key, group.Count())).ToList();
 		}
 
 		public static GlobalCommon.GemElement RandomElement()
@@ -69,29 +61,26 @@ namespace GameServer
 	/// Diamonds for a pack of PurchaseCommon: its price, its contents plus bonus. Refused when the
 	/// price isn't there or the user's diamonds don't reach it.
 	/// </summary>
-	public class ExchangeDiamondForProductHandler : PageHandler<ExchangeDiamondForProductMessage.RequestData, ExchangeDiamondForProductMessage.ResponseData>
+	public class ExchangeDiamondForProductHandler : UserRulePageHandler<ExchangeDiamondForProductMessage.RequestData, ExchangeDiamondForProductMessage.ResponseData>
 	{
-		readonly UserStore m_Store;
 
 		public ExchangeDiamondForProductHandler(UserStore store)
-			: base(new ExchangeDiamondForProductMessage(null))
+			: base(new ExchangeDiamondForProductMessage(null), store)
 		{
-			m_Store = store;
 		}
 
-		protected override ExchangeDiamondForProductMessage.ResponseData Answer(ExchangeDiamondForProductMessage.RequestData request)
+		protected override string Apply(ExchangeDiamondForProductMessage.RequestData request, UserData user, ExchangeDiamondForProductMessage.ResponseData response)
 		{
-			UserData user = m_Store.Find(request.UserId);
 			PurchaseCommon.ExchangeProductType type = request.ProductType;
 			int price, contents, bonus;
-			if (user == null || !PurchaseCommon.ExchangeProductPriceMap.TryGetValue(type, out price) ||
+			if (!PurchaseCommon.ExchangeProductPriceMap.TryGetValue(type, out price) ||
 				!PurchaseCommon.ExchangeProductContentMap.TryGetValue(type, out contents))
 			{
-				return UserStore.Refuse<ExchangeDiamondForProductMessage.ResponseData>("This product can't be bought.");
+				return "This product can't be bought.";
 			}
 			if (user.InventoryData.Diamond < price)
 			{
-				return UserStore.Refuse<ExchangeDiamondForProductMessage.ResponseData>("You don't have enough diamond.");
+				return "You don't have enough diamond.";
 			}
 			PurchaseCommon.ExchangeProductBonusContentMap.TryGetValue(type, out bonus);
 			int quantity = contents + bonus;
@@ -104,7 +93,7 @@ namespace GameServer
 			}
 			else if (name.StartsWith("CardPack"))
 			{
-				reward = new PurchasedItemHeroCardPack { HeroCards = ShopRewards.HeroCards(m_Store, user, quantity), DiamondCost = price };
+				reward = new PurchasedItemHeroCardPack { HeroCards = ShopRewards.HeroCards(Store, user, quantity), DiamondCost = price };
 			}
 			else if (name.StartsWith("ElementShardPack"))
 			{
@@ -135,7 +124,8 @@ namespace GameServer
 			{
 				ShopRewards.Apply(user, new[] { reward });
 			}
-			return new ExchangeDiamondForProductMessage.ResponseData { Reward = reward };
+			response.Reward = reward;
+			return null;
 		}
 	}
 
@@ -144,7 +134,7 @@ namespace GameServer
 	/// and the receipt must name that transaction. A diamond pack gives its diamonds, the starter pack
 	/// its robot hero card.
 	/// </summary>
-	public class ValidateInGamePurchaseReceiptHandler : PageHandler<ValidateInGamePurchaseReceiptMessage.RequestData, ValidateInGamePurchaseReceiptMessage.ResponseData>
+	public class ValidateInGamePurchaseReceiptHandler : UserRulePageHandler<ValidateInGamePurchaseReceiptMessage.RequestData, ValidateInGamePurchaseReceiptMessage.ResponseData>
 	{
 		/// <summary>
 		/// Diamonds in each pack: a base of 100 per step, and the bonus the shop names for the pack.
@@ -161,40 +151,36 @@ namespace GameServer
 
 		const string StarterRobotOccupation = "Player Hero HW2GO Robot";
 
-		readonly UserStore m_Store;
 		readonly HashSet<string> m_Transactions = new HashSet<string>();
 
 		public ValidateInGamePurchaseReceiptHandler(UserStore store)
-			: base(new ValidateInGamePurchaseReceiptMessage(null))
+			: base(new ValidateInGamePurchaseReceiptMessage(null), store)
 		{
-			m_Store = store;
 		}
 
-		protected override ValidateInGamePurchaseReceiptMessage.ResponseData Answer(ValidateInGamePurchaseReceiptMessage.RequestData request)
+		protected override string Apply(ValidateInGamePurchaseReceiptMessage.RequestData request, UserData user, ValidateInGamePurchaseReceiptMessage.ResponseData response)
 		{
-			UserData user = m_Store.Find(request.UserId);
 			PurchaseCommon.RealMoneyProductType product = Enum.GetValues(typeof(PurchaseCommon.RealMoneyProductType)).Cast<PurchaseCommon.RealMoneyProductType>()
 				.FirstOrDefault(p => PurchaseCommon.GetProductIdentifier(p) == request.ProductIdentifier);
-			if (user == null || PurchaseCommon.GetProductIdentifier(product) != request.ProductIdentifier || request.Quantity < 1)
+			if (PurchaseCommon.GetProductIdentifier(product) != request.ProductIdentifier || request.Quantity < 1)
 			{
-				return UserStore.Refuse<ValidateInGamePurchaseReceiptMessage.ResponseData>("Unknown product.");
+				return "Unknown product.";
 			}
 			if (string.IsNullOrEmpty(request.TransactionIdentifier) || m_Transactions.Contains(request.TransactionIdentifier) ||
 				!request.ReceiptPayload.Contains("\"" + request.TransactionIdentifier + "\""))
 			{
-				return UserStore.Refuse<ValidateInGamePurchaseReceiptMessage.ResponseData>("The receipt is not valid.");
+				return "The receipt is not valid.";
 			}
 
 			List<ClientRewardBase> items = new List<ClientRewardBase>();
 			if (product == PurchaseCommon.RealMoneyProductType.StarterRobotCardPack)
 			{
-				HeroOccupation robot = m_Store.Heroes.Occupations.FirstOrDefault(o => o.Name == StarterRobotOccupation);
+				HeroOccupation robot = Store.Heroes.Occupations.FirstOrDefault(o => o.Name == StarterRobotOccupation);
 				if (robot == null)
 				{
-					return UserStore.Refuse<ValidateInGamePurchaseReceiptMessage.ResponseData>("The starter pack's hero is not in the hero data.");
+					return "The starter pack's hero is not in the hero data.";
 				}
-				UserHeroData hero = m_Store.NewHero(robot, HeroTier.Common);
-				items.Add(new ClientRewardHeroCard { HeroData = hero, Quantity = 1, IsNew = user.GetInventoryHeroCard(robot.Name) == null });
+				items.Add(Store.HeroCardReward(user, robot, 1));
 			}
 			else
 			{
@@ -203,7 +189,8 @@ namespace GameServer
 
 			m_Transactions.Add(request.TransactionIdentifier);
 			ShopRewards.Apply(user, items);
-			return new ValidateInGamePurchaseReceiptMessage.ResponseData { PurchasedItems = items };
+			response.PurchasedItems = items;
+			return null;
 		}
 	}
 
@@ -211,44 +198,39 @@ namespace GameServer
 	/// The free gift of a watched ad: a random hero card, element shards and Mythril, once per
 	/// GlobalCommon.FreeGiftInterval; the answer gives the count-down to the next one.
 	/// </summary>
-	public class GetRewardsAfterWatchingAdsHandler : PageHandler<GetRewardsAfterWatchingAdsMessage.RequestData, GetRewardsAfterWatchingAdsMessage.ResponseData>
+	public class GetRewardsAfterWatchingAdsHandler : UserRulePageHandler<GetRewardsAfterWatchingAdsMessage.RequestData, GetRewardsAfterWatchingAdsMessage.ResponseData>
 	{
 		const int ElementShards = 2;
 		const int Mythril = 2;
 
-		readonly UserStore m_Store;
 		readonly Dictionary<long, DateTime> m_NextFreeGifts = new Dictionary<long, DateTime>();
 
 		public Func<DateTime> Now = () => DateTime.UtcNow;
 
 		public GetRewardsAfterWatchingAdsHandler(UserStore store)
-			: base(new GetRewardsAfterWatchingAdsMessage(null))
+			: base(new GetRewardsAfterWatchingAdsMessage(null), store)
 		{
-			m_Store = store;
 		}
 
-		protected override GetRewardsAfterWatchingAdsMessage.ResponseData Answer(GetRewardsAfterWatchingAdsMessage.RequestData request)
+		protected override string Apply(GetRewardsAfterWatchingAdsMessage.RequestData request, UserData user, GetRewardsAfterWatchingAdsMessage.ResponseData response)
 		{
-			UserData user = m_Store.Find(request.UserId);
-			if (user == null)
-			{
-				return UserStore.Refuse<GetRewardsAfterWatchingAdsMessage.ResponseData>("Unknown user.");
-			}
 			DateTime now = Now();
 			DateTime next;
 			if (m_NextFreeGifts.TryGetValue(user.UserId, out next) && next > now)
 			{
-				return UserStore.Refuse<GetRewardsAfterWatchingAdsMessage.ResponseData>("The free gift is not ready yet.");
+				return "The free gift is not ready yet.";
 			}
 
-			List<ClientRewardBase> rewards = ShopRewards.HeroCards(m_Store, user, 1);
+			List<ClientRewardBase> rewards = ShopRewards.HeroCards(Store, user, 1);
 			rewards.Add(new ClientRewardElementShard { Element = ShopRewards.RandomElement(), Quantity = ElementShards });
 			rewards.Add(new ClientRewardMythril { Quantity = Mythril });
 			ShopRewards.Apply(user, rewards);
 
 			m_NextFreeGifts[user.UserId] = now + GlobalCommon.FreeGiftInterval;
 			user.FreeGiftCountDown = GlobalCommon.FreeGiftInterval;
-			return new GetRewardsAfterWatchingAdsMessage.ResponseData { NextFreeGiftCountDown = GlobalCommon.FreeGiftInterval, Rewards = rewards };
+			response.NextFreeGiftCountDown = GlobalCommon.FreeGiftInterval;
+			response.Rewards = rewards;
+			return null;
 		}
 	}
 }
