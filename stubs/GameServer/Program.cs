@@ -55,6 +55,12 @@ namespace GameServer
 			server.Register(new PlayerInviteFacebookFriendsHandler(store));
 			server.Register(new StoreDevicePushNotificationTokenHandler(store));
 			server.Register(new CheckForExistingPlatformSpecificUserHandler(store));
+			server.Register(new SetUserCampaignProgressHandler(store));
+			server.Register(new CheatGetSomeResourcesHandler(store));
+			server.Register(new CheatAwardHeroCardHandler(store));
+			server.Register(new CheatRefillStaminaHandler(store));
+			server.Register(new CheatJoinDailyCampaignHandler(store));
+			server.Register(new ResetUserHandler(store));
 			return server;
 		}
 
