@@ -205,8 +205,13 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				// The price table has no Original tier.
-				UserData stored = Start(store, u => { }, h => h.Tier = HeroTier.Original);
+				// The price table has no Original tier. A second hero, of the Common tier, in the next slot.
+				UserData stored = Start(store, u =>
+				{
+					UserHeroData second = store.NewHero(store.PlayableOccupations.ElementAt(1), HeroTier.Common);
+					u.AddHero(second);
+					u.EquipHero(second, 0, true, 1);
+				}, h => h.Tier = HeroTier.Original);
 				int count = stored.InventoryHeroes.Count;
 				OpenHero();
 				TapWhenThere("ButtonSellHero");
@@ -219,7 +224,7 @@ namespace Tests
 				Tap("ButtonClose");
 				Assert.True(PlayerHost.RunUntil(() => Top is MainScreen, 300));
 
-				// The second hero: Common, level 1, one ability.
+				// The second hero: level 1, one ability.
 				UserHeroData hero = stored.InventoryHeroes[1];
 				int gold = GlobalCommon.UserStartupGold + HeroConstants.GetHeroCardPrice(HeroTier.Common, 1, 1);
 				OpenHero("Front1");

@@ -16,7 +16,7 @@ namespace GameServer
 		/// There is no Facebook here to check the token with: an account needs an id and a token,
 		/// and is refused when another user connected it first.
 		/// </summary>
-		protected override void Answer(ConnectFacebookMessage.RequestData request, UserData user, ConnectFacebookMessage.ResponseData response)
+		protected override string Apply(ConnectFacebookMessage.RequestData request, UserData user, ConnectFacebookMessage.ResponseData response)
 		{
 			if (string.IsNullOrEmpty(request.FacebookId) || string.IsNullOrEmpty(request.AccessToken))
 			{
@@ -31,6 +31,7 @@ namespace GameServer
 				Store.FacebookIds[user.UserId] = request.FacebookId;
 			}
 			response.Result = response.ErrorMessage.Length == 0;
+			return null;
 		}
 	}
 }

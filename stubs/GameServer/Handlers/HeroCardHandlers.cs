@@ -10,36 +10,10 @@ using SellaRo.Assets.Scripts.Common.User;
 namespace GameServer
 {
 	/// <summary>
-	/// A page of rules about the request's user: the page fills the reply, or gives the message of a
-	/// refusal, which the reply carries with Result false.
-	/// </summary>
-	public abstract class UserRulePageHandler<TRequest, TResponse> : UserPageHandler<TRequest, TResponse>
-		where TRequest : RequestDataBase, new()
-		where TResponse : ResponseDataBase, new()
-	{
-		protected UserRulePageHandler(HttpMessage<TRequest, TResponse> message, UserStore store)
-			: base(message, store)
-		{
-		}
-
-		protected abstract string Apply(TRequest request, UserData user, TResponse response);
-
-		protected override void Answer(TRequest request, UserData user, TResponse response)
-		{
-			string refusal = Apply(request, user, response);
-			if (refusal != null)
-			{
-				response.Result = false;
-				response.ErrorMessage = refusal;
-			}
-		}
-	}
-
-	/// <summary>
 	/// A page about one of the user's hero cards: a hero the user doesn't own is refused; changes go
 	/// to a copy that replaces the stored card (in the inventory and in the sets) and is answered.
 	/// </summary>
-	public abstract class HeroPageHandler<TRequest, TResponse> : UserRulePageHandler<TRequest, TResponse>
+	public abstract class HeroPageHandler<TRequest, TResponse> : UserPageHandler<TRequest, TResponse>
 		where TRequest : RequestDataBase, new()
 		where TResponse : ResponseDataBase, new()
 	{

@@ -61,7 +61,7 @@ namespace GameServer
 	/// Diamonds for a pack of PurchaseCommon: its price, its contents plus bonus. Refused when the
 	/// price isn't there or the user's diamonds don't reach it.
 	/// </summary>
-	public class ExchangeDiamondForProductHandler : UserRulePageHandler<ExchangeDiamondForProductMessage.RequestData, ExchangeDiamondForProductMessage.ResponseData>
+	public class ExchangeDiamondForProductHandler : UserPageHandler<ExchangeDiamondForProductMessage.RequestData, ExchangeDiamondForProductMessage.ResponseData>
 	{
 
 		public ExchangeDiamondForProductHandler(UserStore store)
@@ -134,7 +134,7 @@ namespace GameServer
 	/// and the receipt must name that transaction. A diamond pack gives its diamonds, the starter pack
 	/// its robot hero card.
 	/// </summary>
-	public class ValidateInGamePurchaseReceiptHandler : UserRulePageHandler<ValidateInGamePurchaseReceiptMessage.RequestData, ValidateInGamePurchaseReceiptMessage.ResponseData>
+	public class ValidateInGamePurchaseReceiptHandler : UserPageHandler<ValidateInGamePurchaseReceiptMessage.RequestData, ValidateInGamePurchaseReceiptMessage.ResponseData>
 	{
 		/// <summary>
 		/// Diamonds in each pack: a base of 100 per step, and the bonus the shop names for the pack.
@@ -198,7 +198,7 @@ namespace GameServer
 	/// The free gift of a watched ad: a random hero card, element shards and Mythril, once per
 	/// GlobalCommon.FreeGiftInterval; the answer gives the count-down to the next one.
 	/// </summary>
-	public class GetRewardsAfterWatchingAdsHandler : UserRulePageHandler<GetRewardsAfterWatchingAdsMessage.RequestData, GetRewardsAfterWatchingAdsMessage.ResponseData>
+	public class GetRewardsAfterWatchingAdsHandler : UserPageHandler<GetRewardsAfterWatchingAdsMessage.RequestData, GetRewardsAfterWatchingAdsMessage.ResponseData>
 	{
 		const int ElementShards = 2;
 		const int Mythril = 2;
