@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Common.Assets.Scripts.Common;
+using Scripts.Client.GamePlay;
 using Assets.Scripts.Client.Common.User;
 using Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.UI.Controls;
@@ -91,6 +92,47 @@ namespace Tests
 				Assert.Empty(stored.UserPendingRewards);
 				Assert.False(MainScreen.Instance.LeaderboardNoticeIcon.activeSelf);
 				Assert.Equal("Victory", MainScreen.Instance.GetSubPanel<SocialPanel>(3).LeaderboardName.text);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void StaminaSpentOnAFightComesBackOverGameTimeUpToItsCapAndNoFurther()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				StartAs(LoggedInToday(store));
+				UserData user = ClientUserDataManager.Instance.UserData;
+				Assert.Equal(GlobalCommon.UserFullStamina, user.CurrentStamina);
+
+				// Fight at the first level, then retreat to the main screen.
+				Assert.True(PlayerHost.Tap("Level1/CampaignLevelItem(Clone)/TouchArea"));
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonFight") != null, 300));
+				Assert.True(PlayerHost.Tap("ButtonFight"));
+				Assert.True(PlayerHost.RunUntil(() => GamePlayContext.Instance != null && GamePlayContext.Instance.GemBoard != null
+					&& GamePlayContext.Instance.GemBoard.Interactive, 3000));
+				Assert.True(PlayerHost.Tap("ButtonExit"));
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonRetreat") != null, 300));
+				Assert.True(PlayerHost.Tap("ButtonRetreat"));
+				Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && GamePlayContext.Instance == null
+					&& PlayerHost.FindObject("Level1/CampaignLevelItem(Clone)") != null, 1500));
+				Assert.Same(user, ClientUserDataManager.Instance.UserData);
+				Assert.Equal(GlobalCommon.UserFullStamina - 1, user.CurrentStamina);
+
+				// A minute of game time a second: a point comes back after the refill time, and no more
+				// after that.
+				Time.timeScale = 60f;
+				double refill = GlobalCommon.StaminaRefillTime.TotalSeconds;
+				PlayerHost.RunFrames((int)(refill / 2 / 60 / PlayerHost.FrameStep));
+				Assert.Equal(GlobalCommon.UserFullStamina - 1, user.CurrentStamina);
+				Assert.InRange(user.StaminaRefillCountDown.TotalSeconds, refill / 2 - 60, refill / 2 + 60);
+				PlayerHost.RunFrames((int)(refill / 60 / PlayerHost.FrameStep));
+				Assert.Equal(GlobalCommon.UserFullStamina, user.CurrentStamina);
+				PlayerHost.RunFrames((int)(2 * refill / 60 / PlayerHost.FrameStep));
+				Assert.Equal(GlobalCommon.UserFullStamina, user.CurrentStamina);
+				Assert.Equal(TimeSpan.Zero, user.StaminaRefillCountDown);
+				Assert.Equal(GlobalCommon.UserFullStamina + "/10", MainScreen.Instance.StaminaCount.text);
 				Assert.Empty(PlayerHost.Exceptions);
 			}
 		}

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Assets.Scripts.Client.Audio;
 using Assets.Scripts.Client.Common.User;
 using GooglePlayGames;
 using Scripts.Client.UI.BasicControls;
@@ -66,6 +67,33 @@ namespace Tests
 
 				Assert.Equal(3, stored.PortraitId);
 				Assert.Equal(0, ClientUserDataManager.Instance.UserData.PortraitId);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void TheMusicSwitchedOffStaysOffAfterARestart()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				SettingsScreen settings = StartInSettings(DailyTests.LoggedInToday(store));
+				Assert.True(settings.MusicSwitch.IsOn);
+				Assert.True(PlayerHost.Tap("MusicSwitch/TouchArea"));
+				PlayerHost.RunFrames(10);
+				Assert.False(settings.MusicSwitch.IsOn);
+				Assert.Equal(0f, MusicTrackPlayer.Instance.Volume);
+
+				// The player quits, and starts again on the same device.
+				string device = PlayerHost.PersistentDataPath;
+				PlayerHost.Quit();
+				GameStart.Run(true);
+				PlayerHost.PersistentDataPath = device;
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance != null && ScreenStack.Instance.GetScreen<MainScreen>() != null
+					&& ScreenStack.Instance.GetScreen<StartupScreen>() == null, 3000));
+				Assert.Equal(0f, MusicTrackPlayer.Instance.Volume);
+				settings = DailyTests.Open<SettingsScreen>(MainScreen.Instance.ButtonSettings);
+				Assert.False(settings.MusicSwitch.IsOn);
 				Assert.Empty(PlayerHost.Exceptions);
 			}
 		}
