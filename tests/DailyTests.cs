@@ -49,6 +49,18 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// The campaign panel's way into the day's rift: its entry, then Enter on the rift's info screen.
+		/// </summary>
+		static void EnterRift(CampaignPanel campaign)
+		{
+			DailyCampaignInfoScreen info = Open<DailyCampaignInfoScreen>(campaign.DailyCampaignEntry);
+			Press(info.ButtonEnter);
+			Assert.True(PlayerHost.RunUntil(() => campaign.AreaNameText.text == "Daily Rift"
+				&& campaign.GetComponentsInChildren<CampaignLevelItem>().Length == 5, 600));
+			PlayerHost.RunFrames(60);
+		}
+
+		/// <summary>
 		/// A user of the store that logged in today already, so the login brings no daily bonus.
 		/// </summary>
 		internal static UserData LoggedInToday(GameServer.UserStore store)
@@ -102,21 +114,25 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				StartAs(LoggedInToday(store));
+				UserData stored = LoggedInToday(store);
+				stored.DailyCampaign = new DailyCampaignData { Race = GlobalCommon.CampaignRace.DailyMonday, LevelOrder = 1 };
+				StartAs(stored);
 				UserData user = ClientUserDataManager.Instance.UserData;
 				Assert.Equal(GlobalCommon.UserFullStamina, user.CurrentStamina);
 
-				// Fight at the first level, then retreat to the main screen.
-				Assert.True(PlayerHost.Tap("Level1/CampaignLevelItem(Clone)/TouchArea"));
+				// Fight at the rift's first level, then retreat to the main screen.
+				EnterRift(MainScreen.Instance.GetSubPanel<CampaignPanel>(0));
+				Assert.True(PlayerHost.Tap("CampaignDailyArea(Clone)/Level1/CampaignLevelItem(Clone)/TouchArea"));
 				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonFight") != null, 300));
 				Assert.True(PlayerHost.Tap("ButtonFight"));
 				Assert.True(PlayerHost.RunUntil(() => GamePlayContext.Instance != null && GamePlayContext.Instance.GemBoard != null
 					&& GamePlayContext.Instance.GemBoard.Interactive, 3000));
+				Assert.Equal(GlobalCommon.UserFullStamina - 1, stored.CurrentStamina);
 				Assert.True(PlayerHost.Tap("ButtonExit"));
 				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonRetreat") != null, 300));
 				Assert.True(PlayerHost.Tap("ButtonRetreat"));
 				Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && GamePlayContext.Instance == null
-					&& PlayerHost.FindObject("Level1/CampaignLevelItem(Clone)") != null, 1500));
+					&& PlayerHost.FindObject("CampaignDailyArea(Clone)/Level1/CampaignLevelItem(Clone)") != null, 1500));
 				Assert.Same(user, ClientUserDataManager.Instance.UserData);
 				Assert.Equal(GlobalCommon.UserFullStamina - 1, user.CurrentStamina);
 
@@ -149,11 +165,7 @@ namespace Tests
 				StartAs(stored);
 				CampaignPanel campaign = MainScreen.Instance.GetSubPanel<CampaignPanel>(0);
 				Assert.StartsWith("End in ", campaign.DailyCampaignCoundDown.text);
-				DailyCampaignInfoScreen info = Open<DailyCampaignInfoScreen>(campaign.DailyCampaignEntry);
-				Press(info.ButtonEnter);
-				Assert.True(PlayerHost.RunUntil(() => campaign.AreaNameText.text == "Daily Rift"
-					&& campaign.GetComponentsInChildren<CampaignLevelItem>().Length == 5, 600));
-				PlayerHost.RunFrames(60);
+				EnterRift(campaign);
 				Assert.Equal("Quit Rift", campaign.DailyCampaignEntryText.text);
 
 				CampaignLevelItem level = campaign.GetComponentsInChildren<CampaignLevelItem>()

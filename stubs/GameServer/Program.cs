@@ -38,6 +38,14 @@ namespace GameServer
 			server.Register(new ReportCampaignFightEndHandler(store));
 			server.Register(new UploadUserGamePlayStatsHandler(store));
 			server.Register(new WatchAdsAfterFightHandler(store));
+			server.Register(new UpgradeHeroCardHandler(store));
+			server.Register(new UpgradeHeroCardTierHandler(store));
+			server.Register(new UpgradeHeroAbilityHandler(store));
+			server.Register(new SellHeroCardHandler(store));
+			server.Register(new CheatHeroQuickLevelUpHandler(store));
+			server.Register(new ExchangeDiamondForProductHandler(store));
+			server.Register(new ValidateInGamePurchaseReceiptHandler(store));
+			server.Register(new GetRewardsAfterWatchingAdsHandler(store));
 			server.Register(new ClaimPendingUserRewardHandler(store));
 			server.Register(new SetUserNicknameHandler(store));
 			server.Register(new SetUserPortraitHandler(store));
@@ -47,6 +55,12 @@ namespace GameServer
 			server.Register(new PlayerInviteFacebookFriendsHandler(store));
 			server.Register(new StoreDevicePushNotificationTokenHandler(store));
 			server.Register(new CheckForExistingPlatformSpecificUserHandler(store));
+			server.Register(new SetUserCampaignProgressHandler(store));
+			server.Register(new CheatGetSomeResourcesHandler(store));
+			server.Register(new CheatAwardHeroCardHandler(store));
+			server.Register(new CheatRefillStaminaHandler(store));
+			server.Register(new CheatJoinDailyCampaignHandler(store));
+			server.Register(new ResetUserHandler(store));
 			return server;
 		}
 

@@ -4,7 +4,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Assets.Scripts.Client.GamePlay.Configs;
+using Assets.Scripts.Client.Common;
 using Common.Assets.Scripts.Common;
+using Common.Assets.Scripts.Common.HttpMessages;
 using Scripts.Client.GamePlay.Hero;
 using SellaRo.Assets.Scripts.Common.ClientRewards;
 using SellaRo.Assets.Scripts.Common.Hero;
@@ -15,9 +17,11 @@ namespace GameServer
 	public class UserStore
 	{
 		/// <summary>
-		/// How many heroes a new user gets, all equipped in the front row of the first set.
+		/// How many heroes a new user gets, equipped in the front row of the first set: one, as the
+		/// client's first-run tutorials expect (Area1 level 1 brings the second card, and the
+		/// inventory tutorial goes on once exactly two heroes are equipped).
 		/// </summary>
-		const int StartHeroCount = 3;
+		const int StartHeroCount = 1;
 
 		readonly Dictionary<long, UserData> m_Users = new Dictionary<long, UserData>();
 		long m_LastHeroId = DateTime.Now.Ticks;
@@ -47,6 +51,9 @@ namespace GameServer
 		public readonly Dictionary<long, SellaRo.Assets.Scripts.Common.PlayerStats.GamePlayStatsData> LastGameStats =
 			new Dictionary<long, SellaRo.Assets.Scripts.Common.PlayerStats.GamePlayStatsData>();
 		public readonly System.Random Random = new System.Random();
+		/// The experience (hero cards) each level needs, from ConfigFiles/UserHeroExpTable, read with the game's own class.
+		/// </summary>
+		public readonly UserHeroExperienceManager HeroExperience = new UserHeroExperienceManager();
 		/// <summary>
 		/// The day of each user's last login.
 		/// </summary>
@@ -68,7 +75,7 @@ namespace GameServer
 
 		/// <summary>
 		/// Reads src/Resources/ClientVersion (major, minor, build, one a line) and, when there,
-		/// src/Bundles/ConfigFiles/HeroFactory and GamePlayConfigs.
+		/// src/Bundles/ConfigFiles/HeroFactory, GamePlayConfigs and UserHeroExpTable.
 		/// </summary>
 		public UserStore(string srcDirectory)
 		{
@@ -87,6 +94,15 @@ namespace GameServer
 				using (BinaryReader reader = new BinaryReader(File.OpenRead(levelFile)))
 				{
 					Levels.Deserialize(reader);
+				}
+			}
+
+			string expFile = FindFile(Path.Combine(srcDirectory, "Bundles", "ConfigFiles"), "UserHeroExpTable");
+			if (expFile != null)
+			{
+				using (BinaryReader reader = new BinaryReader(File.OpenRead(expFile)))
+				{
+					HeroExperience.Deserialize(reader);
 				}
 			}
 
@@ -134,8 +150,25 @@ namespace GameServer
 		/// </summary>
 		public UserData CreateUser(string platformSpecificUserId)
 		{
+			UserData user = NewUser(m_Users.Count + 1, platformSpecificUserId);
+			m_Users.Add(user.UserId, user);
+			return user;
+		}
+
+		/// <summary>
+		/// Puts a new user's data in place of the known user's (same id and platform id).
+		/// </summary>
+		public UserData ResetUser(int userId)
+		{
+			UserData user = NewUser(userId, m_Users[userId].PlatformSpecificUserId);
+			m_Users[userId] = user;
+			return user;
+		}
+
+		UserData NewUser(int userId, string platformSpecificUserId)
+		{
 			UserData user = new UserData();
-			user.UserId = m_Users.Count + 1;
+			user.UserId = userId;
 			user.Type = GlobalCommon.UserType.NormalUser;
 			user.PlatformSpecificUserId = platformSpecificUserId ?? string.Empty;
 			user.CurrentStamina = GlobalCommon.UserFullStamina;
@@ -161,8 +194,6 @@ namespace GameServer
 				user.EquipHero(hero, 0, count < 2, count < 2 ? count : count - 2);
 				count++;
 			}
-
-			m_Users.Add(user.UserId, user);
 			return user;
 		}
 
@@ -179,6 +210,25 @@ namespace GameServer
 			UserHeroData hero = new UserHeroData(data, 0);
 			hero.HeroId = ++m_LastHeroId;
 			return hero;
+		}
+
+		/// <summary>
+		/// The user's hero card of that id, or null.
+		/// </summary>
+		public static UserHeroData FindHero(UserData user, long heroId)
+		{
+			return user == null ? null : user.InventoryHeroes.FirstOrDefault(h => h.HeroId == heroId);
+		}
+
+		/// <summary>
+		/// A refusal: Result false with the message the client shows or logs.
+		/// </summary>
+		public static T Refuse<T>(string message) where T : ResponseDataBase, new()
+		{
+			T response = new T();
+			response.Result = false;
+			response.ErrorMessage = message;
+			return response;
 		}
 
 		/// <summary>

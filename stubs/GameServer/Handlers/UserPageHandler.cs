@@ -1,13 +1,9 @@
-// Server stand-in (replaces the game server's pages about one user): finds the request's user before the page answers.
+// Server stand-in (replaces the game server's pages that act on one user): finds the request's user and refuses the request when there is none.
 using Common.Assets.Scripts.Common.HttpMessages;
 using SellaRo.Assets.Scripts.Common.User;
 
 namespace GameServer
 {
-	/// <summary>
-	/// A page about the user the request names: a user the store does not know gets a reply with
-	/// Result false and nothing changes.
-	/// </summary>
 	public abstract class UserPageHandler<TRequest, TResponse> : PageHandler<TRequest, TResponse>
 		where TRequest : RequestDataBase, new()
 		where TResponse : ResponseDataBase, new()
@@ -24,18 +20,18 @@ namespace GameServer
 		{
 			TResponse response = new TResponse();
 			UserData user = Store.Find(request.UserId);
-			if (user == null)
+			string error = user == null ? "No user " + request.UserId : Apply(request, user, response);
+			if (error != null)
 			{
 				response.Result = false;
-				response.ErrorMessage = "Unknown user " + request.UserId;
-			}
-			else
-			{
-				Answer(request, user, response);
+				response.ErrorMessage = error;
 			}
 			return response;
 		}
 
-		protected abstract void Answer(TRequest request, UserData user, TResponse response);
+		/// <summary>
+		/// Applies the request to the user and fills the reply; a message instead of null refuses it.
+		/// </summary>
+		protected abstract string Apply(TRequest request, UserData user, TResponse response);
 	}
 }
