@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Common.Assets.Scripts.Common;
 using Scripts.Client.GamePlay;
+using SellaRo.Assets.Scripts.Client.UI.Screens.InGameHUD;
 using Assets.Scripts.Client.Common.User;
 using Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.UI.Controls;
@@ -61,6 +62,27 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// A user that logged in today already, standing at that level of the day's rift.
+		/// </summary>
+		static UserData InTheRift(GameServer.UserStore store, GlobalCommon.CampaignRace race, int levelOrder)
+		{
+			UserData user = LoggedInToday(store);
+			user.DailyCampaign = new DailyCampaignData { Race = race, LevelOrder = levelOrder };
+			return user;
+		}
+
+		/// <summary>
+		/// Into the rift from the main screen, then Fight on the level's details.
+		/// </summary>
+		static void FightInRift(int levelOrder)
+		{
+			EnterRift(MainScreen.Instance.GetSubPanel<CampaignPanel>(0));
+			Assert.True(PlayerHost.Tap("CampaignDailyArea(Clone)/Level" + levelOrder + "/CampaignLevelItem(Clone)/TouchArea"));
+			Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonFight") != null, 300));
+			Assert.True(PlayerHost.Tap("ButtonFight"));
+		}
+
+		/// <summary>
 		/// A user of the store that logged in today already, so the login brings no daily bonus.
 		/// </summary>
 		internal static UserData LoggedInToday(GameServer.UserStore store)
@@ -114,17 +136,13 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				UserData stored = LoggedInToday(store);
-				stored.DailyCampaign = new DailyCampaignData { Race = GlobalCommon.CampaignRace.DailyMonday, LevelOrder = 1 };
+				UserData stored = InTheRift(store, GlobalCommon.CampaignRace.DailyMonday, 1);
 				StartAs(stored);
 				UserData user = ClientUserDataManager.Instance.UserData;
 				Assert.Equal(GlobalCommon.UserFullStamina, user.CurrentStamina);
 
 				// Fight at the rift's first level, then retreat to the main screen.
-				EnterRift(MainScreen.Instance.GetSubPanel<CampaignPanel>(0));
-				Assert.True(PlayerHost.Tap("CampaignDailyArea(Clone)/Level1/CampaignLevelItem(Clone)/TouchArea"));
-				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonFight") != null, 300));
-				Assert.True(PlayerHost.Tap("ButtonFight"));
+				FightInRift(1);
 				Assert.True(PlayerHost.RunUntil(() => GamePlayContext.Instance != null && GamePlayContext.Instance.GemBoard != null
 					&& GamePlayContext.Instance.GemBoard.Interactive, 3000));
 				Assert.Equal(GlobalCommon.UserFullStamina - 1, stored.CurrentStamina);
@@ -160,8 +178,7 @@ namespace Tests
 			using (GameStart.Server(out store))
 			{
 				// Two levels of the rift cleared today.
-				UserData stored = LoggedInToday(store);
-				stored.DailyCampaign = new DailyCampaignData { Race = GlobalCommon.CampaignRace.DailyTuesday, LevelOrder = 3 };
+				UserData stored = InTheRift(store, GlobalCommon.CampaignRace.DailyTuesday, 3);
 				StartAs(stored);
 				CampaignPanel campaign = MainScreen.Instance.GetSubPanel<CampaignPanel>(0);
 				Assert.StartsWith("End in ", campaign.DailyCampaignCoundDown.text);
@@ -185,6 +202,50 @@ namespace Tests
 				Assert.True(PlayerHost.RunUntil(() => campaign.AreaNameText.text == "The Green Valley"
 					&& campaign.GetComponentsInChildren<CampaignLevelItem>().Length == 11, 600));
 				Assert.Equal("Daily Rift", campaign.DailyCampaignEntryText.text);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void ARiftLevelWonMovesTheRiftOnWithItsLootGrownByTheLevelsCleared()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				// One level of the rift cleared today, and heroes strong enough for the next.
+				UserData stored = InTheRift(store, GlobalCommon.CampaignRace.DailyMonday, 2);
+				foreach (UserHeroData hero in stored.InventoryHeroes)
+				{
+					hero.HeroLevel = 30;
+					hero.Tier = HeroTier.Legendary;
+					stored.UpdateHero(hero);
+				}
+				int gold = stored.InventoryData.Gold;
+				StartAs(stored);
+				FightInRift(2);
+				for (int move = 0; move < 60 && ScreenStack.Instance.GetScreen<VictoryPopup>() == null; move++)
+				{
+					Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<VictoryPopup>() != null || ScreenStack.Instance.GetScreen<DefeatPopup>() != null
+						|| GamePlayContext.Instance != null && GamePlayContext.Instance.GemBoard != null && GamePlayContext.Instance.GemBoard.Interactive
+						&& GamePlayContext.Instance.GemBoard.GetComponent<GemBoardDragHandler>().AllowNewDrag, 3000));
+					GemBoard board = GamePlayContext.Instance.GemBoard;
+					if (board.Interactive)
+					{
+						var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
+						Vector3 from = PlayerHost.ScreenPoint(board[swap.First.X, swap.First.Y].gameObject);
+						Vector3 to = PlayerHost.ScreenPoint(board[swap.Second.X, swap.Second.Y].gameObject);
+						Assert.True(PlayerHost.Drag(from.x + "," + from.y, to.x + "," + to.y));
+					}
+				}
+				Assert.NotNull(ScreenStack.Instance.GetScreen<VictoryPopup>());
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<CampaignFightEndScreen>() != null, 600));
+				PlayerHost.RunFrames(60);
+
+				// Level 2's 140 gold, and 10% more for the level cleared before it.
+				Assert.Equal(3, stored.DailyCampaign.LevelOrder);
+				Assert.Equal(3, ClientUserDataManager.Instance.UserData.DailyCampaign.LevelOrder);
+				Assert.Equal(gold + 154, stored.InventoryData.Gold);
+				Assert.Equal(stored.InventoryData.Gold, ClientUserDataManager.Instance.UserData.InventoryData.Gold);
 				Assert.Empty(PlayerHost.Exceptions);
 			}
 		}
