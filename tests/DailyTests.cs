@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using Common.Assets.Scripts.Common;
+using Scripts.Client.GamePlay;
+using SellaRo.Assets.Scripts.Client.UI.Screens.InGameHUD;
 using Assets.Scripts.Client.Common.User;
 using Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.UI.Controls;
@@ -45,6 +47,39 @@ namespace Tests
 			Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<T>() != null, 600));
 			PlayerHost.RunFrames(30);
 			return ScreenStack.Instance.GetScreen<T>();
+		}
+
+		/// <summary>
+		/// The campaign panel's way into the day's rift: its entry, then Enter on the rift's info screen.
+		/// </summary>
+		static void EnterRift(CampaignPanel campaign)
+		{
+			DailyCampaignInfoScreen info = Open<DailyCampaignInfoScreen>(campaign.DailyCampaignEntry);
+			Press(info.ButtonEnter);
+			Assert.True(PlayerHost.RunUntil(() => campaign.AreaNameText.text == "Daily Rift"
+				&& campaign.GetComponentsInChildren<CampaignLevelItem>().Length == 5, 600));
+			PlayerHost.RunFrames(60);
+		}
+
+		/// <summary>
+		/// A user that logged in today already, standing at that level of the day's rift.
+		/// </summary>
+		static UserData InTheRift(GameServer.UserStore store, GlobalCommon.CampaignRace race, int levelOrder)
+		{
+			UserData user = LoggedInToday(store);
+			user.DailyCampaign = new DailyCampaignData { Race = race, LevelOrder = levelOrder };
+			return user;
+		}
+
+		/// <summary>
+		/// Into the rift from the main screen, then Fight on the level's details.
+		/// </summary>
+		static void FightInRift(int levelOrder)
+		{
+			EnterRift(MainScreen.Instance.GetSubPanel<CampaignPanel>(0));
+			Assert.True(PlayerHost.Tap("CampaignDailyArea(Clone)/Level" + levelOrder + "/CampaignLevelItem(Clone)/TouchArea"));
+			Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonFight") != null, 300));
+			Assert.True(PlayerHost.Tap("ButtonFight"));
 		}
 
 		/// <summary>
@@ -96,22 +131,58 @@ namespace Tests
 		}
 
 		[Fact]
+		public void StaminaSpentOnAFightComesBackOverGameTimeUpToItsCapAndNoFurther()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				UserData stored = InTheRift(store, GlobalCommon.CampaignRace.DailyMonday, 1);
+				StartAs(stored);
+				UserData user = ClientUserDataManager.Instance.UserData;
+				Assert.Equal(GlobalCommon.UserFullStamina, user.CurrentStamina);
+
+				// Fight at the rift's first level, then retreat to the main screen.
+				FightInRift(1);
+				Assert.True(PlayerHost.RunUntil(() => GamePlayContext.Instance != null && GamePlayContext.Instance.GemBoard != null
+					&& GamePlayContext.Instance.GemBoard.Interactive, 3000));
+				Assert.Equal(GlobalCommon.UserFullStamina - 1, stored.CurrentStamina);
+				Assert.True(PlayerHost.Tap("ButtonExit"));
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonRetreat") != null, 300));
+				Assert.True(PlayerHost.Tap("ButtonRetreat"));
+				Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && GamePlayContext.Instance == null
+					&& PlayerHost.FindObject("CampaignDailyArea(Clone)/Level1/CampaignLevelItem(Clone)") != null, 1500));
+				Assert.Same(user, ClientUserDataManager.Instance.UserData);
+				Assert.Equal(GlobalCommon.UserFullStamina - 1, user.CurrentStamina);
+
+				// A minute of game time a second: a point comes back after the refill time, and no more
+				// after that.
+				Time.timeScale = 60f;
+				double refill = GlobalCommon.StaminaRefillTime.TotalSeconds;
+				PlayerHost.RunFrames((int)(refill / 2 / 60 / PlayerHost.FrameStep));
+				Assert.Equal(GlobalCommon.UserFullStamina - 1, user.CurrentStamina);
+				Assert.InRange(user.StaminaRefillCountDown.TotalSeconds, refill / 2 - 60, refill / 2 + 60);
+				PlayerHost.RunFrames((int)(refill / 60 / PlayerHost.FrameStep));
+				Assert.Equal(GlobalCommon.UserFullStamina, user.CurrentStamina);
+				PlayerHost.RunFrames((int)(2 * refill / 60 / PlayerHost.FrameStep));
+				Assert.Equal(GlobalCommon.UserFullStamina, user.CurrentStamina);
+				Assert.Equal(TimeSpan.Zero, user.StaminaRefillCountDown);
+				Assert.Equal(GlobalCommon.UserFullStamina + "/10", MainScreen.Instance.StaminaCount.text);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
 		public void ARiftLevelsDetailsShowTheAdjustedMonstersAndTheLootCount()
 		{
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
 				// Two levels of the rift cleared today.
-				UserData stored = LoggedInToday(store);
-				stored.DailyCampaign = new DailyCampaignData { Race = GlobalCommon.CampaignRace.DailyTuesday, LevelOrder = 3 };
+				UserData stored = InTheRift(store, GlobalCommon.CampaignRace.DailyTuesday, 3);
 				StartAs(stored);
 				CampaignPanel campaign = MainScreen.Instance.GetSubPanel<CampaignPanel>(0);
 				Assert.StartsWith("End in ", campaign.DailyCampaignCoundDown.text);
-				DailyCampaignInfoScreen info = Open<DailyCampaignInfoScreen>(campaign.DailyCampaignEntry);
-				Press(info.ButtonEnter);
-				Assert.True(PlayerHost.RunUntil(() => campaign.AreaNameText.text == "Daily Rift"
-					&& campaign.GetComponentsInChildren<CampaignLevelItem>().Length == 5, 600));
-				PlayerHost.RunFrames(60);
+				EnterRift(campaign);
 				Assert.Equal("Quit Rift", campaign.DailyCampaignEntryText.text);
 
 				CampaignLevelItem level = campaign.GetComponentsInChildren<CampaignLevelItem>()
@@ -131,6 +202,50 @@ namespace Tests
 				Assert.True(PlayerHost.RunUntil(() => campaign.AreaNameText.text == "The Green Valley"
 					&& campaign.GetComponentsInChildren<CampaignLevelItem>().Length == 11, 600));
 				Assert.Equal("Daily Rift", campaign.DailyCampaignEntryText.text);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void ARiftLevelWonMovesTheRiftOnWithItsLootGrownByTheLevelsCleared()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				// One level of the rift cleared today, and heroes strong enough for the next.
+				UserData stored = InTheRift(store, GlobalCommon.CampaignRace.DailyMonday, 2);
+				foreach (UserHeroData hero in stored.InventoryHeroes)
+				{
+					hero.HeroLevel = 30;
+					hero.Tier = HeroTier.Legendary;
+					stored.UpdateHero(hero);
+				}
+				int gold = stored.InventoryData.Gold;
+				StartAs(stored);
+				FightInRift(2);
+				for (int move = 0; move < 60 && ScreenStack.Instance.GetScreen<VictoryPopup>() == null; move++)
+				{
+					Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<VictoryPopup>() != null || ScreenStack.Instance.GetScreen<DefeatPopup>() != null
+						|| GamePlayContext.Instance != null && GamePlayContext.Instance.GemBoard != null && GamePlayContext.Instance.GemBoard.Interactive
+						&& GamePlayContext.Instance.GemBoard.GetComponent<GemBoardDragHandler>().AllowNewDrag, 3000));
+					GemBoard board = GamePlayContext.Instance.GemBoard;
+					if (board.Interactive)
+					{
+						var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
+						Vector3 from = PlayerHost.ScreenPoint(board[swap.First.X, swap.First.Y].gameObject);
+						Vector3 to = PlayerHost.ScreenPoint(board[swap.Second.X, swap.Second.Y].gameObject);
+						Assert.True(PlayerHost.Drag(from.x + "," + from.y, to.x + "," + to.y));
+					}
+				}
+				Assert.NotNull(ScreenStack.Instance.GetScreen<VictoryPopup>());
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<CampaignFightEndScreen>() != null, 600));
+				PlayerHost.RunFrames(60);
+
+				// Level 2's 140 gold, and 10% more for the level cleared before it.
+				Assert.Equal(3, stored.DailyCampaign.LevelOrder);
+				Assert.Equal(3, ClientUserDataManager.Instance.UserData.DailyCampaign.LevelOrder);
+				Assert.Equal(gold + 154, stored.InventoryData.Gold);
+				Assert.Equal(stored.InventoryData.Gold, ClientUserDataManager.Instance.UserData.InventoryData.Gold);
 				Assert.Empty(PlayerHost.Exceptions);
 			}
 		}

@@ -20,17 +20,13 @@ namespace GameServer
 		{
 			if (string.IsNullOrEmpty(request.FacebookId) || string.IsNullOrEmpty(request.AccessToken))
 			{
-				response.ErrorMessage = "No Facebook account signed in.";
+				return "No Facebook account signed in.";
 			}
-			else if (Store.FacebookIds.Any(c => c.Value == request.FacebookId && c.Key != user.UserId))
+			if (Store.FacebookIds.Any(c => c.Value == request.FacebookId && c.Key != user.UserId))
 			{
-				response.ErrorMessage = "This Facebook account is connected to another user.";
+				return "This Facebook account is connected to another user.";
 			}
-			else
-			{
-				Store.FacebookIds[user.UserId] = request.FacebookId;
-			}
-			response.Result = response.ErrorMessage.Length == 0;
+			Store.FacebookIds[user.UserId] = request.FacebookId;
 			return null;
 		}
 	}

@@ -36,8 +36,9 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Refused for an unknown user, a level the data lacks, a level past the user's campaign, or no
-		/// stamina. Each monster of the level drops a shard at the level's rate, the first-time rate
+		/// Refused for an unknown user, a level the data lacks, a level past the user's campaign (in the
+		/// daily rift, any but the current level of the day's race), or no stamina (brought up to now
+		/// first). Each monster of the level drops a shard at the level's rate, the first-time rate
 		/// while the level is the user's current one.
 		/// </summary>
 		protected override JoinCampaignFightMessage.ResponseData Answer(JoinCampaignFightMessage.RequestData request)
@@ -50,14 +51,17 @@ namespace GameServer
 			{
 				levels.TryGetValue(request.LevelOrder, out level);
 			}
-			bool reached = user != null && (request.LevelRace >= GlobalCommon.CampaignRace.DailyMonday || request.LevelRace < user.Campaign.Race
-				|| request.LevelRace == user.Campaign.Race && request.LevelOrder <= user.Campaign.LevelOrder);
+			bool daily = request.LevelRace >= GlobalCommon.CampaignRace.DailyMonday;
+			bool reached = user != null && (daily
+				? request.LevelRace == user.DailyCampaign.Race && !user.DailyCampaign.Finished && request.LevelOrder == user.DailyCampaign.LevelOrder
+				: request.LevelRace < user.Campaign.Race || request.LevelRace == user.Campaign.Race && request.LevelOrder <= user.Campaign.LevelOrder);
 			if (level == null || !reached)
 			{
 				response.Result = false;
 				response.ErrorMessage = "This level is not open.";
 				return response;
 			}
+			m_Store.RefillStamina(user);
 			if (user.CurrentStamina <= 0)
 			{
 				response.Result = false;
@@ -72,7 +76,7 @@ namespace GameServer
 			}
 			user.CurrentStamina--;
 			user.EquippedSetIndex = request.UsedSetIndex;
-			bool firstTime = user.Campaign.Race == request.LevelRace && user.Campaign.LevelOrder == request.LevelOrder;
+			bool firstTime = daily || user.Campaign.Race == request.LevelRace && user.Campaign.LevelOrder == request.LevelOrder;
 			int rate = firstTime ? level.FirstTimeElementShardDropRateOf10000 : level.ElementShardDropRateOf10000;
 			CampaignFight fight = new CampaignFight
 			{

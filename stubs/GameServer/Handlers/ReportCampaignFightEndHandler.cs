@@ -1,10 +1,11 @@
-// Server stand-in (replaces the game server's ReportCampaignFightEnd page): checks the fight, moves the campaign on and gives the level's loot.
+// Server stand-in (replaces the game server's ReportCampaignFightEnd page): checks the fight, moves the campaign (or the daily rift) on and gives the level's loot.
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Client.GamePlay.Configs;
 using Common.Assets.Scripts.Common;
 using Common.Assets.Scripts.Common.HttpMessages;
 using SellaRo.Assets.Scripts.Client.GamePlay.Configs;
+using SellaRo.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Common.ClientRewards;
 using SellaRo.Assets.Scripts.Common.Hero;
 using SellaRo.Assets.Scripts.Common.User;
@@ -27,7 +28,8 @@ namespace GameServer
 		/// reported, and each shard it burst one that a monster dropped. A win at the user's current
 		/// level gives the first-time loot and moves the campaign on; a replay gives the later loot.
 		/// The level's mythril and the burst shards come on top; the extra reward, the gold again, is
-		/// kept for an ad watched after the fight.
+		/// kept for an ad watched after the fight. A win in the daily rift moves the rift on instead,
+		/// and finishes it after its last level.
 		/// </summary>
 		protected override ReportCampaignFightEndMessage.ResponseData Answer(ReportCampaignFightEndMessage.RequestData request)
 		{
@@ -57,12 +59,17 @@ namespace GameServer
 			int oldStars;
 			stars[fight.LevelOrder] = stars.TryGetValue(fight.LevelOrder, out oldStars) ? System.Math.Max(oldStars, starCount) : starCount;
 
-			bool firstTime = user.Campaign.Race == fight.Race && user.Campaign.LevelOrder == fight.LevelOrder;
+			// A rift level is played once, at the rift's current level; its loot grows with the levels
+			// cleared before it.
+			bool daily = fight.Race >= GlobalCommon.CampaignRace.DailyMonday;
+			bool firstTime = daily || user.Campaign.Race == fight.Race && user.Campaign.LevelOrder == fight.LevelOrder;
 			foreach (LootDropItemData drop in firstTime ? level.LootDropsFirstTime : level.LootDropsAfterwards)
 			{
 				if (m_Store.Random.Next(100) < drop.ProbabilityPercentage)
 				{
-					ClientRewardBase reward = CreateReward(user, fight.Race, drop.LootType, drop.LootTypeStringArg, m_Store.Random.Next(drop.MinDropCount, drop.MaxDropCount + 1));
+					int count = m_Store.Random.Next(drop.MinDropCount, drop.MaxDropCount + 1);
+					ClientRewardBase reward = CreateReward(user, fight.Race, drop.LootType, drop.LootTypeStringArg,
+						daily ? DailyCampaignLootDrop.GetLootDropCount(user.DailyCampaign, count) : count);
 					if (reward != null)
 					{
 						response.Rewards.Add(reward);
@@ -90,15 +97,25 @@ namespace GameServer
 				m_Store.ExtraRewards[response.DbExtraRewardId] = new KeyValuePair<long, ClientRewardBase>(user.UserId, response.ExtraRewards);
 			}
 
-			if (firstTime)
+			GlobalCommon.CampaignRace nextRace;
+			int nextLevelOrder;
+			if (daily)
 			{
-				GlobalCommon.CampaignRace nextRace;
-				int nextLevelOrder;
-				response.FinishedAllLevels = m_Store.Levels.ProceedToNextLevel(fight.Race, fight.LevelOrder, out nextRace, out nextLevelOrder);
-				user.Campaign.Race = nextRace;
-				user.Campaign.LevelOrder = nextLevelOrder;
+				// The rift's last level finishes it for the day.
+				user.DailyCampaign.Finished = m_Store.Levels.ProceedToNextLevel(fight.Race, fight.LevelOrder, out nextRace, out nextLevelOrder);
+				user.DailyCampaign.LevelOrder = nextLevelOrder;
+				response.DailyCampaignData = UserStore.Copy(user.DailyCampaign);
 			}
-			response.CampaignData = UserStore.Copy(user.Campaign);
+			else
+			{
+				if (firstTime)
+				{
+					response.FinishedAllLevels = m_Store.Levels.ProceedToNextLevel(fight.Race, fight.LevelOrder, out nextRace, out nextLevelOrder);
+					user.Campaign.Race = nextRace;
+					user.Campaign.LevelOrder = nextLevelOrder;
+				}
+				response.CampaignData = UserStore.Copy(user.Campaign);
+			}
 			response.PendingRewards.AddRange(user.UserPendingRewards);
 			return response;
 		}
