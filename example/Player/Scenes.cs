@@ -9,6 +9,7 @@ using SellaRo.Assets.Scripts.Client.Common;
 using SellaRo.Assets.Scripts.Client.Common.App42Cloud;
 using SellaRo.Assets.Scripts.Client.Common.Helpers;
 using SellaRo.Assets.Scripts.Client.Common.User;
+using SellaRo.Assets.Scripts.Client.FacebookUtils;
 using SellaRo.Assets.Scripts.Client.SceneStartup;
 using SellaRo.Assets.Scripts.Client.UI;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
@@ -65,6 +66,9 @@ namespace Player
 			playerStats.AddComponent<PlayerStatsManager>();
 			new GameObject("UserFreeGiftManager").AddComponent<UserFreeGiftManager>();
 			new GameObject("UserDailyCampaignManager").AddComponent<UserDailyCampaignManager>();
+			// The Android player's Facebook manager (MyFacebookManager.Instance) and the push notifications.
+			new GameObject("FacebookManager").AddComponent<MyFacebookManagerAndroid>();
+			new GameObject("PushNotificationManager").AddComponent<PushNotificationManager>();
 			BuildSideBars();
 		}
 
@@ -75,6 +79,8 @@ namespace Player
 		{
 			GameObject root = new GameObject("DialogueManager", typeof(RectTransform), typeof(Canvas));
 			root.AddComponent<VIDE_Assign>();
+			// Plays its "Fadein" and "Fadeout" triggers as a dialogue starts and ends.
+			root.AddComponent<Animator>();
 			DialogueManager manager = root.AddComponent<DialogueManager>();
 			manager.Portrait = Child(root, "Portrait").AddComponent<Image>();
 			manager.HeroNameText = Child(root, "HeroName").AddComponent<TMP_Text>();

@@ -4,8 +4,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Assets.Scripts.Client.GamePlay.Configs;
+using Assets.Scripts.Client.Common;
 using Common.Assets.Scripts.Common;
 using Scripts.Client.GamePlay.Hero;
+using SellaRo.Assets.Scripts.Common.ClientRewards;
 using SellaRo.Assets.Scripts.Common.Hero;
 using SellaRo.Assets.Scripts.Common.User;
 
@@ -14,9 +16,11 @@ namespace GameServer
 	public class UserStore
 	{
 		/// <summary>
-		/// How many heroes a new user gets, all equipped in the front row of the first set.
+		/// How many heroes a new user gets, equipped in the front row of the first set: one, as the
+		/// client's first-run tutorials expect (Area1 level 1 brings the second card, and the
+		/// inventory tutorial goes on once exactly two heroes are equipped).
 		/// </summary>
-		const int StartHeroCount = 3;
+		const int StartHeroCount = 1;
 
 		readonly Dictionary<long, UserData> m_Users = new Dictionary<long, UserData>();
 		long m_LastHeroId = DateTime.Now.Ticks;
@@ -46,15 +50,31 @@ namespace GameServer
 		public readonly Dictionary<long, SellaRo.Assets.Scripts.Common.PlayerStats.GamePlayStatsData> LastGameStats =
 			new Dictionary<long, SellaRo.Assets.Scripts.Common.PlayerStats.GamePlayStatsData>();
 		public readonly System.Random Random = new System.Random();
+		/// The experience (hero cards) each level needs, from ConfigFiles/UserHeroExpTable, read with the game's own class.
+		/// </summary>
+		public readonly UserHeroExperienceManager HeroExperience = new UserHeroExperienceManager();
 		/// <summary>
 		/// The day of each user's last login.
 		/// </summary>
 		public readonly Dictionary<long, DateTime> LastLoginDays = new Dictionary<long, DateTime>();
 		public Func<DateTime> Today = () => DateTime.Today;
+		public Func<DateTime> Now = () => DateTime.Now;
+		/// <summary>
+		/// When each user's stamina was last brought up to date.
+		/// </summary>
+		readonly Dictionary<long, DateTime> m_StaminaTimes = new Dictionary<long, DateTime>();
+		/// <summary>
+		/// What each user sent as feedback, oldest first.
+		/// </summary>
+		public readonly Dictionary<long, List<string>> Feedback = new Dictionary<long, List<string>>();
+		/// <summary>
+		/// The Facebook account each user connected.
+		/// </summary>
+		public readonly Dictionary<long, string> FacebookIds = new Dictionary<long, string>();
 
 		/// <summary>
 		/// Reads src/Resources/ClientVersion (major, minor, build, one a line) and, when there,
-		/// src/Bundles/ConfigFiles/HeroFactory and GamePlayConfigs.
+		/// src/Bundles/ConfigFiles/HeroFactory, GamePlayConfigs and UserHeroExpTable.
 		/// </summary>
 		public UserStore(string srcDirectory)
 		{
@@ -73,6 +93,15 @@ namespace GameServer
 				using (BinaryReader reader = new BinaryReader(File.OpenRead(levelFile)))
 				{
 					Levels.Deserialize(reader);
+				}
+			}
+
+			string expFile = FindFile(Path.Combine(srcDirectory, "Bundles", "ConfigFiles"), "UserHeroExpTable");
+			if (expFile != null)
+			{
+				using (BinaryReader reader = new BinaryReader(File.OpenRead(expFile)))
+				{
+					HeroExperience.Deserialize(reader);
 				}
 			}
 
@@ -103,13 +132,42 @@ namespace GameServer
 		}
 
 		/// <summary>
+		/// The user that signed in with this Game Center or Google Play account; null for an empty id.
+		/// </summary>
+		public UserData FindByPlatformId(string platformSpecificUserId)
+		{
+			if (string.IsNullOrEmpty(platformSpecificUserId))
+			{
+				return null;
+			}
+			return m_Users.Values.FirstOrDefault(u => u.PlatformSpecificUserId == platformSpecificUserId);
+		}
+
+		/// <summary>
 		/// A new user as the client needs one: full stamina, the startup resources, the campaign at
 		/// Area1 level 1, and the first playable heroes of the hero data equipped in set 1.
 		/// </summary>
 		public UserData CreateUser(string platformSpecificUserId)
 		{
+			UserData user = NewUser(m_Users.Count + 1, platformSpecificUserId);
+			m_Users.Add(user.UserId, user);
+			return user;
+		}
+
+		/// <summary>
+		/// Puts a new user's data in place of the known user's (same id and platform id).
+		/// </summary>
+		public UserData ResetUser(int userId)
+		{
+			UserData user = NewUser(userId, m_Users[userId].PlatformSpecificUserId);
+			m_Users[userId] = user;
+			return user;
+		}
+
+		UserData NewUser(int userId, string platformSpecificUserId)
+		{
 			UserData user = new UserData();
-			user.UserId = m_Users.Count + 1;
+			user.UserId = userId;
 			user.Type = GlobalCommon.UserType.NormalUser;
 			user.PlatformSpecificUserId = platformSpecificUserId ?? string.Empty;
 			user.CurrentStamina = GlobalCommon.UserFullStamina;
@@ -135,8 +193,6 @@ namespace GameServer
 				user.EquipHero(hero, 0, count < 2, count < 2 ? count : count - 2);
 				count++;
 			}
-
-			m_Users.Add(user.UserId, user);
 			return user;
 		}
 
@@ -153,6 +209,40 @@ namespace GameServer
 			UserHeroData hero = new UserHeroData(data, 0);
 			hero.HeroId = ++m_LastHeroId;
 			return hero;
+		}
+
+		/// <summary>
+		/// Brings the user's stamina up to now, as the client's UserStaminaManager counts it: below a
+		/// full bar a point comes back each time the refill count-down runs out, and the count-down
+		/// starts again from StaminaRefillTime; a full bar has none.
+		/// </summary>
+		public void RefillStamina(UserData user)
+		{
+			DateTime now = Now();
+			DateTime last;
+			TimeSpan elapsed = m_StaminaTimes.TryGetValue(user.UserId, out last) ? now - last : TimeSpan.Zero;
+			m_StaminaTimes[user.UserId] = now;
+			while (user.CurrentStamina < GlobalCommon.UserFullStamina && elapsed >= user.StaminaRefillCountDown)
+			{
+				elapsed -= user.StaminaRefillCountDown;
+				user.CurrentStamina++;
+				user.StaminaRefillCountDown = GlobalCommon.StaminaRefillTime;
+			}
+			user.StaminaRefillCountDown = user.CurrentStamina < GlobalCommon.UserFullStamina ? user.StaminaRefillCountDown - elapsed : TimeSpan.Zero;
+		}
+
+		/// <summary>
+		/// A hero card reward: a new card of the Common tier when the user has none of the occupation,
+		/// else that many cards more for the one the user has.
+		/// </summary>
+		public ClientRewardHeroCard HeroCardReward(UserData user, HeroOccupation occupation, int quantity)
+		{
+			return new ClientRewardHeroCard
+			{
+				HeroData = NewHero(occupation, HeroTier.Common),
+				Quantity = quantity,
+				IsNew = user.GetInventoryHeroCard(occupation.Name) == null
+			};
 		}
 
 		/// <summary>
