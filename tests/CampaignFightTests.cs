@@ -305,11 +305,29 @@ namespace Tests
 		/// </summary>
 		static GemBoard WaitForMyMove()
 		{
-			Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<VictoryPopup>() != null || ScreenStack.Instance.GetScreen<DefeatPopup>() != null
-				|| (GamePlayContext.Instance != null && GamePlayContext.Instance.TurnManager != null && GamePlayContext.Instance.GemBoard.Interactive
-					&& GamePlayContext.Instance.GemBoard.GetComponent<GemBoardDragHandler>().AllowNewDrag), 3000));
-			return GamePlayContext.Instance.GemBoard.Interactive ? GamePlayContext.Instance.GemBoard : null;
+			for (int frame = 0; frame < 3000; frame++)
+			{
+				if (ScreenStack.Instance.GetScreen<VictoryPopup>() != null || ScreenStack.Instance.GetScreen<DefeatPopup>() != null)
+				{
+					return null;
+				}
+				if (GamePlayContext.Instance != null && GamePlayContext.Instance.TurnManager != null && GamePlayContext.Instance.GemBoard.Interactive
+					&& GamePlayContext.Instance.GemBoard.GetComponent<GemBoardDragHandler>().AllowNewDrag)
+				{
+					return GamePlayContext.Instance.GemBoard;
+				}
+				// The dialogue and the tutorial pages before a fight or a wave go on with a tap.
+				if (!(SellaRo.Assets.Scripts.Client.Common.DialogueManager.Instance.GetComponent<CanvasGroup>().blocksRaycasts && PlayerHost.Tap("DialogueManager/TouchArea"))
+					&& !Tutorials.Any(t => PlayerHost.Tap(t + "(Clone)/ButtonClose")))
+				{
+					PlayerHost.Step();
+				}
+			}
+			Assert.True(false, "The user's move never came.");
+			return null;
 		}
+
+		static readonly string[] Tutorials = { "Tutorial_1_1", "Tutorial_1_2", "Tutorial_1_3", "Tutorial_1_4", "Tutorial_1_7_ElementShard" };
 
 		/// <summary>
 		/// The user's moves, each the first drag that makes a line, until the condition holds on a move of
