@@ -141,7 +141,15 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
+				// A team of three (a new user starts with one hero) wins the first level for sure.
 				var user = StartAtMainScreen(store);
+				foreach (var occupation in store.PlayableOccupations.Skip(1).Take(2))
+				{
+					var hero = store.NewHero(occupation, HeroTier.Common);
+					user.AddHero(hero);
+					user.EquipHero(hero, 0, true, user.Set1FrontRowHeroes.Count);
+				}
+				ReloginAt(user, GlobalCommon.CampaignRace.Area1, 1);
 				int gold = user.InventoryData.Gold;
 				int clientGold = ClientUserDataManager.Instance.UserData.InventoryData.Gold;
 
