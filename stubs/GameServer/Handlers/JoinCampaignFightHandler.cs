@@ -24,49 +24,41 @@ namespace GameServer
 		public GlobalCommon.GemElement ElementShardElement;
 	}
 
-	public class JoinCampaignFightHandler : PageHandler<JoinCampaignFightMessage.RequestData, JoinCampaignFightMessage.ResponseData>
+	public class JoinCampaignFightHandler : UserPageHandler<JoinCampaignFightMessage.RequestData, JoinCampaignFightMessage.ResponseData>
 	{
-		readonly UserStore m_Store;
 		long m_LastFightId;
 
 		public JoinCampaignFightHandler(UserStore store)
-			: base(new JoinCampaignFightMessage(null))
+			: base(new JoinCampaignFightMessage(null), store)
 		{
-			m_Store = store;
 		}
 
 		/// <summary>
-		/// Refused for an unknown user, a level the data lacks, a level past the user's campaign (in the
+		/// Refused for a level the data lacks, a level past the user's campaign (in the
 		/// daily rift, any but the current level of the day's race), or no stamina (brought up to now
 		/// first). Each monster of the level drops a shard at the level's rate, the first-time rate
 		/// while the level is the user's current one.
 		/// </summary>
-		protected override JoinCampaignFightMessage.ResponseData Answer(JoinCampaignFightMessage.RequestData request)
+		protected override string Apply(JoinCampaignFightMessage.RequestData request, UserData user, JoinCampaignFightMessage.ResponseData response)
 		{
-			JoinCampaignFightMessage.ResponseData response = new JoinCampaignFightMessage.ResponseData();
-			UserData user = m_Store.Find(request.UserId);
 			Dictionary<int, CampaignLevelConfigData> levels;
 			CampaignLevelConfigData level = null;
-			if (user != null && m_Store.Levels.CampaignLevelConfigs.TryGetValue(request.LevelRace, out levels))
+			if (Store.Levels.CampaignLevelConfigs.TryGetValue(request.LevelRace, out levels))
 			{
 				levels.TryGetValue(request.LevelOrder, out level);
 			}
 			bool daily = request.LevelRace >= GlobalCommon.CampaignRace.DailyMonday;
-			bool reached = user != null && (daily
+			bool reached = daily
 				? request.LevelRace == user.DailyCampaign.Race && !user.DailyCampaign.Finished && request.LevelOrder == user.DailyCampaign.LevelOrder
-				: request.LevelRace < user.Campaign.Race || request.LevelRace == user.Campaign.Race && request.LevelOrder <= user.Campaign.LevelOrder);
+				: request.LevelRace < user.Campaign.Race || request.LevelRace == user.Campaign.Race && request.LevelOrder <= user.Campaign.LevelOrder;
 			if (level == null || !reached)
 			{
-				response.Result = false;
-				response.ErrorMessage = "This level is not open.";
-				return response;
+				return "This level is not open.";
 			}
-			m_Store.RefillStamina(user);
+			Store.RefillStamina(user);
 			if (user.CurrentStamina <= 0)
 			{
-				response.Result = false;
-				response.ErrorMessage = "You don't have enough stamina to start the battle";
-				return response;
+				return "You don't have enough stamina to start the battle";
 			}
 
 			// As the client's UserStaminaManager does: leaving full stamina starts the refill countdown.
@@ -89,17 +81,17 @@ namespace GameServer
 				BackRowHeroes = request.BackRowHeroes,
 				ElementShardElement = level.ElementShardDropElement
 			};
-			int monsters = m_Store.Levels.GetMonsterCount(request.LevelRace, request.LevelOrder);
+			int monsters = Store.Levels.GetMonsterCount(request.LevelRace, request.LevelOrder);
 			for (int i = 0; i < monsters; i++)
 			{
-				fight.ElementShardDrops.Add(m_Store.Random.Next(10000) < rate);
+				fight.ElementShardDrops.Add(Store.Random.Next(10000) < rate);
 			}
-			m_Store.Fights[fight.FightId] = fight;
+			Store.Fights[fight.FightId] = fight;
 
 			response.FightId = fight.FightId;
 			response.ElementShardElement = fight.ElementShardElement;
 			response.MonsterElementShardDrops.AddRange(fight.ElementShardDrops);
-			return response;
+			return null;
 		}
 	}
 }

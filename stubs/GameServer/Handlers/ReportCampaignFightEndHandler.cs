@@ -12,15 +12,13 @@ using SellaRo.Assets.Scripts.Common.User;
 
 namespace GameServer
 {
-	public class ReportCampaignFightEndHandler : PageHandler<ReportCampaignFightEndMessage.RequestData, ReportCampaignFightEndMessage.ResponseData>
+	public class ReportCampaignFightEndHandler : UserPageHandler<ReportCampaignFightEndMessage.RequestData, ReportCampaignFightEndMessage.ResponseData>
 	{
-		readonly UserStore m_Store;
 		int m_LastExtraRewardId;
 
 		public ReportCampaignFightEndHandler(UserStore store)
-			: base(new ReportCampaignFightEndMessage(null))
+			: base(new ReportCampaignFightEndMessage(null), store)
 		{
-			m_Store = store;
 		}
 
 		/// <summary>
@@ -31,24 +29,24 @@ namespace GameServer
 		/// kept for an ad watched after the fight. A win in the daily rift moves the rift on instead,
 		/// and finishes it after its last level.
 		/// </summary>
-		protected override ReportCampaignFightEndMessage.ResponseData Answer(ReportCampaignFightEndMessage.RequestData request)
+		protected override string Apply(ReportCampaignFightEndMessage.RequestData request, UserData user, ReportCampaignFightEndMessage.ResponseData response)
 		{
-			ReportCampaignFightEndMessage.ResponseData response = new ReportCampaignFightEndMessage.ResponseData();
 			CampaignFight fight;
-			UserData user = m_Store.Find(request.UserId);
-			if (user == null || !m_Store.Fights.TryGetValue(request.FightId, out fight) || fight.UserId != user.UserId
+			if (!Store.Fights.TryGetValue(request.FightId, out fight) || fight.UserId != user.UserId
 				|| fight.Race != request.CurrentRace || fight.LevelOrder != request.CurrentLevelOrder)
 			{
-				return Refuse(response, ReportCampaignFightEndMessage.ErrorType.FightNotFound, "The fight is not found.");
+				response.ErrorType = ReportCampaignFightEndMessage.ErrorType.FightNotFound;
+				return "The fight is not found.";
 			}
 			if (request.BurstedElementShards.Distinct().Count() != request.BurstedElementShards.Count
 				|| request.BurstedElementShards.Any(i => i < 0 || i >= fight.ElementShardDrops.Count || !fight.ElementShardDrops[i]))
 			{
-				return Refuse(response, ReportCampaignFightEndMessage.ErrorType.BadElementShardDrops, "The element shards do not match the fight.");
+				response.ErrorType = ReportCampaignFightEndMessage.ErrorType.BadElementShardDrops;
+				return "The element shards do not match the fight.";
 			}
-			m_Store.Fights.Remove(fight.FightId);
+			Store.Fights.Remove(fight.FightId);
 
-			CampaignLevelConfigData level = m_Store.Levels.CampaignLevelConfigs[fight.Race][fight.LevelOrder];
+			CampaignLevelConfigData level = Store.Levels.CampaignLevelConfigs[fight.Race][fight.LevelOrder];
 			Dictionary<int, int> stars;
 			if (!user.Campaign.StarCountMap.TryGetValue(fight.Race, out stars))
 			{
@@ -65,9 +63,9 @@ namespace GameServer
 			bool firstTime = daily || user.Campaign.Race == fight.Race && user.Campaign.LevelOrder == fight.LevelOrder;
 			foreach (LootDropItemData drop in firstTime ? level.LootDropsFirstTime : level.LootDropsAfterwards)
 			{
-				if (m_Store.Random.Next(100) < drop.ProbabilityPercentage)
+				if (Store.Random.Next(100) < drop.ProbabilityPercentage)
 				{
-					int count = m_Store.Random.Next(drop.MinDropCount, drop.MaxDropCount + 1);
+					int count = Store.Random.Next(drop.MinDropCount, drop.MaxDropCount + 1);
 					ClientRewardBase reward = CreateReward(user, fight.Race, drop.LootType, drop.LootTypeStringArg,
 						daily ? DailyCampaignLootDrop.GetLootDropCount(user.DailyCampaign, count) : count);
 					if (reward != null)
@@ -94,7 +92,7 @@ namespace GameServer
 			{
 				response.ExtraRewards = new ClientRewardGold { Quantity = gold.Quantity };
 				response.DbExtraRewardId = ++m_LastExtraRewardId;
-				m_Store.ExtraRewards[response.DbExtraRewardId] = new KeyValuePair<long, ClientRewardBase>(user.UserId, response.ExtraRewards);
+				Store.ExtraRewards[response.DbExtraRewardId] = new KeyValuePair<long, ClientRewardBase>(user.UserId, response.ExtraRewards);
 			}
 
 			GlobalCommon.CampaignRace nextRace;
@@ -102,7 +100,7 @@ namespace GameServer
 			if (daily)
 			{
 				// The rift's last level finishes it for the day.
-				user.DailyCampaign.Finished = m_Store.Levels.ProceedToNextLevel(fight.Race, fight.LevelOrder, out nextRace, out nextLevelOrder);
+				user.DailyCampaign.Finished = Store.Levels.ProceedToNextLevel(fight.Race, fight.LevelOrder, out nextRace, out nextLevelOrder);
 				user.DailyCampaign.LevelOrder = nextLevelOrder;
 				response.DailyCampaignData = UserStore.Copy(user.DailyCampaign);
 			}
@@ -110,22 +108,14 @@ namespace GameServer
 			{
 				if (firstTime)
 				{
-					response.FinishedAllLevels = m_Store.Levels.ProceedToNextLevel(fight.Race, fight.LevelOrder, out nextRace, out nextLevelOrder);
+					response.FinishedAllLevels = Store.Levels.ProceedToNextLevel(fight.Race, fight.LevelOrder, out nextRace, out nextLevelOrder);
 					user.Campaign.Race = nextRace;
 					user.Campaign.LevelOrder = nextLevelOrder;
 				}
 				response.CampaignData = UserStore.Copy(user.Campaign);
 			}
 			response.PendingRewards.AddRange(user.UserPendingRewards);
-			return response;
-		}
-
-		static ReportCampaignFightEndMessage.ResponseData Refuse(ReportCampaignFightEndMessage.ResponseData response, ReportCampaignFightEndMessage.ErrorType error, string message)
-		{
-			response.Result = false;
-			response.ErrorType = error;
-			response.ErrorMessage = message;
-			return response;
+			return null;
 		}
 
 		/// <summary>
@@ -143,19 +133,19 @@ namespace GameServer
 				case GlobalCommon.LootDropType.Mythril:
 					return new ClientRewardMythril { Quantity = quantity };
 				case GlobalCommon.LootDropType.FixedHeroCard:
-					heroes = m_Store.Heroes.Occupations.Where(o => o.Name == argument);
+					heroes = Store.Heroes.Occupations.Where(o => o.Name == argument);
 					break;
 				case GlobalCommon.LootDropType.RandomOwnedHeroCard:
-					heroes = m_Store.PlayableOccupations.Where(o => user.GetInventoryHeroCard(o.Name) != null);
+					heroes = Store.PlayableOccupations.Where(o => user.GetInventoryHeroCard(o.Name) != null);
 					break;
 				case GlobalCommon.LootDropType.RandomAreaHeroCard:
-					heroes = m_Store.PlayableOccupations.Where(o => o.DropArea == race);
+					heroes = Store.PlayableOccupations.Where(o => o.DropArea == race);
 					break;
 				case GlobalCommon.LootDropType.RandomNewHeroCard:
-					heroes = m_Store.PlayableOccupations.Where(o => user.GetInventoryHeroCard(o.Name) == null);
+					heroes = Store.PlayableOccupations.Where(o => user.GetInventoryHeroCard(o.Name) == null);
 					break;
 				case GlobalCommon.LootDropType.RandomHeroCard:
-					heroes = m_Store.PlayableOccupations;
+					heroes = Store.PlayableOccupations;
 					break;
 				default:
 					// The shard types follow the elements' order: Gold, Wood, Water, Fire, Earth.
@@ -170,10 +160,10 @@ namespace GameServer
 			{
 				return null;
 			}
-			HeroOccupation occupation = candidates.SelectRandomElement(m_Store.Random);
+			HeroOccupation occupation = candidates.SelectRandomElement(Store.Random);
 			return new ClientRewardHeroCard
 			{
-				HeroData = m_Store.NewHero(occupation, HeroTier.Common),
+				HeroData = Store.NewHero(occupation, HeroTier.Common),
 				Quantity = quantity,
 				IsNew = user.GetInventoryHeroCard(occupation.Name) == null
 			};

@@ -6,33 +6,26 @@ using SellaRo.Assets.Scripts.Common.User;
 
 namespace GameServer
 {
-	public class WatchAdsAfterFightHandler : PageHandler<WatchAdsAfterFightMessage.RequestData, WatchAdsAfterFightMessage.ResponseData>
+	public class WatchAdsAfterFightHandler : UserPageHandler<WatchAdsAfterFightMessage.RequestData, WatchAdsAfterFightMessage.ResponseData>
 	{
-		readonly UserStore m_Store;
-
 		public WatchAdsAfterFightHandler(UserStore store)
-			: base(new WatchAdsAfterFightMessage(null))
+			: base(new WatchAdsAfterFightMessage(null), store)
 		{
-			m_Store = store;
 		}
 
 		/// <summary>
 		/// Each extra reward is given once, and only to the user whose fight offered it.
 		/// </summary>
-		protected override WatchAdsAfterFightMessage.ResponseData Answer(WatchAdsAfterFightMessage.RequestData request)
+		protected override string Apply(WatchAdsAfterFightMessage.RequestData request, UserData user, WatchAdsAfterFightMessage.ResponseData response)
 		{
-			WatchAdsAfterFightMessage.ResponseData response = new WatchAdsAfterFightMessage.ResponseData();
 			KeyValuePair<long, ClientRewardBase> extra;
-			UserData user = m_Store.Find(request.UserId);
-			if (user == null || !m_Store.ExtraRewards.TryGetValue(request.ExtraRewardId, out extra) || extra.Key != user.UserId)
+			if (!Store.ExtraRewards.TryGetValue(request.ExtraRewardId, out extra) || extra.Key != user.UserId)
 			{
-				response.Result = false;
-				response.ErrorMessage = "The reward is not found.";
-				return response;
+				return "The reward is not found.";
 			}
-			m_Store.ExtraRewards.Remove(request.ExtraRewardId);
+			Store.ExtraRewards.Remove(request.ExtraRewardId);
 			extra.Value.Reward(user);
-			return response;
+			return null;
 		}
 	}
 }
