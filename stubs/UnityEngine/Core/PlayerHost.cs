@@ -78,7 +78,7 @@ namespace UnityEngine
 			PrefabBuilders.Clear();
 			PlayerPrefs.Reload();
 			OpenedUrls.Clear();
-			Purchasing.UnityPurchasing.TestStore = null;
+			Purchasing.UnityPurchasing.TestStore = new Purchasing.TestStore();
 			Advertisements.Advertisement.TestAdsReady = false;
 			Advertisements.Advertisement.TestShowResult = Advertisements.ShowResult.Finished;
 		}

@@ -1,4 +1,4 @@
-// Billing stand-in (replaces Unity IAP, UnityEngine.Purchasing): there is no store unless a test sets UnityPurchasing.TestStore; purchases are paid only when that test store says so.
+// Billing stand-in (replaces Unity IAP, UnityEngine.Purchasing): the store sells the products the game configures; a purchase is paid only when a test's own call sets UnityPurchasing.TestStore.Pays.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -240,18 +240,19 @@ namespace UnityEngine.Purchasing
 		}
 	}
 
-	// Test hook: the store a test opens. Only the products it lists are for sale.
+	// The store (a test hook): it sells every product the game configures, titled by the last part of its id unless
+	// a test lists its metadata.
 	public class TestStore
 	{
-		// Purchases are paid only when this is set; otherwise they fail with PaymentDeclined.
+		// Purchases are paid only when a test sets this; otherwise they fail with PaymentDeclined.
 		public bool Pays;
 		public readonly Dictionary<string, ProductMetadata> Products = new Dictionary<string, ProductMetadata>();
 	}
 
 	public static class UnityPurchasing
 	{
-		// Null (the default): no store, so Initialize reports PurchasingUnavailable.
-		public static TestStore TestStore;
+		// A store that doesn't pay, made anew by PlayerHost.Reset; null: no store (PurchasingUnavailable).
+		public static TestStore TestStore = new TestStore();
 
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
@@ -264,8 +265,11 @@ namespace UnityEngine.Purchasing
 			Product[] products = builder.products.Select(d =>
 			{
 				ProductMetadata metadata;
-				bool listed = store.Products.TryGetValue(d.id, out metadata);
-				return new Product(d, listed ? metadata : new ProductMetadata(), listed);
+				if (!store.Products.TryGetValue(d.id, out metadata))
+				{
+					metadata = new ProductMetadata(string.Empty, d.id.Substring(d.id.LastIndexOf('.') + 1), string.Empty, string.Empty, 0m);
+				}
+				return new Product(d, metadata, true);
 			}).ToArray();
 			if (!products.Any(p => p.availableToPurchase))
 			{
