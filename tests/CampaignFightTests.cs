@@ -26,7 +26,7 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				var user = StartAtMainScreen(store);
+				var user = StartWithATeamOfThree(store);
 				int stamina = user.CurrentStamina;
 
 				Fight(1);
@@ -58,7 +58,7 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				StartAtMainScreen();
+				StartWithATeamOfThree(store);
 				Fight(1);
 				var board = WaitForMyMove();
 
@@ -141,15 +141,7 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				// A team of three (a new user starts with one hero) wins the first level for sure.
-				var user = StartAtMainScreen(store);
-				foreach (var occupation in store.PlayableOccupations.Skip(1).Take(2))
-				{
-					var hero = store.NewHero(occupation, HeroTier.Common);
-					user.AddHero(hero);
-					user.EquipHero(hero, 0, true, user.Set1FrontRowHeroes.Count);
-				}
-				ReloginAt(user, GlobalCommon.CampaignRace.Area1, 1);
+				var user = StartWithATeamOfThree(store);
 				int gold = user.InventoryData.Gold;
 				int clientGold = ClientUserDataManager.Instance.UserData.InventoryData.Gold;
 
@@ -181,7 +173,7 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				var user = StartAtMainScreen(store);
+				var user = StartWithATeamOfThree(store);
 				Fight(1);
 				WaitForMyMove();
 
@@ -269,6 +261,23 @@ namespace Tests
 				Assert.Null(PlayerHost.FindObject("CampaignArea2(Clone)"));
 				Assert.Empty(PlayerHost.Exceptions);
 			}
+		}
+
+		/// <summary>
+		/// The main screen of a user with a team of three, which wins the first level for sure (a new user
+		/// starts with one hero).
+		/// </summary>
+		static SellaRo.Assets.Scripts.Common.User.UserData StartWithATeamOfThree(GameServer.UserStore store)
+		{
+			var user = StartAtMainScreen(store);
+			foreach (var occupation in store.PlayableOccupations.Skip(1).Take(2))
+			{
+				var hero = store.NewHero(occupation, HeroTier.Common);
+				user.AddHero(hero);
+				user.EquipHero(hero, 0, true, user.Set1FrontRowHeroes.Count);
+			}
+			ReloginAt(user, GlobalCommon.CampaignRace.Area1, 1);
+			return user;
 		}
 
 		static SellaRo.Assets.Scripts.Common.User.UserData StartAtMainScreen(GameServer.UserStore store)
