@@ -8,6 +8,7 @@ using SellaRo.Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs.BattleFormation
 using SellaRo.Assets.Scripts.Client.UI.Controls;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
 using SellaRo.Assets.Scripts.Client.UI.Screens.InGameHUD;
+using SellaRo.Assets.Scripts.Client.Common;
 using UnityEngine;
 using Xunit;
 
@@ -58,7 +59,7 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				StartAtMainScreen();
+				StartAtMainScreen(store);
 				Fight(1);
 				var board = WaitForMyMove();
 
@@ -208,10 +209,23 @@ namespace Tests
 			}
 		}
 
+		/// <summary>
+		/// The main screen of a user further on than the first run's: a team of three, as after Area1's third level.
+		/// </summary>
 		static SellaRo.Assets.Scripts.Common.User.UserData StartAtMainScreen(GameServer.UserStore store)
 		{
 			StartAtMainScreen();
-			return store.Find(ClientUserDataManager.Instance.UserData.UserId);
+			var user = store.Find(ClientUserDataManager.Instance.UserData.UserId);
+			foreach (var occupation in store.PlayableOccupations.Skip(user.InventoryHeroes.Count).Take(2))
+			{
+				var hero = store.NewHero(occupation, HeroTier.Common);
+				user.AddHero(hero);
+				user.EquipHero(hero, 0, user.InventoryHeroes.Count == 2, user.InventoryHeroes.Count == 2 ? 1 : 0);
+			}
+			TitleSceneRelogin();
+			Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && ScreenStack.Instance.GetScreen<StartupScreen>() == null
+				&& PlayerHost.FindObject("Level1/CampaignLevelItem(Clone)/TouchArea") != null, 3000));
+			return user;
 		}
 
 		static void StartAtMainScreen()
@@ -236,6 +250,12 @@ namespace Tests
 			Assert.True(PlayerHost.Tap("Level" + levelOrder + "/CampaignLevelItem(Clone)/TouchArea"));
 			Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonFight") != null, 300));
 			Assert.True(PlayerHost.Tap("ButtonFight"));
+			// As a user does on the current level: the story's dialogue touch by touch, then the fight's lesson closed.
+			while (DialogueManager.Instance.GetComponent<CanvasGroup>().blocksRaycasts)
+			{
+				Assert.True(PlayerHost.Tap("DialogueManager/TouchArea"));
+				PlayerHost.RunFrames(30);
+			}
 		}
 
 		/// <summary>
@@ -243,6 +263,12 @@ namespace Tests
 		/// </summary>
 		static GemBoard WaitForMyMove()
 		{
+			// The first level's lesson shows before the first move; the user closes it.
+			if (PlayerHost.RunUntil(() => PlayerHost.FindObject("Tutorial_1_1(Clone)/ButtonClose") != null || (GamePlayContext.Instance != null
+				&& GamePlayContext.Instance.GemBoard != null && GamePlayContext.Instance.GemBoard.Interactive), 3000) && PlayerHost.FindObject("Tutorial_1_1(Clone)") != null)
+			{
+				Assert.True(PlayerHost.Tap("Tutorial_1_1(Clone)/ButtonClose"));
+			}
 			Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<VictoryPopup>() != null || ScreenStack.Instance.GetScreen<DefeatPopup>() != null
 				|| (GamePlayContext.Instance != null && GamePlayContext.Instance.TurnManager != null && GamePlayContext.Instance.GemBoard.Interactive
 					&& GamePlayContext.Instance.GemBoard.GetComponent<GemBoardDragHandler>().AllowNewDrag), 3000));

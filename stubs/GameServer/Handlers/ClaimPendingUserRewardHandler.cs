@@ -18,7 +18,7 @@ namespace GameServer
 		/// <summary>
 		/// Ids the user has no pending reward for are skipped; the reply lists what was granted.
 		/// </summary>
-		protected override void Answer(ClaimPendingUserRewardMessage.RequestData request, UserData user, ClaimPendingUserRewardMessage.ResponseData response)
+		protected override string Apply(ClaimPendingUserRewardMessage.RequestData request, UserData user, ClaimPendingUserRewardMessage.ResponseData response)
 		{
 			foreach (int id in request.PendingRewardIds)
 			{
@@ -32,6 +32,7 @@ namespace GameServer
 				response.Rewards.Add(reward);
 				user.UserPendingRewards.Remove(pending);
 			}
+			return null;
 		}
 
 		/// <summary>

@@ -16,21 +16,18 @@ namespace GameServer
 		/// There is no Facebook here to check the token with: an account needs an id and a token,
 		/// and is refused when another user connected it first.
 		/// </summary>
-		protected override void Answer(ConnectFacebookMessage.RequestData request, UserData user, ConnectFacebookMessage.ResponseData response)
+		protected override string Apply(ConnectFacebookMessage.RequestData request, UserData user, ConnectFacebookMessage.ResponseData response)
 		{
 			if (string.IsNullOrEmpty(request.FacebookId) || string.IsNullOrEmpty(request.AccessToken))
 			{
-				response.ErrorMessage = "No Facebook account signed in.";
+				return "No Facebook account signed in.";
 			}
-			else if (Store.FacebookIds.Any(c => c.Value == request.FacebookId && c.Key != user.UserId))
+			if (Store.FacebookIds.Any(c => c.Value == request.FacebookId && c.Key != user.UserId))
 			{
-				response.ErrorMessage = "This Facebook account is connected to another user.";
+				return "This Facebook account is connected to another user.";
 			}
-			else
-			{
-				Store.FacebookIds[user.UserId] = request.FacebookId;
-			}
-			response.Result = response.ErrorMessage.Length == 0;
+			Store.FacebookIds[user.UserId] = request.FacebookId;
+			return null;
 		}
 	}
 }

@@ -16,7 +16,7 @@ namespace GameServer
 		{
 		}
 
-		protected override void Answer(PlayerInviteFacebookFriendsMessage.RequestData request, UserData user, PlayerInviteFacebookFriendsMessage.ResponseData response)
+		protected override string Apply(PlayerInviteFacebookFriendsMessage.RequestData request, UserData user, PlayerInviteFacebookFriendsMessage.ResponseData response)
 		{
 			if (!user.FacebookInvitedFriends)
 			{
@@ -24,6 +24,7 @@ namespace GameServer
 				user.InventoryData.Diamond += FirstInviteDiamonds;
 				user.FacebookInvitedFriends = true;
 			}
+			return null;
 		}
 	}
 }

@@ -11,9 +11,10 @@ namespace GameServer
 		{
 		}
 
-		protected override void Answer(RateTheAppMessage.RequestData request, UserData user, RateTheAppMessage.ResponseData response)
+		protected override string Apply(RateTheAppMessage.RequestData request, UserData user, RateTheAppMessage.ResponseData response)
 		{
 			user.RatedUs = true;
+			return null;
 		}
 	}
 }

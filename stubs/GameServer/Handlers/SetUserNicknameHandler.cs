@@ -11,9 +11,10 @@ namespace GameServer
 		{
 		}
 
-		protected override void Answer(SetUserNicknameMessage.RequestData request, UserData user, SetUserNicknameMessage.ResponseData response)
+		protected override string Apply(SetUserNicknameMessage.RequestData request, UserData user, SetUserNicknameMessage.ResponseData response)
 		{
 			user.PlayerNickname = request.Nickname;
+			return null;
 		}
 	}
 }

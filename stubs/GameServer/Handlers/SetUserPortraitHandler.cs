@@ -11,10 +11,11 @@ namespace GameServer
 		{
 		}
 
-		protected override void Answer(SetUserPortraitMessage.RequestData request, UserData user, SetUserPortraitMessage.ResponseData response)
+		protected override string Apply(SetUserPortraitMessage.RequestData request, UserData user, SetUserPortraitMessage.ResponseData response)
 		{
 			user.PortraitId = request.PortraitId;
 			response.NewPortraitId = user.PortraitId;
+			return null;
 		}
 	}
 }

@@ -11,9 +11,10 @@ namespace GameServer
 		{
 		}
 
-		protected override void Answer(StoreDevicePushNotificationTokenMessage.RequestData request, UserData user, StoreDevicePushNotificationTokenMessage.ResponseData response)
+		protected override string Apply(StoreDevicePushNotificationTokenMessage.RequestData request, UserData user, StoreDevicePushNotificationTokenMessage.ResponseData response)
 		{
 			user.DevicePushNotificationToken = request.DeviceToken;
+			return null;
 		}
 	}
 }

@@ -13,7 +13,7 @@ namespace GameServer
 		{
 		}
 
-		protected override void Answer(SubmitUserFeedbackMessage.RequestData request, UserData user, SubmitUserFeedbackMessage.ResponseData response)
+		protected override string Apply(SubmitUserFeedbackMessage.RequestData request, UserData user, SubmitUserFeedbackMessage.ResponseData response)
 		{
 			List<string> feedback;
 			if (!Store.Feedback.TryGetValue(user.UserId, out feedback))
@@ -23,6 +23,7 @@ namespace GameServer
 			}
 			feedback.Add(request.Content);
 			Console.WriteLine("Feedback from user {0}: {1}", user.UserId, request.Content);
+			return null;
 		}
 	}
 }
