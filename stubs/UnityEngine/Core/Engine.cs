@@ -240,6 +240,9 @@ namespace UnityEngine
 
 		internal static void Step()
 		{
+			// What the host's input destroyed between frames goes first, as Unity destroys it at the end of the
+			// frame that handled the input: such an object never gets its Start.
+			FlushDestroys();
 			SceneManagement.SceneManager.ProcessPending();
 			Time.Advance();
 			RunStarts();
