@@ -8,7 +8,6 @@ using SellaRo.Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs.BattleFormation
 using SellaRo.Assets.Scripts.Client.UI.Controls;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
 using SellaRo.Assets.Scripts.Client.UI.Screens.InGameHUD;
-using SellaRo.Assets.Scripts.Client.Common;
 using UnityEngine;
 using Xunit;
 
@@ -308,12 +307,8 @@ namespace Tests
 			Assert.True(PlayerHost.Tap("Level" + levelOrder + "/CampaignLevelItem(Clone)/TouchArea"));
 			Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonFight") != null, 300));
 			Assert.True(PlayerHost.Tap("ButtonFight"));
-			// As a user does on the current level: the story's dialogue touch by touch, then the fight's lesson closed.
-			while (DialogueManager.Instance.GetComponent<CanvasGroup>().blocksRaycasts)
-			{
-				Assert.True(PlayerHost.Tap("DialogueManager/TouchArea"));
-				PlayerHost.RunFrames(30);
-			}
+			// As a user does on the current level: the story's dialogue touch by touch.
+			GameStart.TouchThroughDialogue();
 		}
 
 		/// <summary>

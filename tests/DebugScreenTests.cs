@@ -1,10 +1,14 @@
 using System.Linq;
 using Assets.Scripts.Client.Common.User;
 using Common.Assets.Scripts.Common;
+using Scripts.Client.GamePlay;
 using Scripts.Client.UI.BasicControls;
+using SellaRo.Assets.Scripts.Client.Common;
 using SellaRo.Assets.Scripts.Client.UI.Controls;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
+using SellaRo.Assets.Scripts.Client.UI.Screens.InGameHUD;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -92,6 +96,68 @@ namespace Tests
 				{
 					Assert.Equal(item.Key <= 5, item.Value.TouchArea.interactable);
 				}
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		/// <summary>
+		/// In the first fight, the cheat panel turns a gem into the element chosen, and its damage switches win the fight;
+		/// Home then plays the dialogue after Area1's first level, and the inventory's tutorial follows it.
+		/// </summary>
+		[Fact]
+		public void TheCheatPanelActsOnTheFirstFightAndTheWinLeadsToTheDialogueAfterItAndTheInventorysTutorial()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				GameStart.Run(true);
+				Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && ScreenStack.Instance.GetScreen<StartupScreen>() == null
+					&& PlayerHost.FindObject("Level1/CampaignLevelItem(Clone)/TouchArea") != null, 3000));
+				Assert.True(PlayerHost.Tap("Level1/CampaignLevelItem(Clone)/TouchArea"));
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonFight") != null, 300));
+				Assert.True(PlayerHost.Tap("ButtonFight"));
+				GameStart.TouchThroughDialogue();
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("Tutorial_1_1(Clone)/ButtonClose") != null, 3000));
+				Assert.True(PlayerHost.Tap("Tutorial_1_1(Clone)/ButtonClose"));
+
+				Assert.True(PlayerHost.Tap("Open Debug Screen"));
+				PlayerHost.RunFrames(10);
+				Assert.True(PlayerHost.Tap("CheatToggle"));
+				var board = GamePlayContext.Instance.GemBoard;
+				var element = board[2, 3].Element == GlobalCommon.GemElement.Fire ? GlobalCommon.GemElement.Water : GlobalCommon.GemElement.Fire;
+				GameObject.Find("CreateNormalGemInputX").GetComponent<InputField>().text = "2";
+				GameObject.Find("CreateNormalGemInputY").GetComponent<InputField>().text = "3";
+				GameObject.Find("CreateNormalGemElementDropDown").GetComponent<TMPro.TMP_Dropdown>().value = (int)element;
+				Assert.True(PlayerHost.Tap("ButtonCreateNormalGem"));
+				Assert.Equal(element, board[2, 3].Element);
+				Assert.True(PlayerHost.Tap("TogglePlayer100XDamage"));
+				Assert.True(PlayerHost.Tap("ToggleEnemyFixed1Damage"));
+				Assert.True(PlayerHost.Tap("ButtonClose"));
+
+				for (int move = 0; move < 20 && ScreenStack.Instance.GetScreen<VictoryPopup>() == null; move++)
+				{
+					Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<VictoryPopup>() != null || (board.Interactive
+						&& board.GetComponent<GemBoardDragHandler>().AllowNewDrag), 3000));
+					if (board.Interactive)
+					{
+						var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
+						Vector3 from = PlayerHost.ScreenPoint(board[swap.First.X, swap.First.Y].gameObject);
+						Vector3 to = PlayerHost.ScreenPoint(board[swap.Second.X, swap.Second.Y].gameObject);
+						Assert.True(PlayerHost.Drag(from.x + "," + from.y, to.x + "," + to.y));
+					}
+				}
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<CampaignFightEndScreen>() != null, 600));
+				PlayerHost.Step();
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("HomeButton") != null, 1500));
+				Assert.True(PlayerHost.Tap("HomeButton"));
+
+				Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && DialogueManager.Instance.GetComponent<CanvasGroup>().blocksRaycasts, 3000));
+				Assert.Equal("Knight", DialogueManager.Instance.HeroNameText.text);
+				Assert.Null(GameObject.Find("TutorialGoToInventoryScreen(Clone)"));
+				GameStart.TouchThroughDialogue();
+				Assert.True(PlayerHost.Tap("TutorialGoToInventoryScreen(Clone)/TouchArea"));
+				PlayerHost.RunFrames(30);
+				Assert.NotNull(GameObject.Find("TutorialAllocateHeroCardStep1(Clone)"));
 				Assert.Empty(PlayerHost.Exceptions);
 			}
 		}

@@ -93,6 +93,18 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// As a user does while a dialogue runs: a touch on its panel for each of its comments, until it ends.
+		/// </summary>
+		public static void TouchThroughDialogue()
+		{
+			while (SellaRo.Assets.Scripts.Client.Common.DialogueManager.Instance.GetComponent<CanvasGroup>().blocksRaycasts)
+			{
+				Xunit.Assert.True(PlayerHost.Tap("DialogueManager/TouchArea"));
+				PlayerHost.RunFrames(30);
+			}
+		}
+
+		/// <summary>
 		/// The stored user's team grows to three, as after Area1's third level (a new user starts with one hero):
 		/// for fights that are not the first run's.
 		/// </summary>
