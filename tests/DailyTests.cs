@@ -1,13 +1,13 @@
 using System;
 using System.Linq;
+using Assets.Scripts.Client.Common.User;
 using Common.Assets.Scripts.Common;
 using Scripts.Client.GamePlay;
-using SellaRo.Assets.Scripts.Client.UI.Screens.InGameHUD;
-using Assets.Scripts.Client.Common.User;
 using Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.UI.Controls;
 using SellaRo.Assets.Scripts.Client.UI.Controls.DailyBonus;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
+using SellaRo.Assets.Scripts.Client.UI.Screens.InGameHUD;
 using SellaRo.Assets.Scripts.Common;
 using SellaRo.Assets.Scripts.Common.ClientRewards;
 using SellaRo.Assets.Scripts.Common.User;
