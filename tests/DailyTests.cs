@@ -67,6 +67,7 @@ namespace Tests
 		static UserData InTheRift(GameServer.UserStore store, GlobalCommon.CampaignRace race, int levelOrder)
 		{
 			UserData user = LoggedInToday(store);
+			GameStart.GiveTeamOfThree(store, user);
 			user.DailyCampaign = new DailyCampaignData { Race = race, LevelOrder = levelOrder };
 			return user;
 		}

@@ -92,6 +92,20 @@ namespace Tests
 				&& ScreenStack.Instance.GetScreen<StartupScreen>() == null, 3000));
 		}
 
+		/// <summary>
+		/// The stored user's team grows to three, as after Area1's third level (a new user starts with one hero):
+		/// for fights that are not the first run's.
+		/// </summary>
+		public static void GiveTeamOfThree(GameServer.UserStore store, SellaRo.Assets.Scripts.Common.User.UserData user)
+		{
+			foreach (var occupation in store.PlayableOccupations.Skip(user.InventoryHeroes.Count).Take(3 - user.InventoryHeroes.Count))
+			{
+				var hero = store.NewHero(occupation, Common.Assets.Scripts.Common.HeroTier.Common);
+				user.AddHero(hero);
+				user.EquipHero(hero, 0, user.InventoryHeroes.Count == 2, user.InventoryHeroes.Count == 2 ? 1 : 0);
+			}
+		}
+
 		public static GameServer.Server Server(out GameServer.UserStore store)
 		{
 			store = new GameServer.UserStore(GameServer.Program.SourceDirectory);
