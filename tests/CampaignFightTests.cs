@@ -101,9 +101,7 @@ namespace Tests
 				// Area2's first level: monsters strong enough to live through the strike, which then gives its buff
 				// (a strike with no buff gives none).
 				var user = StartAtMainScreen(store);
-				user.Campaign.Race = GlobalCommon.CampaignRace.Area2;
-				TitleSceneRelogin();
-				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("CampaignArea2(Clone)/Level1/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 3000));
+				ReloginAt(user, GlobalCommon.CampaignRace.Area2, 1);
 				// The fight's draws (turn order, gems, hits) as in every run.
 				global::Common.Assets.Scripts.Common.Random.InitializeOfflineSeed(3);
 				Fight(1);
@@ -143,6 +141,7 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
+				// A team of three (a new user starts with one hero) wins the first level for sure.
 				var user = StartAtMainScreen(store);
 				int gold = user.InventoryData.Gold;
 				int clientGold = ClientUserDataManager.Instance.UserData.InventoryData.Gold;
@@ -216,10 +215,7 @@ namespace Tests
 			using (GameStart.Server(out store))
 			{
 				var user = StartAtMainScreen(store);
-				user.Campaign.Race = GlobalCommon.CampaignRace.Area3;
-				user.Campaign.LevelOrder = 20;
-				TitleSceneRelogin();
-				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("CampaignArea3(Clone)/Level20/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 3000));
+				ReloginAt(user, GlobalCommon.CampaignRace.Area3, 20);
 				Assert.NotNull(PlayerHost.FindObject("ButtonSwitchArea"));
 
 				Fight(20);
@@ -244,10 +240,7 @@ namespace Tests
 			using (GameStart.Server(out store))
 			{
 				var user = StartAtMainScreen(store);
-				user.Campaign.Race = GlobalCommon.CampaignRace.Area2;
-				user.Campaign.LevelOrder = 3;
-				TitleSceneRelogin();
-				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("CampaignArea2(Clone)/Level3/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 3000));
+				ReloginAt(user, GlobalCommon.CampaignRace.Area2, 3);
 
 				Assert.True(PlayerHost.Tap("ButtonSwitchArea"));
 				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<SwitchCampaignAreaScreen>() != null, 300));
@@ -272,16 +265,15 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// The main screen of a user further on than the first run's: a team of three, as after Area1's third level.
+		/// The main screen of a user with a team of three (a new user has one hero, whom a monster's hits can
+		/// take before the first move).
 		/// </summary>
 		static SellaRo.Assets.Scripts.Common.User.UserData StartAtMainScreen(GameServer.UserStore store)
 		{
 			StartAtMainScreen();
 			var user = store.Find(ClientUserDataManager.Instance.UserData.UserId);
 			GameStart.GiveTeamOfThree(store, user);
-			TitleSceneRelogin();
-			Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && ScreenStack.Instance.GetScreen<StartupScreen>() == null
-				&& PlayerHost.FindObject("Level1/CampaignLevelItem(Clone)/TouchArea") != null, 3000));
+			ReloginAt(user, user.Campaign.Race, user.Campaign.LevelOrder);
 			return user;
 		}
 
@@ -292,11 +284,18 @@ namespace Tests
 				&& PlayerHost.FindObject("Level1/CampaignLevelItem(Clone)/TouchArea") != null, 3000));
 		}
 
-		static void TitleSceneRelogin()
+		/// <summary>
+		/// The server's user moved on to the level, then a relogin (as the settings screen does) and the
+		/// main screen with that level's map.
+		/// </summary>
+		static void ReloginAt(SellaRo.Assets.Scripts.Common.User.UserData user, GlobalCommon.CampaignRace race, int levelOrder)
 		{
+			user.Campaign.Race = race;
+			user.Campaign.LevelOrder = levelOrder;
 			SellaRo.Assets.Scripts.Client.SceneStartup.TitleSceneStartup.Relogin = true;
 			SellaRo.Assets.Scripts.Client.GamePlay.PendingActions.LevelTransition.LoadLevel("TitleScene", "LoadingScene", new List<string>(), new List<string>(), 10, true);
 			Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<StartupScreen>() != null, 600));
+			Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("Campaign" + race + "(Clone)/Level" + levelOrder + "/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 3000));
 		}
 
 		/// <summary>
@@ -307,8 +306,6 @@ namespace Tests
 			Assert.True(PlayerHost.Tap("Level" + levelOrder + "/CampaignLevelItem(Clone)/TouchArea"));
 			Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonFight") != null, 300));
 			Assert.True(PlayerHost.Tap("ButtonFight"));
-			// As a user does on the current level: the story's dialogue touch by touch.
-			GameStart.TouchThroughDialogue();
 		}
 
 		/// <summary>
@@ -316,17 +313,29 @@ namespace Tests
 		/// </summary>
 		static GemBoard WaitForMyMove()
 		{
-			// The first level's lesson shows before the first move; the user closes it.
-			if (PlayerHost.RunUntil(() => PlayerHost.FindObject("Tutorial_1_1(Clone)/ButtonClose") != null || (GamePlayContext.Instance != null
-				&& GamePlayContext.Instance.GemBoard != null && GamePlayContext.Instance.GemBoard.Interactive), 3000) && PlayerHost.FindObject("Tutorial_1_1(Clone)") != null)
+			for (int frame = 0; frame < 3000; frame++)
 			{
-				Assert.True(PlayerHost.Tap("Tutorial_1_1(Clone)/ButtonClose"));
+				if (ScreenStack.Instance.GetScreen<VictoryPopup>() != null || ScreenStack.Instance.GetScreen<DefeatPopup>() != null)
+				{
+					return null;
+				}
+				if (GamePlayContext.Instance != null && GamePlayContext.Instance.TurnManager != null && GamePlayContext.Instance.GemBoard.Interactive
+					&& GamePlayContext.Instance.GemBoard.GetComponent<GemBoardDragHandler>().AllowNewDrag)
+				{
+					return GamePlayContext.Instance.GemBoard;
+				}
+				// The dialogue and the tutorial pages before a fight or a wave go on with a tap.
+				if (!(SellaRo.Assets.Scripts.Client.Common.DialogueManager.Instance.GetComponent<CanvasGroup>().blocksRaycasts && PlayerHost.Tap("DialogueManager/TouchArea"))
+					&& !Tutorials.Any(t => PlayerHost.Tap(t + "(Clone)/ButtonClose")))
+				{
+					PlayerHost.Step();
+				}
 			}
-			Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<VictoryPopup>() != null || ScreenStack.Instance.GetScreen<DefeatPopup>() != null
-				|| (GamePlayContext.Instance != null && GamePlayContext.Instance.TurnManager != null && GamePlayContext.Instance.GemBoard.Interactive
-					&& GamePlayContext.Instance.GemBoard.GetComponent<GemBoardDragHandler>().AllowNewDrag), 3000));
-			return GamePlayContext.Instance.GemBoard.Interactive ? GamePlayContext.Instance.GemBoard : null;
+			Assert.True(false, "The user's move never came.");
+			return null;
 		}
+
+		static readonly string[] Tutorials = { "Tutorial_1_1", "Tutorial_1_2", "Tutorial_1_3", "Tutorial_1_4", "Tutorial_1_7_ElementShard" };
 
 		/// <summary>
 		/// The user's moves, each the first drag that makes a line, until the condition holds on a move of
