@@ -108,6 +108,12 @@ namespace GameServer
 			{
 				if (firstTime)
 				{
+					// The shop's tutorial after Area1's fifth level gives the client the diamonds of the small hero
+					// pack that it then buys (TutorialShopYouGotDiamonds); the server keeps them too.
+					if (fight.Race == GlobalCommon.CampaignRace.Area1 && fight.LevelOrder == 5)
+					{
+						user.InventoryData.Diamond += PurchaseCommon.ExchangeProductPriceMap[PurchaseCommon.ExchangeProductType.CardPackSmall];
+					}
 					response.FinishedAllLevels = Store.Levels.ProceedToNextLevel(fight.Race, fight.LevelOrder, out nextRace, out nextLevelOrder);
 					user.Campaign.Race = nextRace;
 					user.Campaign.LevelOrder = nextLevelOrder;
