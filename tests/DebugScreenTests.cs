@@ -113,16 +113,9 @@ namespace Tests
 				GameStart.Run(true);
 				Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && ScreenStack.Instance.GetScreen<StartupScreen>() == null
 					&& PlayerHost.FindObject("Level1/CampaignLevelItem(Clone)/TouchArea") != null, 3000));
-				Assert.True(PlayerHost.Tap("Level1/CampaignLevelItem(Clone)/TouchArea"));
-				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonFight") != null, 300));
-				Assert.True(PlayerHost.Tap("ButtonFight"));
-				GameStart.TouchThroughDialogue();
+				FightWithTheCheatPanel(1);
 				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("Tutorial_1_1(Clone)/ButtonClose") != null, 3000));
 				Assert.True(PlayerHost.Tap("Tutorial_1_1(Clone)/ButtonClose"));
-
-				Assert.True(PlayerHost.Tap("Open Debug Screen"));
-				PlayerHost.RunFrames(10);
-				Assert.True(PlayerHost.Tap("CheatToggle"));
 				var board = GamePlayContext.Instance.GemBoard;
 				var element = board[2, 3].Element == GlobalCommon.GemElement.Fire ? GlobalCommon.GemElement.Water : GlobalCommon.GemElement.Fire;
 				GameObject.Find("CreateNormalGemInputX").GetComponent<InputField>().text = "2";
@@ -130,26 +123,7 @@ namespace Tests
 				GameObject.Find("CreateNormalGemElementDropDown").GetComponent<TMPro.TMP_Dropdown>().value = (int)element;
 				Assert.True(PlayerHost.Tap("ButtonCreateNormalGem"));
 				Assert.Equal(element, board[2, 3].Element);
-				Assert.True(PlayerHost.Tap("TogglePlayer100XDamage"));
-				Assert.True(PlayerHost.Tap("ToggleEnemyFixed1Damage"));
-				Assert.True(PlayerHost.Tap("ButtonClose"));
-
-				for (int move = 0; move < 20 && ScreenStack.Instance.GetScreen<VictoryPopup>() == null; move++)
-				{
-					Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<VictoryPopup>() != null || (board.Interactive
-						&& board.GetComponent<GemBoardDragHandler>().AllowNewDrag), 3000));
-					if (board.Interactive)
-					{
-						var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
-						Vector3 from = PlayerHost.ScreenPoint(board[swap.First.X, swap.First.Y].gameObject);
-						Vector3 to = PlayerHost.ScreenPoint(board[swap.Second.X, swap.Second.Y].gameObject);
-						Assert.True(PlayerHost.Drag(from.x + "," + from.y, to.x + "," + to.y));
-					}
-				}
-				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<CampaignFightEndScreen>() != null, 600));
-				PlayerHost.Step();
-				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("HomeButton") != null, 1500));
-				Assert.True(PlayerHost.Tap("HomeButton"));
+				WinWithTheCheatPanelAndGoHome();
 
 				Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && DialogueManager.Instance.GetComponent<CanvasGroup>().blocksRaycasts, 3000));
 				Assert.Equal("Knight", DialogueManager.Instance.HeroNameText.text);
@@ -158,6 +132,88 @@ namespace Tests
 				Assert.True(PlayerHost.Tap("TutorialGoToInventoryScreen(Clone)/TouchArea"));
 				PlayerHost.RunFrames(30);
 				Assert.NotNull(GameObject.Find("TutorialAllocateHeroCardStep1(Clone)"));
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		/// <summary>
+		/// The level's Fight, through its dialogue; then, on the gameplay scene, the debug screen's cheat panel.
+		/// </summary>
+		static void FightWithTheCheatPanel(int levelOrder)
+		{
+			Assert.True(PlayerHost.Tap("Level" + levelOrder + "/CampaignLevelItem(Clone)/TouchArea"));
+			Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonFight") != null, 300));
+			Assert.True(PlayerHost.Tap("ButtonFight"));
+			GameStart.TouchThroughDialogue();
+			Assert.True(PlayerHost.RunUntil(() => GamePlayContext.Instance != null && GamePlayContext.Instance.GemBoard != null, 3000));
+			Assert.True(PlayerHost.Tap("Open Debug Screen"));
+			PlayerHost.RunFrames(10);
+			Assert.True(PlayerHost.Tap("CheatToggle"));
+		}
+
+		/// <summary>
+		/// The cheat panel's damage switches on, then a line of gems a move until the victory, and Home.
+		/// </summary>
+		static void WinWithTheCheatPanelAndGoHome()
+		{
+			Assert.True(PlayerHost.Tap("TogglePlayer100XDamage"));
+			Assert.True(PlayerHost.Tap("ToggleEnemyFixed1Damage"));
+			Assert.True(PlayerHost.Tap("ButtonClose"));
+			var board = GamePlayContext.Instance.GemBoard;
+			for (int move = 0; move < 20 && ScreenStack.Instance.GetScreen<VictoryPopup>() == null; move++)
+			{
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<VictoryPopup>() != null || (board.Interactive
+					&& board.GetComponent<GemBoardDragHandler>().AllowNewDrag), 3000));
+				if (board.Interactive)
+				{
+					var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
+					Vector3 from = PlayerHost.ScreenPoint(board[swap.First.X, swap.First.Y].gameObject);
+					Vector3 to = PlayerHost.ScreenPoint(board[swap.Second.X, swap.Second.Y].gameObject);
+					Assert.True(PlayerHost.Drag(from.x + "," + from.y, to.x + "," + to.y));
+				}
+			}
+			Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<CampaignFightEndScreen>() != null, 600));
+			PlayerHost.Step();
+			Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("HomeButton") != null, 1500));
+			Assert.True(PlayerHost.Tap("HomeButton"));
+		}
+
+		/// <summary>
+		/// Area1's fifth level won: the shop's tutorials show one after the other, once each; the diamonds the first
+		/// gives buy the small hero pack on the server too, and the purchase's Home leads to the last one.
+		/// </summary>
+		[Fact]
+		public void AfterAreaOnesFifthLevelTheShopsTutorialsBuyTheSmallHeroPackWithTheDiamondsTheyGive()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				GameStart.Run(true);
+				Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && ScreenStack.Instance.GetScreen<StartupScreen>() == null, 3000));
+				var stored = store.Find(ClientUserDataManager.Instance.UserData.UserId);
+				GameStart.GiveTeamOfThree(store, stored);
+				stored.Campaign.LevelOrder = 5;
+				GameStart.Relogin();
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("Level5/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 600));
+				FightWithTheCheatPanel(5);
+				WinWithTheCheatPanelAndGoHome();
+
+				var chain = new[] { "TutorialShop_YouGotDiamonds", "TutorialShop_GoToShop", "TutorialShop_Introduction", "TutorialShop_BuyHeroPack" };
+				int cards = stored.InventoryHeroes.Count + stored.InventoryHeroes.Sum(h => h.Experience);
+				foreach (string tutorial in chain)
+				{
+					Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject(tutorial + "(Clone)/TouchArea") != null, 600), tutorial);
+					Assert.True(PlayerHost.Tap(tutorial + "(Clone)/TouchArea"));
+				}
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<PurchaseSuccessScreen>() != null, 600));
+				Assert.Equal(0, stored.InventoryData.Diamond);
+				Assert.True(stored.InventoryHeroes.Count + stored.InventoryHeroes.Sum(h => h.Experience) > cards);
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("HomeButton") != null, 1500));
+				Assert.True(PlayerHost.Tap("HomeButton"));
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("TutorialShop_BackToInventory(Clone)/TouchArea") != null, 600));
+				Assert.True(PlayerHost.Tap("TutorialShop_BackToInventory(Clone)/TouchArea"));
+				PlayerHost.RunFrames(30);
+				Assert.All(chain, t => Assert.Null(GameObject.Find(t + "(Clone)")));
 				Assert.Empty(PlayerHost.Exceptions);
 			}
 		}
