@@ -26,7 +26,7 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				var user = StartWithATeamOfThree(store);
+				var user = StartAtMainScreen(store);
 				int stamina = user.CurrentStamina;
 
 				Fight(1);
@@ -58,7 +58,7 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				StartWithATeamOfThree(store);
+				StartAtMainScreen(store);
 				Fight(1);
 				var board = WaitForMyMove();
 
@@ -141,7 +141,8 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				var user = StartWithATeamOfThree(store);
+				// A team of three (a new user starts with one hero) wins the first level for sure.
+				var user = StartAtMainScreen(store);
 				int gold = user.InventoryData.Gold;
 				int clientGold = ClientUserDataManager.Instance.UserData.InventoryData.Gold;
 
@@ -173,7 +174,7 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				var user = StartWithATeamOfThree(store);
+				var user = StartAtMainScreen(store);
 				Fight(1);
 				WaitForMyMove();
 
@@ -264,26 +265,16 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// The main screen of a user with a team of three, which wins the first level for sure (a new user
-		/// starts with one hero).
+		/// The main screen of a user with a team of three (a new user has one hero, whom a monster's hits can
+		/// take before the first move).
 		/// </summary>
-		static SellaRo.Assets.Scripts.Common.User.UserData StartWithATeamOfThree(GameServer.UserStore store)
-		{
-			var user = StartAtMainScreen(store);
-			foreach (var occupation in store.PlayableOccupations.Skip(1).Take(2))
-			{
-				var hero = store.NewHero(occupation, HeroTier.Common);
-				user.AddHero(hero);
-				user.EquipHero(hero, 0, true, user.Set1FrontRowHeroes.Count);
-			}
-			ReloginAt(user, GlobalCommon.CampaignRace.Area1, 1);
-			return user;
-		}
-
 		static SellaRo.Assets.Scripts.Common.User.UserData StartAtMainScreen(GameServer.UserStore store)
 		{
 			StartAtMainScreen();
-			return store.Find(ClientUserDataManager.Instance.UserData.UserId);
+			var user = store.Find(ClientUserDataManager.Instance.UserData.UserId);
+			GameStart.GiveTeamOfThree(store, user);
+			ReloginAt(user, user.Campaign.Race, user.Campaign.LevelOrder);
+			return user;
 		}
 
 		static void StartAtMainScreen()
