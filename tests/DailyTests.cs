@@ -215,6 +215,7 @@ namespace Tests
 			{
 				// One level of the rift cleared today, and heroes strong enough for the next.
 				UserData stored = InTheRift(store, GlobalCommon.CampaignRace.DailyMonday, 2);
+				GameStart.GiveTeamOfThree(store, stored);
 				foreach (UserHeroData hero in stored.InventoryHeroes)
 				{
 					hero.HeroLevel = 30;
