@@ -17,7 +17,7 @@ namespace Player
 			+ "  --frames N     frames to run instead (a frame is 1/30 s of game time)\n"
 			+ "  --data FOLDER  Application.persistentDataPath (default <temp>/Player/PersistentData)\n"
 			+ "  --input FILE   the user's input, one command a line ('-' reads standard input):\n"
-			+ "                 wait S | tap PATH | drag FROM TO | key NAME | dump\n"
+			+ "                 wait S | tap PATH | drag FROM TO | key NAME | type TEXT | dump\n"
 			+ "                 (PATH: names joined by '/', NAME:N the N-th; FROM/TO: a PATH or X,Y in pixels;\n"
 			+ "                 a name with spaces in double quotes)";
 
@@ -139,16 +139,19 @@ namespace Player
 				case "key/2":
 					done = PlayerHost.Key(words[1]);
 					break;
+				case "type/2":
+					done = PlayerHost.Type(words[1]);
+					break;
 				case "dump/1":
 					Dump("scene");
 					return 0;
 				default:
-					Console.WriteLine("  not a command: wait S | tap PATH | drag FROM TO | key NAME | dump");
+					Console.WriteLine("  not a command: wait S | tap PATH | drag FROM TO | key NAME | type TEXT | dump");
 					return 0;
 			}
 			if (!done)
 			{
-				Console.WriteLine(words[0] == "key" ? "  no key " + words[1] : words[0] == "wait" ? "  not a time: " + words[1] : "  not there: " + string.Join(" ", words.GetRange(1, words.Count - 1)));
+				Console.WriteLine(words[0] == "key" ? "  no key " + words[1] : words[0] == "type" ? "  no input field selected" : words[0] == "wait" ? "  not a time: " + words[1] : "  not there: " + string.Join(" ", words.GetRange(1, words.Count - 1)));
 			}
 			return Time.frameCount - before;
 		}

@@ -72,6 +72,7 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			EventSystems.EventSystem.Reset();
+			UI.InputFieldBase.s_Focused = null;
 			Animator.ResetEvents();
 			GUI.Reset();
 			Assets.Clear();
@@ -198,6 +199,16 @@ namespace UnityEngine
 			PressKey(key);
 			Step();
 			ReleaseKey(key);
+			Step();
+			return true;
+		}
+
+		// The device's keyboard types text into the input field a tap selected; false when none is active.
+		public static bool Type(string text)
+		{
+			UI.InputFieldBase field = UI.InputFieldBase.s_Focused;
+			if (field == null || !field.isActiveAndEnabled) { return false; }
+			field.text += text;
 			Step();
 			return true;
 		}

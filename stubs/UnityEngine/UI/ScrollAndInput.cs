@@ -123,8 +123,13 @@ namespace UnityEngine.UI
 			}
 		}
 
+		// The field a touch selected last: the host's typing goes into it.
+		internal static InputFieldBase s_Focused;
+
 		// Headless, there is no keyboard focus to take.
 		public void ActivateInputField() { }
+
+		public override void Select() { s_Focused = this; }
 
 		private string Filter(string value)
 		{
