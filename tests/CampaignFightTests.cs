@@ -130,6 +130,32 @@ namespace Tests
 			}
 		}
 
+		[Fact]
+		public void ANewUsersLoneKnightLosesAtMostAQuarterOfItsHealthToAHitOfTheFirstLevelsMonsters()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				// The new user's one hero, as the server makes it, against the level-1 goblins of Area1's first level.
+				StartAtMainScreen();
+				Fight(1);
+				GameStart.TouchThroughDialogue();
+				Assert.True(PlayerHost.RunUntil(() => GamePlayContext.Instance != null, 3000));
+				var hits = new List<float>();
+				GamePlayContext.Instance.UnitHealthChanged += (unit, element, details, delayed) =>
+				{
+					if (!unit.IsAI && details.FinalDamage > 0)
+					{
+						hits.Add(details.FinalDamage / (float)unit.FinalHealth);
+					}
+				};
+
+				Assert.NotNull(MoveUntil(() => hits.Count >= 2));
+				Assert.All(hits, share => Assert.True(share <= 0.25f, "A hit took " + share.ToString("P0") + " of the knight's health."));
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
 		static string CardPath(Scripts.Client.GamePlay.Battle.BattleUnit unit)
 		{
 			return unit.Position.transform.parent.name + "/" + unit.Position.name + "/" + unit.name;
@@ -265,8 +291,7 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// The main screen of a user with a team of three (a new user has one hero, whom a monster's hits can
-		/// take before the first move).
+		/// The main screen of a user with a team of three (a new user has one hero).
 		/// </summary>
 		static SellaRo.Assets.Scripts.Common.User.UserData StartAtMainScreen(GameServer.UserStore store)
 		{
