@@ -30,7 +30,8 @@ namespace Tests
 				UserData stored = DailyTests.LoggedInToday(store);
 				SettingsScreen settings = StartInSettings(stored);
 				UserNicknamePopup popup = DailyTests.Open<UserNicknamePopup>(settings.ButtonSetNickname);
-				popup.InputField.text = "Ana";
+				Assert.True(PlayerHost.Tap("InputField"));
+				Assert.True(PlayerHost.Type("Ana"));
 				DailyTests.Press(popup.ButtonOk);
 				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<UserNicknamePopup>() == null, 600));
 
