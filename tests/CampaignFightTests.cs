@@ -317,9 +317,7 @@ namespace Tests
 		{
 			user.Campaign.Race = race;
 			user.Campaign.LevelOrder = levelOrder;
-			SellaRo.Assets.Scripts.Client.SceneStartup.TitleSceneStartup.Relogin = true;
-			SellaRo.Assets.Scripts.Client.GamePlay.PendingActions.LevelTransition.LoadLevel("TitleScene", "LoadingScene", new List<string>(), new List<string>(), 10, true);
-			Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<StartupScreen>() != null, 600));
+			GameStart.Relogin();
 			Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("Campaign" + race + "(Clone)/Level" + levelOrder + "/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 3000));
 		}
 
