@@ -5,6 +5,7 @@ using Common.Assets.Scripts.Common;
 using Scripts.Client.GamePlay;
 using Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs.BattleFormationBuffs;
+using SellaRo.Assets.Scripts.Client.UI.Common;
 using SellaRo.Assets.Scripts.Client.UI.Controls;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
 using SellaRo.Assets.Scripts.Client.UI.Screens.InGameHUD;
@@ -210,6 +211,36 @@ namespace Tests
 				Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && GamePlayContext.Instance == null
 					&& PlayerHost.FindObject("Level1/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 1500));
 				Assert.Equal(1, user.Campaign.LevelOrder);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void AFormationChangedThenTakenIntoAFightIsTheOneTheNextStartShows()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				// The team of three stands in Front0, Front1 and Back0; the first and the third swap places.
+				var user = StartAtMainScreen(store);
+				long first = user.Set1FrontRowHeroes[0].HeroId;
+				long third = user.Set1BackRowHeroes[0].HeroId;
+				Assert.True(PlayerHost.Tap("NavigationBar/Heroes"));
+				PlayerHost.RunFrames(60);
+				Assert.True(PlayerHost.Tap("Set1/Front0/HeroCardUINew(Clone)"));
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.Tap("m_Content/Buttons/ButtonChangePosition"), 300));
+				PlayerHost.RunFrames(30);
+				Assert.True(PlayerHost.Tap("Set1/Back0/HeroCardUINew(Clone)"));
+				Assert.True(PlayerHost.Tap("NavigationBar/Campaign"));
+				PlayerHost.RunFrames(60);
+				Fight(1);
+				WaitForMyMove();
+
+				GameStart.Restart(user.UserId);
+				Assert.True(PlayerHost.Tap("NavigationBar/Heroes"));
+				PlayerHost.RunFrames(60);
+				Assert.Equal(third, PlayerHost.FindObject("Set1/Front0/HeroCardUINew(Clone)").GetComponent<HeroCardUINew>().HeroData.HeroId);
+				Assert.Equal(first, PlayerHost.FindObject("Set1/Back0/HeroCardUINew(Clone)").GetComponent<HeroCardUINew>().HeroData.HeroId);
 				Assert.Empty(PlayerHost.Exceptions);
 			}
 		}

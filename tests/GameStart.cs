@@ -81,6 +81,22 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// A new start of the player on a device that started before, as the server's user, up to the main screen; device
+		/// sets the test's store and ads once the engine is new.
+		/// </summary>
+		public static void Restart(int userId, Action device = null)
+		{
+			Run(true);
+			PlayerPrefs.SetInt("UserIdPlayerPref", userId);
+			if (device != null)
+			{
+				device();
+			}
+			Xunit.Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance != null && ScreenStack.Instance.GetScreen<MainScreen>() != null
+				&& ScreenStack.Instance.GetScreen<StartupScreen>() == null, 3000));
+		}
+
+		/// <summary>
 		/// Logs in again through the title and loading scenes, as the settings screen does, and waits for the main screen.
 		/// </summary>
 		public static void Relogin()

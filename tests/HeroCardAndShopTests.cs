@@ -4,8 +4,11 @@ using Assets.Scripts.Client.Common.User;
 using Assets.Scripts.Client.UI.Screens;
 using Common.Assets.Scripts.Common;
 using Scripts.Client.UI.BasicControls;
+using SellaRo.Assets.Scripts.Client.UI.Common;
 using SellaRo.Assets.Scripts.Client.UI.Controls;
+using SellaRo.Assets.Scripts.Client.UI.Controls.CampaignFightEndRewards;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
+using SellaRo.Assets.Scripts.Common.ClientRewards;
 using SellaRo.Assets.Scripts.Common.User;
 using SellaRo.Assets.Scripts.Common;
 using UnityEngine;
@@ -71,14 +74,7 @@ namespace Tests
 				prepareHero(hero);
 				user.UpdateHero(hero);
 			}
-			GameStart.Run(true);
-			PlayerPrefs.SetInt("UserIdPlayerPref", user.UserId);
-			if (device != null)
-			{
-				device();
-			}
-			Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance != null && ScreenStack.Instance.GetScreen<MainScreen>() != null
-				&& ScreenStack.Instance.GetScreen<StartupScreen>() == null, 3000));
+			GameStart.Restart(user.UserId, device);
 			return user;
 		}
 
@@ -268,6 +264,48 @@ namespace Tests
 				Assert.Empty(PlayerHost.Exceptions);
 			}
 		}
+
+		[Fact]
+		public void AHeroPackBringingANewHeroShowsItsCardsAndTheInventoryHoldsThoseBeyondTheFirstAlsoAfterARestart()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				// The Small pack: 20 cards of random heroes; the user owns one of the few there are, so a new one comes more than once.
+				UserData stored = Start(store, u => u.InventoryData.Diamond = 5);
+				Tap("NavigationBar/Shop");
+				PlayerHost.RunFrames(60);
+				Tap("HeroCardPack(Clone)/ButtonBuy");
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<PurchaseSuccessScreen>() != null, 300));
+				PurchaseSuccessScreen screen = ScreenStack.Instance.GetScreen<PurchaseSuccessScreen>();
+				var cards = screen.Rewards.SelectMany(r => r.GetAtomRewards()).Cast<ClientRewardHeroCard>().ToList();
+				ClientRewardHeroCard card = cards.Where(c => c.IsNew).OrderByDescending(c => c.Quantity).First();
+				Assert.True(card.Quantity > 1);
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("HomeButton") != null, 3000));
+				Assert.Equal("x " + card.Quantity, screen.GetComponentsInChildren<CampaignFightEndRewardHeroCard>()[cards.IndexOf(card)].Quantity.text);
+				Tap("HomeButton");
+
+				string hero = card.HeroData.OccupationName;
+				AssertInventoryCardCount(hero, card.Quantity - 1);
+				Assert.Equal(card.Quantity - 1, stored.GetInventoryHeroCard(hero).Experience);
+				GameStart.Restart(stored.UserId);
+				AssertInventoryCardCount(hero, card.Quantity - 1);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		/// <summary>
+		/// Heroes: the inventory card of the hero shows that many cards towards its next level, as the client holds.
+		/// </summary>
+		static void AssertInventoryCardCount(string hero, int count)
+		{
+			Tap("NavigationBar/Heroes");
+			PlayerHost.RunFrames(60);
+			HeroCardUINew shown = MainScreen.Instance.GetComponentsInChildren<HeroCardUINew>().First(c => c.HeroData != null && c.HeroData.OccupationName == hero);
+			Assert.StartsWith(count + "/", shown.ExpText.text);
+			Assert.Equal(count, ClientUserDataManager.Instance.UserData.GetInventoryHeroCard(hero).Experience);
+		}
+
 			[Fact]
 		public void ARealMoneyPurchaseFailsWhileTheStoreIsUnpaidAndGivesItsDiamondsOnceItPays()
 		{
@@ -298,7 +336,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AfterAnAdTheFreeGiftIsGivenOnBothSidesAndTheMainScreenStays()
+		public void AfterAnAdTheFreeGiftIsGivenOnBothSidesTheMainScreenStaysAndTwoHoursLaterTheCountDownHasAnHourLeft()
 		{
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
@@ -306,6 +344,8 @@ namespace Tests
 				UserData stored = Start(store, u => { }, null, () => Advertisement.TestAdsReady = true);
 				Tap("NavigationBar/Shop");
 				PlayerHost.RunFrames(60);
+				DateTime now = store.Now();
+				store.Now = () => now;
 				Tap("Shop/ButtonWatchAds");
 				TapWhenThere("Screen(Clone)/ButtonWatchAds", () => ScreenStack.Instance.GetScreen<WatchAdsConfirmScreen>() != null);
 				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<PurchaseSuccessScreen>() != null, 300));
@@ -320,6 +360,14 @@ namespace Tests
 				Assert.Equal(stored.InventoryHeroes.Count, ClientUserDataManager.Instance.UserData.InventoryHeroes.Count);
 				Assert.True(ClientUserDataManager.Instance.UserData.FreeGiftCountDown > TimeSpan.FromHours(2));
 				Assert.False(PlayerHost.FindObject("Shop/ButtonWatchAds").GetComponent<Button>().interactable);
+
+				// Two hours later on the store's clock, the next start counts down what is left.
+				store.Now = () => now.AddHours(2);
+				GameStart.Restart(stored.UserId);
+				Tap("NavigationBar/Shop");
+				PlayerHost.RunFrames(60);
+				Assert.InRange(ClientUserDataManager.Instance.UserData.FreeGiftCountDown, TimeSpan.FromMinutes(55), TimeSpan.FromHours(1));
+				Assert.StartsWith("Free items available in 00:5", MainScreen.Instance.GetSubPanel<OnlineShopPanel>(2).ButtonWatchAdsText.text);
 				Assert.Empty(PlayerHost.Exceptions);
 			}
 		}

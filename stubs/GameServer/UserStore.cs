@@ -64,6 +64,10 @@ namespace GameServer
 		/// </summary>
 		readonly Dictionary<long, DateTime> m_StaminaTimes = new Dictionary<long, DateTime>();
 		/// <summary>
+		/// When each user may have the next free gift.
+		/// </summary>
+		public readonly Dictionary<long, DateTime> NextFreeGifts = new Dictionary<long, DateTime>();
+		/// <summary>
 		/// What each user sent as feedback, oldest first.
 		/// </summary>
 		public readonly Dictionary<long, List<string>> Feedback = new Dictionary<long, List<string>>();
@@ -233,15 +237,19 @@ namespace GameServer
 
 		/// <summary>
 		/// A hero card reward: a new card of the Common tier when the user has none of the occupation,
-		/// else that many cards more for the one the user has.
+		/// holding the cards beyond the first as its experience, else that many cards more for the one
+		/// the user has.
 		/// </summary>
 		public ClientRewardHeroCard HeroCardReward(UserData user, HeroOccupation occupation, int quantity)
 		{
+			bool isNew = user.GetInventoryHeroCard(occupation.Name) == null;
+			UserHeroData hero = NewHero(occupation, HeroTier.Common);
+			hero.Experience = isNew ? quantity - 1 : 0;
 			return new ClientRewardHeroCard
 			{
-				HeroData = NewHero(occupation, HeroTier.Common),
+				HeroData = hero,
 				Quantity = quantity,
-				IsNew = user.GetInventoryHeroCard(occupation.Name) == null
+				IsNew = isNew
 			};
 		}
 

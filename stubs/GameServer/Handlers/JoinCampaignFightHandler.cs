@@ -1,5 +1,6 @@
-// Server stand-in (replaces the game server's JoinCampaignFight page): takes the stamina, keeps the fight and its formation, draws the shard drops.
+// Server stand-in (replaces the game server's JoinCampaignFight page): takes the stamina, keeps the fight and its formation (also as the user's set), draws the shard drops.
 using System.Collections.Generic;
+using System.Linq;
 using Assets.Scripts.Client.GamePlay.Configs;
 using Common.Assets.Scripts.Common;
 using Common.Assets.Scripts.Common.HttpMessages;
@@ -68,6 +69,13 @@ namespace GameServer
 			}
 			user.CurrentStamina--;
 			user.EquippedSetIndex = request.UsedSetIndex;
+			// The client sends its formation only here: the set it fought with becomes the sent rows.
+			Dictionary<int, UserHeroData> frontRow, backRow;
+			user.GetHeroesMapBySetIndex(request.UsedSetIndex, out frontRow, out backRow);
+			frontRow.Clear();
+			backRow.Clear();
+			EquipOwned(user, request.UsedSetIndex, true, request.FrontRowHeroes);
+			EquipOwned(user, request.UsedSetIndex, false, request.BackRowHeroes);
 			bool firstTime = daily || user.Campaign.Race == request.LevelRace && user.Campaign.LevelOrder == request.LevelOrder;
 			int rate = firstTime ? level.FirstTimeElementShardDropRateOf10000 : level.ElementShardDropRateOf10000;
 			CampaignFight fight = new CampaignFight
@@ -92,6 +100,21 @@ namespace GameServer
 			response.ElementShardElement = fight.ElementShardElement;
 			response.MonsterElementShardDrops.AddRange(fight.ElementShardDrops);
 			return null;
+		}
+
+		/// <summary>
+		/// Puts each hero of the row the user owns in its position of the set.
+		/// </summary>
+		static void EquipOwned(UserData user, int setIndex, bool isFrontRow, Dictionary<int, long> row)
+		{
+			foreach (KeyValuePair<int, long> slot in row)
+			{
+				UserHeroData hero = user.InventoryHeroes.FirstOrDefault(h => h.HeroId == slot.Value);
+				if (hero != null)
+				{
+					user.EquipHero(hero, setIndex, isFrontRow, slot.Key);
+				}
+			}
 		}
 	}
 }

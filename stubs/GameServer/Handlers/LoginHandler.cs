@@ -26,8 +26,8 @@ namespace GameServer
 		/// A user id of -1, or one the store does not know, gets a new user. The first login of a
 		/// day advances the consecutive day count (a missed day, or the end of the bonus table,
 		/// starts it again at 1) and brings that day's bonus and daily rift (Monday's race on a
-		/// Monday); later logins that day bring no bonus. The stamina is brought up to now; the
-		/// user's pending rewards travel in UserData.
+		/// Monday); later logins that day bring no bonus. The stamina is brought up to now, the free
+		/// gift's count-down is what is left to the user's next gift; the user's pending rewards travel in UserData.
 		/// </summary>
 		protected override LoginMessage.LoginMessageResponseData Answer(LoginMessage.LoginMessageRequestData request)
 		{
@@ -65,8 +65,11 @@ namespace GameServer
 				};
 			}
 			m_Store.RefillStamina(user);
+			DateTime now = m_Store.Now();
+			DateTime nextFreeGift;
+			user.FreeGiftCountDown = m_Store.NextFreeGifts.TryGetValue(user.UserId, out nextFreeGift) && nextFreeGift > now ? nextFreeGift - now : TimeSpan.Zero;
 			// The rift closes at midnight.
-			user.DailyCampaign.CountDown = TimeSpan.FromDays(1) - DateTime.Now.TimeOfDay;
+			user.DailyCampaign.CountDown = TimeSpan.FromDays(1) - now.TimeOfDay;
 			m_Store.LastLoginDays[user.UserId] = today;
 
 			LoginMessage.LoginMessageResponseData response = new LoginMessage.LoginMessageResponseData();

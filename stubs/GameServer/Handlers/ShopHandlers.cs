@@ -203,10 +203,6 @@ namespace GameServer
 		const int ElementShards = 2;
 		const int Mythril = 2;
 
-		readonly Dictionary<long, DateTime> m_NextFreeGifts = new Dictionary<long, DateTime>();
-
-		public Func<DateTime> Now = () => DateTime.UtcNow;
-
 		public GetRewardsAfterWatchingAdsHandler(UserStore store)
 			: base(new GetRewardsAfterWatchingAdsMessage(null), store)
 		{
@@ -214,9 +210,9 @@ namespace GameServer
 
 		protected override string Apply(GetRewardsAfterWatchingAdsMessage.RequestData request, UserData user, GetRewardsAfterWatchingAdsMessage.ResponseData response)
 		{
-			DateTime now = Now();
+			DateTime now = Store.Now();
 			DateTime next;
-			if (m_NextFreeGifts.TryGetValue(user.UserId, out next) && next > now)
+			if (Store.NextFreeGifts.TryGetValue(user.UserId, out next) && next > now)
 			{
 				return "The free gift is not ready yet.";
 			}
@@ -226,7 +222,7 @@ namespace GameServer
 			rewards.Add(new ClientRewardMythril { Quantity = Mythril });
 			ShopRewards.Apply(user, rewards);
 
-			m_NextFreeGifts[user.UserId] = now + GlobalCommon.FreeGiftInterval;
+			Store.NextFreeGifts[user.UserId] = now + GlobalCommon.FreeGiftInterval;
 			user.FreeGiftCountDown = GlobalCommon.FreeGiftInterval;
 			response.NextFreeGiftCountDown = GlobalCommon.FreeGiftInterval;
 			response.Rewards = rewards;

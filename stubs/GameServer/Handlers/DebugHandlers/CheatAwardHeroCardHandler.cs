@@ -15,7 +15,7 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A hero the user has not got comes as a new Common card; one already owned adds Count to its cards.
+		/// A hero the user has not got comes as a new Common card with the cards beyond the first; one already owned adds Count to its cards.
 		/// </summary>
 		protected override string Apply(CheatAwardHeroCardMessage.RequestData request, UserData user, CheatAwardHeroCardMessage.ResponseData response)
 		{
@@ -25,12 +25,7 @@ namespace GameServer
 			{
 				return "No hero card " + request.HeroOccupationName + " x" + request.Count;
 			}
-			ClientRewardHeroCard reward = new ClientRewardHeroCard
-			{
-				HeroData = Store.NewHero(occupation, HeroTier.Common),
-				Quantity = request.Count,
-				IsNew = user.GetInventoryHeroCard(occupation.Name) == null
-			};
+			ClientRewardHeroCard reward = Store.HeroCardReward(user, occupation, request.Count);
 			reward.Reward(user);
 			response.Rewards.Add(reward);
 			return null;
