@@ -17,11 +17,13 @@ namespace Tests
 	public class DebugScreenTests
 	{
 		/// <summary>
-		/// Starts on a device that has started before, and opens the debug screen with the button OnGUI draws.
+		/// Starts a development build on a device that has started before, and opens the debug screen with the button
+		/// OnGUI draws.
 		/// </summary>
 		static void OpenDebugScreen()
 		{
 			GameStart.Run(true);
+			PlayerHost.DebugBuild = true;
 			Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance != null && ScreenStack.Instance.GetScreen<MainScreen>() != null
 				&& ScreenStack.Instance.GetScreen<StartupScreen>() == null && PlayerHost.GuiButtonLabels.Contains("Open Debug Screen"), 3000));
 			Assert.True(PlayerHost.Tap("Open Debug Screen"));
@@ -111,6 +113,7 @@ namespace Tests
 			using (GameStart.Server(out store))
 			{
 				GameStart.Run(true);
+				PlayerHost.DebugBuild = true;
 				Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && ScreenStack.Instance.GetScreen<StartupScreen>() == null
 					&& PlayerHost.FindObject("Level1/CampaignLevelItem(Clone)/TouchArea") != null, 3000));
 				FightWithTheCheatPanel(1);
@@ -189,6 +192,7 @@ namespace Tests
 			using (GameStart.Server(out store))
 			{
 				GameStart.Run(true);
+				PlayerHost.DebugBuild = true;
 				Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && ScreenStack.Instance.GetScreen<StartupScreen>() == null, 3000));
 				var stored = store.Find(ClientUserDataManager.Instance.UserData.UserId);
 				GameStart.GiveTeamOfThree(store, stored);

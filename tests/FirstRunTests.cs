@@ -59,8 +59,8 @@ namespace Tests
 					"Knight: We hold them here. Match three gems or more to charge our attacks!",
 					"Cleric: I will stay behind you. Go!",
 				}, shown);
-				// A touch on the idle panel does nothing.
-				Assert.True(PlayerHost.Tap("DialogueManager/TouchArea"));
+				// The idle panel lets touches through: a touch can't reach it.
+				Assert.False(PlayerHost.Tap("DialogueManager/TouchArea"));
 
 				Assert.True(PlayerHost.RunUntil(() => GamePlayContext.Instance != null && GameObject.Find("Tutorial_1_1(Clone)") != null, 3000));
 				Assert.Empty(PlayerHost.Exceptions);

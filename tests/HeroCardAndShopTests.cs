@@ -9,7 +9,6 @@ using SellaRo.Assets.Scripts.Client.UI.Screens;
 using SellaRo.Assets.Scripts.Common.User;
 using SellaRo.Assets.Scripts.Common;
 using UnityEngine;
-using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
@@ -205,13 +204,14 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				// The price table has no Original tier. A second hero, of the Common tier, in the next slot.
+				// Selling is a development build's. The price table has no Original tier. A second hero, of the Common tier,
+				// in the next slot.
 				UserData stored = Start(store, u =>
 				{
 					UserHeroData second = store.NewHero(store.PlayableOccupations.ElementAt(1), HeroTier.Common);
 					u.AddHero(second);
 					u.EquipHero(second, 0, true, 1);
-				}, h => h.Tier = HeroTier.Original);
+				}, h => h.Tier = HeroTier.Original, () => PlayerHost.DebugBuild = true);
 				int count = stored.InventoryHeroes.Count;
 				OpenHero();
 				TapWhenThere("ButtonSellHero");
@@ -303,7 +303,7 @@ namespace Tests
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				UserData stored = Start(store, u => { }, null, () => Advertisement.TestAdsReady = true);
+				UserData stored = Start(store, u => { });
 				Tap("NavigationBar/Shop");
 				PlayerHost.RunFrames(60);
 				Tap("Shop/ButtonWatchAds");

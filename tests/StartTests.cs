@@ -34,6 +34,8 @@ namespace Tests
 				Assert.Equal(user.InventoryData.Gold.ToString(), main.GoldCount.text);
 				Assert.Equal(user.InventoryData.Diamond.ToString(), main.DiamondCount.text);
 				Assert.Equal(user.CurrentStamina + "/10", main.StaminaCount.text);
+				// A release build draws no entry to the debug screen.
+				Assert.DoesNotContain("Open Debug Screen", PlayerHost.GuiButtonLabels);
 				Assert.Empty(PlayerHost.Exceptions);
 			}
 		}

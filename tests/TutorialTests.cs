@@ -41,6 +41,7 @@ namespace Tests
 			using (GameStart.Server(out store))
 			{
 				GameStart.Run(true);
+				PlayerHost.DebugBuild = true;
 				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance != null && ScreenStack.Instance.GetScreen<DailyBonusScreen>() != null
 					&& ScreenStack.Instance.GetScreen<StartupScreen>() == null, 3000));
 				var bonus = ScreenStack.Instance.GetScreen<DailyBonusScreen>();

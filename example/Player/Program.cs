@@ -12,7 +12,7 @@ namespace Player
 {
 	public static class Program
 	{
-		const string Usage = "Usage: Player [--seconds S | --frames N] [--data FOLDER] [--input FILE]\n"
+		const string Usage = "Usage: Player [--seconds S | --frames N] [--data FOLDER] [--input FILE] [--development-build]\n"
 			+ "  --seconds S    game time to run (default 60, or 0 after --input)\n"
 			+ "  --frames N     frames to run instead (a frame is 1/30 s of game time)\n"
 			+ "  --data FOLDER  Application.persistentDataPath (default <temp>/Player/PersistentData)\n"
@@ -44,6 +44,9 @@ namespace Player
 						if (value == null) { return Fail(); }
 						input = value;
 						i++;
+						break;
+					case "--development-build":
+						PlayerHost.DebugBuild = true;
 						break;
 					case "--data":
 						if (value == null) { return Fail(); }
@@ -149,7 +152,14 @@ namespace Player
 					Console.WriteLine("  not a command: wait S | tap PATH | drag FROM TO | key NAME | type TEXT | dump");
 					return 0;
 			}
-			if (!done)
+			// An object that is there but that a touch can't reach (a CanvasGroup lets touches through).
+			GameObject untouchable = done || words[0] == "wait" || words[0] == "key" || words[0] == "type" ? null
+				: words.GetRange(1, words.Count - 1).ConvertAll(PlayerHost.FindObject).Find(go => go != null && !PlayerHost.Touchable(go));
+			if (untouchable != null)
+			{
+				Console.WriteLine("  can't be touched: " + untouchable.name);
+			}
+			else if (!done)
 			{
 				Console.WriteLine(words[0] == "key" ? "  no key " + words[1] : words[0] == "type" ? "  no input field selected" : words[0] == "wait" ? "  not a time: " + words[1] : "  not there: " + string.Join(" ", words.GetRange(1, words.Count - 1)));
 			}

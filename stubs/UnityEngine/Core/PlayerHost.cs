@@ -25,8 +25,8 @@ namespace UnityEngine
 		// Whether Debug.Log* print to the console (Application.logMessageReceived is raised either way).
 		public static bool LogToConsole = true;
 
-		// Debug.isDebugBuild.
-		public static bool DebugBuild = true;
+		// Debug.isDebugBuild: false in a release build (the default), true in a development build.
+		public static bool DebugBuild;
 
 		// Application.persistentDataPath (PlayerPrefs.txt is kept there); setting it reloads PlayerPrefs.
 		public static string PersistentDataPath { get { return Application.persistentDataPath; } set { Application.persistentDataPath = value; } }
@@ -58,7 +58,7 @@ namespace UnityEngine
 		}
 
 		// Destroys everything, forgets scenes, prefab builders, loaded assets and time; PlayerPrefs reload from their
-		// file; the billing test store and the ads are cleared.
+		// file; the billing test store and the ads are cleared; the build is a release build again.
 		public static void Reset()
 		{
 			foreach (GameObject go in Engine.Objects.ToArray())
@@ -80,7 +80,8 @@ namespace UnityEngine
 			PlayerPrefs.Reload();
 			OpenedUrls.Clear();
 			Purchasing.UnityPurchasing.TestStore = new Purchasing.TestStore();
-			Advertisements.Advertisement.TestAdsReady = false;
+			DebugBuild = false;
+			Advertisements.Advertisement.TestAdsReady = true;
 			Advertisements.Advertisement.TestShowResult = Advertisements.ShowResult.Finished;
 		}
 
@@ -152,7 +153,8 @@ namespace UnityEngine
 
 		// A finger down and up on the active object the path names (see FindObject), a frame apart, the
 		// press, release and click going through the event system; then a frame. With no such object, the GUI button
-		// drawn with that label is pressed, and a frame runs. False if there is neither.
+		// drawn with that label is pressed, and a frame runs. False if there is neither, or if a touch can't reach the
+		// object (see Touchable).
 		public static bool Tap(string path)
 		{
 			GameObject target = FindObject(path);
@@ -162,6 +164,7 @@ namespace UnityEngine
 				Step();
 				return true;
 			}
+			if (!Touchable(target)) { return false; }
 			Vector3 point = ScreenPoint(target);
 			FingerDown(target, point);
 			Step();
@@ -171,7 +174,7 @@ namespace UnityEngine
 		}
 
 		// A finger down on the first object's screen point (or at "X,Y" in pixels, with no object under it),
-		// moved over DragFrames frames to the second, then lifted. False if either is not there.
+		// moved over DragFrames frames to the second, then lifted. False if either is not there or can't be touched.
 		public static bool Drag(string from, string to)
 		{
 			GameObject fromObject, toObject;
@@ -192,11 +195,17 @@ namespace UnityEngine
 		}
 
 		// A key (a KeyCode name; Escape is the device's back button) down for a frame, then up for one.
+		// Backspace deletes the last character of the input field a tap selected, as the device's keyboard does.
 		public static bool Key(string name)
 		{
 			KeyCode key;
 			if (!Enum.TryParse(name, true, out key) || !Enum.IsDefined(typeof(KeyCode), key) || char.IsDigit(name[0])) { return false; }
 			PressKey(key);
+			UI.InputFieldBase field = UI.InputFieldBase.s_Focused;
+			if (key == KeyCode.Backspace && field != null && field.isActiveAndEnabled && field.text.Length > 0)
+			{
+				Edit(field, field.text.Substring(0, field.text.Length - 1));
+			}
 			Step();
 			ReleaseKey(key);
 			Step();
@@ -208,9 +217,22 @@ namespace UnityEngine
 		{
 			UI.InputFieldBase field = UI.InputFieldBase.s_Focused;
 			if (field == null || !field.isActiveAndEnabled) { return false; }
-			field.text += text;
+			Edit(field, field.text + text);
 			Step();
 			return true;
+		}
+
+		// The keyboard's edit of the field's text; what its listeners throw is reported, as the engine does.
+		static void Edit(UI.InputFieldBase field, string text)
+		{
+			try
+			{
+				field.text = text;
+			}
+			catch (Exception e)
+			{
+				Engine.ReportException(e, field);
+			}
 		}
 
 		static void FingerDown(GameObject target, Vector3 point)
@@ -240,8 +262,12 @@ namespace UnityEngine
 			}
 			target = FindObject(spec);
 			point = target == null ? Vector3.zero : ScreenPoint(target);
-			return target != null;
+			return target != null && Touchable(target);
 		}
+
+		// Whether a touch reaches the object: the event system skips what a CanvasGroup with blocksRaycasts or
+		// interactable off covers.
+		public static bool Touchable(GameObject go) { return EventSystems.EventSystem.Touchable(go); }
 
 		// The active object a path names: names joined by '/', each a child of the one before, the first
 		// anywhere in the scene dump's order; "NAME:N" takes the N-th (from 1) of the objects that fit so far.

@@ -127,6 +127,28 @@ namespace UnityEngine.EventSystems
 			s_Press = null;
 		}
 
+		// Whether a touch can reach the object: not under a CanvasGroup (up to one that ignores its parents) with
+		// blocksRaycasts off, which lets touches through to what lies beneath, or with interactable off.
+		internal static bool Touchable(GameObject target)
+		{
+			for (Transform t = target.transform; t != null; t = t.parent)
+			{
+				CanvasGroup group = t.GetComponent<CanvasGroup>();
+				if (group != null && group.enabled)
+				{
+					if (!group.blocksRaycasts || !group.interactable)
+					{
+						return false;
+					}
+					if (group.ignoreParentGroups)
+					{
+						break;
+					}
+				}
+			}
+			return true;
+		}
+
 		internal static void Reset()
 		{
 			s_Pointer = null;

@@ -1,8 +1,9 @@
-// Engine stand-in (replaces TextMesh Pro): TMP_Text, TMP_InputField and TMP_Dropdown; they hold their text, options and selection and raise their events.
+// Engine stand-in (replaces TextMesh Pro): TMP_Text, TMP_InputField and TMP_Dropdown; they hold their text, options and selection and raise their events; a tap opens a dropdown's list of options, and a tap on one picks it.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -29,7 +30,7 @@ namespace TMPro
 	// Shares InputField's text, content type and onValueChanged.
 	public class TMP_InputField : InputFieldBase { }
 
-	public class TMP_Dropdown : Selectable
+	public class TMP_Dropdown : Selectable, IPointerClickHandler, IHostText
 	{
 		[Serializable]
 		public class OptionData
@@ -69,6 +70,48 @@ namespace TMPro
 			}
 		}
 
+		private readonly List<GameObject> m_Items = new List<GameObject>();
+
+		// A tap opens the list: an object for each option, named by its text, under the dropdown; a tap while it
+		// is open closes it.
+		public virtual void OnPointerClick(PointerEventData eventData)
+		{
+			if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable())
+			{
+				return;
+			}
+			if (m_Items.Count > 0)
+			{
+				Hide();
+				return;
+			}
+			for (int i = 0; i < m_Options.Count; i++)
+			{
+				GameObject item = new GameObject(m_Options[i].text, typeof(RectTransform));
+				item.transform.SetParent(transform, false);
+				TMP_DropdownItem pick = item.AddComponent<TMP_DropdownItem>();
+				pick.m_Dropdown = this;
+				pick.m_Index = i;
+				m_Items.Add(item);
+			}
+		}
+
+		// The option picked: the value is set (raising onValueChanged when it changes) and the list closes.
+		internal void Pick(int index)
+		{
+			value = index;
+			Hide();
+		}
+
+		private void Hide()
+		{
+			m_Items.ForEach(item => Destroy(item));
+			m_Items.Clear();
+		}
+
+		// The dump shows the chosen option's text.
+		string IHostText.HostText { get { return m_Value < m_Options.Count ? m_Options[m_Value].text : null; } }
+
 		public void AddOptions(List<OptionData> options)
 		{
 			m_Options.AddRange(options);
@@ -80,6 +123,20 @@ namespace TMPro
 			{
 				m_Options.Add(new OptionData(option));
 			}
+		}
+	}
+
+	// An option in an open dropdown's list: a tap picks it.
+	internal sealed class TMP_DropdownItem : MonoBehaviour, IPointerDownHandler, IPointerClickHandler
+	{
+		internal TMP_Dropdown m_Dropdown;
+		internal int m_Index;
+
+		public void OnPointerDown(PointerEventData eventData) { }
+
+		public void OnPointerClick(PointerEventData eventData)
+		{
+			m_Dropdown.Pick(m_Index);
 		}
 	}
 }

@@ -1,5 +1,6 @@
-// Ads stand-in (replaces Unity Ads, UnityEngine.Advertisements): no ad is ready unless a test sets Advertisement.TestAdsReady.
+// Ads stand-in (replaces Unity Ads, UnityEngine.Advertisements): an ad is ready, and a shown ad plays for AdSeconds of game time, then reports Finished; a test's own call may make ads not ready (Show reports Failed at once) or a shown ad skipped or failed (TestAdsReady, TestShowResult).
 using System;
+using System.Collections;
 
 namespace UnityEngine.Advertisements
 {
@@ -18,26 +19,47 @@ namespace UnityEngine.Advertisements
 
 	public static class Advertisement
 	{
-		// Test hooks, cleared by PlayerHost.Reset: whether ads are ready, and what a shown ad reports.
-		public static bool TestAdsReady;
+		// Test hooks, put back by PlayerHost.Reset: whether ads are ready, and what a shown ad reports.
+		public static bool TestAdsReady = true;
 		public static ShowResult TestShowResult = ShowResult.Finished;
+
+		// Game time a shown ad plays.
+		public static float AdSeconds = 5f;
 
 		public static bool IsReady(string placementId)
 		{
 			return TestAdsReady;
 		}
 
+		// The ad plays on an object of its own over the scenes, which goes away when it reports.
 		public static void Show(string placementId, ShowOptions showOptions)
 		{
-			ShowResult result = IsReady(placementId) ? TestShowResult : ShowResult.Failed;
-			if (result == ShowResult.Failed)
+			if (!IsReady(placementId))
 			{
 				Debug.LogWarning("Advertisement: placement '" + placementId + "' is not ready");
+				Report(showOptions, ShowResult.Failed);
+				return;
 			}
+			GameObject ad = new GameObject("Advertisement " + placementId);
+			Object.DontDestroyOnLoad(ad);
+			ad.AddComponent<AdPlayer>().StartCoroutine(Play(ad, showOptions, TestShowResult));
+		}
+
+		static IEnumerator Play(GameObject ad, ShowOptions showOptions, ShowResult result)
+		{
+			yield return new WaitForSeconds(AdSeconds);
+			Object.Destroy(ad);
+			Report(showOptions, result);
+		}
+
+		static void Report(ShowOptions showOptions, ShowResult result)
+		{
 			if (showOptions != null && showOptions.resultCallback != null)
 			{
 				showOptions.resultCallback(result);
 			}
 		}
+
+		sealed class AdPlayer : MonoBehaviour { }
 	}
 }

@@ -37,11 +37,6 @@ namespace SellaRo.Assets.Scripts.Client.Common
         public bool NextStep()
         {
             var nodeData = GetComponent<VIDE_Data>().Next();
-            // No dialogue runs (a touch on the idle panel): nothing to move on.
-            if (nodeData == null)
-            {
-                return true;
-            }
             // The end node is shown first and only then is the dialogue closed, so its text is
             // still displayed when DialogueFinished runs.
             ProceedToDialogueNode(nodeData);
