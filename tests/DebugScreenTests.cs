@@ -75,7 +75,12 @@ namespace Tests
 			{
 				OpenDebugScreen();
 				var stored = store.Find(ClientUserDataManager.Instance.UserData.UserId);
-				GameObject.Find("CampaignLevelOrderInput").GetComponent<TMPro.TMP_InputField>().text = "5";
+				// The field's "1" deleted and 5 typed (the panel's int.Parse of the empty field throws in between).
+				Assert.True(PlayerHost.Tap("CampaignLevelOrderInput"));
+				Assert.True(PlayerHost.Key("Backspace"));
+				Assert.IsType<System.FormatException>(Assert.Single(PlayerHost.Exceptions));
+				PlayerHost.Exceptions.Clear();
+				Assert.True(PlayerHost.Type("5"));
 				Assert.True(PlayerHost.Tap("ButtonSetCampaignProgress"));
 				WaitForPopup("Set campaign progress successfully");
 				Assert.Equal(GlobalCommon.CampaignRace.Area1, stored.Campaign.Race);
@@ -88,7 +93,9 @@ namespace Tests
 				WaitForPopup("within the range [1, 11]");
 				Assert.Equal(5, stored.Campaign.LevelOrder);
 
-				// The next login's campaign map opens the levels up to the fifth.
+				// The debug screen closed (its Close is the second; the daily bonus screen's is the first), the next
+				// login's campaign map opens the levels up to the fifth.
+				Assert.True(PlayerHost.Tap("ButtonClose:2"));
 				GameStart.Relogin();
 				PlayerHost.RunFrames(10);
 				var items = ScreenStack.Instance.GetScreen<MainScreen>().GetComponentsInChildren<CampaignLevelItem>()
@@ -98,6 +105,23 @@ namespace Tests
 				{
 					Assert.Equal(item.Key <= 5, item.Value.TouchArea.interactable);
 				}
+
+				// Area 2 chosen in the list, with level order 1: the next login's campaign panel shows Area2 and offers
+				// the area switch.
+				Assert.True(PlayerHost.Tap("Open Debug Screen"));
+				PlayerHost.RunFrames(10);
+				Assert.True(PlayerHost.Tap("CampaignRaceSelector"));
+				Assert.True(PlayerHost.Tap("CampaignRaceSelector/Area 2"));
+				Assert.Null(PlayerHost.FindObject("CampaignRaceSelector/Area 1"));
+				GameObject.Find("CampaignLevelOrderInput").GetComponent<TMPro.TMP_InputField>().text = "1";
+				Assert.True(PlayerHost.Tap("ButtonSetCampaignProgress"));
+				WaitForPopup("Set campaign progress successfully");
+				Assert.Equal(GlobalCommon.CampaignRace.Area2, stored.Campaign.Race);
+				Assert.Equal(1, stored.Campaign.LevelOrder);
+				GameStart.Relogin();
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("CampaignArea2(Clone)/Level1/CampaignLevelItem(Clone)/CurrentLevelMark") != null, 600));
+				Assert.True(PlayerHost.Tap("ButtonSwitchArea"));
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<SwitchCampaignAreaScreen>() != null, 300));
 				Assert.Empty(PlayerHost.Exceptions);
 			}
 		}

@@ -52,9 +52,12 @@ namespace Tests
 				Tap("Open Debug Screen");
 				var user = ClientUserDataManager.Instance.UserData;
 				var heroes = GameObject.Find("HeroOccupationSelector").GetComponent<TMPro.TMP_Dropdown>();
-				heroes.value = heroes.options.FindIndex(option => user.GetInventoryHeroCard(option.text) == null);
+				string hero = heroes.options.Find(option => user.GetInventoryHeroCard(option.text) == null).text;
+				Tap("HeroOccupationSelector");
+				Tap("HeroOccupationSelector/" + hero);
 				Tap("ButtonGetHeroCards");
 				Assert.Equal(2, store.Find(user.UserId).InventoryHeroes.Count);
+				Assert.NotNull(store.Find(user.UserId).GetInventoryHeroCard(hero));
 				Tap("ButtonCloseText");
 				Tap("ButtonClose");
 				GameStart.Relogin();
