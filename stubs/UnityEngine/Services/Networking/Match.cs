@@ -1,4 +1,4 @@
-// Networking stand-in (replaces UNet matchmaking, UnityEngine.Networking.Match/.Types, Utility): no matchmaking service is reachable, so listing finds nothing and creating or joining fails.
+// Networking stand-in (replaces UNet matchmaking, UnityEngine.Networking.Match/.Types, Utility): no matchmaking service is reachable, so listing finds no match and creating or joining fails.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,21 +16,9 @@ namespace UnityEngine.Networking.Types
 		Invalid = ulong.MaxValue
 	}
 
-	public enum NodeID : ushort
-	{
-		Invalid = 0
-	}
-
 	public class NetworkAccessToken
 	{
-		private const int NETWORK_ACCESS_TOKEN_SIZE = 64;
-
 		public byte[] array;
-
-		public NetworkAccessToken()
-		{
-			array = new byte[NETWORK_ACCESS_TOKEN_SIZE];
-		}
 
 		public NetworkAccessToken(byte[] array)
 		{
@@ -44,16 +32,8 @@ namespace UnityEngine.Networking.Match
 	public class MatchInfo
 	{
 		public string address;
-		public int port;
 		public NetworkID networkId = NetworkID.Invalid;
-		public NetworkAccessToken accessToken = new NetworkAccessToken();
-		public NodeID nodeId;
-		public bool usingRelay;
-
-		public override string ToString()
-		{
-			return string.Format("{0} @ {1}:{2} [{3},{4}]", networkId, address, port, nodeId, usingRelay);
-		}
+		public NetworkAccessToken accessToken = new NetworkAccessToken(new byte[0]);
 	}
 
 	public class MatchInfoSnapshot
@@ -68,7 +48,8 @@ namespace UnityEngine.Networking.Match
 	{
 		public delegate void DataResponseDelegate<T>(bool success, string extendedInfo, T responseData);
 
-		public Uri baseUri = new Uri("https://mm.unet.unity3d.com");
+		// The matchmaking service the caller sets; none answers.
+		public Uri baseUri;
 
 		// Answers arrive on a later frame, as a web request's would.
 		public Coroutine ListMatches(int startPageNumber, int resultPageSize, string matchNameFilter, bool filterOutPrivateMatchesFromResults, int eloScoreTarget, int requestDomain, DataResponseDelegate<List<MatchInfoSnapshot>> callback)
@@ -78,12 +59,12 @@ namespace UnityEngine.Networking.Match
 
 		public Coroutine CreateMatch(string matchName, uint matchSize, bool matchAdvertise, string matchPassword, string publicClientAddress, string privateClientAddress, int eloScoreForMatch, int requestDomain, DataResponseDelegate<MatchInfo> callback)
 		{
-			return StartCoroutine(Answer(callback, false, "No matchmaking service at " + baseUri + " to create match '" + matchName + "'", (MatchInfo)null));
+			return StartCoroutine(Answer(callback, false, "No matchmaking service to create match '" + matchName + "'", (MatchInfo)null));
 		}
 
 		public Coroutine JoinMatch(NetworkID netId, string matchPassword, string publicClientAddress, string privateClientAddress, int eloScoreForClient, int requestDomain, DataResponseDelegate<MatchInfo> callback)
 		{
-			return StartCoroutine(Answer(callback, false, "No matchmaking service at " + baseUri + " to join match " + netId, (MatchInfo)null));
+			return StartCoroutine(Answer(callback, false, "No matchmaking service to join match " + netId, (MatchInfo)null));
 		}
 
 		private static IEnumerator Answer<T>(DataResponseDelegate<T> callback, bool success, string extendedInfo, T data)
@@ -101,16 +82,10 @@ namespace UnityEngine.Networking
 {
 	public static class Utility
 	{
-		// A stable id for this machine and user (FNV-1a of their names).
+		// No source id was given to this machine.
 		public static SourceID GetSourceID()
 		{
-			ulong hash = 14695981039346656037UL;
-			foreach (char c in Environment.MachineName + "/" + Environment.UserName)
-			{
-				hash ^= c;
-				hash *= 1099511628211UL;
-			}
-			return (SourceID)(hash == ulong.MaxValue ? 0 : hash);
+			return SourceID.Invalid;
 		}
 
 		// There is no relay server to show the token to, so it is not kept.
