@@ -1,4 +1,4 @@
-// Ads stand-in (replaces Unity Ads, UnityEngine.Advertisements): an ad is ready, and a shown ad plays for AdSeconds of game time, then reports Finished; a test's own call may make ads not ready (Show reports Failed at once) or a shown ad skipped or failed (TestAdsReady, TestShowResult).
+// Ads stand-in (replaces Unity Ads, UnityEngine.Advertisements): an ad is ready, and a shown ad plays for AdSeconds (5) of game time, then reports Finished; a test's own call may make ads not ready (Show reports Failed at once) or a shown ad skipped or failed (TestAdsReady, TestShowResult).
 using System;
 using System.Collections;
 
@@ -24,7 +24,7 @@ namespace UnityEngine.Advertisements
 		public static ShowResult TestShowResult = ShowResult.Finished;
 
 		// Game time a shown ad plays.
-		public static float AdSeconds = 5f;
+		const float AdSeconds = 5f;
 
 		public static bool IsReady(string placementId)
 		{
