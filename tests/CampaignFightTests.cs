@@ -93,7 +93,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheKnightsChargedSpecialAbilityTappedThenItsTargetTappedStrikesIt()
+		public void OdinsChargedSpecialAbilityTappedThenItsTargetTappedStrikesIt()
 		{
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
@@ -107,7 +107,7 @@ namespace Tests
 				Fight(1);
 				Assert.NotNull(MoveUntil(() => GamePlayContext.Instance.TurnManager.CurrentTurn.Unit.Type == HeroType.Warrior));
 
-				// The knight's special ability (its starting tier opens the slot), charged as bursts charge it.
+				// Odin's special ability (the tier Area1-2 raised it to opens the slot), charged as bursts charge it.
 				var unit = GamePlayContext.Instance.TurnManager.CurrentTurn.Unit;
 				var ability = unit.Abilities.OfType<Assets.Scripts.Client.GamePlay.Abilities.BattleAbility>().First(a => a != unit.NormalAbility);
 				ability.EnergyCharge(ability.RequiredEnergy);

@@ -126,7 +126,7 @@ namespace Tests
 				WinWithTheCheatPanelAndGoHome();
 
 				Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && DialogueManager.Instance.GetComponent<CanvasGroup>().blocksRaycasts, 3000));
-				Assert.Equal("Knight", DialogueManager.Instance.HeroNameText.text);
+				Assert.Equal("Isabel", DialogueManager.Instance.HeroNameText.text);
 				Assert.Null(GameObject.Find("TutorialGoToInventoryScreen(Clone)"));
 				GameStart.TouchThroughDialogue();
 				Assert.True(PlayerHost.Tap("TutorialGoToInventoryScreen(Clone)/TouchArea"));

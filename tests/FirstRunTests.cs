@@ -39,7 +39,7 @@ namespace Tests
 				popup.InputField.text = "Ana";
 				Assert.True(PlayerHost.Tap("ButtonOk"));
 				var dialogue = DialogueManager.Instance;
-				Assert.True(PlayerHost.RunUntil(() => dialogue.HeroNameText.text == "Knight", 600));
+				Assert.True(PlayerHost.RunUntil(() => dialogue.HeroNameText.text == "Odin", 600));
 				var user = ClientUserDataManager.Instance.UserData;
 				Assert.Equal("Ana", user.PlayerNickname);
 				Assert.Equal("Ana", store.Find(user.UserId).PlayerNickname);
@@ -55,9 +55,9 @@ namespace Tests
 				}
 				Assert.Equal(new[]
 				{
-					"Knight: Monsters are coming down the road to the village.",
-					"Knight: We hold them here. Match three gems or more to charge our attacks!",
-					"Cleric: I will stay behind you. Go!",
+					"Odin: Monsters are coming down the road to the village.",
+					"Odin: I hold them here. Match three gems or more to charge my attacks!",
+					"Odin: Someone is fighting up the road. Hold on, I am coming!",
 				}, shown);
 				// A touch on the idle panel does nothing.
 				Assert.True(PlayerHost.Tap("DialogueManager/TouchArea"));

@@ -105,11 +105,12 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// The stored user's team grows to three, as after Area1's third level (a new user starts with one hero):
-		/// for fights that are not the first run's.
+		/// The stored user's team grows to three, as after Area1's third level (a new user starts with one hero of
+		/// the Original tier, which Area1-2's win raises): for fights that are not the first run's.
 		/// </summary>
 		public static void GiveTeamOfThree(GameServer.UserStore store, SellaRo.Assets.Scripts.Common.User.UserData user)
 		{
+			user.InventoryHeroes.ForEach(h => { h.Tier = Common.Assets.Scripts.Common.HeroTier.Common; user.UpdateHero(h); });
 			foreach (var occupation in store.PlayableOccupations.Skip(user.InventoryHeroes.Count).Take(3 - user.InventoryHeroes.Count))
 			{
 				var hero = store.NewHero(occupation, Common.Assets.Scripts.Common.HeroTier.Common);

@@ -182,13 +182,14 @@ namespace GameServer
 			user.Campaign.LevelOrder = 1;
 			user.EquippedSetIndex = 0;
 
-			// Starting heroes are of the Common tier, the first whose ability slot is open, so each has its
-			// special ability. They take the slots the client opens in set 0 for that many heroes: the two
-			// front ones, then the back ones.
+			// Starting heroes (the data's first, Odin) are of the Original tier, which has no ability slot:
+			// Area1-2's first win raises them (ReportCampaignFightEndHandler, as the client's fight end does).
+			// They take the slots the client opens in set 0 for that many heroes: the two front ones, then
+			// the back ones.
 			int count = 0;
 			foreach (HeroOccupation occupation in PlayableOccupations.Take(StartHeroCount))
 			{
-				UserHeroData hero = NewHero(occupation, HeroTier.Common);
+				UserHeroData hero = NewHero(occupation, HeroTier.Original);
 				user.AddHero(hero);
 				user.EquipHero(hero, 0, count < 2, count < 2 ? count : count - 2);
 				count++;

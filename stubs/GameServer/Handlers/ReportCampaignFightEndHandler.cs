@@ -86,6 +86,7 @@ namespace GameServer
 			{
 				reward.Reward(user);
 			}
+			ApplyStory(user, fight, response.Rewards);
 
 			ClientRewardGold gold = response.Rewards.OfType<ClientRewardGold>().FirstOrDefault();
 			if (gold != null)
@@ -122,6 +123,35 @@ namespace GameServer
 			}
 			response.PendingRewards.AddRange(user.UserPendingRewards);
 			return null;
+		}
+
+		/// <summary>
+		/// What the client's CampaignFightEndScreen does after a win of Area1: level 2 raises every Original
+		/// hero one tier; levels 3 and 6 put Yi's and Nicole's card of the rewards into set 1's back row
+		/// slot 0 and 1, unless the slot is taken.
+		/// </summary>
+		static void ApplyStory(UserData user, CampaignFight fight, List<ClientRewardBase> rewards)
+		{
+			if (fight.Race != GlobalCommon.CampaignRace.Area1)
+			{
+				return;
+			}
+			if (fight.LevelOrder == 2)
+			{
+				foreach (UserHeroData hero in user.InventoryHeroes.Where(h => h.Tier == HeroTier.Original).ToList())
+				{
+					hero.Tier = hero.Tier + 1;
+					user.UpdateHero(hero);
+				}
+				return;
+			}
+			int slot = fight.LevelOrder == 3 ? 0 : fight.LevelOrder == 6 ? 1 : -1;
+			ClientRewardHeroCard card = rewards.OfType<ClientRewardHeroCard>().FirstOrDefault(r =>
+				r.HeroData.OccupationName == (slot == 0 ? "Player Hero Yi" : "Player Hero Nicole"));
+			if (slot >= 0 && card != null && !user.Set1BackRowHeroes.ContainsKey(slot))
+			{
+				user.Set1BackRowHeroes.Add(slot, new UserHeroData(card.HeroData));
+			}
 		}
 
 		/// <summary>
