@@ -290,6 +290,110 @@ namespace Tests
 			}
 		}
 
+		[Fact]
+		public void ANewUsersLoneOdinWinsTheFirstFightWithLinesAndIsabelIsItsNewHero()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				StartAtMainScreen();
+				var user = store.Find(ClientUserDataManager.Instance.UserData.UserId);
+				Assert.Equal(HeroTier.Original, user.InventoryHeroes.Single(h => h.OccupationName == "Player Hero Odin").Tier);
+				// The fight's draws (turn order, gems, hits) as in every run.
+				global::Common.Assets.Scripts.Common.Random.InitializeOfflineSeed(1);
+				Fight(1);
+				Assert.Null(MoveUntil(() => false));
+				Assert.NotNull(ScreenStack.Instance.GetScreen<VictoryPopup>());
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<CampaignFightEndScreen>() != null, 600));
+				PlayerHost.Step();
+
+				var heroes = new[] { "Player Hero Odin", "Player Hero Isabel" };
+				Assert.Equal(heroes, user.InventoryHeroes.Select(h => h.OccupationName));
+				Assert.Equal(heroes, ClientUserDataManager.Instance.UserData.InventoryHeroes.Select(h => h.OccupationName));
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void AreaOnesSecondWinRaisesOdinToCommonWithHisAbilityAndTheThirdPutsYiInTheBackRowForTheNextStartToo()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				// The new user's Odin, strong enough to win these levels however the board falls.
+				StartAtMainScreen();
+				var user = store.Find(ClientUserDataManager.Instance.UserData.UserId);
+				var odin = user.InventoryHeroes.Single();
+				odin.HeroLevel = 30;
+				user.UpdateHero(odin);
+				ReloginAt(user, GlobalCommon.CampaignRace.Area1, 2);
+				// The device has been through the level-up tutorial that follows this win (not this test's job).
+				PlayerPrefs.SetInt("TutorialViewed." + SellaRo.Assets.Scripts.Client.Common.TutorialManager.TutorialType.TutorialHeroLevelUp_GoToInventory, 1);
+				Fight(2);
+				WinAndGoHome();
+				Assert.Equal(HeroTier.Common, odin.Tier);
+				Assert.Equal(HeroTier.Common, user.Set1FrontRowHeroes[0].Tier);
+				Assert.Equal(HeroTier.Common, ClientUserDataManager.Instance.UserData.InventoryHeroes.Single(h => h.HeroId == odin.HeroId).Tier);
+
+				// In the next fight the slot the tier opened holds his special ability, on his card to be tapped.
+				Assert.True(PlayerHost.RunUntil(() => SellaRo.Assets.Scripts.Client.Common.DialogueManager.Instance.GetComponent<CanvasGroup>().blocksRaycasts, 600));
+				GameStart.TouchThroughDialogue();
+				Fight(3);
+				WaitForMyMove();
+				var unit = GamePlayContext.Instance.MyUnits.Single();
+				var ability = unit.Abilities.OfType<Assets.Scripts.Client.GamePlay.Abilities.BattleAbility>().Single(a => a != unit.NormalAbility);
+				Assert.Contains(unit.GetComponent<Scripts.Client.GamePlay.Battle.HeroCard>().BattleAbilityIcons, i => i.Ability == ability);
+				WinAndGoHome();
+				Assert.Equal("Player Hero Yi", user.Set1BackRowHeroes[0].OccupationName);
+				Assert.Equal("Player Hero Yi", ClientUserDataManager.Instance.UserData.Set1BackRowHeroes[0].OccupationName);
+
+				ReloginAt(user, GlobalCommon.CampaignRace.Area1, 4);
+				Assert.Equal("Player Hero Yi", ClientUserDataManager.Instance.UserData.Set1BackRowHeroes[0].OccupationName);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+
+			void WinAndGoHome()
+			{
+				Assert.Null(MoveUntil(() => false));
+				Assert.NotNull(ScreenStack.Instance.GetScreen<VictoryPopup>());
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<CampaignFightEndScreen>() != null, 600));
+				PlayerHost.Step();
+				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("HomeButton") != null, 1500));
+				Assert.True(PlayerHost.Tap("HomeButton"));
+				Assert.True(PlayerHost.RunUntil(() => MainScreen.Instance != null && GamePlayContext.Instance == null, 1500));
+			}
+		}
+
+		[Fact]
+		public void ARareOdinsSecondAbilitySendsAFifthOfAHitBackAtTheAttacker()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				// The new user's Odin at the Rare tier, which opens his second ability slot.
+				StartAtMainScreen();
+				var user = store.Find(ClientUserDataManager.Instance.UserData.UserId);
+				var odin = user.InventoryHeroes.Single();
+				odin.Tier = HeroTier.Rare;
+				user.UpdateHero(odin);
+				ReloginAt(user, GlobalCommon.CampaignRace.Area1, 1);
+				global::Common.Assets.Scripts.Common.Random.InitializeOfflineSeed(1);
+				Fight(1);
+				GameStart.TouchThroughDialogue();
+				Assert.True(PlayerHost.RunUntil(() => GamePlayContext.Instance != null, 3000));
+				var changes = new List<(bool ai, int initial, int final)>();
+				GamePlayContext.Instance.UnitHealthChanged += (unit, element, details, delayed) => changes.Add((unit.IsAI, details.InitialDamage, details.FinalDamage));
+
+				// The first hit on Odin, then the change it sends back.
+				System.Func<int> hit = () => changes.FindIndex(c => !c.ai && c.final > 0);
+				Assert.NotNull(MoveUntil(() => hit() >= 0 && hit() + 1 < changes.Count));
+				var back = changes[hit() + 1];
+				Assert.True(back.ai);
+				Assert.InRange(back.initial, changes[hit()].final * 0.2f - 0.5f, changes[hit()].final * 0.2f + 0.5f);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
 		/// <summary>
 		/// The main screen of a user with a team of three (a new user has one hero).
 		/// </summary>
@@ -358,7 +462,7 @@ namespace Tests
 			return null;
 		}
 
-		static readonly string[] Tutorials = { "Tutorial_1_1", "Tutorial_1_2", "Tutorial_1_3", "Tutorial_1_4", "Tutorial_1_7_ElementShard" };
+		static readonly string[] Tutorials = { "Tutorial_1_1", "Tutorial_1_2", "Tutorial_1_3", "Tutorial_1_4", "Tutorial_1_7_ElementShard", "TutorialLongPressOnHeroCard" };
 
 		/// <summary>
 		/// The user's moves, each the first drag that makes a line, until the condition holds on a move of

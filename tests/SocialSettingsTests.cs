@@ -72,6 +72,46 @@ namespace Tests
 			}
 		}
 
+		/// <summary>
+		/// A new user's popup offers Odin's portrait, the user's own, and Yi's in black and white; Yi's picked then
+		/// changes nothing. Once the server gives Yi, Yi's portrait is picked, reaches the server and shows after a restart.
+		/// </summary>
+		[Fact]
+		public void ThePortraitPopupOffersOdinsPortraitAndYisOnceYiIsOwnedAndThePickShowsAfterARestart()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				UserData stored = DailyTests.LoggedInToday(store);
+				SettingsScreen settings = StartInSettings(stored);
+				SetUserPortraitPopup popup = DailyTests.Open<SetUserPortraitPopup>(settings.ButtonSetPortrait);
+				UserPortraitControl odin = Portrait(popup, 0), yi = Portrait(popup, 2);
+				Assert.NotSame(odin.BlackWhiteMaterial, odin.Portrait.material);
+				Assert.Same(yi.BlackWhiteMaterial, yi.Portrait.material);
+				DailyTests.Press(yi.ClickButton);
+				DailyTests.Press(popup.ButtonConfirm);
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<SetUserPortraitPopup>() == null, 300));
+				Assert.Equal(0, stored.PortraitId);
+
+				stored.AddHero(store.NewHero(store.Heroes.GetHeroOccupation("Player Hero Yi"), Common.Assets.Scripts.Common.HeroTier.Common));
+				settings = StartInSettings(stored);
+				popup = DailyTests.Open<SetUserPortraitPopup>(settings.ButtonSetPortrait);
+				DailyTests.Press(Portrait(popup, 2).ClickButton);
+				DailyTests.Press(popup.ButtonConfirm);
+				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<SetUserPortraitPopup>() == null, 300));
+				Assert.Equal(2, stored.PortraitId);
+
+				settings = StartInSettings(stored);
+				Assert.Equal("Yi", settings.UserPortrait.overrideSprite.name);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
+		static UserPortraitControl Portrait(SetUserPortraitPopup popup, int portraitId)
+		{
+			return System.Linq.Enumerable.Single(popup.PortraitsParent.GetComponentsInChildren<UserPortraitControl>(), c => c.UserPortraitId == portraitId);
+		}
+
 		[Fact]
 		public void TheMusicSwitchedOffStaysOffAfterARestart()
 		{
