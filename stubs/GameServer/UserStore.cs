@@ -183,7 +183,7 @@ namespace GameServer
 			user.EquippedSetIndex = 0;
 
 			// Starting heroes (the data's first, Odin) are of the Original tier, which has no ability slot:
-			// Area1-2's first win raises them (ReportCampaignFightEndHandler, as the client's fight end does).
+			// a win of Area1-2 raises them (ReportCampaignFightEndHandler, as the client's fight end does).
 			// They take the slots the client opens in set 0 for that many heroes: the two front ones, then
 			// the back ones.
 			int count = 0;
