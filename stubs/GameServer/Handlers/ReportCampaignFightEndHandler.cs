@@ -196,13 +196,7 @@ namespace GameServer
 			{
 				return null;
 			}
-			HeroOccupation occupation = candidates.SelectRandomElement(Store.Random);
-			return new ClientRewardHeroCard
-			{
-				HeroData = Store.NewHero(occupation, HeroTier.Common),
-				Quantity = quantity,
-				IsNew = user.GetInventoryHeroCard(occupation.Name) == null
-			};
+			return Store.HeroCardReward(user, candidates.SelectRandomElement(Store.Random), quantity);
 		}
 	}
 }
