@@ -260,7 +260,7 @@ namespace Assets.Scripts.Client.GamePlay.Abilities
 
         /// <summary>
         /// An empty overrideName falls back to the localized ClientDisplayName. The returned action
-        /// only waits for the banner's duration; it does not remove the banner.
+        /// only waits for the banner's duration; the banner's DestroyAfterThisTime removes it.
         /// </summary>
         public PendingAction ShowAbilityName(string overrideName = "")
         {
