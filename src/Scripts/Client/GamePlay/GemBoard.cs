@@ -15,7 +15,6 @@ using UnityEngine;
 
 namespace Scripts.Client.GamePlay
 {
-    [RequireComponent(typeof(GemBoardDragHandler))]
     public class GemBoard : MonoBehaviour
     {
         public const float StartupYOffset = 30;

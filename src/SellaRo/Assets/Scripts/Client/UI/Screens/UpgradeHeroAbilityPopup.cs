@@ -1,7 +1,6 @@
 using System;
 using Assets.Scripts.Client.Common;
 using Assets.Scripts.Client.Common.User;
-using Assets.Scripts.Client.UI.Screens;
 using Scripts.Client.Common;
 using Scripts.Client.GamePlay.Hero;
 using Common.Assets.Scripts.Common;
@@ -55,7 +54,6 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             ButtonOkLeft.onClick.AddListener(Close);
             ButtonCancel.onClick.AddListener(Close);
             ButtonLevelUp.onClick.AddListener(OnButtonUpgradeClicked);
-            ButtonGoToShop.onClick.AddListener(OnButtonGoToShopClicked);
         }
 
         private void Close()
@@ -63,15 +61,9 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             ScreenStack.Instance.RemoveScreen(this);
         }
 
-        /// <summary>
-        /// As the level-up and tier-up popups do: this popup and the hero details under it close,
-        /// and the main screen shows the shop.
-        /// </summary>
         void OnButtonGoToShopClicked()
         {
-            ScreenStack.Instance.RemoveScreen(this);
-            ScreenStack.Instance.RemoveScreen(ScreenStack.Instance.GetScreen<HeroDetailsPopup>());
-            MainScreen.Instance.FocusOnSubPanel(2);
+            
         }
 
         void OnButtonUpgradeClicked()
