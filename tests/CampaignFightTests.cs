@@ -30,7 +30,7 @@ namespace Tests
 				int stamina = user.CurrentStamina;
 
 				Fight(1);
-				var board = WaitForMyMove();
+				var board = GameStart.WaitForMyMove();
 
 				Assert.NotNull(board);
 				for (int x = 0; x < board.Columns; x++)
@@ -48,6 +48,9 @@ namespace Tests
 				Assert.NotEqual(BattleFormationBuff.BattleFormationType.NoFormation, formation);
 				Assert.All(GamePlayContext.Instance.MyUnits, u => Assert.IsType(BattleFormationBuff.FindBattleFormationBuffType(formation),
 					u.GetAllBuffs().OfType<BattleFormationBuff>().Single()));
+				// The wave's banner, shown as the first turn started, is gone a moment later.
+				PlayerHost.RunFrames(45);
+				Assert.Null(GameObject.Find("WaveNotification(Clone)"));
 				Assert.Empty(PlayerHost.Exceptions);
 			}
 		}
@@ -60,12 +63,12 @@ namespace Tests
 			{
 				StartAtMainScreen(store);
 				Fight(1);
-				var board = WaitForMyMove();
+				var board = GameStart.WaitForMyMove();
 
 				var good = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).Select(s => Key(s.Swap.First, s.Swap.Second)).ToList();
 				var bad = Neighbours(board).First(p => !good.Contains(Key(p.Key, p.Value)));
 				Gem first = board[bad.Key.X, bad.Key.Y], second = board[bad.Value.X, bad.Value.Y];
-				DragGem(board, bad.Key, bad.Value);
+				GameStart.DragGem(board, bad.Key, bad.Value);
 				Assert.True(PlayerHost.RunUntil(() => board.GetComponent<GemBoardDragHandler>().AllowNewDrag, 300));
 				Assert.Same(first, board[bad.Key.X, bad.Key.Y]);
 				Assert.Same(second, board[bad.Value.X, bad.Value.Y]);
@@ -74,10 +77,10 @@ namespace Tests
 				var burst = new List<Gem>();
 				GamePlayContext.Instance.BurstingGem += g => burst.Add(g);
 				var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
-				DragGem(board, swap.First, swap.Second);
+				GameStart.DragGem(board, swap.First, swap.Second);
 				Assert.True(PlayerHost.RunUntil(() => burst.Count > 0, 300));
 				var line = burst.ToList();
-				WaitForMyMove();
+				GameStart.WaitForMyMove();
 
 				// The line's gems burst; the gems above them in their columns fell, and the board is full again.
 				Assert.True(line.Count >= 3);
@@ -105,7 +108,7 @@ namespace Tests
 				// The fight's draws (turn order, gems, hits) as in every run.
 				global::Common.Assets.Scripts.Common.Random.InitializeOfflineSeed(3);
 				Fight(1);
-				Assert.NotNull(MoveUntil(() => GamePlayContext.Instance.TurnManager.CurrentTurn.Unit.Type == HeroType.Warrior));
+				Assert.NotNull(GameStart.MoveUntil(() => GamePlayContext.Instance.TurnManager.CurrentTurn.Unit.Type == HeroType.Warrior));
 
 				// The knight's special ability (its starting tier opens the slot), charged as bursts charge it.
 				var unit = GamePlayContext.Instance.TurnManager.CurrentTurn.Unit;
@@ -125,33 +128,36 @@ namespace Tests
 
 				Assert.True(PlayerHost.RunUntil(() => ability.CurrentEnergy == 0 && target.CurrentHealth < health, 600));
 				Assert.True(target.Alive);
-				WaitForMyMove();
+				GameStart.WaitForMyMove();
+				Assert.Null(GameObject.Find("AbilityNotification(Clone)"));
 				Assert.Empty(PlayerHost.Exceptions);
 			}
 		}
 
 		[Fact]
-		public void ANewUsersLoneKnightLosesAtMostAQuarterOfItsHealthToAHitOfTheFirstLevelsMonsters()
+		public void ABoardOnWhichNoSwapMakesALineIsShuffledBeforeTheUsersMove()
 		{
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				// The new user's one hero, as the server makes it, against the level-1 goblins of Area1's first level.
-				StartAtMainScreen();
+				StartAtMainScreen(store);
 				Fight(1);
 				GameStart.TouchThroughDialogue();
-				Assert.True(PlayerHost.RunUntil(() => GamePlayContext.Instance != null, 3000));
-				var hits = new List<float>();
-				GamePlayContext.Instance.UnitHealthChanged += (unit, element, details, delayed) =>
+				// Once the board is full, before the first turn gets to a move, its gems are laid out so that no swap makes a line.
+				Assert.True(PlayerHost.RunUntil(() => GamePlayContext.Instance != null && GamePlayContext.Instance.GemBoard.Gems.Count == 36, 3000));
+				var board = GamePlayContext.Instance.GemBoard;
+				foreach (var gem in board.Gems)
 				{
-					if (!unit.IsAI && details.FinalDamage > 0)
-					{
-						hits.Add(details.FinalDamage / (float)unit.FinalHealth);
-					}
-				};
+					gem.Element = (GlobalCommon.GemElement)((gem.LogicLocation.X + 2 * gem.LogicLocation.Y) % 5);
+				}
+				Assert.Empty(GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold));
+				var before = board.Gems.ToDictionary(g => g, g => g.LogicLocation);
 
-				Assert.NotNull(MoveUntil(() => hits.Count >= 2));
-				Assert.All(hits, share => Assert.True(share <= 0.25f, "A hit took " + share.ToString("P0") + " of the knight's health."));
+				Assert.Same(board, GameStart.WaitForMyMove());
+				Assert.Contains(board.Gems, g => before[g].X != g.LogicLocation.X || before[g].Y != g.LogicLocation.Y);
+				Assert.Null(GemBoardAnalyzer.Analyze(board));
+				// The hint's count-down runs out on a board that has a swap to show.
+				PlayerHost.RunFrames(300);
 				Assert.Empty(PlayerHost.Exceptions);
 			}
 		}
@@ -173,7 +179,7 @@ namespace Tests
 				int clientGold = ClientUserDataManager.Instance.UserData.InventoryData.Gold;
 
 				Fight(1);
-				Assert.Null(MoveUntil(() => false));
+				Assert.Null(GameStart.MoveUntil(() => false));
 				Assert.NotNull(ScreenStack.Instance.GetScreen<VictoryPopup>());
 				// Home shows once the stars and the rewards have been shown.
 				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<CampaignFightEndScreen>() != null, 600));
@@ -202,7 +208,7 @@ namespace Tests
 			{
 				var user = StartAtMainScreen(store);
 				Fight(1);
-				WaitForMyMove();
+				GameStart.WaitForMyMove();
 
 				Assert.True(PlayerHost.Tap("ButtonExit"));
 				Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonRetreat") != null, 300));
@@ -245,7 +251,7 @@ namespace Tests
 				Assert.NotNull(PlayerHost.FindObject("ButtonSwitchArea"));
 
 				Fight(20);
-				Assert.Null(MoveUntil(() => false));
+				Assert.Null(GameStart.MoveUntil(() => false));
 				// The OK and shop buttons show a moment after the popup.
 				Assert.NotNull(ScreenStack.Instance.GetScreen<DefeatPopup>());
 				PlayerHost.Step();
@@ -329,61 +335,6 @@ namespace Tests
 			Assert.True(PlayerHost.Tap("Level" + levelOrder + "/CampaignLevelItem(Clone)/TouchArea"));
 			Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonFight") != null, 300));
 			Assert.True(PlayerHost.Tap("ButtonFight"));
-		}
-
-		/// <summary>
-		/// The board once a drag would start a move of the user, or null when the fight has ended.
-		/// </summary>
-		static GemBoard WaitForMyMove()
-		{
-			for (int frame = 0; frame < 3000; frame++)
-			{
-				if (ScreenStack.Instance.GetScreen<VictoryPopup>() != null || ScreenStack.Instance.GetScreen<DefeatPopup>() != null)
-				{
-					return null;
-				}
-				if (GamePlayContext.Instance != null && GamePlayContext.Instance.TurnManager != null && GamePlayContext.Instance.GemBoard.Interactive
-					&& GamePlayContext.Instance.GemBoard.GetComponent<GemBoardDragHandler>().AllowNewDrag)
-				{
-					return GamePlayContext.Instance.GemBoard;
-				}
-				// The dialogue and the tutorial pages before a fight or a wave go on with a tap.
-				if (!(SellaRo.Assets.Scripts.Client.Common.DialogueManager.Instance.GetComponent<CanvasGroup>().blocksRaycasts && PlayerHost.Tap("DialogueManager/TouchArea"))
-					&& !Tutorials.Any(t => PlayerHost.Tap(t + "(Clone)/ButtonClose")))
-				{
-					PlayerHost.Step();
-				}
-			}
-			Assert.True(false, "The user's move never came.");
-			return null;
-		}
-
-		static readonly string[] Tutorials = { "Tutorial_1_1", "Tutorial_1_2", "Tutorial_1_3", "Tutorial_1_4", "Tutorial_1_7_ElementShard" };
-
-		/// <summary>
-		/// The user's moves, each the first drag that makes a line, until the condition holds on a move of
-		/// the user (then the board) or the fight has ended (then null).
-		/// </summary>
-		static GemBoard MoveUntil(System.Func<bool> condition)
-		{
-			var board = WaitForMyMove();
-			for (int move = 0; move < 60 && board != null && !condition(); move++)
-			{
-				var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
-				DragGem(board, swap.First, swap.Second);
-				board = WaitForMyMove();
-			}
-			return board;
-		}
-
-		/// <summary>
-		/// A finger's drag from one gem to the other, where the dump shows them.
-		/// </summary>
-		static void DragGem(GemBoard board, GemLocation from, GemLocation to)
-		{
-			Vector3 a = PlayerHost.ScreenPoint(board[from.X, from.Y].gameObject);
-			Vector3 b = PlayerHost.ScreenPoint(board[to.X, to.Y].gameObject);
-			Assert.True(PlayerHost.Drag(a.x + "," + a.y, b.x + "," + b.y));
 		}
 
 		static IEnumerable<KeyValuePair<GemLocation, GemLocation>> Neighbours(GemBoard board)

@@ -225,20 +225,7 @@ namespace Tests
 				int gold = stored.InventoryData.Gold;
 				StartAs(stored);
 				FightInRift(2);
-				for (int move = 0; move < 60 && ScreenStack.Instance.GetScreen<VictoryPopup>() == null; move++)
-				{
-					Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<VictoryPopup>() != null || ScreenStack.Instance.GetScreen<DefeatPopup>() != null
-						|| GamePlayContext.Instance != null && GamePlayContext.Instance.GemBoard != null && GamePlayContext.Instance.GemBoard.Interactive
-						&& GamePlayContext.Instance.GemBoard.GetComponent<GemBoardDragHandler>().AllowNewDrag, 3000));
-					GemBoard board = GamePlayContext.Instance.GemBoard;
-					if (board.Interactive)
-					{
-						var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
-						Vector3 from = PlayerHost.ScreenPoint(board[swap.First.X, swap.First.Y].gameObject);
-						Vector3 to = PlayerHost.ScreenPoint(board[swap.Second.X, swap.Second.Y].gameObject);
-						Assert.True(PlayerHost.Drag(from.x + "," + from.y, to.x + "," + to.y));
-					}
-				}
+				Assert.Null(GameStart.MoveUntil(() => false));
 				Assert.NotNull(ScreenStack.Instance.GetScreen<VictoryPopup>());
 				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<CampaignFightEndScreen>() != null, 600));
 				PlayerHost.RunFrames(60);

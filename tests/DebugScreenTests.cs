@@ -159,19 +159,8 @@ namespace Tests
 			Assert.True(PlayerHost.Tap("TogglePlayer100XDamage"));
 			Assert.True(PlayerHost.Tap("ToggleEnemyFixed1Damage"));
 			Assert.True(PlayerHost.Tap("ButtonClose"));
-			var board = GamePlayContext.Instance.GemBoard;
-			for (int move = 0; move < 20 && ScreenStack.Instance.GetScreen<VictoryPopup>() == null; move++)
-			{
-				Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<VictoryPopup>() != null || (board.Interactive
-					&& board.GetComponent<GemBoardDragHandler>().AllowNewDrag), 3000));
-				if (board.Interactive)
-				{
-					var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
-					Vector3 from = PlayerHost.ScreenPoint(board[swap.First.X, swap.First.Y].gameObject);
-					Vector3 to = PlayerHost.ScreenPoint(board[swap.Second.X, swap.Second.Y].gameObject);
-					Assert.True(PlayerHost.Drag(from.x + "," + from.y, to.x + "," + to.y));
-				}
-			}
+			Assert.Null(GameStart.MoveUntil(() => false));
+			Assert.NotNull(ScreenStack.Instance.GetScreen<VictoryPopup>());
 			Assert.True(PlayerHost.RunUntil(() => ScreenStack.Instance.GetScreen<CampaignFightEndScreen>() != null, 600));
 			PlayerHost.Step();
 			Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("HomeButton") != null, 1500));

@@ -6,9 +6,12 @@ using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Client.Common;
 using Assets.Scripts.Client.Common.User;
+using Common.Assets.Scripts.Common;
+using Scripts.Client.GamePlay;
 using Scripts.Client.UI.BasicControls;
 using SellaRo.Assets.Scripts.Client.SceneStartup;
 using SellaRo.Assets.Scripts.Client.UI.Screens;
+using SellaRo.Assets.Scripts.Client.UI.Screens.InGameHUD;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -30,6 +33,8 @@ namespace Tests
 			PlayerHost.ResourcesRoot = Path.Combine(GameServer.Program.SourceDirectory, "Resources");
 			PlayerHost.BundlesRoot = Path.Combine(GameServer.Program.SourceDirectory, "Bundles");
 			RestoreStatics();
+			// The game's draws (gems, turn order, hits) fall the same way in every run of a test.
+			Common.Assets.Scripts.Common.Random.InitializeOfflineSeed(0);
 			HttpMessageManager.ServerBaseUrl = HttpMessageManager.LocalServerBaseUrl;
 			if (deviceStartedBefore)
 			{
@@ -116,6 +121,63 @@ namespace Tests
 				user.AddHero(hero);
 				user.EquipHero(hero, 0, user.InventoryHeroes.Count == 2, user.InventoryHeroes.Count == 2 ? 1 : 0);
 			}
+		}
+
+		static readonly string[] Tutorials = { "Tutorial_1_1", "Tutorial_1_2", "Tutorial_1_3", "Tutorial_1_4", "Tutorial_1_7_ElementShard" };
+
+		/// <summary>
+		/// The board once it is the user's move on a settled board (every slot holds a gem, a swap makes a line) and
+		/// a drag would start it, or null when the fight has ended. Dialogues and tutorial pages on the way go on with a tap.
+		/// </summary>
+		public static GemBoard WaitForMyMove()
+		{
+			for (int frame = 0; frame < 3000; frame++)
+			{
+				if (ScreenStack.Instance.GetScreen<VictoryPopup>() != null || ScreenStack.Instance.GetScreen<DefeatPopup>() != null)
+				{
+					return null;
+				}
+				GemBoard board = GamePlayContext.Instance != null && GamePlayContext.Instance.TurnManager != null ? GamePlayContext.Instance.GemBoard : null;
+				if (board != null && board.Interactive && board.GetComponent<GemBoardDragHandler>().AllowNewDrag
+					&& Enumerable.Range(0, board.Columns * board.Rows).All(i => board[i % board.Columns, i / board.Columns] != null)
+					&& GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).Count > 0)
+				{
+					return board;
+				}
+				if (!(SellaRo.Assets.Scripts.Client.Common.DialogueManager.Instance.GetComponent<CanvasGroup>().blocksRaycasts && PlayerHost.Tap("DialogueManager/TouchArea"))
+					&& !Tutorials.Any(t => PlayerHost.Tap(t + "(Clone)/ButtonClose")))
+				{
+					PlayerHost.Step();
+				}
+			}
+			Xunit.Assert.Fail("The user's move never came on a settled board with a swap.");
+			return null;
+		}
+
+		/// <summary>
+		/// The user's moves, each the first drag that makes a line, until the condition holds on a move of the user
+		/// (then the board) or the fight has ended (then null).
+		/// </summary>
+		public static GemBoard MoveUntil(Func<bool> condition)
+		{
+			GemBoard board = WaitForMyMove();
+			for (int move = 0; move < 60 && board != null && !condition(); move++)
+			{
+				var swap = GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold).First().Swap;
+				DragGem(board, swap.First, swap.Second);
+				board = WaitForMyMove();
+			}
+			return board;
+		}
+
+		/// <summary>
+		/// A finger's drag from one gem to the other, where the dump shows them.
+		/// </summary>
+		public static void DragGem(GemBoard board, GemLocation from, GemLocation to)
+		{
+			Vector3 a = PlayerHost.ScreenPoint(board[from.X, from.Y].gameObject);
+			Vector3 b = PlayerHost.ScreenPoint(board[to.X, to.Y].gameObject);
+			Xunit.Assert.True(PlayerHost.Drag(a.x + "," + a.y, b.x + "," + b.y));
 		}
 
 		public static GameServer.Server Server(out GameServer.UserStore store)

@@ -32,6 +32,14 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 
             ChargeAbilitiesForNewTurn(ControlledUnit);
 
+            // A board on which no swap makes a line is shuffled until one does, so the player
+            // has a move (and the hint one to show).
+            while (GemBoardAnalyzer.FindAllPossibleSwaps(board, ControlledUnit.MajorElement).Count == 0)
+            {
+                GamePlayContext.Instance.FireGemBoardShuffle();
+                yield return board.Shuffle().Coroutine;
+            }
+
             TakeMoves(board);
 
             while (!GemsSwapped)
