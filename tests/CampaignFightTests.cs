@@ -162,6 +162,34 @@ namespace Tests
 			}
 		}
 
+		[Fact]
+		public void ASwapThatMakesTwoLinesShowsTheComboMessageForTheSecond()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				StartAtMainScreen(store);
+				Fight(1);
+				var board = GameStart.WaitForMyMove();
+				// The gems laid out so that the swap of (2,2) and (3,2) makes two lines: Gold in column 2 and Wood in column 3.
+				foreach (var gem in board.Gems)
+				{
+					gem.Element = (GlobalCommon.GemElement)((gem.LogicLocation.X + 2 * gem.LogicLocation.Y) % 5);
+				}
+				board[2, 2].Element = board[3, 3].Element = board[3, 4].Element = GlobalCommon.GemElement.Wood;
+				board[3, 2].Element = board[2, 3].Element = board[2, 4].Element = GlobalCommon.GemElement.Gold;
+
+				GameStart.DragGem(board, new GemLocation(2, 2), new GemLocation(3, 2));
+				Assert.True(PlayerHost.RunUntil(() => GameObject.Find("ComboMessage(Clone)") != null, 300));
+				Assert.Equal("Combo X 1", GameObject.Find("ComboMessage(Clone)").GetComponentInChildren<TMPro.TMP_Text>().text);
+				// The messages go a moment after they show.
+				Assert.NotNull(GameStart.WaitForMyMove());
+				PlayerHost.RunFrames(45);
+				Assert.Null(GameObject.Find("ComboMessage(Clone)"));
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
 		static string CardPath(Scripts.Client.GamePlay.Battle.BattleUnit unit)
 		{
 			return unit.Position.transform.parent.name + "/" + unit.Position.name + "/" + unit.name;
