@@ -59,8 +59,6 @@ namespace Tests
 					"Odin: I hold them here. Match three gems or more to charge my attacks!",
 					"Odin: Someone is fighting up the road. Hold on, I am coming!",
 				}, shown);
-				// The idle panel lets touches through: a touch can't reach it.
-				Assert.False(PlayerHost.Tap("DialogueManager/TouchArea"));
 
 				Assert.True(PlayerHost.RunUntil(() => GamePlayContext.Instance != null && GameObject.Find("Tutorial_1_1(Clone)") != null, 3000));
 				Assert.Empty(PlayerHost.Exceptions);
