@@ -147,10 +147,7 @@ namespace Tests
 				// Once the board is full, before the first turn gets to a move, its gems are laid out so that no swap makes a line.
 				Assert.True(PlayerHost.RunUntil(() => GamePlayContext.Instance != null && GamePlayContext.Instance.GemBoard.Gems.Count == 36, 3000));
 				var board = GamePlayContext.Instance.GemBoard;
-				foreach (var gem in board.Gems)
-				{
-					gem.Element = (GlobalCommon.GemElement)((gem.LogicLocation.X + 2 * gem.LogicLocation.Y) % 5);
-				}
+				LayOutWithNoLine(board);
 				Assert.Empty(GemBoardAnalyzer.FindAllPossibleSwaps(board, GlobalCommon.GemElement.Gold));
 				var before = board.Gems.ToDictionary(g => g, g => g.LogicLocation);
 
@@ -173,10 +170,7 @@ namespace Tests
 				Fight(1);
 				var board = GameStart.WaitForMyMove();
 				// The gems laid out so that the swap of (2,2) and (3,2) makes two lines: Gold in column 2 and Wood in column 3.
-				foreach (var gem in board.Gems)
-				{
-					gem.Element = (GlobalCommon.GemElement)((gem.LogicLocation.X + 2 * gem.LogicLocation.Y) % 5);
-				}
+				LayOutWithNoLine(board);
 				board[2, 2].Element = board[3, 3].Element = board[3, 4].Element = GlobalCommon.GemElement.Wood;
 				board[3, 2].Element = board[2, 3].Element = board[2, 4].Element = GlobalCommon.GemElement.Gold;
 
@@ -498,6 +492,17 @@ namespace Tests
 			Assert.True(PlayerHost.Tap("Level" + levelOrder + "/CampaignLevelItem(Clone)/TouchArea"));
 			Assert.True(PlayerHost.RunUntil(() => PlayerHost.FindObject("ButtonFight") != null, 300));
 			Assert.True(PlayerHost.Tap("ButtonFight"));
+		}
+
+		/// <summary>
+		/// The board's gems laid out so that no swap makes a line: each row is the one above moved two elements on.
+		/// </summary>
+		static void LayOutWithNoLine(GemBoard board)
+		{
+			foreach (var gem in board.Gems)
+			{
+				gem.Element = (GlobalCommon.GemElement)((gem.LogicLocation.X + 2 * gem.LogicLocation.Y) % 5);
+			}
 		}
 
 		static IEnumerable<KeyValuePair<GemLocation, GemLocation>> Neighbours(GemBoard board)
