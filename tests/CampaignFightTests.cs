@@ -244,31 +244,35 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AFormationChangedThenTakenIntoAFightIsTheOneTheNextStartShows()
+		public void AFormationChangedInTheHeroesTabIsTheOneTheNextStartShowsWithNoFightBetween()
 		{
 			GameServer.UserStore store;
 			using (GameStart.Server(out store))
 			{
-				// The team of three stands in Front0, Front1 and Back0; the first and the third swap places.
-				var user = StartAtMainScreen(store);
+				// A new user's Odin in Front0 and two more heroes he owns: they are placed in Front1 and Back0, then Odin and the last one swap places.
+				StartAtMainScreen();
+				var user = store.Find(ClientUserDataManager.Instance.UserData.UserId);
 				long first = user.Set1FrontRowHeroes[0].HeroId;
-				long third = user.Set1BackRowHeroes[0].HeroId;
+				store.PlayableOccupations.Skip(1).Take(2).ToList().ForEach(o => user.AddHero(store.NewHero(o, HeroTier.Common)));
+				ReloginAt(user, user.Campaign.Race, user.Campaign.LevelOrder);
 				Assert.True(PlayerHost.Tap("NavigationBar/Heroes"));
 				PlayerHost.RunFrames(60);
+				GameStart.EquipUnequippedHero("Front1");
+				GameStart.EquipUnequippedHero("Back0");
+				long second = ClientUserDataManager.Instance.UserData.Set1FrontRowHeroes[1].HeroId;
+				long third = ClientUserDataManager.Instance.UserData.Set1BackRowHeroes[0].HeroId;
 				Assert.True(PlayerHost.Tap("Set1/Front0/HeroCardUINew(Clone)"));
 				Assert.True(PlayerHost.RunUntil(() => PlayerHost.Tap("m_Content/Buttons/ButtonChangePosition"), 300));
 				PlayerHost.RunFrames(30);
 				Assert.True(PlayerHost.Tap("Set1/Back0/HeroCardUINew(Clone)"));
-				Assert.True(PlayerHost.Tap("NavigationBar/Campaign"));
-				PlayerHost.RunFrames(60);
-				Fight(1);
-				GameStart.WaitForMyMove();
+				PlayerHost.RunFrames(30);
 
 				GameStart.Restart(user.UserId);
 				Assert.True(PlayerHost.Tap("NavigationBar/Heroes"));
 				PlayerHost.RunFrames(60);
-				Assert.Equal(third, PlayerHost.FindObject("Set1/Front0/HeroCardUINew(Clone)").GetComponent<HeroCardUINew>().HeroData.HeroId);
-				Assert.Equal(first, PlayerHost.FindObject("Set1/Back0/HeroCardUINew(Clone)").GetComponent<HeroCardUINew>().HeroData.HeroId);
+				var shown = new[] { "Front0", "Front1", "Back0" }.Select(slot => PlayerHost.FindObject("Set1/" + slot + "/HeroCardUINew(Clone)").GetComponent<HeroCardUINew>().HeroData.HeroId);
+				Assert.Equal(new[] { third, second, first }, shown);
+				Assert.Empty(store.Fights);
 				Assert.Empty(PlayerHost.Exceptions);
 			}
 		}

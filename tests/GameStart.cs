@@ -188,6 +188,19 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// In the Heroes tab: the first inventory hero the first set lacks, its Equip, then the set's slot.
+		/// </summary>
+		public static void EquipUnequippedHero(string slot)
+		{
+			var equipped = ClientUserDataManager.Instance.UserData.Set1FrontRowHeroes.Values.Concat(ClientUserDataManager.Instance.UserData.Set1BackRowHeroes.Values).Select(h => h.HeroId).ToList();
+			var slots = MainScreen.Instance.GetComponentInChildren<SellaRo.Assets.Scripts.Client.UI.Controls.CardSelectionPanel>().InventoryPanel.Slots;
+			Xunit.Assert.True(PlayerHost.Tap("Items/InventorySlot(Clone):" + (slots.FindIndex(s => !equipped.Contains(s.ItemHero.HeroData.HeroId)) + 1) + "/SlotBase/HeroCardUINew(Clone)"));
+			Xunit.Assert.True(PlayerHost.RunUntil(() => PlayerHost.Tap("m_Content/Buttons/ButtonEquip"), 300));
+			Xunit.Assert.True(PlayerHost.Tap("Set1/" + slot));
+			PlayerHost.RunFrames(30);
+		}
+
+		/// <summary>
 		/// A finger's drag from one gem to the other, where the dump shows them.
 		/// </summary>
 		public static void DragGem(GemBoard board, GemLocation from, GemLocation to)

@@ -294,6 +294,36 @@ namespace Tests
 			}
 		}
 
+		[Fact]
+		public void AThreeHeroTeamsNewHeroFromAPackBoughtInTheSessionFillsBack1AndTheFourTakeAreaOnesSixthLevel()
+		{
+			GameServer.UserStore store;
+			using (GameStart.Server(out store))
+			{
+				UserData stored = Start(store, u => { GameStart.GiveTeamOfThree(store, u); u.InventoryData.Diamond = 5; u.Campaign.LevelOrder = 6; });
+				Tap("NavigationBar/Heroes");
+				PlayerHost.RunFrames(60);
+				Assert.NotNull(PlayerHost.FindObject("Set1/Back1/LockIcon"));
+				Tap("NavigationBar/Shop");
+				PlayerHost.RunFrames(60);
+				Tap("HeroCardPack(Clone)/ButtonBuy");
+				TapWhenThere("HomeButton");
+				Assert.True(stored.InventoryHeroes.Count > 3);
+
+				Tap("NavigationBar/Heroes");
+				PlayerHost.RunFrames(60);
+				Assert.Null(PlayerHost.FindObject("Set1/Back1/LockIcon"));
+				GameStart.EquipUnequippedHero("Back1");
+				Tap("NavigationBar/Campaign");
+				PlayerHost.RunFrames(60);
+				Tap("Level6/CampaignLevelItem(Clone)/TouchArea");
+				TapWhenThere("ButtonFight");
+				Assert.True(PlayerHost.RunUntil(() => store.Fights.Count == 1, 600));
+				Assert.Equal(4, store.Fights.Values.Single().BackRowHeroes.Count + store.Fights.Values.Single().FrontRowHeroes.Count);
+				Assert.Empty(PlayerHost.Exceptions);
+			}
+		}
+
 		/// <summary>
 		/// Heroes: the inventory card of the hero shows that many cards towards its next level, as the client holds.
 		/// </summary>

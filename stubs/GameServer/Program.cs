@@ -35,6 +35,7 @@ namespace GameServer
 			server.Register(new LoginHandler(store));
 			server.Register(new ClientReportErrorHandler());
 			server.Register(new JoinCampaignFightHandler(store));
+			server.Register(new SaveEquippedHeroesHandler(store));
 			server.Register(new ReportCampaignFightEndHandler(store));
 			server.Register(new UploadUserGamePlayStatsHandler(store));
 			server.Register(new WatchAdsAfterFightHandler(store));

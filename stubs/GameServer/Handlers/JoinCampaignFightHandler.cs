@@ -1,4 +1,4 @@
-// Server stand-in (replaces the game server's JoinCampaignFight page): takes the stamina, keeps the fight and its formation (also as the user's set), draws the shard drops.
+// Server stand-in (replaces the game server's JoinCampaignFight page): takes the stamina, keeps the fight and its formation (also as the user's set, as SaveEquippedHeroes does), draws the shard drops.
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Client.GamePlay.Configs;
@@ -69,13 +69,8 @@ namespace GameServer
 			}
 			user.CurrentStamina--;
 			user.EquippedSetIndex = request.UsedSetIndex;
-			// The client sends its formation only here: the set it fought with becomes the sent rows.
-			Dictionary<int, UserHeroData> frontRow, backRow;
-			user.GetHeroesMapBySetIndex(request.UsedSetIndex, out frontRow, out backRow);
-			frontRow.Clear();
-			backRow.Clear();
-			EquipOwned(user, request.UsedSetIndex, true, request.FrontRowHeroes);
-			EquipOwned(user, request.UsedSetIndex, false, request.BackRowHeroes);
+			// The set it fought with becomes the sent rows.
+			SetRows(user, request.UsedSetIndex, request.FrontRowHeroes, request.BackRowHeroes);
 			bool firstTime = daily || user.Campaign.Race == request.LevelRace && user.Campaign.LevelOrder == request.LevelOrder;
 			int rate = firstTime ? level.FirstTimeElementShardDropRateOf10000 : level.ElementShardDropRateOf10000;
 			CampaignFight fight = new CampaignFight
@@ -100,6 +95,19 @@ namespace GameServer
 			response.ElementShardElement = fight.ElementShardElement;
 			response.MonsterElementShardDrops.AddRange(fight.ElementShardDrops);
 			return null;
+		}
+
+		/// <summary>
+		/// Makes the user's set hold the sent rows (hero ids by position), owned heroes only.
+		/// </summary>
+		public static void SetRows(UserData user, int setIndex, Dictionary<int, long> frontRowHeroes, Dictionary<int, long> backRowHeroes)
+		{
+			Dictionary<int, UserHeroData> frontRow, backRow;
+			user.GetHeroesMapBySetIndex(setIndex, out frontRow, out backRow);
+			frontRow.Clear();
+			backRow.Clear();
+			EquipOwned(user, setIndex, true, frontRowHeroes);
+			EquipOwned(user, setIndex, false, backRowHeroes);
 		}
 
 		/// <summary>

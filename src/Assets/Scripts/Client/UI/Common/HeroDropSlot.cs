@@ -1,9 +1,13 @@
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Scripts.Client.Common;
 using Assets.Scripts.Client.Common.User;
 
 using Common.Assets.Scripts.Common;
 
 using SellaRo.Assets.Scripts.Client.UI.Common;
 using SellaRo.Assets.Scripts.Client.UI.Controls;
+using SellaRo.Assets.Scripts.Common.HttpMessages;
 using SellaRo.Assets.Scripts.Common.User;
 
 using Scripts.Client.Common;
@@ -108,6 +112,7 @@ namespace Assets.Scripts.Client.UI.Common
         {
             var setIndex = ClientUserDataManager.Instance.UserData.EquippedSetIndex;
             ClientUserDataManager.Instance.UserData.EquipHero(_targetHeroCard.HeroData, setIndex, IsFrontRow, Position);
+            SaveEquippedHeroes(setIndex);
             EquipHero(_targetHeroCard.HeroData, true);
             _targetHeroCard = null;
         }
@@ -121,6 +126,7 @@ namespace Assets.Scripts.Client.UI.Common
             var setIndex = ClientUserDataManager.Instance.UserData.EquippedSetIndex;
             var originalHeroSlot = _targetHeroCard.transform.parent.GetComponent<HeroDropSlot>();
             ClientUserDataManager.Instance.UserData.ExchangePosition(setIndex, originalHeroSlot.IsFrontRow, originalHeroSlot.Position, IsFrontRow, Position);
+            SaveEquippedHeroes(setIndex);
 
             // Kept before EquipHero overwrites EquippedHero, so the hero previously here can move
             // to the other slot.
@@ -131,6 +137,24 @@ namespace Assets.Scripts.Client.UI.Common
             else
                 originalHeroSlot.ClearHero();
             _targetHeroCard = null;
+        }
+
+        /// <summary>
+        /// Sends the set's rows to the server, hero ids by position, so the formation outlasts the session.
+        /// </summary>
+        private static void SaveEquippedHeroes(int setIndex)
+        {
+            var userData = ClientUserDataManager.Instance.UserData;
+            Dictionary<int, UserHeroData> frontRowHeroes;
+            Dictionary<int, UserHeroData> backRowHeroes;
+            userData.GetHeroesMapBySetIndex(setIndex, out frontRowHeroes, out backRowHeroes);
+            HttpMessageManager.SendHttpMessage(new SaveEquippedHeroesMessage(new SaveEquippedHeroesMessage.RequestData
+            {
+                UserId = userData.UserId,
+                SetIndex = setIndex,
+                FrontRowHeroes = frontRowHeroes.ToDictionary(kvp => kvp.Key, kvp => kvp.Value.HeroId),
+                BackRowHeroes = backRowHeroes.ToDictionary(kvp => kvp.Key, kvp => kvp.Value.HeroId)
+            }));
         }
 
         /// <summary>

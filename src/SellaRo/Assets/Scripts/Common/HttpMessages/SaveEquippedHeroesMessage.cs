@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Common.Assets.Scripts.Common;
 using Common.Assets.Scripts.Common.HttpMessages;
 using SellaRo.Assets.Scripts.Common.User;
@@ -19,15 +20,41 @@ namespace SellaRo.Assets.Scripts.Common.HttpMessages
             get { return "SaveEquippedHeroesHandler"; }
         }
 
-        /// <summary>
-        /// Declares no Serialize override, so only the base RequestDataBase fields are written;
-        /// SetIndex and both row dictionaries go unsent unless the base writes them.
-        /// </summary>
         public class RequestData : RequestDataBase, IBinarySerializable
         {
             public int SetIndex;
             public Dictionary<int, long> FrontRowHeroes = new Dictionary<int, long>();
             public Dictionary<int, long> BackRowHeroes = new Dictionary<int, long>();
+
+            public override void Serialize(BinaryWriter writer)
+            {
+                base.Serialize(writer);
+                writer.Write(SetIndex);
+                // Each row is a count followed by Int32 column and Int64 id pairs.
+                foreach (var row in new[] { FrontRowHeroes, BackRowHeroes })
+                {
+                    writer.Write(row.Count);
+                    foreach (var hero in row)
+                    {
+                        writer.Write(hero.Key);
+                        writer.Write(hero.Value);
+                    }
+                }
+            }
+
+            public override void Deserialize(BinaryReader reader)
+            {
+                base.Deserialize(reader);
+                SetIndex = reader.ReadInt32();
+                foreach (var row in new[] { FrontRowHeroes, BackRowHeroes })
+                {
+                    int count = reader.ReadInt32();
+                    for (int i = 0; i < count; ++i)
+                    {
+                        row.Add(reader.ReadInt32(), reader.ReadInt64());
+                    }
+                }
+            }
         }
 
         public class ResponseData : ResponseDataBase, IBinarySerializable

@@ -436,7 +436,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
             }
             // Slot limits for small rosters apply only to formation 0, which is the only one
             // offered when fewer than 4 heroes are owned.
-            if (usedSetIndex == 0 && ClientUserDataManager.Instance.UserData.InventoryHeroes.Count < 4)
+            if (usedSetIndex == 0)
             {
                 DisableHeroDropSlotsAccordingly(ClientUserDataManager.Instance.UserData.InventoryHeroes.Count);
             }
@@ -458,6 +458,8 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
         /// </summary>
         private void DisableHeroDropSlotsAccordingly(int totalHeroCount)
         {
+            // Opened first: a hero that arrives in the session frees the slots an earlier call locked.
+            Set1FrontRow.Concat(Set1BackRow).ToList().ForEach(slot => { slot.AllowDrop = true; });
             if (totalHeroCount >= 4)
             {
                 return;
