@@ -19,6 +19,8 @@ namespace UnityEngine.UI
 		[SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 		// Content starts at its top-left corner: horizontal 0, vertical 1.
 		private Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
+		// Where the pointer has taken the content in this drag, as if it had no ends.
+		private Vector2 m_DragPosition;
 
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
 		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
@@ -27,7 +29,7 @@ namespace UnityEngine.UI
 		public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
 		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
-		// 0..1 on each axis (0 left/bottom, 1 right/top); onValueChanged gets the new position
+		// 0..1 on each axis (0 left/bottom, 1 right/top; past an end while dragged); onValueChanged gets the new position
 		// when it changes.
 		public Vector2 normalizedPosition
 		{
@@ -58,9 +60,10 @@ namespace UnityEngine.UI
 		// No inertia is simulated, so the content is never moving on its own.
 		public void StopMovement() { }
 
-		public virtual void OnBeginDrag(PointerEventData eventData) { }
+		public virtual void OnBeginDrag(PointerEventData eventData) { m_DragPosition = m_NormalizedPosition; }
 
-		// Moves the content with the pointer, as far as it is larger than the viewport.
+		// Moves the content with the pointer, as far as it is larger than the viewport; past an end it
+		// goes on elastically, as Unity's default (Elastic) movement does.
 		public virtual void OnDrag(PointerEventData eventData)
 		{
 			if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || m_Content == null)
@@ -74,16 +77,29 @@ namespace UnityEngine.UI
 			float hiddenHeight = content.height - view.height;
 			if (m_Horizontal && hiddenWidth > 0f)
 			{
-				position.x = Mathf.Clamp01(position.x - eventData.delta.x / hiddenWidth);
+				m_DragPosition.x -= eventData.delta.x / hiddenWidth;
+				position.x = Elastic(m_DragPosition.x, hiddenWidth, view.width);
 			}
 			if (m_Vertical && hiddenHeight > 0f)
 			{
-				position.y = Mathf.Clamp01(position.y - eventData.delta.y / hiddenHeight);
+				m_DragPosition.y -= eventData.delta.y / hiddenHeight;
+				position.y = Elastic(m_DragPosition.y, hiddenHeight, view.height);
 			}
 			normalizedPosition = position;
 		}
 
-		public virtual void OnEndDrag(PointerEventData eventData) { }
+		// Past an end, the content shows only part of the pointer's way there (Unity's RubberDelta).
+		static float Elastic(float position, float hidden, float viewSize)
+		{
+			float over = (position - Mathf.Clamp01(position)) * hidden;
+			return Mathf.Clamp01(position) + over * 0.55f / (Mathf.Abs(over) * 0.55f / viewSize + 1f) / hidden;
+		}
+
+		// Let go, the content comes back within its ends (at once; Unity eases it back in a moment).
+		public virtual void OnEndDrag(PointerEventData eventData)
+		{
+			normalizedPosition = new Vector2(Mathf.Clamp01(m_NormalizedPosition.x), Mathf.Clamp01(m_NormalizedPosition.y));
+		}
 	}
 
 	public class InputField : InputFieldBase { }
