@@ -140,6 +140,7 @@ namespace AssetBundles
         protected System.Type Type;
 
         protected List<AssetBundleRequest> Requests = new List<AssetBundleRequest>();
+        private bool _scanned;
 
         public AssetBundleLoadAllAssetsOperationFull(string bundleName, string relativePath, System.Type type)
         {
@@ -169,7 +170,7 @@ namespace AssetBundles
 
         public override bool Update()
         {
-            if (Requests.Count != 0)
+            if (Requests.Count != 0 || _scanned)
             {
                 return false;
             }
@@ -189,6 +190,7 @@ namespace AssetBundles
                         Requests.Add(ab.m_AssetBundle.LoadAssetAsync(path, Type));
                     }
                 }
+                _scanned = true;
                 
                 return false;
             }
@@ -208,7 +210,7 @@ namespace AssetBundles
                 }
             }
 
-            return Requests.Count > 0 && Requests.All(r => r.isDone);
+            return (_scanned && Requests.Count == 0) || (Requests.Count > 0 && Requests.All(r => r.isDone));
         }
 
         public override float Progress {
