@@ -117,15 +117,22 @@ namespace Assets.Scripts.Client.Audio
                         //There is a fadout on-going. Retain the music track and do fade-in
                         var go = musicTrack.Source.gameObject;
                         // The fade-out is replaced so its finish callback can no longer stop and
-                        // remove this track. The new fade-in restarts from 0.
+                        // remove this track. A new fade-in restarts from 0; a zero duration sets the volume directly.
                         Destroy(mtf);
 
-                        var fade = go.AddComponent<MusicTrackFade>();
-                        fade.Type = MusicTrackFade.FadeType.Fadein;
-                        fade.Duration = fadeinDuration;
-                        fade.Source = musicTrack.Source;
-                        fade.TargetVolume = Volume;
-                        fade.OnFadeFinished = null;
+                        if (Math.Abs(fadeinDuration) > float.Epsilon)
+                        {
+                            var fade = go.AddComponent<MusicTrackFade>();
+                            fade.Type = MusicTrackFade.FadeType.Fadein;
+                            fade.Duration = fadeinDuration;
+                            fade.Source = musicTrack.Source;
+                            fade.TargetVolume = Volume;
+                            fade.OnFadeFinished = null;
+                        }
+                        else
+                        {
+                            musicTrack.Source.volume = Volume;
+                        }
 
                         // The caller's finish callback replaces the one given when the track
                         // started.
@@ -249,6 +256,11 @@ namespace Assets.Scripts.Client.Audio
             foreach (var pmt in PlayingMusicTracks)
             {
                 pmt.Source.volume = volume;
+                var mtf = pmt.Source.GetComponent<MusicTrackFade>();
+                if (mtf != null && mtf.Type == MusicTrackFade.FadeType.Fadein)
+                {
+                    mtf.TargetVolume = volume;
+                }
             }
         }
 
