@@ -76,8 +76,12 @@ namespace Assets.Scripts.Client.Common
                 // The timed out request cannot be dropped straight away; a separate action waits
                 // for it to finish, then disposes it.
                 PendingAction.CreateNewWithGenericArg("Dispose time out www", DoDisposeWww, null, www);
-                // A timeout reports through onNetworkError; onNetworkTimeout is not called here.
-                if (onNetworkError != null)
+                // A timeout reports through onNetworkTimeout when given, else through onNetworkError.
+                if (onNetworkTimeout != null)
+                {
+                    onNetworkTimeout();
+                }
+                else if (onNetworkError != null)
                 {
                     onNetworkError("Network time out.", "Please check your network connection");
                 }
