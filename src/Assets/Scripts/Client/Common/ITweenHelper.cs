@@ -149,9 +149,8 @@ namespace Assets.Scripts.Client.Common
 
                                          if (!loop)
                                          {
-                                             Destroy(helper);
-                                             // Stops all iTweens on the object, not only this one.
-                                             iTween.Stop(gameObject);
+                                             // Stops only this tween and removes the helper.
+                                             helper.Stop();
                                          }
                                      }
                                  };
