@@ -5,6 +5,7 @@ using SellaRo.Assets.Scripts.Client.GamePlay.AI;
 using Scripts.Client.GamePlay.Battle;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Xml;
@@ -82,7 +83,7 @@ namespace Assets.Scripts.Client.GamePlay.Abilities
             {
                 var propertyElement = CreatePropertyElement(document, key);
                 propertyElement.SetAttribute("PropertyType", PropertyMap[key].Type.ToString());
-                propertyElement.SetAttribute("Value", PropertyMap[key].Value.ToString());
+                propertyElement.SetAttribute("Value", Convert.ToString(PropertyMap[key].Value, CultureInfo.InvariantCulture));
                 propertiesElement.AppendChild(propertyElement);
             }
 
@@ -142,7 +143,7 @@ namespace Assets.Scripts.Client.GamePlay.Abilities
                         theValue = int.Parse(xmlNode.Attributes["Value"].Value);
                         break;
                     case AbilityProperty.PropertyType.TypeFloat:
-                        theValue = float.Parse(xmlNode.Attributes["Value"].Value);
+                        theValue = float.Parse(xmlNode.Attributes["Value"].Value, CultureInfo.InvariantCulture);
                         break;
                     case AbilityProperty.PropertyType.TypeString:
                         theValue = xmlNode.Attributes["Value"].Value;
