@@ -86,6 +86,7 @@ namespace Assets.Scripts.Client.UI.Screens.InGameHUD
             {
                 // Shows the turns still to wait; with ChargeTurnCount 5 and CurrentChargeTurns 2
                 // it reads "3".
+                TurnChargeCountDown.gameObject.SetActive(true);
                 TurnChargeCountDown.text = (Ability.ChargeTurnCount - Ability.CurrentChargeTurns).ToString();
             }
 
@@ -152,6 +153,7 @@ namespace Assets.Scripts.Client.UI.Screens.InGameHUD
             }
             else
             {
+                TurnChargeCountDown.gameObject.SetActive(true);
                 TurnChargeCountDown.text = (Ability.ChargeTurnCount - Ability.CurrentChargeTurns).ToString();
             }
             // Only one fill action runs at a time; a change that arrives while it is running just
