@@ -38,7 +38,8 @@ namespace Client.Tests
 					dragger.spring = spring;
 					dragger.damper = damper;
 					dragger.connectedBody = hit.rigidbody;
-					StartCoroutine(DragObject());
+					if (hit.rigidbody != null)
+						StartCoroutine(DragObject());
 				}
 			}
 		}
