@@ -1389,6 +1389,7 @@ namespace Scripts.Client.GamePlay.Battle
             if (!hasEnergyJam && Abilities.OfType<BattleAbility>().MyAny(ba => ba.GetElement() == gem.Element && !ba.FullyCharged()))
             {
                 // Do energy charge.
+                EnergyChargeStreamCount++;
                 PendingAction.CreateNewWithGenericArg("Energy Charge", WaitForEnergyChargeFinished, null, gem, false);
                 InGameDebugManager.Instance.Append(string.Format("Unit {0} Energy Charge {1} {2}", Id, gem.Element, gem.Energy));
                 useEnergyCharge = true;
