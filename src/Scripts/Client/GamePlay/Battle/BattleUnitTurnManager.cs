@@ -291,14 +291,15 @@ namespace Scripts.Client.GamePlay.Battle
         }
 
         /// <summary>
-        /// The unit's progress is reset, so it rejoins the turn order as on a first turn. It is not
-        /// added back to _myUnits or _enemyUnits.
+        /// The unit's progress is reset, so it rejoins the turn order as on a first turn. Only the
+        /// player's heroes are resurrected, so it is added back to _myUnits.
         /// </summary>
         public void AddResurrectedUnit(BattleUnit unit)
         {
             unit.InitializeActionProgress();
             _units.Add(unit);
             _unitsMap.Add(unit.Id, unit);
+            _myUnits.Add(unit);
         }
 
         #endregion
