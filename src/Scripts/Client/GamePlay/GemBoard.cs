@@ -237,8 +237,8 @@ namespace Scripts.Client.GamePlay
             // This is the inverse of placement: remove the origin and the half-span centring
             // offset, then round to the nearest cell. For example, a local x of -2.5 with span 1
             // and width 1 gives (-2.5 + 3 - 0.5) / 1 = 0.
-            Vector3 logicPosition = gem.transform.localPosition - OriginLocal - new Vector3(ColumnWidth * gem.ColumnSpan / 2, RowHeight * gem.RowSpan / 2, 0);
-            GemLocation result = new GemLocation(Mathf.RoundToInt(logicPosition.x / ColumnWidth), Mathf.RoundToInt(logicPosition.y / RowHeight));
+            Vector3 logicPosition = gem.transform.localPosition - OriginLocal - new Vector3(ColumnWidth * gem.ColumnSpan / 2, 0, RowHeight * gem.RowSpan / 2);
+            GemLocation result = new GemLocation(Mathf.RoundToInt(logicPosition.x / ColumnWidth), Mathf.RoundToInt(logicPosition.z / RowHeight));
             return result;
         }
 
