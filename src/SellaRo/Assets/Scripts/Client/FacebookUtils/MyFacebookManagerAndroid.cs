@@ -39,12 +39,12 @@ namespace SellaRo.Assets.Scripts.Client.FacebookUtils
             // refused by the user while login still succeeds.
             var permissions = new List<string>() { "public_profile", "email", "user_friends"};
             FB.LogInWithReadPermissions(permissions, result => {
-                // A cancelled login carries no error and so goes to the success callback.
-                if (!string.IsNullOrEmpty(result.Error))
+                // A cancelled login carries no error but still goes to the error callback.
+                if (!string.IsNullOrEmpty(result.Error) || result.Cancelled)
                 {
                     if (onError != null)
                     {
-                        onError.Invoke(result.Error);
+                        onError.Invoke(string.IsNullOrEmpty(result.Error) ? "Login cancelled!" : result.Error);
                     }
                 }
                 else if (onLoginSuccess != null)
