@@ -41,10 +41,17 @@ namespace SellaRo.Assets.Scripts.Client.FacebookUtils
         public void Login(Action onLoginSuccess, Action<string> onError)
         {
             var permissions = new List<string>() { "public_profile", "email", "user_friends"};
-            // Login errors go to onError; a result with no error, cancelled or not, goes to
+            // Login errors and cancellations go to onError; any other result goes to
             // onLoginSuccess.
             FB.LogInWithReadPermissions(permissions, result => {
-                if (!string.IsNullOrEmpty(result.Error))
+                if (result.Cancelled)
+                {
+                    if (onError != null)
+                    {
+                        onError.Invoke("User cancelled.");
+                    }
+                }
+                else if (!string.IsNullOrEmpty(result.Error))
                 {
                     if (onError != null)
                     {
