@@ -315,6 +315,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
                     return Unit.transform.position;
                 case TargetType.SingleEnemy:
                 case TargetType.SingleTeammate:
+                case TargetType.SingleColumn:
                     return mainTarget.transform.position;
                 case TargetType.AllEnemies:
                     return GamePlayContext.Instance.GetOpponentTeamFormation(Unit).transform.position;
@@ -325,8 +326,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
                     // example, a target at (3, 1, 5) plays the effect at (0, 1, 5).
                     return new Vector3(0f, mainTarget.transform.position.y, mainTarget.transform.position.z);
                 default:
-                    // Target types with no case here, such as SingleColumn, throw when the effect
-                    // plays, even though IsTargetOptional accepts them.
+                    // Target types with no case here throw when the effect plays.
                     throw new ArgumentOutOfRangeException();
             }
         }
