@@ -352,8 +352,8 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
                 returnPath[0] = gameObject.transform.position;
                 // After a kill in fixed mode the chain is done, since later hits on a dead target
                 // are empty, so the hero goes all the way home. In random mode it goes back to
-                // stage for the next pick.
-                returnPath[1] = randomTarget ? startPosition : MyOriginalPosition;
+                // stage for the next pick, unless this was the last hit.
+                returnPath[1] = (randomTarget && !isLast) ? startPosition : MyOriginalPosition;
 
                 ITweenHelper.MoveAlongPath(
                     gameObject,
