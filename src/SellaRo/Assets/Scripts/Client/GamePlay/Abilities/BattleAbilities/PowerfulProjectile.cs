@@ -94,16 +94,17 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
         public override BattleAbilityEvaluation AIEvaluate(BattleUnit target)
         {
             var targets = FindAllTargets(AttackTargetType, target);
-            // The total carries over between targets, so the kill check compares each target's
-            // health with the damage summed so far, not with its own hit.
+            // The total carries over between targets, while the kill check compares each target's
+            // health with its own hit.
             var totalDamage = 0;
             var killEnemyCount = 0;
             foreach (var t in targets)
             {
                 var initialDamage = DamageArbitrator.CalculateInGameAbilityDamage(Unit, IsRangeAttack,
                     DamageMultiplier, GetElement());
-                totalDamage += DamageArbitrator.GetFinalDamage(initialDamage, GetElement(), t);
-                if (t.CurrentHealth <= totalDamage)
+                var damage = DamageArbitrator.GetFinalDamage(initialDamage, GetElement(), t);
+                totalDamage += damage;
+                if (t.CurrentHealth <= damage)
                 {
                     killEnemyCount++;
                 }
