@@ -38,6 +38,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Common
         public TMP_Text DifferenceValueText;
 
         private string _description;
+        private Color32? _defaultFaceColor;
         private GameObject _popup;
         private static readonly Dictionary<AttributeType, string> AttributeNames = new Dictionary<AttributeType, string>
         {
@@ -72,8 +73,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Common
 
         /// <summary>
         /// The value is coloured only when the final value differs from the base. Otherwise
-        /// faceColor is left as it was, so a reused item keeps any earlier increase or decrease
-        /// colour.
+        /// faceColor is restored to the colour the item had before its first Setup.
         /// </summary>
         public void Setup(AttributeType attributeType, HeroAttributes heroAttributes, 
             List<UnitBuff> buffs, List<string> heroAbilities, bool isInFrontRow,
@@ -153,6 +153,10 @@ namespace SellaRo.Assets.Scripts.Client.UI.Common
             
             AttributeText.text = attributeName;
             ValueText.text = valueText;
+            if (_defaultFaceColor == null)
+            {
+                _defaultFaceColor = ValueText.faceColor;
+            }
             if (increased)
             {
                 ValueText.faceColor = AttributeIncreaseColor;
@@ -160,6 +164,10 @@ namespace SellaRo.Assets.Scripts.Client.UI.Common
             else if (decreased)
             {
                 ValueText.faceColor = AttributeDecreaseColor;
+            }
+            else
+            {
+                ValueText.faceColor = _defaultFaceColor.Value;
             }
         }
 
