@@ -113,11 +113,15 @@ namespace SellaRo.Assets.Scripts.Client.UI.Common
             ElementBaseMetal.sprite = elementsSpritesBaseMetal.First(s => s.name == occupation.Element.ToString());
             Sprite[] elementsSpritesBaseMetalLight = global::Scripts.Client.Common.ResourceManager.LoadSubAssets<Sprite>("UICommon", "Textures/GemsOnCardUI_BG_L");
             ElementBaseMetalLight.sprite = elementsSpritesBaseMetalLight.First(s => s.name == occupation.Element.ToString());
-            // Only hides the text. It is never re-enabled here, so a reused card stays hidden
-            // until something else turns it on. The text below is still filled.
+            // Hides the text for a missing level or a new hero, and shows it otherwise. The text
+            // below is still filled.
             if (heroLevel == -1 || isNew)
             {
                 LevelText.gameObject.SetActive(false);
+            }
+            else
+            {
+                LevelText.gameObject.SetActive(true);
             }
             LevelText.text = SmartLocalization.LanguageManager.Instance.SafeFormat("UI.Common.HeroLevel", heroLevel);
             LevelUpIcon.gameObject.SetActive(canLevelUp);
@@ -150,6 +154,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Common
             FrameMetal.gameObject.SetActive(true);
             FrameMetalLight.gameObject.SetActive(true);
 
+            ElementIcon.gameObject.SetActive(true);
             ElementBase.gameObject.SetActive(false);
             ElementBaseMetal.gameObject.SetActive(true);
             ElementBaseMetalLight.gameObject.SetActive(true);
