@@ -38,7 +38,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Common
         /// </summary>
         public static string SetSizeAndVerticalOffset(string originalTag, int sizePercent, float vOffset)
         {
-            return string.Format("<voffset={0}em><size={1}%>{2}</size></voffset>", vOffset, sizePercent, originalTag);
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "<voffset={0}em><size={1}%>{2}</size></voffset>", vOffset, sizePercent, originalTag);
         }
     }
 }
