@@ -101,6 +101,9 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
 
             if (InDailyCampaign)
             {
+                _currentDisplayedArea = ClientUserDataManager.Instance.UserData.Campaign.Race <= CampaignRace.Area4
+                    ? ClientUserDataManager.Instance.UserData.Campaign.Race
+                    : CampaignRace.Area4;
                 yield return StartCoroutine(SwitchToArea(ClientUserDataManager.Instance.UserData.DailyCampaign.Race,
                     true, StartUpPosition.Bottom));
             }
@@ -111,11 +114,10 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
             }
             else
             {
-                // Players beyond Area3 are shown Area3 here, with nothing further done for them at
-                // this point.
-                var targetArea = ClientUserDataManager.Instance.UserData.Campaign.Race <= CampaignRace.Area3
+                // Players beyond Area4 are shown Area4 here, since Area5 has no map of its own.
+                var targetArea = ClientUserDataManager.Instance.UserData.Campaign.Race <= CampaignRace.Area4
                     ? ClientUserDataManager.Instance.UserData.Campaign.Race
-                    : CampaignRace.Area3;
+                    : CampaignRace.Area4;
                 yield return StartCoroutine(SwitchToArea(targetArea, true, StartUpPosition.CurrentLevel));
             }
         }
@@ -374,7 +376,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
             }
             else if (userData.DailyCampaign.CountDown == TimeSpan.Zero)
             {
-                DailyCampaignEntry.gameObject.SetActive(false);
+                DailyCampaignEntry.gameObject.SetActive(InDailyCampaign);
                 DailyCampaignCoundDown.gameObject.SetActive(false);
             }
             else
