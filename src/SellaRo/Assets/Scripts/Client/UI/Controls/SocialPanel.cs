@@ -82,8 +82,8 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
 
         private void OnButtonNextClicked()
         {
-            // Ignored while a fetch action exists; _fetchLeaderboardDataAction is never cleared in
-            // this class, so after the first switch this guard keeps returning.
+            // Ignored while a fetch action exists; a finished action destroys itself and then
+            // compares equal to null.
             if (_fetchLeaderboardDataAction != null)
                 return;
             _currentLeaderboardIndex++;
@@ -319,9 +319,9 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
                     yield return null;
             }
             bool meOnLeaderboard = TopScores.ContainsKey(leaderboardType) && TopScores[leaderboardType].Any(ts => ts.userName == GetUserName(ClientUserDataManager.Instance.UserData.UserId));
-            // TopScores[leaderboardType] throws KeyNotFoundException if this type was never
-            // fetched, for example when the throttle skipped a fetch that never completed.
-            for (int i = 0; i < TopScores[leaderboardType].Count; i++)
+            // No rows are drawn if this type was never fetched, for example when the throttle
+            // skipped a fetch that never completed.
+            for (int i = 0; TopScores.ContainsKey(leaderboardType) && i < TopScores[leaderboardType].Count; i++)
             {
                 // When the player is not in the top list, only 9 rows are shown, leaving room for
                 // their own row appended below.
@@ -331,7 +331,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
                 GameObject go = ResourceManager.InstantiateRectTransformPrefab("Menu", "Screens/MainScreen/Controls/LeaderboardScorePanel", LeaderboardParent, Vector2.zero);
                 LeaderboardScorePanel lsp = go.GetComponent<LeaderboardScorePanel>();
                 // User may be null when no profile matches; SetData receives it as is.
-                User u = Users[leaderboardType].FirstOrDefault(u1 => u1.userName == score.GetUserName());
+                User u = Users.ContainsKey(leaderboardType) ? Users[leaderboardType].FirstOrDefault(u1 => u1.userName == score.GetUserName()) : null;
                 bool isMe = score.userName == GetUserName(ClientUserDataManager.Instance.UserData.UserId);
                 lsp.SetData(score, u, i + 1, isMe);
             }
