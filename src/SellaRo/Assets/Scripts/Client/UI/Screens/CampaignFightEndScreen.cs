@@ -586,6 +586,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                         else
                         {
                             ScreenStack.Instance.PopupNoCloseButton(response.ErrorMessage, "OK");
+                            HomeButton.interactable = true;
                         }
                     }, (error, errorDetails) =>
                     {
@@ -607,9 +608,16 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             ClientUserDataManager.Instance.FireUserHeroDataRefreshedEvent();
 
             // The bonus flies to the slot of the first shown reward of the same type, and that
-            // anchor is moved to the end so it draws on top. This index is used for both _rewards
-            // and _rewardObjs.
-            var previousGotRewardIndex = _rewards.FindIndex(r => r.IsSameType(extraReward));
+            // anchor is moved to the end so it draws on top. This index is taken over the shown
+            // atom rewards, so it matches _rewardObjs.
+            var shownAtomRewards = _rewards.SelectMany(r => r.GetAtomRewards()).Take(_rewardObjs.Count).ToList();
+            var previousGotRewardIndex = shownAtomRewards.FindIndex(r => r.IsSameType(extraReward));
+            if (previousGotRewardIndex < 0)
+            {
+                ExtraRewardPanel.gameObject.SetActive(false);
+                HomeButton.interactable = true;
+                yield break;
+            }
             var rewardAnchor = _rewardObjs[previousGotRewardIndex].transform.parent;
             rewardAnchor.transform.SetAsLastSibling();
 
