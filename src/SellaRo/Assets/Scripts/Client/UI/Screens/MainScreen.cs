@@ -232,9 +232,9 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
          HeroCardNoticeIcon.SetActive(operationsCount > 0);
          HeroCardNoticeNumber.text = operationsCount.ToString();
 
-         // Read by the scroll view as its first item. _currentPanel starts at 0 whatever this
-         // value is.
+         // Read by the scroll view as its first item. _currentPanel is set to the same value.
          HorizontalScrollView.StartUpIndex = StartupPanelIndex;
+         _currentPanel = StartupPanelIndex;
       }
 
       protected override void OnAfterFadein()
