@@ -118,14 +118,16 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             // animation.
             var atomRewards = rewards.SelectMany(r => r.GetAtomRewards()).ToList();
 
-            for (int i = 0; i < Mathf.Min(MaxDisplayRewards, atomRewards.Count); i++)
+            var displayCount = Mathf.Min(MaxDisplayRewards, atomRewards.Count, RewardsAnchorsLists.Count);
+
+            for (int i = 0; i < displayCount; i++)
             {
                 _rewardDisplayed = false;
 
                 string resourceName = atomRewards[i].GetType().Name;
-                // The layout is picked by the total count; for example 3 rewards use list 3 (index
-                // 2) and its slots 0 to 2. Seven or more rewards index past the six lists.
-                var rewardObj = ResourceManager.InstantiateRectTransformPrefab("UICommon", string.Format("Controls/{0}", resourceName), RewardsAnchorsLists[atomRewards.Count - 1][i].gameObject, Vector2.zero);
+                // The layout is picked by the displayed count; for example 3 rewards use list 3 (index
+                // 2) and its slots 0 to 2. The count is capped at the number of lists.
+                var rewardObj = ResourceManager.InstantiateRectTransformPrefab("UICommon", string.Format("Controls/{0}", resourceName), RewardsAnchorsLists[displayCount - 1][i].gameObject, Vector2.zero);
                 rewardObj.GetComponent<CampaignFightEndReward>().SetReward(atomRewards[i]);
                 rewardObj.GetComponent<CampaignFightEndReward>().SetSortingLayer(Screen.SortingLayerName, 2);
 
@@ -135,14 +137,14 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                     AnimationEventHandler.RegisterAnimationEvent(rewardObj.GetComponent<CampaignFightEndReward>().RewardAnimator, "RareRewardShow", 1, OnRewardDisplayed);
                     // The lambda captures the loop variable i, so it reads i's value when the
                     // event fires.
-                    AnimationEventHandler.RegisterAnimationEvent(rewardObj.GetComponent<CampaignFightEndReward>().RewardAnimator, "RareRewardShow", 40f / 41, () => OnRewardTouchScreen(RewardsAnchorsLists[atomRewards.Count - 1][i].gameObject));
+                    AnimationEventHandler.RegisterAnimationEvent(rewardObj.GetComponent<CampaignFightEndReward>().RewardAnimator, "RareRewardShow", 40f / 41, () => OnRewardTouchScreen(RewardsAnchorsLists[displayCount - 1][i].gameObject));
                     AnimationEventHandler.RegisterAnimationEvent(rewardObj.GetComponent<CampaignFightEndReward>().RewardAnimator, "RareRewardShow", 0, OnRareRewardStart);
                 }
                 else
                 {
                     rewardObj.GetComponent<CampaignFightEndReward>().RewardAnimator.SetTrigger("ShowReward");
                     AnimationEventHandler.RegisterAnimationEvent(rewardObj.GetComponent<CampaignFightEndReward>().RewardAnimator, "RewardShow", 1, OnRewardDisplayed);
-                    AnimationEventHandler.RegisterAnimationEvent(rewardObj.GetComponent<CampaignFightEndReward>().RewardAnimator, "RewardShow", 5f / 6, () => OnRewardTouchScreen(RewardsAnchorsLists[atomRewards.Count - 1][i].gameObject));
+                    AnimationEventHandler.RegisterAnimationEvent(rewardObj.GetComponent<CampaignFightEndReward>().RewardAnimator, "RewardShow", 5f / 6, () => OnRewardTouchScreen(RewardsAnchorsLists[displayCount - 1][i].gameObject));
                 }
 
                 _rewardObjs.Add(rewardObj);
