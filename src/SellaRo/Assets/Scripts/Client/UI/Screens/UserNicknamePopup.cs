@@ -43,6 +43,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                 if (!response.Result)
                 {
                     Debug.LogError(response.ErrorMessage);
+                    return;
                 }
                 else
                 {
@@ -51,8 +52,8 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                     ClientUserDataManager.Instance.UserData.PlayerNickname = InputField.text;
                 }
 
-                // Finished fires on both success and failure, so listeners cannot tell whether the
-                // name was saved.
+                // Finished fires only once the server has accepted the name; on failure the popup
+                // stays open.
                 if (Finished != null) Finished();
                 ScreenStack.Instance.RemoveScreen(this);
             });
