@@ -33,8 +33,8 @@ namespace SellaRo.Assets.Scripts.Common.User
             {
                 AbilityLevels.Add( level);
             }
-            // The id comes from the local clock's tick count, so two cards created within the same
-            // tick can share an id.
+            // The id comes from the local clock's tick count, raised past the last issued id so
+            // cards created within the same tick still get distinct ids.
             HeroId = GenerateNewHeroId();
             Experience = experience;
             AbilityUpgradePoints = 0;
@@ -83,10 +83,21 @@ namespace SellaRo.Assets.Scripts.Common.User
             }
         }
 
+        private static long lastHeroId;
+        private static readonly object heroIdLock = new object();
+
         private static long GenerateNewHeroId()
         {
-            long newId = DateTime.Now.Ticks;
-            return newId;
+            lock (heroIdLock)
+            {
+                long newId = DateTime.Now.Ticks;
+                if (newId <= lastHeroId)
+                {
+                    newId = lastHeroId + 1;
+                }
+                lastHeroId = newId;
+                return newId;
+            }
         }
 	}
 }
