@@ -304,6 +304,7 @@ namespace Tests
 			using (GameStart.Server(out store))
 			{
 				var user = StartAtMainScreen(store);
+				ReloginAt(user, GlobalCommon.CampaignRace.Area4, 5);
 				ReloginAt(user, GlobalCommon.CampaignRace.Area3, 20);
 				Assert.NotNull(PlayerHost.FindObject("ButtonSwitchArea"));
 
