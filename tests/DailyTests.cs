@@ -180,6 +180,8 @@ namespace Tests
 			{
 				// Two levels of the rift cleared today.
 				UserData stored = InTheRift(store, GlobalCommon.CampaignRace.DailyTuesday, 3);
+				// The rift ends 30 s after the login.
+				store.Now = () => DateTime.Today.AddDays(1).AddSeconds(-30);
 				StartAs(stored);
 				CampaignPanel campaign = MainScreen.Instance.GetSubPanel<CampaignPanel>(0);
 				Assert.StartsWith("End in ", campaign.DailyCampaignCoundDown.text);
@@ -196,9 +198,11 @@ namespace Tests
 				// 160 gold, and 10% more for each level cleared.
 				Assert.Equal("x192", details.RewardsParent.GetComponentInChildren<DailyBonusItemGold>().QuantityText.text);
 
-				// Quitting the rift brings back the area shown before.
+				// Once the rift's time is up, quitting it is still offered and brings back the area shown before.
 				Press(details.ButtonCancel);
-				PlayerHost.RunFrames(30);
+				Assert.True(PlayerHost.RunUntil(() => !campaign.DailyCampaignCoundDown.gameObject.activeSelf, 3000));
+				PlayerHost.RunFrames(60);
+				Assert.True(campaign.DailyCampaignEntry.gameObject.activeSelf);
 				Press(campaign.DailyCampaignEntry);
 				Assert.True(PlayerHost.RunUntil(() => campaign.AreaNameText.text == "The Green Valley"
 					&& campaign.GetComponentsInChildren<CampaignLevelItem>().Length == 11, 600));
