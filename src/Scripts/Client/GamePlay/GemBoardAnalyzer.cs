@@ -71,20 +71,20 @@ namespace Scripts.Client.GamePlay
 		/// </summary>
 		public static BurstGroup Analyze(GemBoard gemBoard)
 		{
-			List<BurstGroup> list = new List<BurstGroup>();
+			List<BurstGroup> burstGroups = new List<BurstGroup>();
 			BurstGroup burstGroup;
 			if (GemBoardAnalyzer.FindSuperGemBurstGroup(gemBoard, out burstGroup))
 			{
-				list.Add(burstGroup);
+				burstGroups.Add(burstGroup);
 			}
 			else
 			{
-				list.AddRange(GemBoardAnalyzer.GetRowBurstGroups(gemBoard));
-				list.AddRange(GemBoardAnalyzer.GetColumnBurstGroups(gemBoard));
+				burstGroups.AddRange(GemBoardAnalyzer.GetRowBurstGroups(gemBoard));
+				burstGroups.AddRange(GemBoardAnalyzer.GetColumnBurstGroups(gemBoard));
 			}
 			// Merge may join overlapping row and column runs. Only the first merged group is
 			// returned, so the remaining groups wait for a later call.
-			List<BurstGroup> source = BurstGroup.Merge(ref list);
+			List<BurstGroup> source = BurstGroup.Merge(ref burstGroups);
 			return LinqReplacementMethods.MyFirstOrDefault<BurstGroup>(source, null);
 		}
 
@@ -95,10 +95,10 @@ namespace Scripts.Client.GamePlay
 		/// </summary>
 		public static List<GemBoardAnalyzer.PotentialGoodSwap> FindAllPossibleSwaps(GemBoard gemBoard, GlobalCommon.GemElement heroElement)
 		{
-			List<GemBoardAnalyzer.PotentialGoodSwap> list = new List<GemBoardAnalyzer.PotentialGoodSwap>();
+			List<GemBoardAnalyzer.PotentialGoodSwap> swaps = new List<GemBoardAnalyzer.PotentialGoodSwap>();
 			// Overwritten by every IsGoodSwap call, so each stored swap keeps its own list
 			// instance.
-			List<GlobalCommon.GemElement> list2 = new List<GlobalCommon.GemElement>();
+			List<GlobalCommon.GemElement> burstedElements = new List<GlobalCommon.GemElement>();
 			for (int i = 0; i < gemBoard.Rows; i++)
 			{
 				for (int j = 0; j < gemBoard.Columns; j++)
@@ -107,14 +107,14 @@ namespace Scripts.Client.GamePlay
 					{
 						bool hasBombGem;
 						bool hasColumnRowDestroyer;
-						if (GemBoardAnalyzer.IsGoodSwap(gemBoard, new GemLocation(j, i), new GemLocation(j + 1, i), out hasBombGem, out hasColumnRowDestroyer, out list2))
+						if (GemBoardAnalyzer.IsGoodSwap(gemBoard, new GemLocation(j, i), new GemLocation(j + 1, i), out hasBombGem, out hasColumnRowDestroyer, out burstedElements))
 						{
-							list.Add(new GemBoardAnalyzer.PotentialGoodSwap{
+							swaps.Add(new GemBoardAnalyzer.PotentialGoodSwap{
 								HeroElement = heroElement,
 								HasBombGem = hasBombGem,
 								HasColumnRowDestroyer = hasColumnRowDestroyer,
 								Swap = new Pair<GemLocation>(new GemLocation(j, i), new GemLocation(j + 1, i)),
-								BurstedElements = list2
+								BurstedElements = burstedElements
 							});
 						}
 					}
@@ -122,20 +122,20 @@ namespace Scripts.Client.GamePlay
 					{
 						bool hasBombGem;
 						bool hasColumnRowDestroyer;
-						if (GemBoardAnalyzer.IsGoodSwap(gemBoard, new GemLocation(j, i), new GemLocation(j, i + 1), out hasBombGem, out hasColumnRowDestroyer, out list2))
+						if (GemBoardAnalyzer.IsGoodSwap(gemBoard, new GemLocation(j, i), new GemLocation(j, i + 1), out hasBombGem, out hasColumnRowDestroyer, out burstedElements))
 						{
-							list.Add(new GemBoardAnalyzer.PotentialGoodSwap{
+							swaps.Add(new GemBoardAnalyzer.PotentialGoodSwap{
 								HeroElement = heroElement,
 								HasBombGem = hasBombGem,
 								HasColumnRowDestroyer = hasColumnRowDestroyer,
 								Swap = new Pair<GemLocation>(new GemLocation(j, i), new GemLocation(j, i + 1)),
-								BurstedElements = list2
+								BurstedElements = burstedElements
 							});
 						}
 					}
 				}
 			}
-			return list;
+			return swaps;
 		}
 
 		/// <summary>
@@ -160,85 +160,85 @@ namespace Scripts.Client.GamePlay
 				burstedElements = burstedElements.Distinct<GlobalCommon.GemElement>().ToList<GlobalCommon.GemElement>();
 				return true;
 			}
-			List<Gem> list;
-			List<Gem> list2;
+			List<Gem> lineGems;
+			List<Gem> matchedGems;
 			// Same column, so this is a vertical swap. The first check is the column itself, then
 			// the row through each of the two swapped cells.
 			if (gemLocation1.X == gemLocation2.X)
 			{
 				int x = gemLocation1.X;
 				int reach = 2;
-				list = new List<Gem>();
-				list2 = new List<Gem>();
+				lineGems = new List<Gem>();
+				matchedGems = new List<Gem>();
 				// The window reaches 2 cells past both swapped cells and is clipped to the board.
 				// Example: swapping rows 3 and 4 on a 6-row board scans rows 1..5. A run of 3 that
 				// includes a moved gem cannot lie outside this window.
-				int num = Mathf.Max(0, Mathf.Min(gemLocation1.Y - reach, gemLocation2.Y - reach));
-				int num2 = Mathf.Min(gemBoard.Rows - 1, Mathf.Max(gemLocation1.Y + reach, gemLocation2.Y + reach));
-				for (int i = num; i <= num2; i++)
+				int firstRow = Mathf.Max(0, Mathf.Min(gemLocation1.Y - reach, gemLocation2.Y - reach));
+				int lastRow = Mathf.Min(gemBoard.Rows - 1, Mathf.Max(gemLocation1.Y + reach, gemLocation2.Y + reach));
+				for (int i = firstRow; i <= lastRow; i++)
 				{
 					// The two swapped gems are written crosswise into the copy to mimic the board
 					// after the swap.
 					if (i == gemLocation1.Y)
 					{
-						list.Add(gemBoard[x, gemLocation2.Y]);
+						lineGems.Add(gemBoard[x, gemLocation2.Y]);
 					}
 					else if (i == gemLocation2.Y)
 					{
-						list.Add(gemBoard[x, gemLocation1.Y]);
+						lineGems.Add(gemBoard[x, gemLocation1.Y]);
 					}
 					else
 					{
-						list.Add(gemBoard[x, i]);
+						lineGems.Add(gemBoard[x, i]);
 					}
 				}
-				if (LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Gold, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Wood, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Water, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Fire, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Earth, out list2))
+				if (LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Gold, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Wood, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Water, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Fire, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Earth, out matchedGems))
 				{
-					hasColumnRowDestroyer = LinqReplacementMethods.MyAny<Gem>(list2, (Gem g) => g is ColumnDestroyerGem || g is RowDestroyerGem);
-					burstedElements.Add(list2.First<Gem>().Element);
+					hasColumnRowDestroyer = LinqReplacementMethods.MyAny<Gem>(matchedGems, (Gem g) => g is ColumnDestroyerGem || g is RowDestroyerGem);
+					burstedElements.Add(matchedGems.First<Gem>().Element);
 					return true;
 				}
 				// Horizontal window for the perpendicular rows, same reach of 2 either side of
 				// column x, clipped to the board.
-				int maxValue = Mathf.Max(0, x - reach);
-				int num3 = Mathf.Min(gemBoard.Columns - 1, x + reach);
-				list.Clear();
-				for (int j = maxValue; j <= num3; j++)
+				int firstColumn = Mathf.Max(0, x - reach);
+				int lastColumn = Mathf.Min(gemBoard.Columns - 1, x + reach);
+				lineGems.Clear();
+				for (int j = firstColumn; j <= lastColumn; j++)
 				{
 					// This is the row of gemLocation1 after the swap: gem 2 sits at column x and
 					// the other cells are unchanged.
 					if (j == gemLocation1.X)
 					{
-						list.Add(gemBoard[j, gemLocation2.Y]);
+						lineGems.Add(gemBoard[j, gemLocation2.Y]);
 					}
 					else
 					{
-						list.Add(gemBoard[j, gemLocation1.Y]);
+						lineGems.Add(gemBoard[j, gemLocation1.Y]);
 					}
 				}
-				if (LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Gold, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Wood, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Water, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Fire, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Earth, out list2))
+				if (LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Gold, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Wood, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Water, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Fire, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Earth, out matchedGems))
 				{
-					hasColumnRowDestroyer = LinqReplacementMethods.MyAny<Gem>(list2, (Gem g) => g is ColumnDestroyerGem || g is RowDestroyerGem);
-					burstedElements.Add(list2.First<Gem>().Element);
+					hasColumnRowDestroyer = LinqReplacementMethods.MyAny<Gem>(matchedGems, (Gem g) => g is ColumnDestroyerGem || g is RowDestroyerGem);
+					burstedElements.Add(matchedGems.First<Gem>().Element);
 					return true;
 				}
-				list.Clear();
-				for (int j = maxValue; j <= num3; j++)
+				lineGems.Clear();
+				for (int j = firstColumn; j <= lastColumn; j++)
 				{
 					// This is the row of gemLocation2 after the swap: gem 1 moved into column x.
 					if (j == gemLocation2.X)
 					{
-						list.Add(gemBoard[j, gemLocation1.Y]);
+						lineGems.Add(gemBoard[j, gemLocation1.Y]);
 					}
 					else
 					{
-						list.Add(gemBoard[j, gemLocation2.Y]);
+						lineGems.Add(gemBoard[j, gemLocation2.Y]);
 					}
 				}
-				if (LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Gold, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Wood, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Water, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Fire, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Earth, out list2))
+				if (LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Gold, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Wood, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Water, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Fire, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Earth, out matchedGems))
 				{
-					hasColumnRowDestroyer = LinqReplacementMethods.MyAny<Gem>(list2, (Gem g) => g is ColumnDestroyerGem || g is RowDestroyerGem);
-					burstedElements.Add(list2.First<Gem>().Element);
+					hasColumnRowDestroyer = LinqReplacementMethods.MyAny<Gem>(matchedGems, (Gem g) => g is ColumnDestroyerGem || g is RowDestroyerGem);
+					burstedElements.Add(matchedGems.First<Gem>().Element);
 					return true;
 				}
 			}
@@ -252,69 +252,69 @@ namespace Scripts.Client.GamePlay
 				}
 				int y = gemLocation1.Y;
 				int reach = 2;
-				list = new List<Gem>();
-				list2 = new List<Gem>();
+				lineGems = new List<Gem>();
+				matchedGems = new List<Gem>();
 				// Mirror of the vertical case: this row is scanned 2 cells beyond both swapped
 				// columns, then each swapped column within 2 rows of y.
-				int num4 = Mathf.Max(0, Mathf.Min(gemLocation1.X - reach, gemLocation2.X - reach));
-				int num5 = Mathf.Min(gemBoard.Columns - 1, Mathf.Max(gemLocation1.X + reach, gemLocation2.X + reach));
-				for (int k = num4; k <= num5; k++)
+				int firstColumn = Mathf.Max(0, Mathf.Min(gemLocation1.X - reach, gemLocation2.X - reach));
+				int lastColumn = Mathf.Min(gemBoard.Columns - 1, Mathf.Max(gemLocation1.X + reach, gemLocation2.X + reach));
+				for (int k = firstColumn; k <= lastColumn; k++)
 				{
 					if (k == gemLocation1.X)
 					{
-						list.Add(gemBoard[gemLocation2.X, y]);
+						lineGems.Add(gemBoard[gemLocation2.X, y]);
 					}
 					else if (k == gemLocation2.X)
 					{
-						list.Add(gemBoard[gemLocation1.X, y]);
+						lineGems.Add(gemBoard[gemLocation1.X, y]);
 					}
 					else
 					{
-						list.Add(gemBoard[k, y]);
+						lineGems.Add(gemBoard[k, y]);
 					}
 				}
-				if (LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Gold, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Wood, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Water, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Fire, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Earth, out list2))
+				if (LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Gold, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Wood, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Water, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Fire, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Earth, out matchedGems))
 				{
-					hasColumnRowDestroyer = LinqReplacementMethods.MyAny<Gem>(list2, (Gem g) => g is ColumnDestroyerGem || g is RowDestroyerGem);
-					burstedElements.Add(list2.First<Gem>().Element);
+					hasColumnRowDestroyer = LinqReplacementMethods.MyAny<Gem>(matchedGems, (Gem g) => g is ColumnDestroyerGem || g is RowDestroyerGem);
+					burstedElements.Add(matchedGems.First<Gem>().Element);
 					return true;
 				}
-				int maxValue = Mathf.Max(0, y - reach);
-				int num6 = Mathf.Min(gemBoard.Rows - 1, y + reach);
-				list.Clear();
-				for (int k = maxValue; k <= num6; k++)
+				int firstRow = Mathf.Max(0, y - reach);
+				int lastRow = Mathf.Min(gemBoard.Rows - 1, y + reach);
+				lineGems.Clear();
+				for (int k = firstRow; k <= lastRow; k++)
 				{
 					if (k == gemLocation1.Y)
 					{
-						list.Add(gemBoard[gemLocation2.X, k]);
+						lineGems.Add(gemBoard[gemLocation2.X, k]);
 					}
 					else
 					{
-						list.Add(gemBoard[gemLocation1.X, k]);
+						lineGems.Add(gemBoard[gemLocation1.X, k]);
 					}
 				}
-				if (LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Gold, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Wood, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Water, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Fire, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Earth, out list2))
+				if (LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Gold, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Wood, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Water, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Fire, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Earth, out matchedGems))
 				{
-					hasColumnRowDestroyer = LinqReplacementMethods.MyAny<Gem>(list2, (Gem g) => g is ColumnDestroyerGem || g is RowDestroyerGem);
-					burstedElements.Add(list2.First<Gem>().Element);
+					hasColumnRowDestroyer = LinqReplacementMethods.MyAny<Gem>(matchedGems, (Gem g) => g is ColumnDestroyerGem || g is RowDestroyerGem);
+					burstedElements.Add(matchedGems.First<Gem>().Element);
 					return true;
 				}
-				list.Clear();
-				for (int k = maxValue; k <= num6; k++)
+				lineGems.Clear();
+				for (int k = firstRow; k <= lastRow; k++)
 				{
 					if (k == gemLocation2.Y)
 					{
-						list.Add(gemBoard[gemLocation1.X, k]);
+						lineGems.Add(gemBoard[gemLocation1.X, k]);
 					}
 					else
 					{
-						list.Add(gemBoard[gemLocation2.X, k]);
+						lineGems.Add(gemBoard[gemLocation2.X, k]);
 					}
 				}
-				if (LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Gold, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Wood, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Water, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Fire, out list2) || LinqReplacementMethods.HasConsequtiveItem<Gem>(list, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Earth, out list2))
+				if (LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Gold, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Wood, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Water, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Fire, out matchedGems) || LinqReplacementMethods.HasConsequtiveItem<Gem>(lineGems, 3, (Gem gem) => gem.Element == GlobalCommon.GemElement.Earth, out matchedGems))
 				{
-					hasColumnRowDestroyer = LinqReplacementMethods.MyAny<Gem>(list2, (Gem g) => g is ColumnDestroyerGem || g is RowDestroyerGem);
-					burstedElements.Add(list2.First<Gem>().Element);
+					hasColumnRowDestroyer = LinqReplacementMethods.MyAny<Gem>(matchedGems, (Gem g) => g is ColumnDestroyerGem || g is RowDestroyerGem);
+					burstedElements.Add(matchedGems.First<Gem>().Element);
 					return true;
 				}
 			}
@@ -327,11 +327,11 @@ namespace Scripts.Client.GamePlay
 		/// </summary>
 		private static bool FindSuperGemBurstGroup(GemBoard gemBoard, out BurstGroup burstGroup)
 		{
-			List<Gem> list = LinqReplacementMethods.MyToList<Gem>(LinqReplacementMethods.MyWhere<Gem>(gemBoard.Gems, (Gem g) => g is SuperGem && (g as SuperGem).Swapped));
-			if (list.Count > 0)
+			List<Gem> swappedSuperGems = LinqReplacementMethods.MyToList<Gem>(LinqReplacementMethods.MyWhere<Gem>(gemBoard.Gems, (Gem g) => g is SuperGem && (g as SuperGem).Swapped));
+			if (swappedSuperGems.Count > 0)
 			{
 				burstGroup = new BurstGroup();
-				burstGroup.AddGems(list);
+				burstGroup.AddGems(swappedSuperGems);
 				return true;
 			}
 			burstGroup = null;
@@ -344,53 +344,53 @@ namespace Scripts.Client.GamePlay
 		/// </summary>
 		public static List<BurstGroup> GetRowBurstGroups(GemBoard gemBoard)
 		{
-			List<BurstGroup> list = new List<BurstGroup>();
+			List<BurstGroup> burstGroups = new List<BurstGroup>();
 			for (int i = 0; i < gemBoard.Rows; i++)
 			{
-				int num = 0;
+				int runStart = 0;
 				while (true)
 				{
-					// num2 is the first cell after the current run. On a null it simply advances
+					// runEnd is the first cell after the current run. On a null it simply advances
 					// one cell.
-					int num2 = num + 1;
-					if (gemBoard[num, i] == null)
+					int runEnd = runStart + 1;
+					if (gemBoard[runStart, i] == null)
 					{
-						num = num2;
+						runStart = runEnd;
 					}
 					else
 					{
-						GlobalCommon.GemElement element = gemBoard[num, i].Element;
-						int num3 = 1;
-						while (num2 < gemBoard.Columns && !(gemBoard[num2, i] == null) && gemBoard[num2, i].Element == element)
+						GlobalCommon.GemElement element = gemBoard[runStart, i].Element;
+						int runLength = 1;
+						while (runEnd < gemBoard.Columns && !(gemBoard[runEnd, i] == null) && gemBoard[runEnd, i].Element == element)
 						{
-							num2++;
-							num3++;
+							runEnd++;
+							runLength++;
 						}
-						if (num3 >= 3)
+						if (runLength >= 3)
 						{
 							BurstGroup burstGroup = new BurstGroup();
-							List<Gem> list2 = new List<Gem>();
-							// The group holds exactly the cells from num to num2-1.
-							for (int j = num; j < num2; j++)
+							List<Gem> runGems = new List<Gem>();
+							// The group holds exactly the cells from runStart to runEnd-1.
+							for (int j = runStart; j < runEnd; j++)
 							{
-								list2.Add(gemBoard[j, i]);
+								runGems.Add(gemBoard[j, i]);
 							}
-							burstGroup.AddGems(list2);
-							list.Add(burstGroup);
+							burstGroup.AddGems(runGems);
+							burstGroups.Add(burstGroup);
 						}
 						// Resuming at the run's end means cells are never counted in two runs
 						// along the same row.
-						num = num2;
+						runStart = runEnd;
 					}
 					// Stop once fewer than 3 cells remain. Example: with 8 columns, a start past
 					// index 5 cannot fit a run of 3.
-					if (num > gemBoard.Columns - 3)
+					if (runStart > gemBoard.Columns - 3)
 					{
 						break;
 					}
 				}
 			}
-			return list;
+			return burstGroups;
 		}
 
 		/// <summary>
@@ -399,46 +399,46 @@ namespace Scripts.Client.GamePlay
 		/// </summary>
 		public static List<BurstGroup> GetColumnBurstGroups(GemBoard gemBoard)
 		{
-			List<BurstGroup> list = new List<BurstGroup>();
+			List<BurstGroup> burstGroups = new List<BurstGroup>();
 			for (int i = 0; i < gemBoard.Columns; i++)
 			{
-				int num = 0;
+				int runStart = 0;
 				while (true)
 				{
-					int num2 = num + 1;
-					if (gemBoard[i, num] == null)
+					int runEnd = runStart + 1;
+					if (gemBoard[i, runStart] == null)
 					{
-						num = num2;
+						runStart = runEnd;
 					}
 					else
 					{
-						GlobalCommon.GemElement element = gemBoard[i, num].Element;
-						int num3 = 1;
-						while (num2 < gemBoard.Rows && !(gemBoard[i, num2] == null) && gemBoard[i, num2].Element == element)
+						GlobalCommon.GemElement element = gemBoard[i, runStart].Element;
+						int runLength = 1;
+						while (runEnd < gemBoard.Rows && !(gemBoard[i, runEnd] == null) && gemBoard[i, runEnd].Element == element)
 						{
-							num2++;
-							num3++;
+							runEnd++;
+							runLength++;
 						}
-						if (num3 >= 3)
+						if (runLength >= 3)
 						{
 							BurstGroup burstGroup = new BurstGroup();
-							List<Gem> list2 = new List<Gem>();
-							for (int j = num; j < num2; j++)
+							List<Gem> runGems = new List<Gem>();
+							for (int j = runStart; j < runEnd; j++)
 							{
-								list2.Add(gemBoard[i, j]);
+								runGems.Add(gemBoard[i, j]);
 							}
-							burstGroup.AddGems(list2);
-							list.Add(burstGroup);
+							burstGroup.AddGems(runGems);
+							burstGroups.Add(burstGroup);
 						}
-						num = num2;
+						runStart = runEnd;
 					}
-					if (num > gemBoard.Rows - 3)
+					if (runStart > gemBoard.Rows - 3)
 					{
 						break;
 					}
 				}
 			}
-			return list;
+			return burstGroups;
 		}
 	}
 }
