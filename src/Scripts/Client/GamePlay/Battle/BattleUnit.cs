@@ -506,12 +506,12 @@ namespace Scripts.Client.GamePlay.Battle
         /// </summary>
         /// <param name="attributeType">Attribute type.</param>
         /// <param name="abilityNames">Available abilities.</param>
-        /// <param name="attackBoostPercentage">Attribute boosting percentage.</param>
-        /// <param name="attackBoostValue">Attribute boosting value.</param>
-        private static void CalculateHeroAttributeAbilityBoostNumbers(BattleAbility.HeroAttributeType attributeType, IEnumerable<string> abilityNames, out float attackBoostPercentage, out int attackBoostValue)
+        /// <param name="boostPercentage">Attribute boosting percentage.</param>
+        /// <param name="boostValue">Attribute boosting value.</param>
+        private static void CalculateHeroAttributeAbilityBoostNumbers(BattleAbility.HeroAttributeType attributeType, IEnumerable<string> abilityNames, out float boostPercentage, out int boostValue)
         {
-            attackBoostPercentage = 0;
-            attackBoostValue = 0;
+            boostPercentage = 0;
+            boostValue = 0;
 
             foreach (var abilityName in abilityNames)
             {
@@ -529,11 +529,11 @@ namespace Scripts.Client.GamePlay.Battle
                         var enhanceValue = (int)passiveAbilityConfiguration.PropertyMap["EnhanceValue"].Value;
                         if (isPercentage)
                         {
-                            attackBoostPercentage += enhanceValue;
+                            boostPercentage += enhanceValue;
                         }
                         else
                         {
-                            attackBoostValue += enhanceValue;
+                            boostValue += enhanceValue;
                         }
                     }
                 }
@@ -549,9 +549,9 @@ namespace Scripts.Client.GamePlay.Battle
         /// <param name="abilityNames">Available abilities.</param>
         public static float CalculateFinalSpeed(float initialSpeed, List<UnitBuff> buffs, List<string> abilityNames)
         {
-            float attackBoostPercentage;
-            int attackBoostValue;
-            CalculateHeroAttributeAbilityBoostNumbers(BattleAbility.HeroAttributeType.Speed, abilityNames, out attackBoostPercentage, out attackBoostValue);
+            float abilityBoostPercentage;
+            int abilityBoostValue;
+            CalculateHeroAttributeAbilityBoostNumbers(BattleAbility.HeroAttributeType.Speed, abilityNames, out abilityBoostPercentage, out abilityBoostValue);
 
             var fieldSpeedChangeBoostPercentage = buffs
                 .Where(b => b is ISpeedChangeBuff && (b as ISpeedChangeBuff).IsPercentage)
@@ -566,7 +566,7 @@ namespace Scripts.Client.GamePlay.Battle
             // Buff and ability percentages multiply together, and flat values are added after. For
             // example, speed 100 with a +20% buff and a +10% ability gives 100 * 1.2 * 1.1 = 132,
             // before any flat additions.
-            var finalSpeed = initialSpeed * (1 + fieldSpeedChangeBoostPercentage / 100f) * (1 + attackBoostPercentage / 100f) + fieldSpeedChangeBoostValue + attackBoostValue;
+            var finalSpeed = initialSpeed * (1 + fieldSpeedChangeBoostPercentage / 100f) * (1 + abilityBoostPercentage / 100f) + fieldSpeedChangeBoostValue + abilityBoostValue;
 
             // Limit the boosting to +-50%.
             finalSpeed = Mathf.Clamp(finalSpeed, initialSpeed * 0.5f, initialSpeed * 1.5f);
@@ -582,12 +582,12 @@ namespace Scripts.Client.GamePlay.Battle
         /// <param name="abilityNames">Available abilities.</param>
         public static int CalculateFinalHealth(int health, List<UnitBuff> buffs, List<string> abilityNames)
         {
-            float attackBoostPercentage;
-            int attackBoostValue;
-            CalculateHeroAttributeAbilityBoostNumbers(BattleAbility.HeroAttributeType.MaxHp, abilityNames, out attackBoostPercentage, out attackBoostValue);
+            float abilityBoostPercentage;
+            int abilityBoostValue;
+            CalculateHeroAttributeAbilityBoostNumbers(BattleAbility.HeroAttributeType.MaxHp, abilityNames, out abilityBoostPercentage, out abilityBoostValue);
 
             // Rounds up, so 95 health with a 10% boost gives ceil(104.5) = 105, plus flat values.
-            return Mathf.CeilToInt(health * (1 + attackBoostPercentage / 100f)) + attackBoostValue;
+            return Mathf.CeilToInt(health * (1 + abilityBoostPercentage / 100f)) + abilityBoostValue;
         }
 
         /// <summary>
@@ -596,9 +596,9 @@ namespace Scripts.Client.GamePlay.Battle
         /// <returns>The final defence value.</returns>
         public int GetFinalDefenceValue(GlobalCommon.GemElement element)
         {
-            float attackBoostPercentage;
-            int attackBoostValue;
-            CalculateHeroAttributeAbilityBoostNumbers(BattleAbility.HeroAttributeType.DefenceValue, AvailableAbilities, out attackBoostPercentage, out attackBoostValue);
+            float abilityBoostPercentage;
+            int abilityBoostValue;
+            CalculateHeroAttributeAbilityBoostNumbers(BattleAbility.HeroAttributeType.DefenceValue, AvailableAbilities, out abilityBoostPercentage, out abilityBoostValue);
 
             var defenceAddPercentage = GetAllBuffs().Where(b => b is IDefenceValueChangedBuff).Cast<IDefenceValueChangedBuff>().MySum(b => b.GetDefenceValue(element));
             // The setting is taken for advantage when this unit's major element is superior to the
@@ -607,7 +607,7 @@ namespace Scripts.Client.GamePlay.Battle
             // The element's integer value indexes DefenseValues, so it must be 0..4. Only the flat
             // ability value is added here; the buff sum and the elemental advantage or
             // disadvantage setting are added as plain values.
-            return DefenseValues[(int)element] + defenceAddPercentage + attackBoostValue + elementDefenceFactor;
+            return DefenseValues[(int)element] + defenceAddPercentage + abilityBoostValue + elementDefenceFactor;
         }
 
         /// <summary>
@@ -619,14 +619,14 @@ namespace Scripts.Client.GamePlay.Battle
         /// <param name="abilityNames">Available abilities.</param>
         public static int CalculateFinalCriticalHitChance(int initialCriticalHitChance, List<UnitBuff> buffs, List<string> abilityNames)
         {
-            float attackBoostPercentage;
-            int attackBoostValue;
-            CalculateHeroAttributeAbilityBoostNumbers(BattleAbility.HeroAttributeType.CriticalHitChance, abilityNames, out attackBoostPercentage, out attackBoostValue);
+            float abilityBoostPercentage;
+            int abilityBoostValue;
+            CalculateHeroAttributeAbilityBoostNumbers(BattleAbility.HeroAttributeType.CriticalHitChance, abilityNames, out abilityBoostPercentage, out abilityBoostValue);
 
             var criticalHitChance = buffs.Where(b => b is CriticalHitChanceBuff).Cast<CriticalHitChanceBuff>().MySum(c => c.ChancePercentage);
             // Critical chance buffs are added as flat points after the percentage boost is rounded
             // up.
-            return Mathf.CeilToInt(initialCriticalHitChance * (1 + attackBoostPercentage / 100f)) + attackBoostValue + criticalHitChance;
+            return Mathf.CeilToInt(initialCriticalHitChance * (1 + abilityBoostPercentage / 100f)) + abilityBoostValue + criticalHitChance;
         }
 
         /// <summary>
@@ -1231,10 +1231,10 @@ namespace Scripts.Client.GamePlay.Battle
             if (!string.IsNullOrEmpty(newUnitBuff.BuffIconName))
             {
                 var heroCard = GetComponent<HeroCard>();
-                var prefab = ResourceManager.InstantiateRectTransformPrefab("GamePlay", "Common/Prefabs/HeroCards/BuffIcon", heroCard.BuffPanel, Vector2.zero);
-                prefab.GetComponent<HeroCardBuffIcon>().Setup(newUnitBuff.BuffIconName);
+                var buffIcon = ResourceManager.InstantiateRectTransformPrefab("GamePlay", "Common/Prefabs/HeroCards/BuffIcon", heroCard.BuffPanel, Vector2.zero);
+                buffIcon.GetComponent<HeroCardBuffIcon>().Setup(newUnitBuff.BuffIconName);
 
-                newUnitBuff.BuffIconGameObject = prefab;
+                newUnitBuff.BuffIconGameObject = buffIcon;
             }
 
             return newUnitBuff;
