@@ -9,12 +9,12 @@ public class TestRectTransform : MonoBehaviour {
 	// Use this for initialization
 	void Start () 
 	{
-		GameObject o = (GameObject) Instantiate(Resources.Load("Tests/Prefabs/Text"));
+		GameObject textObject = (GameObject) Instantiate(Resources.Load("Tests/Prefabs/Text"));
 		// Passing false keeps the prefab's local layout, so anchoredPosition is measured inside
 		// this parent.
-		o.transform.SetParent(this.transform, false);
+		textObject.transform.SetParent(this.transform, false);
 
-		RectTransform rt = o.GetComponent<RectTransform>();
+		RectTransform rt = textObject.GetComponent<RectTransform>();
 
 		rt.anchoredPosition = this.Position;
 	}

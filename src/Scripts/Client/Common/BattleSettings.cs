@@ -147,9 +147,9 @@ namespace Scripts.Client.Common
             {
                 return;
             }
-            var obj = ResourceManager.InstantiatePrefab("ConfigFiles", "BattleSettings");
-            DontDestroyOnLoad(obj);
-            Instance = obj.GetComponent<BattleSettings>();
+            var settingsObject = ResourceManager.InstantiatePrefab("ConfigFiles", "BattleSettings");
+            DontDestroyOnLoad(settingsObject);
+            Instance = settingsObject.GetComponent<BattleSettings>();
         }
     }
 }

@@ -493,8 +493,8 @@ namespace Scripts.Client.GamePlay
                 {
                     for (int x = 0; x < Columns; ++x)
                     {
-                        Vector3 localPosition1 = this[x, 5].transform.localPosition;
-                        this[x, 5].transform.localPosition = new Vector3(localPosition1.x, value, localPosition1.z);
+                        Vector3 localPosition = this[x, 5].transform.localPosition;
+                        this[x, 5].transform.localPosition = new Vector3(localPosition.x, value, localPosition.z);
                     }
                 },
                 () =>
@@ -842,8 +842,8 @@ namespace Scripts.Client.GamePlay
                         if (emptySlot != 0)
                         {
                             // currect slot has gem in it, that's fine, move down
-                            Gem g = this[x, y];
-                            GemFallingDown action = StartFallingDown(g, g.LogicLocation.Y - emptySlot, needBounce);
+                            Gem fallingGem = this[x, y];
+                            GemFallingDown action = StartFallingDown(fallingGem, fallingGem.LogicLocation.Y - emptySlot, needBounce);
                             parentAction.WaitFor(action);
                         }
                     }

@@ -276,22 +276,22 @@ namespace Scripts.Client.UI.Screens
 
         public void DisplayWaveNotification(int currentWave, int totalWave)
         {
-            ResourceManager.InstantiatePrefabAsync("InGameHUD", "WaveNotification", null, Vector3.zero, obj =>
+            ResourceManager.InstantiatePrefabAsync("InGameHUD", "WaveNotification", null, Vector3.zero, waveNotification =>
             {
                 // The single-wave check comes first, so a one-wave level shows "One Wave Only" and
                 // never "Boss Wave!". The last wave of a longer level shows "Boss Wave!". Any
                 // other wave shows, for example, "Wave 2/3".
                 if (totalWave == 1)
                 {
-                    obj.GetComponentInChildren<TMPro.TMP_Text>().SetText("One Wave Only");
+                    waveNotification.GetComponentInChildren<TMPro.TMP_Text>().SetText("One Wave Only");
                 }
                 else if (currentWave == totalWave)
                 {
-                    obj.GetComponentInChildren<TMPro.TMP_Text>().SetText(string.Format("Boss Wave!"));
+                    waveNotification.GetComponentInChildren<TMPro.TMP_Text>().SetText(string.Format("Boss Wave!"));
                 }
                 else
                 {
-                    obj.GetComponentInChildren<TMPro.TMP_Text>().SetText(string.Format("Wave {0}/{1}", currentWave, totalWave));
+                    waveNotification.GetComponentInChildren<TMPro.TMP_Text>().SetText(string.Format("Wave {0}/{1}", currentWave, totalWave));
                 }
             });
         }

@@ -16,17 +16,17 @@ namespace Assets.Scripts.Client.GamePlay.Abilities.PassiveAbilities
         public float Percentage;
         protected override PendingAction UserInternal(object args, out bool triggered, out global::Common.Assets.Scripts.Common.IBinarySerializable onlineArgs)
         {
-            var obj = args as OnDoingAttackArgs;
+            var attackArgs = args as OnDoingAttackArgs;
             // Damage is recomputed here from the initial damage and the target, not read from a
             // final result.
-            var finalDamage = DamageArbitrator.GetFinalDamage(obj.InitialDamage, obj.Element, obj.Target);
+            var finalDamage = DamageArbitrator.GetFinalDamage(attackArgs.InitialDamage, attackArgs.Element, attackArgs.Target);
             // Percentage is on a 0–100 scale. The heal is truncated and never below 1. For
             // example, 150 damage at 10% heals 15, and 5 damage at 10% still heals 1.
             var health = Mathf.Max(1, (int) (finalDamage*Percentage/100f));
             onlineArgs = new OnlinePassiveAbilityTriggeredEmptyArgs();
             triggered = true;
-            var args2 = new BattleUnit.HealthChangedArgs(health, GlobalCommon.GemElement.Wood, false, false, false, BattleAbility.HitEffectType.Heal, false);
-            return Unit.HealthChange(new System.Collections.Generic.List<BattleUnit.HealthChangedArgs>() { args2 }, false);
+            var healArgs = new BattleUnit.HealthChangedArgs(health, GlobalCommon.GemElement.Wood, false, false, false, BattleAbility.HitEffectType.Heal, false);
+            return Unit.HealthChange(new System.Collections.Generic.List<BattleUnit.HealthChangedArgs>() { healArgs }, false);
         }
 
         public override AbilityTriggerType TriggerType

@@ -42,8 +42,8 @@ namespace Assets.Scripts.Client.UI.Screens.InGameHUD
             // Turns the viewport position (0..1) into canvas units: e.g. x 0.5 on a 1080 px wide
             // canvas at scale factor 2 gives 270.
             var canvasPos = new Vector2(viewPoint.x * canvas.pixelRect.width / canvas.scaleFactor, viewPoint.y * canvas.pixelRect.height / canvas.scaleFactor);
-            var obj = ResourceManager.InstantiateRectTransformPrefab("GamePlay", "Common/Prefabs/ElementShardMessage", this.gameObject, new Vector2(canvasPos.x, canvasPos.y));
-            var image = obj.GetComponentInChildren<Image>();
+            var shardMessage = ResourceManager.InstantiateRectTransformPrefab("GamePlay", "Common/Prefabs/ElementShardMessage", this.gameObject, new Vector2(canvasPos.x, canvasPos.y));
+            var image = shardMessage.GetComponentInChildren<Image>();
             var sprites = ResourceManager.LoadSubAssets<Sprite>("UICommon", "Textures/Resource");
             // First throws if no sprite is named "ElementShard" plus the element name.
             image.sprite = sprites.First(s => s.name == ("ElementShard" + element.ToString()));
@@ -53,7 +53,7 @@ namespace Assets.Scripts.Client.UI.Screens.InGameHUD
                     new Vector3(canvasPos.x, canvasPos.y),
                     new Vector3(canvas.pixelRect.width / canvas.scaleFactor / 2, canvas.pixelRect.height / canvas.scaleFactor / 2)
                 };
-            ITweenHelper.MoveAlongPath(obj, path, iTween.EaseType.easeInOutQuart, iTween.LoopType.none, duration: 0.3f, delay: 0.4f);
+            ITweenHelper.MoveAlongPath(shardMessage, path, iTween.EaseType.easeInOutQuart, iTween.LoopType.none, duration: 0.3f, delay: 0.4f);
         }
 
         /// <summary>
@@ -70,11 +70,11 @@ namespace Assets.Scripts.Client.UI.Screens.InGameHUD
 
             var canvas = GetComponent<Canvas>();
             var canvasPos = new Vector2(viewPoint.x * canvas.pixelRect.width / canvas.scaleFactor, viewPoint.y * canvas.pixelRect.height / canvas.scaleFactor);
-            var obj = ResourceManager.InstantiateRectTransformPrefab("GamePlay", "Common/Prefabs/ComboMessage", this.gameObject, new Vector2(canvasPos.x, canvasPos.y));
+            var comboMessage = ResourceManager.InstantiateRectTransformPrefab("GamePlay", "Common/Prefabs/ComboMessage", this.gameObject, new Vector2(canvasPos.x, canvasPos.y));
             
             var scale = Mathf.Min(2, Mathf.Pow(1.1f, newComboCount));
-            obj.GetComponent<RectTransform>().localScale = new Vector3(scale, scale, 1);
-            var text = obj.GetComponentInChildren<TMP_Text>();
+            comboMessage.GetComponent<RectTransform>().localScale = new Vector3(scale, scale, 1);
+            var text = comboMessage.GetComponentInChildren<TMP_Text>();
             text.text = string.Format("Combo X {0}", newComboCount);
             GamePlayContext.Instance.ShakeCamera(newComboCount);
         }
