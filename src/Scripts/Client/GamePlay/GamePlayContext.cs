@@ -451,10 +451,10 @@ namespace Scripts.Client.GamePlay
 		private IEnumerator AssignCampaignBattleUnitsAndWaitForStart()
 		{
 		    CurrentWave = 1;
-			var me = (LocalPlayer) Instantiate(LocalPlayerPrefab.gameObject).GetComponent<LocalPlayer>();
+			var me = Instantiate(LocalPlayerPrefab.gameObject).GetComponent<LocalPlayer>();
 			me.UsedFormationType = ClientUserDataManager.Instance.UserData.UsedBattleFormationType;
 			
-			var opponent = (CampaignAIPlayer) Instantiate(CampaignAIPlayerPrefab.gameObject).GetComponent<CampaignAIPlayer>();
+			var opponent = Instantiate(CampaignAIPlayerPrefab.gameObject).GetComponent<CampaignAIPlayer>();
 			opponent.Race = CurrentFightRace;
 			opponent.LevelOrder = CurrentFightLevelOrder;
 			opponent.WaveIndex = CurrentWave;
