@@ -193,7 +193,7 @@ namespace Assets.Scripts.Client.GamePlay.Abilities
 
             if( HitEffect != null && HitEffect.gameObject != null )
             {
-                GameObject hitEffectGO = ( GameObject )Instantiate( HitEffect.gameObject );
+                GameObject hitEffectGO = Instantiate( HitEffect.gameObject );
                 hitEffectGO.transform.position = transform.position + HitEffectOffset;
             }
 
