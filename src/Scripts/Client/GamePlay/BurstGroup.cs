@@ -180,8 +180,7 @@ namespace Scripts.Client.GamePlay
                     int count = 0;
                     foreach (var gemGroup in GemGroups)
                     {
-                        bool b = gemGroup.MyAny(g => g.LogicLocation == gem.LogicLocation);
-                        if (b)
+                        if (gemGroup.MyAny(g => g.LogicLocation == gem.LogicLocation))
                         {
                             count++;
                         }

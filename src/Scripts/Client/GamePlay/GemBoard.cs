@@ -238,8 +238,7 @@ namespace Scripts.Client.GamePlay
             // offset, then round to the nearest cell. For example, a local x of -2.5 with span 1
             // and width 1 gives (-2.5 + 3 - 0.5) / 1 = 0.
             Vector3 logicPosition = gem.transform.localPosition - OriginLocal - new Vector3(ColumnWidth * gem.ColumnSpan / 2, 0, RowHeight * gem.RowSpan / 2);
-            GemLocation result = new GemLocation(Mathf.RoundToInt(logicPosition.x / ColumnWidth), Mathf.RoundToInt(logicPosition.z / RowHeight));
-            return result;
+            return new GemLocation(Mathf.RoundToInt(logicPosition.x / ColumnWidth), Mathf.RoundToInt(logicPosition.z / RowHeight));
         }
 
         public void PlaceGemAt(Gem gem, GemLocation location, bool updateLogicLocation, float yOffset = 0f)

@@ -84,8 +84,7 @@ namespace Scripts.Client.GamePlay
 			}
 			// Merge may join overlapping row and column runs. Only the first merged group is
 			// returned, so the remaining groups wait for a later call.
-			List<BurstGroup> source = BurstGroup.Merge(ref burstGroups);
-			return LinqReplacementMethods.MyFirstOrDefault<BurstGroup>(source, null);
+			return LinqReplacementMethods.MyFirstOrDefault<BurstGroup>(BurstGroup.Merge(ref burstGroups), null);
 		}
 
 		/// <summary>

@@ -112,8 +112,7 @@ namespace Common.Assets.Scripts.Common
 
     public static string RemoveAllWhiteSpace(string input)
     {
-      var filterdString = input;
-      return new string(filterdString.Where(c => !char.IsWhiteSpace(c)).ToArray());
+      return new string(input.Where(c => !char.IsWhiteSpace(c)).ToArray());
     }
   }
 }

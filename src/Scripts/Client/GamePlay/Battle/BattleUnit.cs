@@ -1312,9 +1312,7 @@ namespace Scripts.Client.GamePlay.Battle
 
             // The start progress lies in 0..InitialActionProgressRatio * 1000. For example, a
             // ratio of 0.3 gives at most 300.
-            var actionProgress = randomNumber * BattleSettings.Instance.InitialActionProgressRatio * MaxActionProgress;
-
-            ActionProgress = actionProgress;
+            ActionProgress = randomNumber * BattleSettings.Instance.InitialActionProgressRatio * MaxActionProgress;
         }
 
         /// <summary>

@@ -347,8 +347,7 @@ namespace Scripts.Client.UI.Screens
 
         private ToolTipPopup CreateToolTipPopup(string description, Transform parent)
         {
-            ToolTipPopup popup = null;
-            return popup;
+            return null;
         }
         #endregion
     }

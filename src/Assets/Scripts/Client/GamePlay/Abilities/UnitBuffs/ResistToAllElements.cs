@@ -91,8 +91,7 @@ namespace Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs
             {
                 foreach (var particleSystem in _particleEffect.GetComponentsInChildren<ParticleSystem>())
                 {
-                    var r = particleSystem.GetComponent<Renderer>();
-                    r.sortingLayerName = sortingLayerName;
+                    particleSystem.GetComponent<Renderer>().sortingLayerName = sortingLayerName;
                 }
             }
         }
