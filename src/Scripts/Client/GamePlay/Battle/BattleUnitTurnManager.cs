@@ -110,13 +110,13 @@ namespace Scripts.Client.GamePlay.Battle
             // unit's FinalSpeed.
             var first = _units.MyFirst(u => u.Alive);
             //ActionProgress is already greater than 1000, it is this unit's turn to go
-            if (first.ActionProgress > 1000)
+            if (first.ActionProgress > BattleUnit.MaxActionProgress)
             {
-                first.ActionProgress -= 1000;
+                first.ActionProgress -= BattleUnit.MaxActionProgress;
             }
             else
             {
-                var difference = 1000 - first.ActionProgress;
+                var difference = BattleUnit.MaxActionProgress - first.ActionProgress;
                 foreach (var unit in _units.MyWhere(u => u.Alive))
                 {
                     // Every living unit advances by the same amount of time the first unit needs
@@ -156,7 +156,7 @@ namespace Scripts.Client.GamePlay.Battle
                 {
                     // This is the time the unit needs to reach 1000 at its speed. It is the same
                     // key that CompareActionProgress sorts by.
-                    var increment = (1000f - kvp.Value)/kvp.Key.FinalSpeed;
+                    var increment = (BattleUnit.MaxActionProgress - kvp.Value)/kvp.Key.FinalSpeed;
                     if (increment < minIncrement)
                     {
                         minIncrement = increment;
@@ -176,13 +176,13 @@ namespace Scripts.Client.GamePlay.Battle
 
                 // This mirrors the turn step in Proceed, so the preview stays in step with real
                 // turn order.
-                if (actionProgresses[minUnit] > 1000)
+                if (actionProgresses[minUnit] > BattleUnit.MaxActionProgress)
                 {
-                    actionProgresses[minUnit] -= 1000;
+                    actionProgresses[minUnit] -= BattleUnit.MaxActionProgress;
                 }
                 else
                 {
-                    var diff = 1000 - actionProgresses[minUnit];
+                    var diff = BattleUnit.MaxActionProgress - actionProgresses[minUnit];
                     // The keys are copied first because changing dictionary values while looping
                     // over the keys themselves would throw.
                     var keys = actionProgresses.Keys.MyToList();
@@ -312,7 +312,7 @@ namespace Scripts.Client.GamePlay.Battle
         /// </summary>
         public static int CompareActionProgress(BattleUnit first, BattleUnit second)
         {
-            var difference = (1000 - first.ActionProgress) / first.FinalSpeed - (1000 - second.ActionProgress) / second.FinalSpeed;
+            var difference = (BattleUnit.MaxActionProgress - first.ActionProgress) / first.FinalSpeed - (BattleUnit.MaxActionProgress - second.ActionProgress) / second.FinalSpeed;
 
             if (difference < 0f)
             {
