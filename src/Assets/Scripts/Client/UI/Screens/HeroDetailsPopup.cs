@@ -293,7 +293,7 @@ namespace Assets.Scripts.Client.UI.Screens
                 return;
             }
 
-            if (HeroData.HeroLevel == 30)
+            if (HeroData.HeroLevel == HeroConstants.MaxHeroLevel)
             {
                 return;
             }
@@ -455,9 +455,9 @@ namespace Assets.Scripts.Client.UI.Screens
             }
             var occupation = HeroFactory.Instance.OccupationMap[HeroData.OccupationName];
             // For example, 2 small potions and 1 medium potion give 2*400 + 1000 = 1800 exp.
-            var totalExp = expSmallCount * 400 +
-                            expMediumCount*1000 +
-                            expLargeCount*2000;
+            var totalExp = expSmallCount * ExpPotionSmallExperience +
+                            expMediumCount*ExpPotionMediumExperience +
+                            expLargeCount*ExpPotionLargeExperience;
 
             // Works on a copy, so the previewed experience and level never reach the stored hero
             // or user data.
@@ -701,7 +701,7 @@ namespace Assets.Scripts.Client.UI.Screens
         {
             // Always creates four ability panels. Each panel's position in _abilityPanels is its
             // ability index, and OnHeroAbilityUpgraded relies on that.
-            for (var i = 0; i < 4; i ++)
+            for (var i = 0; i < MaxAbilityCount; i ++)
             {
                 var abilityPanelObject = ResourceManager.InstantiateRectTransformPrefab("UICommon",
                     "HeroDetailsPopup/AbilityPanel",
@@ -786,7 +786,7 @@ namespace Assets.Scripts.Client.UI.Screens
 
             // At level 30 the next level's threshold is not looked up. The text shows only the
             // experience gathered past the start of level 30.
-            if (currentLevel == 30)
+            if (currentLevel == HeroConstants.MaxHeroLevel)
             {
                 var expOfCurrentLevel = UserHeroExperienceManager.Instance.GetRequiredExpForLevel(currentLevel);
                 var currentExp = exp - expOfCurrentLevel;
@@ -803,7 +803,7 @@ namespace Assets.Scripts.Client.UI.Screens
 
             var ratio = 0f;
             // Level 30 always shows a full bar with level-up disabled.
-            if (currentLevel == 30)
+            if (currentLevel == HeroConstants.MaxHeroLevel)
             {
                 ratio = 1f;
                 LevelUpButton.VisuallyDisable(true);
