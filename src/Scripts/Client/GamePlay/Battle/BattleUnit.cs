@@ -127,7 +127,7 @@ namespace Scripts.Client.GamePlay.Battle
         /// <summary>
         /// The defence value array.
         /// </summary>
-        public int[] DefenseValues = new int[5];
+        public int[] DefenseValues = new int[GlobalCommon.ElementCount];
 
         /// <summary>
         /// The level.
