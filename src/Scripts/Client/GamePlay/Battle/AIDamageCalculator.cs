@@ -26,10 +26,10 @@ namespace Scripts.Client.GamePlay.Battle
                 * BattleSettings.Instance.AIAverageGemBurst
                 * finalMultiplier;
             // Units in the player's formation are exempt from the enemy damage cheats below.
-            var isAIUnit = GamePlayContext.Instance.MyTeamFormation.HasUnit(unit);
+            var isMyTeamUnit = GamePlayContext.Instance.MyTeamFormation.HasUnit(unit);
 
             // Returns before the critical roll, so isCritical stays false.
-            if (CheatManager.Instance.EnemyFixed1Damage && !isAIUnit)
+            if (CheatManager.Instance.EnemyFixed1Damage && !isMyTeamUnit)
             {
                 return 1;
             }
@@ -44,7 +44,7 @@ namespace Scripts.Client.GamePlay.Battle
             }
 
             isCritical = isCriticalHit;
-            return CheatManager.Instance.Enemy100XDamage && !isAIUnit 
+            return CheatManager.Instance.Enemy100XDamage && !isMyTeamUnit 
                 ? 100 * baseDamage 
                 : baseDamage;
         }
