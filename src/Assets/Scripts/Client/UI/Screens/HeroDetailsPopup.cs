@@ -461,23 +461,23 @@ namespace Assets.Scripts.Client.UI.Screens
 
             // Works on a copy, so the previewed experience and level never reach the stored hero
             // or user data.
-            var heroAttributesBeforeUsePotion = new UserHeroData();
-            heroAttributesBeforeUsePotion.Set(HeroData as UserHeroData);
-            heroAttributesBeforeUsePotion.Experience = heroAttributesBeforeUsePotion.Experience + totalExp;
+            var heroDataAfterPotions = new UserHeroData();
+            heroDataAfterPotions.Set(HeroData as UserHeroData);
+            heroDataAfterPotions.Experience = heroDataAfterPotions.Experience + totalExp;
 
             // The level is recomputed from the raw total, so the preview can cross one or more
             // levels.
-            heroAttributesBeforeUsePotion.HeroLevel =
-                (short)UserHeroExperienceManager.Instance.GetLevel(heroAttributesBeforeUsePotion.Experience);
+            heroDataAfterPotions.HeroLevel =
+                (short)UserHeroExperienceManager.Instance.GetLevel(heroDataAfterPotions.Experience);
 
             var attributesBefore = HeroFactory.Instance.GetHeroAttributes(HeroData.OccupationName, HeroData.HeroLevel, HeroData.Tier);
-            var attributesAfter = HeroFactory.Instance.GetHeroAttributes(heroAttributesBeforeUsePotion.OccupationName,
-                heroAttributesBeforeUsePotion.HeroLevel,
-                heroAttributesBeforeUsePotion.Tier);
+            var attributesAfter = HeroFactory.Instance.GetHeroAttributes(heroDataAfterPotions.OccupationName,
+                heroDataAfterPotions.HeroLevel,
+                heroDataAfterPotions.Tier);
 
             // The tier is taken unchanged from HeroData, and instant is false, so the bar animates
             // to the preview, wrapping if a level is gained.
-            SetExpBarAndLevelText(HeroData.Tier, heroAttributesBeforeUsePotion.Experience, heroAttributesBeforeUsePotion.HeroLevel, false);
+            SetExpBarAndLevelText(HeroData.Tier, heroDataAfterPotions.Experience, heroDataAfterPotions.HeroLevel, false);
             ShowAttributeValueDifference(attributesBefore, attributesAfter);
         }
 
