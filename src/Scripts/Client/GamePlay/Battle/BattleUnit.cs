@@ -1098,7 +1098,7 @@ namespace Scripts.Client.GamePlay.Battle
                 }
             }
 
-            // Find the aura target units that died and try to activate it again (because the current unit is going to die).
+            // Takes the effects of this dying unit's own auras off every unit they were applied to.
             Aura.DeactivateAuraTarget(this);
 
             RemoveAllBuffs();
