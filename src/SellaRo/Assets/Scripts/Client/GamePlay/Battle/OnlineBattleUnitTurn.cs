@@ -235,7 +235,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 		private void RpcSetUnitTarget(long unitId, long targetUnitId)
 		{
 			BattleUnit battleUnit = GamePlayContext.Instance.TurnManager.GetBattleUnit(unitId);
-			BattleUnit battleUnit2 = GamePlayContext.Instance.TurnManager.GetBattleUnit(targetUnitId);
+			BattleUnit targetUnit = GamePlayContext.Instance.TurnManager.GetBattleUnit(targetUnitId);
 			if (battleUnit == null)
 			{
 				return;
@@ -244,7 +244,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			{
 				GamePlayContext.Instance.FireUnitSetAsTarget(battleUnit.TargetUnit, false);
 			}
-			battleUnit.TargetUnit = battleUnit2;
+			battleUnit.TargetUnit = targetUnit;
 			if (!base.hasAuthority)
 			{
 				GamePlayContext.Instance.FireUnitSetAsTarget(battleUnit.TargetUnit, true);
@@ -291,9 +291,9 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 				return;
 			}
 			Unit.PrepareAttack((int)comboCount);
-			int num = Math.Min((int)(comboCount + 1), 10);
+			int comboClipNumber = Math.Min((int)(comboCount + 1), 10);
 			PlaySFX playSFX = PendingAction.CreateNew<PlaySFX>("Play burst gem group sfx", null);
-			playSFX.ClipName = "BurstCombo" + num;
+			playSFX.ClipName = "BurstCombo" + comboClipNumber;
 			this.PlayerFinishedTheTurn = true;
 		}
 
@@ -480,30 +480,30 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 
 		private PendingAction HealthChangedBeforeTurnStarted()
 		{
-			List<BattleUnit.HealthChangedArgs> list = new List<BattleUnit.HealthChangedArgs>();
-			IEnumerable<IInflictDamageEachTurnBeforeActionBuff> enumerable = from effect in this.Unit.StatusEffects.MyWhere((StatusEffect effect) => effect is IInflictDamageEachTurnBeforeActionBuff)
+			List<BattleUnit.HealthChangedArgs> healthChanges = new List<BattleUnit.HealthChangedArgs>();
+			IEnumerable<IInflictDamageEachTurnBeforeActionBuff> damageBuffs = from effect in this.Unit.StatusEffects.MyWhere((StatusEffect effect) => effect is IInflictDamageEachTurnBeforeActionBuff)
 				select effect as IInflictDamageEachTurnBeforeActionBuff;
-			foreach (IInflictDamageEachTurnBeforeActionBuff inflictDamageEachTurnBeforeActionBuff in enumerable)
+			foreach (IInflictDamageEachTurnBeforeActionBuff inflictDamageEachTurnBeforeActionBuff in damageBuffs)
 			{
-				list.Add(new BattleUnit.HealthChangedArgs(-inflictDamageEachTurnBeforeActionBuff.DamageEachTurn, inflictDamageEachTurnBeforeActionBuff.GemElement, false, false, false,
+				healthChanges.Add(new BattleUnit.HealthChangedArgs(-inflictDamageEachTurnBeforeActionBuff.DamageEachTurn, inflictDamageEachTurnBeforeActionBuff.GemElement, false, false, false,
 				                                          BattleAbility.GetHitEffectTypeFromElement(inflictDamageEachTurnBeforeActionBuff.GemElement), false));
 			}
 			List<GainHPEachTurnBeforeActionBuff> bufflist = (from effect in this.Unit.StatusEffects.MyWhere((StatusEffect effect) => effect is GainHPEachTurnBeforeActionBuff)
 			                                                 select effect as GainHPEachTurnBeforeActionBuff).MyToList<GainHPEachTurnBeforeActionBuff>();
 			foreach (GainHPEachTurnBeforeActionBuff gainHPEachTurnBeforeActionBuff in bufflist)
 			{
-				int num = Mathf.Max(1, (int)((float)this.Unit.FinalHealth * gainHPEachTurnBeforeActionBuff.GainHPPercentage / 100f));
-				list.Add(new BattleUnit.HealthChangedArgs(num, gainHPEachTurnBeforeActionBuff.GemElement, false, false, false,
+				int healAmount = Mathf.Max(1, (int)((float)this.Unit.FinalHealth * gainHPEachTurnBeforeActionBuff.GainHPPercentage / 100f));
+				healthChanges.Add(new BattleUnit.HealthChangedArgs(healAmount, gainHPEachTurnBeforeActionBuff.GemElement, false, false, false,
 				                                          BattleAbility.HitEffectType.Heal, false));
 			}
-			return this.Unit.HealthChange(list, false);
+			return this.Unit.HealthChange(healthChanges, false);
 		}
 
 		private void UpdateBuffs(BattleUnit unit)
 		{
-			List<UnitBuff> list = (from effect in unit.StatusEffects.MyWhere((StatusEffect effect) => effect is UnitBuff)
+			List<UnitBuff> unitBuffs = (from effect in unit.StatusEffects.MyWhere((StatusEffect effect) => effect is UnitBuff)
 			                       select effect as UnitBuff).MyToList<UnitBuff>();
-			foreach (UnitBuff unitBuff in list)
+			foreach (UnitBuff unitBuff in unitBuffs)
 			{
 				if (unitBuff.ShouldSkipTurnCount > 0)
 				{
@@ -1136,16 +1136,16 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 				this.FieldIsFirstTurn = reader.ReadBoolean();
 				return;
 			}
-			int num = (int)reader.ReadPackedUInt32();
-			if ((num & 1) != 0)
+			int dirtyBits = (int)reader.ReadPackedUInt32();
+			if ((dirtyBits & 1) != 0)
 			{
 				this.FinishedOnRemote = reader.ReadBoolean();
 			}
-			if ((num & 2) != 0)
+			if ((dirtyBits & 2) != 0)
 			{
 				this.UnitId = (long)reader.ReadPackedUInt64();
 			}
-			if ((num & 4) != 0)
+			if ((dirtyBits & 4) != 0)
 			{
 				this.FieldIsFirstTurn = reader.ReadBoolean();
 			}
