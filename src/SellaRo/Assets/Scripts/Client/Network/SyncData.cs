@@ -94,8 +94,8 @@ namespace SellaRo.Assets.Scripts.Client.Network
 			}
 			// This mask is the one OnSerialize writes first. Bit 1 means a seed follows, so both
 			// methods must keep the same order.
-			var num = (int)reader.ReadPackedUInt32();
-			if ((num & 1) != 0)
+			var dirtyBits = (int)reader.ReadPackedUInt32();
+			if ((dirtyBits & 1) != 0)
 			{
 				RandomSeed = (int)reader.ReadPackedUInt32();
 			}
