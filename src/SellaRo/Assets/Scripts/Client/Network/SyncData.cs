@@ -34,7 +34,7 @@ namespace SellaRo.Assets.Scripts.Client.Network
 			InGameDebugManager.Instance.Append("Random seed set to " + RandomSeed);
 
 			var msg = new MyNetworkMsgs.MsgPlayerCreatedSyncData { IsOnServer = isServer };
-			MyNetworkManager.Instance.client.Send(52, msg);
+			MyNetworkManager.Instance.client.Send((short)MyNetworkMsgs.MyMsgType.PlayerCreatedSyncData, msg);
 		}
 
 		private static void OnNewValueGenerated(bool onlineSyncedRandom, string value)

@@ -376,7 +376,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 
 		public override void OnStartServer()
 		{
-			NetworkServer.RegisterHandler(57, delegate(NetworkMessage msg)
+			NetworkServer.RegisterHandler((short)MyNetworkMsgs.MyMsgType.BattleUnitTurnFinishedOnRemote, delegate(NetworkMessage msg)
 			{
 				this.NetworkFinishedOnRemote = true;
 			});
@@ -460,7 +460,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			else
 			{
-				MyNetworkManager.Instance.client.Send(57, new EmptyMessage());
+				MyNetworkManager.Instance.client.Send((short)MyNetworkMsgs.MyMsgType.BattleUnitTurnFinishedOnRemote, new EmptyMessage());
 				InGameDebugManager.Instance.Append(string.Format("Battle Unit Turn for unit {0} finished! IsLocal is {1}", this.Unit.Id, this.Unit.IsLocalPlayer));
 				GamePlayContext.Instance.FireTurnEndedEvent(this);
 			}

@@ -39,7 +39,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle {
 
 			// Tells the server this player's manager exists. It runs in Start so the event hooks
 			// above are in place first.
-			MyNetworkManager.Instance.client.Send(54, new MyNetworkMsgs.MsgPlayerCreatedTurnManager {IsOnServer = isServer});
+			MyNetworkManager.Instance.client.Send((short)MyNetworkMsgs.MyMsgType.PlayerCreatedTurnManager, new MyNetworkMsgs.MsgPlayerCreatedTurnManager {IsOnServer = isServer});
 		}
 
 		public IBattleUnitTurn CurrentTurn { get; set; }
