@@ -291,7 +291,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 				return;
 			}
 			Unit.PrepareAttack((int)comboCount);
-			int comboClipNumber = Math.Min((int)(comboCount + 1), 10);
+			int comboClipNumber = Math.Min(comboCount + 1, 10);
 			PlaySFX playSFX = PendingAction.CreateNew<PlaySFX>("Play burst gem group sfx", null);
 			playSFX.ClipName = "BurstCombo" + comboClipNumber;
 			this.PlayerFinishedTheTurn = true;
@@ -361,7 +361,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			GamePlayContext.Instance.ComboCountChanged += this.OnComboCountChanged;
 			this.NetworkFinishedOnRemote = false;
 			this.PlayerFinishedTheTurn = false;
-			this._clock = Instantiate(this.ClockPrefab.gameObject, ((Component)this.Unit).transform.position + this._clockOffsetFromHeroCard, Quaternion.identity).GetComponent<CountDownClock>();
+			this._clock = Instantiate(this.ClockPrefab.gameObject, this.Unit.transform.position + this._clockOffsetFromHeroCard, Quaternion.identity).GetComponent<CountDownClock>();
 			this._clock.TotalSecondsLeft = BattleSettings.Instance.SecondsInEachTurn;
 		}
 
