@@ -220,15 +220,13 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			{
 				this.PlayerFinishedTheTurn = true;
 			}
-			OnlinePlayerController onlinePlayerController = this.Controller as OnlinePlayerController;
-			onlinePlayerController.OnlineUseBattleAbility(targetUnitId, abilityIndex);
+			(this.Controller as OnlinePlayerController).OnlineUseBattleAbility(targetUnitId, abilityIndex);
 		}
 
 		[ClientRpc]
 		private void RpcSetUserNormalAbility(long targetUnitId, float initialDamage, byte[] energyChargeAndGemItemsData)
 		{
-			OnlinePlayerController onlinePlayerController = this.Controller as OnlinePlayerController;
-			onlinePlayerController.OnlineUseNormalAbility(targetUnitId, initialDamage, energyChargeAndGemItemsData);
+			(this.Controller as OnlinePlayerController).OnlineUseNormalAbility(targetUnitId, initialDamage, energyChargeAndGemItemsData);
 		}
 
 		[ClientRpc]
@@ -344,8 +342,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 
 		private void ForceStopController()
 		{
-			OnlinePlayerController onlinePlayerController = this.Controller as OnlinePlayerController;
-			onlinePlayerController.ForceStop = true;
+			(this.Controller as OnlinePlayerController).ForceStop = true;
 		}
 
 		private void Start()
