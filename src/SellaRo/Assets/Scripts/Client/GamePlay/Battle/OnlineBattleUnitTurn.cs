@@ -665,7 +665,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)5);
+			networkWriter.Write(MsgType.Command);
 			networkWriter.WritePackedUInt32((uint)kCmdCmdSetUseBattleAbility);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt64((ulong)targetUnitId);
@@ -688,7 +688,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)5);
+			networkWriter.Write(MsgType.Command);
 			networkWriter.WritePackedUInt32((uint)kCmdCmdSetUserNormalAbility);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt64((ulong)targetUnitId);
@@ -711,7 +711,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)5);
+			networkWriter.Write(MsgType.Command);
 			networkWriter.WritePackedUInt32((uint)kCmdCmdSetUnitTarget);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt64((ulong)unitId);
@@ -733,7 +733,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)5);
+			networkWriter.Write(MsgType.Command);
 			networkWriter.WritePackedUInt32((uint)kCmdCmdComboCountChanged);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt32((uint)comboCount);
@@ -754,7 +754,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)5);
+			networkWriter.Write(MsgType.Command);
 			networkWriter.WritePackedUInt32((uint)kCmdCmdRemoteUnitBurstGem);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt32((uint)element);
@@ -777,7 +777,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)5);
+			networkWriter.Write(MsgType.Command);
 			networkWriter.WritePackedUInt32((uint)kCmdCmdRemoteUnitPassiveAbilityTriggered);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt64((ulong)unitId);
@@ -800,7 +800,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)5);
+			networkWriter.Write(MsgType.Command);
 			networkWriter.WritePackedUInt32((uint)kCmdCmdSetCountDownTime);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt32((uint)value);
@@ -821,7 +821,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)5);
+			networkWriter.Write(MsgType.Command);
 			networkWriter.WritePackedUInt32((uint)kCmdCmdForceStopController);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			base.SendCommandInternal(networkWriter, 0, "CmdForceStopController");
@@ -916,7 +916,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)2);
+			networkWriter.Write(MsgType.Rpc);
 			networkWriter.WritePackedUInt32((uint)kRpcRpcSetUseBattleAbility);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt64((ulong)targetUnitId);
@@ -934,7 +934,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)2);
+			networkWriter.Write(MsgType.Rpc);
 			networkWriter.WritePackedUInt32((uint)kRpcRpcSetUserNormalAbility);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt64((ulong)targetUnitId);
@@ -952,7 +952,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)2);
+			networkWriter.Write(MsgType.Rpc);
 			networkWriter.WritePackedUInt32((uint)kRpcRpcSetUnitTarget);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt64((ulong)unitId);
@@ -969,7 +969,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)2);
+			networkWriter.Write(MsgType.Rpc);
 			networkWriter.WritePackedUInt32((uint)kRpcRpcRemoteUnitPassiveAbilityTriggered);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt64((ulong)unitId);
@@ -987,7 +987,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)2);
+			networkWriter.Write(MsgType.Rpc);
 			networkWriter.WritePackedUInt32((uint)kRpcRpcRemoteUnitBurstGem);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt32((uint)element);
@@ -1005,7 +1005,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)2);
+			networkWriter.Write(MsgType.Rpc);
 			networkWriter.WritePackedUInt32((uint)kRpcRpcComboCountChanged);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt32((uint)comboCount);
@@ -1021,7 +1021,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)2);
+			networkWriter.Write(MsgType.Rpc);
 			networkWriter.WritePackedUInt32((uint)kRpcRpcSetCountDownTime);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt32((uint)value);
@@ -1037,7 +1037,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)2);
+			networkWriter.Write(MsgType.Rpc);
 			networkWriter.WritePackedUInt32((uint)kRpcRpcForceStopController);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			this.SendRPCInternal(networkWriter, 0, "RpcForceStopController");
