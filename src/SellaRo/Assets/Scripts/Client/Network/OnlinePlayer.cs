@@ -69,7 +69,7 @@ namespace SellaRo.Assets.Scripts.Client.Network {
                 GamePlayContext.Instance.Opponent = this;
             }
 
-            MyNetworkManager.Instance.client.Send((short)48,new MyNetworkMsgs.MsgPlayerCreated()
+            MyNetworkManager.Instance.client.Send((short)MyNetworkMsgs.MyMsgType.PlayerCreated,new MyNetworkMsgs.MsgPlayerCreated()
             {
                 IsServerPlayer = MyNetworkManager.IsServer == isLocalPlayer,
                 OnLocal = isLocalPlayer
@@ -206,7 +206,7 @@ namespace SellaRo.Assets.Scripts.Client.Network {
                 IsServerPlayer = MyNetworkManager.IsServer == isLocalPlayer,
                 OnLocal = isLocalPlayer
             };
-            MyNetworkManager.Instance.client.Send((short)50, msgPlayerCreatedArmy);
+            MyNetworkManager.Instance.client.Send((short)MyNetworkMsgs.MyMsgType.PlayerCreatedArmy, msgPlayerCreatedArmy);
         }
 
         [ClientRpc]
