@@ -294,9 +294,9 @@ namespace SellaRo.Assets.Scripts.Client.Network {
             return bytes;
         }
 
-        private void DeserializeEquippedArmy(object obj)
+        private void DeserializeEquippedArmy(object data)
         {
-            byte[] bytes = (byte[])obj;
+            byte[] bytes = (byte[])data;
             FrontRowHeroes.Clear();
             BackRowHeroes.Clear();
 
@@ -384,10 +384,10 @@ namespace SellaRo.Assets.Scripts.Client.Network {
                 return teamFormationObj.GetComponent<BattleFormation>();
             }
 
-            var formationName2 = "Enemy" + GetTeamFormationPrefabName(frontRowUnits, backRowUnits);
-            var newTeamFormation2 = ResourceManager.LoadAsset<Object>("GamePlay", "Common/Prefabs/BattleFormations/" + formationName2);
-            var teamFormationObj2 = (GameObject)Instantiate(newTeamFormation2);
-            return teamFormationObj2.GetComponent<BattleFormation>();
+            var enemyFormationName = "Enemy" + GetTeamFormationPrefabName(frontRowUnits, backRowUnits);
+            var newEnemyTeamFormation = ResourceManager.LoadAsset<Object>("GamePlay", "Common/Prefabs/BattleFormations/" + enemyFormationName);
+            var enemyTeamFormationObj = (GameObject)Instantiate(newEnemyTeamFormation);
+            return enemyTeamFormationObj.GetComponent<BattleFormation>();
         }
 
         private static string GetTeamFormationPrefabName(Dictionary<int, BattleUnit> frontRowUnits,
