@@ -241,16 +241,14 @@ namespace SellaRo.Assets.Scripts.Common.User
 		/// <param name="position">Position.</param>
         public void EquipHero(UserHeroData heroData, int setIndex, bool isFrontRow, int position)
 		{
-            // Names are swapped relative to meaning: twoRowHeroes receives the back row and
-            // heroMap the front row from GetHeroesMapBySetIndex.
-            Dictionary<int, UserHeroData> twoRowHeroes; // Back row.
-            Dictionary<int, UserHeroData> heroMap; // Front row.
-            GetHeroesMapBySetIndex( setIndex, out heroMap, out twoRowHeroes);
+            Dictionary<int, UserHeroData> backRowHeroes;
+            Dictionary<int, UserHeroData> frontRowHeroes;
+            GetHeroesMapBySetIndex( setIndex, out frontRowHeroes, out backRowHeroes);
 			
             UserHeroData heroInPosition;
 			if( isFrontRow)
 			{
-				heroMap.TryGetValue( position, out heroInPosition);
+				frontRowHeroes.TryGetValue( position, out heroInPosition);
 				// This is a reference check; since set entries are copies, passing the inventory
 				// card for a slot holding its copy does not trigger it.
 				if( heroInPosition == heroData)
@@ -260,7 +258,7 @@ namespace SellaRo.Assets.Scripts.Common.User
 			}
 			else
 			{
-				twoRowHeroes.TryGetValue( position, out heroInPosition);
+				backRowHeroes.TryGetValue( position, out heroInPosition);
 				if( heroInPosition == heroData)
 				{
 					throw new Exception("You can't equip this hero as it's currently being equipped!");
@@ -273,11 +271,11 @@ namespace SellaRo.Assets.Scripts.Common.User
 				// Remove current hero occupying the position.
 				if( isFrontRow)
 				{
-					heroMap.Remove( position);
+					frontRowHeroes.Remove( position);
 				}
 				else
 				{
-					twoRowHeroes.Remove( position);
+					backRowHeroes.Remove( position);
 				}
 			}
 			
@@ -286,11 +284,11 @@ namespace SellaRo.Assets.Scripts.Common.User
 			{
                 // Stores a copy, not the inventory instance; later inventory changes reach it only
                 // through UpdateHero or IncrementExistingHeroCount.
-                heroMap.Add(position, new UserHeroData(heroData));
+                frontRowHeroes.Add(position, new UserHeroData(heroData));
 			}
 			else
 			{
-                twoRowHeroes.Add(position, new UserHeroData(heroData));
+                backRowHeroes.Add(position, new UserHeroData(heroData));
 			}
 		}
 
@@ -301,21 +299,21 @@ namespace SellaRo.Assets.Scripts.Common.User
 		/// <param name="setIndex">Set index.</param>
         public void UnequipHero(UserHeroData heroData, int setIndex)
 		{
-			Dictionary<int, UserHeroData> twoRowHeroes;
-			Dictionary<int, UserHeroData> heroMap;
-			GetHeroesMapBySetIndex( setIndex, out heroMap, out twoRowHeroes);
+			Dictionary<int, UserHeroData> backRowHeroes;
+			Dictionary<int, UserHeroData> frontRowHeroes;
+			GetHeroesMapBySetIndex( setIndex, out frontRowHeroes, out backRowHeroes);
 
             // Front row is searched first; if the hero sits in both rows of the set, only the
             // front row entry is removed per call.
-            if (heroMap.Any(h => h.Value.HeroId == heroData.HeroId))
+            if (frontRowHeroes.Any(h => h.Value.HeroId == heroData.HeroId))
 			{
-				KeyValuePair<int, UserHeroData> kvp = heroMap.FirstOrDefault( (kvp2) => kvp2.Value.HeroId == heroData.HeroId);
-				heroMap.Remove( kvp.Key);
+				KeyValuePair<int, UserHeroData> kvp = frontRowHeroes.FirstOrDefault( (kvp2) => kvp2.Value.HeroId == heroData.HeroId);
+				frontRowHeroes.Remove( kvp.Key);
 			}
-			else if( twoRowHeroes.Any( (h) => h.Value.HeroId == heroData.HeroId))
+			else if( backRowHeroes.Any( (h) => h.Value.HeroId == heroData.HeroId))
 			{
-				KeyValuePair<int, UserHeroData> kvp = twoRowHeroes.FirstOrDefault( (kvp2) => kvp2.Value.HeroId == heroData.HeroId);
-				twoRowHeroes.Remove( kvp.Key);
+				KeyValuePair<int, UserHeroData> kvp = backRowHeroes.FirstOrDefault( (kvp2) => kvp2.Value.HeroId == heroData.HeroId);
+				backRowHeroes.Remove( kvp.Key);
 			}
 			else
 			{
@@ -350,19 +348,19 @@ namespace SellaRo.Assets.Scripts.Common.User
         /// </summary>
         public UserHeroData GetHeroData(int setIndex, bool isFrontRow, int position)
 		{
-            Dictionary<int, UserHeroData> twoRowHeroes;
-            Dictionary<int, UserHeroData> heroMap;
-			GetHeroesMapBySetIndex( setIndex, out heroMap, out twoRowHeroes);
+            Dictionary<int, UserHeroData> backRowHeroes;
+            Dictionary<int, UserHeroData> frontRowHeroes;
+			GetHeroesMapBySetIndex( setIndex, out frontRowHeroes, out backRowHeroes);
 
             UserHeroData hero;
 			if( isFrontRow)
 			{
-				bool r = heroMap.TryGetValue( position, out hero);
+				bool r = frontRowHeroes.TryGetValue( position, out hero);
 				return r ? hero : null;
 			}
 			else
 			{
-				bool r = twoRowHeroes.TryGetValue( position, out hero);
+				bool r = backRowHeroes.TryGetValue( position, out hero);
 				return r ? hero : null;
 			}
 		}
@@ -372,30 +370,30 @@ namespace SellaRo.Assets.Scripts.Common.User
         /// </summary>
         private void SetHeroData(UserHeroData hero, int setIndex, bool isFrontRow, int position)
 		{
-            Dictionary<int, UserHeroData> twoRowHeroes;
-            Dictionary<int, UserHeroData> heroMap;
-			GetHeroesMapBySetIndex( setIndex, out heroMap, out twoRowHeroes);
+            Dictionary<int, UserHeroData> backRowHeroes;
+            Dictionary<int, UserHeroData> frontRowHeroes;
+			GetHeroesMapBySetIndex( setIndex, out frontRowHeroes, out backRowHeroes);
 
 			if( isFrontRow)
 			{
                 if (hero != null)
 				{
-                    heroMap[position] = hero;
+                    frontRowHeroes[position] = hero;
 				}
 				else
 				{
-					heroMap.Remove( position);
+					frontRowHeroes.Remove( position);
 				}
 			}
 			else
 			{
                 if (hero != null)
 				{
-                    twoRowHeroes[position] = hero;
+                    backRowHeroes[position] = hero;
 				}
 				else
 				{
-					twoRowHeroes.Remove( position);
+					backRowHeroes.Remove( position);
 				}
 			}
 		}
