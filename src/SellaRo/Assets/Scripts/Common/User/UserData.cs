@@ -59,46 +59,46 @@ namespace SellaRo.Assets.Scripts.Common.User
 		{
 			// Only the first inventory card with this occupation name is credited; other cards of
 			// the same occupation are left unchanged.
-			UserHeroData d = InventoryHeroes.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
-			if( d != null)
+			UserHeroData inventoryHero = InventoryHeroes.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
+			if( inventoryHero != null)
 			{
-				d.Experience += count;
+				inventoryHero.Experience += count;
 			}
 			
 			// Set entries are separate copies (EquipHero stores new instances), so each set and
 			// row must be credited on its own to stay in step with the inventory.
-			UserHeroData d2 = Set1FrontRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
-			UserHeroData d3 = Set1BackRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
+			UserHeroData set1FrontRowHero = Set1FrontRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
+			UserHeroData set1BackRowHero = Set1BackRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
 			
-			UserHeroData d4 = Set2FrontRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
-			UserHeroData d5 = Set2BackRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
+			UserHeroData set2FrontRowHero = Set2FrontRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
+			UserHeroData set2BackRowHero = Set2BackRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
 			
-			UserHeroData d6 = Set3FrontRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
-			UserHeroData d7 = Set3BackRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
+			UserHeroData set3FrontRowHero = Set3FrontRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
+			UserHeroData set3BackRowHero = Set3BackRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
 			
-			if( d2 != null)
+			if( set1FrontRowHero != null)
 			{
-				d2.Experience += count;
+				set1FrontRowHero.Experience += count;
 			}
-			if( d3 != null)
+			if( set1BackRowHero != null)
 			{
-				d3.Experience += count;
+				set1BackRowHero.Experience += count;
 			}
-			if( d4 != null)
+			if( set2FrontRowHero != null)
 			{
-				d4.Experience += count;
+				set2FrontRowHero.Experience += count;
 			}
-			if( d5 != null)
+			if( set2BackRowHero != null)
 			{
-				d5.Experience += count;
+				set2BackRowHero.Experience += count;
 			}
-			if( d6 != null)
+			if( set3FrontRowHero != null)
 			{
-				d6.Experience += count;
+				set3FrontRowHero.Experience += count;
 			}
-			if( d7 != null)
+			if( set3BackRowHero != null)
 			{
-				d7.Experience += count;
+				set3BackRowHero.Experience += count;
 			}
 		}
 
@@ -116,14 +116,14 @@ namespace SellaRo.Assets.Scripts.Common.User
         {
             // Heroes are matched by HeroId, not by reference, because set entries are copies of
             // the inventory card.
-            UserHeroData hd = InventoryHeroes.FirstOrDefault(u => u.HeroId == newHeroData.HeroId);
-            if (hd == null)
+            UserHeroData inventoryHero = InventoryHeroes.FirstOrDefault(u => u.HeroId == newHeroData.HeroId);
+            if (inventoryHero == null)
             {
                 throw new Exception("Update Hero data failed because you don't own this hero!");
             }
 
             // Replace the inventory one.
-            hd.Set(newHeroData);
+            inventoryHero.Set(newHeroData);
 
             // Also update any one in any set.
             foreach (KeyValuePair<int, UserHeroData> kvp in Set1FrontRowHeroes)
@@ -186,13 +186,13 @@ namespace SellaRo.Assets.Scripts.Common.User
 
 		public void DeleteHero(long heroId)
 		{
-			UserHeroData hd = InventoryHeroes.FirstOrDefault( (uh) => uh.HeroId == heroId);
-			if( hd == null)
+			UserHeroData inventoryHero = InventoryHeroes.FirstOrDefault( (uh) => uh.HeroId == heroId);
+			if( inventoryHero == null)
 			{
 				throw new Exception( string.Format( "Delete Hero {0} failed as the hero doesn't exist!", heroId));
 			}
 
-			InventoryHeroes.Remove( hd);
+			InventoryHeroes.Remove( inventoryHero);
 
 			// The break both stops after the first match and ends the enumeration before the
 			// removal would invalidate the live Where over the dictionary.
@@ -355,13 +355,13 @@ namespace SellaRo.Assets.Scripts.Common.User
             UserHeroData hero;
 			if( isFrontRow)
 			{
-				bool r = frontRowHeroes.TryGetValue( position, out hero);
-				return r ? hero : null;
+				bool found = frontRowHeroes.TryGetValue( position, out hero);
+				return found ? hero : null;
 			}
 			else
 			{
-				bool r = backRowHeroes.TryGetValue( position, out hero);
-				return r ? hero : null;
+				bool found = backRowHeroes.TryGetValue( position, out hero);
+				return found ? hero : null;
 			}
 		}
 
