@@ -180,8 +180,7 @@ namespace SellaRo.Assets.Scripts.Common.User
 		/// </summary>
 		public void DeleteHero(UserHeroData heroData)
 		{
-			long hid = heroData.HeroId;
-			DeleteHero( hid);
+			DeleteHero( heroData.HeroId);
 		}
 
 		public void DeleteHero(long heroId)
