@@ -515,9 +515,9 @@ namespace SellaRo.Assets.Scripts.Common.User
             writer.Write( FreeGiftCountDown.Ticks);
 
             writer.Write(UserPendingRewards.Count);
-            foreach (UserPendingRewardData rd in UserPendingRewards)
+            foreach (UserPendingRewardData pendingReward in UserPendingRewards)
 			{
-                rd.Serialize( writer);
+                pendingReward.Serialize( writer);
 			}
 		}
 
@@ -542,9 +542,9 @@ namespace SellaRo.Assets.Scripts.Common.User
             InventoryHeroes.Clear();
             for (int i = 0; i < heroCount; i++)
             {
-                UserHeroData d = new UserHeroData();
-                d.Deserialize(reader);
-				AddHero( d);
+                UserHeroData hero = new UserHeroData();
+                hero.Deserialize(reader);
+				AddHero( hero);
             }
 
             Set1FrontRowHeroes.Clear();
@@ -552,10 +552,10 @@ namespace SellaRo.Assets.Scripts.Common.User
             for (int i = 0; i < count; i++)
             {
                 int index = reader.ReadInt32();
-                UserHeroData d = new UserHeroData();
-                d.Deserialize(reader);
+                UserHeroData hero = new UserHeroData();
+                hero.Deserialize(reader);
                 // Add throws if a position appears twice in the stored data.
-                Set1FrontRowHeroes.Add(index, d);
+                Set1FrontRowHeroes.Add(index, hero);
             }
 
             Set1BackRowHeroes.Clear();
@@ -563,9 +563,9 @@ namespace SellaRo.Assets.Scripts.Common.User
             for (int i = 0; i < count; i++)
             {
                 int index = reader.ReadInt32();
-                UserHeroData d = new UserHeroData();
-                d.Deserialize(reader);
-                Set1BackRowHeroes.Add(index, d);
+                UserHeroData hero = new UserHeroData();
+                hero.Deserialize(reader);
+                Set1BackRowHeroes.Add(index, hero);
             }
 
             Set2FrontRowHeroes.Clear();
@@ -573,9 +573,9 @@ namespace SellaRo.Assets.Scripts.Common.User
             for (int i = 0; i < count; i++)
             {
                 int index = reader.ReadInt32();
-                UserHeroData d = new UserHeroData();
-                d.Deserialize(reader);
-                Set2FrontRowHeroes.Add(index, d);
+                UserHeroData hero = new UserHeroData();
+                hero.Deserialize(reader);
+                Set2FrontRowHeroes.Add(index, hero);
             }
 
             Set2BackRowHeroes.Clear();
@@ -583,9 +583,9 @@ namespace SellaRo.Assets.Scripts.Common.User
             for (int i = 0; i < count; i++)
             {
                 int index = reader.ReadInt32();
-                UserHeroData d = new UserHeroData();
-                d.Deserialize(reader);
-                Set2BackRowHeroes.Add(index, d);
+                UserHeroData hero = new UserHeroData();
+                hero.Deserialize(reader);
+                Set2BackRowHeroes.Add(index, hero);
             }
 
             Set3FrontRowHeroes.Clear();
@@ -593,9 +593,9 @@ namespace SellaRo.Assets.Scripts.Common.User
             for (int i = 0; i < count; i++)
             {
                 int index = reader.ReadInt32();
-                UserHeroData d = new UserHeroData();
-                d.Deserialize(reader);
-                Set3FrontRowHeroes.Add(index, d);
+                UserHeroData hero = new UserHeroData();
+                hero.Deserialize(reader);
+                Set3FrontRowHeroes.Add(index, hero);
             }
 
             Set3BackRowHeroes.Clear();
@@ -603,9 +603,9 @@ namespace SellaRo.Assets.Scripts.Common.User
             for (int i = 0; i < count; i++)
             {
                 int index = reader.ReadInt32();
-                UserHeroData d = new UserHeroData();
-                d.Deserialize(reader);
-                Set3BackRowHeroes.Add(index, d);
+                UserHeroData hero = new UserHeroData();
+                hero.Deserialize(reader);
+                Set3BackRowHeroes.Add(index, hero);
             }
 
 			Campaign = new UserCampaignData();
@@ -631,9 +631,9 @@ namespace SellaRo.Assets.Scripts.Common.User
 			int rCount = reader.ReadInt32();
 			for( int i = 0; i < rCount; i++)
 			{
-                UserPendingRewardData rd = new UserPendingRewardData();
-                rd.Deserialize( reader);
-                UserPendingRewards.Add( rd);
+                UserPendingRewardData pendingReward = new UserPendingRewardData();
+                pendingReward.Deserialize( reader);
+                UserPendingRewards.Add( pendingReward);
 			}
 		}
 
