@@ -81,12 +81,12 @@ namespace SellaRo.Assets.Scripts.Common.Hero
     public void Deserialize(BinaryReader reader)
     {
       Chance = reader.ReadInt32();
-      var c = reader.ReadInt32();
-      if (c != GlobalCommon.MaxHeroAbilityLevel)
+      var optionCount = reader.ReadInt32();
+      if (optionCount != GlobalCommon.MaxHeroAbilityLevel)
       {
-        throw new Exception("bad ability options " + c);
+        throw new Exception("bad ability options " + optionCount);
       }
-      for (var i = 0; i < c; i++)
+      for (var i = 0; i < optionCount; i++)
       {
         var op = reader.ReadInt32();
         OptionsChance.Add(op);

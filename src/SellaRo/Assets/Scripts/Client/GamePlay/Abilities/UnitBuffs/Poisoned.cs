@@ -123,8 +123,8 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs
         {
             TurnsLeft = lastTurns;
             LastTurns = lastTurns;
-            int v = (int)value;
-            _damageEachTurn = Mathf.Max(1, v / lastTurns);
+            int totalDamage = (int)value;
+            _damageEachTurn = Mathf.Max(1, totalDamage / lastTurns);
         }
 
         public override void SetSortingLayer(string sortingLayerName)
@@ -133,8 +133,8 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs
             {
                 foreach (var particleSystem in _effect.GetComponentsInChildren<ParticleSystem>())
                 {
-                    var r = particleSystem.GetComponent<Renderer>();
-                    r.sortingLayerName = sortingLayerName;
+                    var particleRenderer = particleSystem.GetComponent<Renderer>();
+                    particleRenderer.sortingLayerName = sortingLayerName;
                 }
             }
         }

@@ -86,8 +86,8 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs
             {
                 foreach (var particleSystem in _effect.GetComponentsInChildren<ParticleSystem>())
                 {
-                    var r = particleSystem.GetComponent<Renderer>();
-                    r.sortingLayerName = sortingLayerName;
+                    var particleRenderer = particleSystem.GetComponent<Renderer>();
+                    particleRenderer.sortingLayerName = sortingLayerName;
                 }
             }
         }
