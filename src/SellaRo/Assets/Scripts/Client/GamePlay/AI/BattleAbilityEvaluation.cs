@@ -89,19 +89,19 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.AI
                                           1f;
             // At or below half health the damage weight rises linearly from 1 to 2; e.g. a share
             // of 0.25 gives 1.5, and a kill gives 2.
-            float factoer1 = firstTargetHealthRat <= LowHealthRation ? 2 - 2 * firstTargetHealthRat : 1;
-            float factoer2 = secondTargetHealthRat <= LowHealthRation ? 2 - 2 * secondTargetHealthRat : 1;
+            float firstDamageWeight = firstTargetHealthRat <= LowHealthRation ? 2 - 2 * firstTargetHealthRat : 1;
+            float secondDamageWeight = secondTargetHealthRat <= LowHealthRation ? 2 - 2 * secondTargetHealthRat : 1;
 
             if (first.RealDamage != second.RealDamage)
             {
                 // The weighted difference is truncated to int, so a gap under 1 counts as equal.
-                return (int)(first.RealDamage * factoer1 - second.RealDamage * factoer2);
+                return (int)(first.RealDamage * firstDamageWeight - second.RealDamage * secondDamageWeight);
             }
 
             if (first.TotalDamage != second.TotalDamage)
             {
                 // Negated, so at equal real damage less total damage is preferred.
-                return -(int)(first.TotalDamage * factoer1 - second.TotalDamage * factoer2);
+                return -(int)(first.TotalDamage * firstDamageWeight - second.TotalDamage * secondDamageWeight);
             }
 
             // Leaving the target lower is preferred; a tie still returns -1.
@@ -113,9 +113,8 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.AI
             // Attack, health and speed are scaled so 8 attack, 250 health and 30 speed each count
             // 100; e.g. 8/250/30 gives 300.
             float baseRate = target.MajorAttack * 100f / 8f + target.FinalHealth * 100f / 250f + target.Speed * 100f / 30f;
-            // Counts all abilities of the target, despite the variable's name.
-            int poisonCount = target.Abilities.Count;
-            return (int)(baseRate * (1 + AbilityPowerRatingEnhanceMap[poisonCount]));
+            int abilityCount = target.Abilities.Count;
+            return (int)(baseRate * (1 + AbilityPowerRatingEnhanceMap[abilityCount]));
         }
 
         private bool EqualTo(BattleAbilityEvaluation other)
