@@ -22,7 +22,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
             Card.SetVisible(false);
 
             // The particles spawn at the unit's StartPosition with no rotation.
-            GameObject particles = (GameObject)GameObject.Instantiate(ParticleSystemPrefab,
+            GameObject particles = GameObject.Instantiate(ParticleSystemPrefab,
                 Card.GetComponent<BattleUnit>().StartPosition,
                 Quaternion.identity);
 

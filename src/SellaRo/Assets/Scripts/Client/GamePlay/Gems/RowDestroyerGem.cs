@@ -60,7 +60,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Gems
             Board.Gems.Remove(this);
 
             // Play explosion particle effect.
-            GameObject explosion = Instantiate(Board.GemBurstPrefabMap[Element]) as GameObject;
+            GameObject explosion = Instantiate(Board.GemBurstPrefabMap[Element]);
             explosion.transform.position = transform.position;
             // The explosion is parented to the board (keeping world position), so it keeps playing
             // after this gem is hidden and pooled.

@@ -298,7 +298,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
             // Overlapping flights would reset each other's completion.
             _rangeAttackComplete = false;
 
-            var obj = (GameObject)GameObject.Instantiate(_projectilePrefab.gameObject);
+            var obj = GameObject.Instantiate(_projectilePrefab.gameObject);
             var projectile = obj.GetComponent<Projectile>();
             projectile.Duration = BattleSettings.Instance.RangeAttackAnimationDuration / ArrowSpeedMultiplier;
             projectile.EaseType = BattleSettings.Instance.RangeAttackAnimationEaseType;

@@ -263,7 +263,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
             var effectPosition = FindEffectPlayPosition(mainTarget);
 
             // 创建特效
-            var effectObj = GameObject.Instantiate(_effectPrefab, effectPosition, Quaternion.identity) as GameObject;
+            var effectObj = GameObject.Instantiate(_effectPrefab, effectPosition, Quaternion.identity);
 
             // 等待特效播放完毕。Ps. 特效播放时间一定要比下个操作的延迟时间短
             if (effectObj.GetComponent<SpecialEffectArguments>() != null)

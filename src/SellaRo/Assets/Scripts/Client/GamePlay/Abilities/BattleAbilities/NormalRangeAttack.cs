@@ -118,7 +118,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities {
             // Reset before each shot because the same flag is shared across uses; the arrival
             // callback below sets it.
             _rangeAttackComplete = false;
-            var proj = (Instantiate(_projectilePrefab.gameObject) as GameObject).GetComponent<Projectile>();
+            var proj = Instantiate(_projectilePrefab.gameObject).GetComponent<Projectile>();
             proj.Duration = BattleSettings.Instance.RangeAttackAnimationDuration;
             proj.EaseType = BattleSettings.Instance.RangeAttackAnimationEaseType;
             proj.Path = BattleFieldHelper.CreateRangeAttackPath(gameObject, target.gameObject,

@@ -229,7 +229,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
             playHitSfx.ClipName = Unit.NormalAbility == this ? Unit.NormalAbilitySfxName : Unit.BattleAbilitySfxName;
 
             var rangeAttackComplete = false;
-            var projectile = (Instantiate(_projectilePrefab.gameObject) as GameObject).GetComponent<Projectile>();
+            var projectile = Instantiate(_projectilePrefab.gameObject).GetComponent<Projectile>();
             projectile.Duration = BattleSettings.Instance.RangeAttackAnimationDuration;
             projectile.EaseType = BattleSettings.Instance.RangeAttackAnimationEaseType;
             projectile.Path = BattleFieldHelper.CreateRangeAttackPath(gameObject, target.gameObject, BattleSettings.Instance.RangeAttackArrowGoUpRatio, 0.1f);
