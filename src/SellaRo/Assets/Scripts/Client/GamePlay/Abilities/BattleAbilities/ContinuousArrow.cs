@@ -298,8 +298,8 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
             // Overlapping flights would reset each other's completion.
             _rangeAttackComplete = false;
 
-            var obj = GameObject.Instantiate(_projectilePrefab.gameObject);
-            var projectile = obj.GetComponent<Projectile>();
+            var projectileObject = GameObject.Instantiate(_projectilePrefab.gameObject);
+            var projectile = projectileObject.GetComponent<Projectile>();
             projectile.Duration = BattleSettings.Instance.RangeAttackAnimationDuration / ArrowSpeedMultiplier;
             projectile.EaseType = BattleSettings.Instance.RangeAttackAnimationEaseType;
             projectile.Path = BattleFieldHelper.CreateRangeAttackPath(gameObject, target.gameObject, BattleSettings.Instance.RangeAttackArrowGoUpRatio, 0.1f);

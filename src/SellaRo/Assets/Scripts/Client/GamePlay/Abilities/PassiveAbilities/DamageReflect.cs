@@ -32,21 +32,21 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.PassiveAbilities
 
         protected override PendingAction UserInternal(object args, out bool triggered, out global::Common.Assets.Scripts.Common.IBinarySerializable onlineArgs)
         {
-            var obj = args as DealtDamageArgs;
+            var dealtDamage = args as DealtDamageArgs;
             // When ReflectMeleeDamageOnly is false, every hit is reflected. When it is true, only
             // melee hits are.
-            if (obj.IsMeleeAttack || !ReflectMeleeDamageOnly)
+            if (dealtDamage.IsMeleeAttack || !ReflectMeleeDamageOnly)
             {
-                var element = MyElement ? Unit.MajorElement: obj.Attacker.MajorElement;
+                var element = MyElement ? Unit.MajorElement: dealtDamage.Attacker.MajorElement;
                 // Fixed mode is based on the owner's own attack value and ignores the hit. For
                 // example, Multiplier 0.5 with an attack of 200 gives -100. Otherwise the hit's
                 // final damage is scaled, so 80 x 0.5 gives 40.
-                var finalDamage = FixedDamage ? -Multiplier * Unit.GetFinalAttackValue(Unit.MajorElement) : obj.FinalDamage * Multiplier;
+                var finalDamage = FixedDamage ? -Multiplier * Unit.GetFinalAttackValue(Unit.MajorElement) : dealtDamage.FinalDamage * Multiplier;
                 var effectType = MyElement ? BattleAbility.GetHitEffectTypeFromElement(Unit.MajorElement) : BattleAbility.HitEffectType.HitBareHanded;
                 var healthChange = new BattleUnit.HealthChangedArgs(finalDamage, element, false,false, true, effectType, false);
                 onlineArgs = null;
                 triggered = true;
-                return obj.Attacker.HealthChange(new List<BattleUnit.HealthChangedArgs>(){healthChange}, true);
+                return dealtDamage.Attacker.HealthChange(new List<BattleUnit.HealthChangedArgs>(){healthChange}, true);
             }
 
             onlineArgs = null;
