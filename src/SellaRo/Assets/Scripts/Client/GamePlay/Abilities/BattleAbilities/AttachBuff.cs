@@ -47,33 +47,33 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
             var formation = GamePlayContext.Instance.GetFriendTeamFormation(Unit);
             var frontRow = formation.GetBattleUnitsInFrontRow().ToList();
 
-            BattleUnit t;
+            BattleUnit target;
 
             if (frontRow.Count > 0)
             {
-                t = frontRow.MyFirstOrDefault(u => u.CurrentHealth < u.FinalHealth);
-                if (t == null)
+                target = frontRow.MyFirstOrDefault(u => u.CurrentHealth < u.FinalHealth);
+                if (target == null)
                 {
-                    t = frontRow.MyFirst();
+                    target = frontRow.MyFirst();
                 }
             }
             else
             {
                 var backRow = formation.GetBattleUnitsInBackRow().ToList();
 
-                t = backRow.MyFirstOrDefault(u => u.CurrentHealth < u.FinalHealth);
-                if (t == null)
+                target = backRow.MyFirstOrDefault(u => u.CurrentHealth < u.FinalHealth);
+                if (target == null)
                 {
-                    t = backRow.MyFirst();
+                    target = backRow.MyFirst();
                 }
             }
 
-            if (t == null)
+            if (target == null)
             {
                 // Reached only when the caster's formation has no units in either row.
                 throw new Exception("So strange can't find any valid target!");
             }
-            return t;
+            return target;
         }
 
 
@@ -135,11 +135,11 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
 
         public override BattleAbilityEvaluation AIEvaluate(BattleUnit target)
         {
-            BattleAbilityEvaluation.UseAbilityTendency t;
+            BattleAbilityEvaluation.UseAbilityTendency tendency;
             switch (AttackTargetType)
             {
                 case TargetType.Self:
-                    t = BattleAbilityEvaluation.UseAbilityTendency.Yes;
+                    tendency = BattleAbilityEvaluation.UseAbilityTendency.Yes;
                     break;
                 case TargetType.SingleEnemy:
                 case TargetType.SingleTeammate:
@@ -147,24 +147,24 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
                     // prefers unbuffed targets.
                     if (target.GetAllBuffs().Any(b => b.GetType() == UnitBuff.AvailableBuffTypeMap[BuffType]))
                     {
-                        t = BattleAbilityEvaluation.UseAbilityTendency.Maybe;
+                        tendency = BattleAbilityEvaluation.UseAbilityTendency.Maybe;
                     }
                     else
                     {
-                        t = BattleAbilityEvaluation.UseAbilityTendency.Yes;
+                        tendency = BattleAbilityEvaluation.UseAbilityTendency.Yes;
                     }
                     break;
                 case TargetType.AllEnemies:
-                    t = BattleAbilityEvaluation.UseAbilityTendency.Yes;
+                    tendency = BattleAbilityEvaluation.UseAbilityTendency.Yes;
                     break;
                 case TargetType.AllTeammates:
-                    t = BattleAbilityEvaluation.UseAbilityTendency.Yes;
+                    tendency = BattleAbilityEvaluation.UseAbilityTendency.Yes;
                     break;
                 case TargetType.SingleColumn:
-                    t = BattleAbilityEvaluation.UseAbilityTendency.Yes;
+                    tendency = BattleAbilityEvaluation.UseAbilityTendency.Yes;
                     break;
                 case TargetType.SingleRow:
-                    t = BattleAbilityEvaluation.UseAbilityTendency.Yes;
+                    tendency = BattleAbilityEvaluation.UseAbilityTendency.Yes;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -183,7 +183,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities
                 TotalDamage = myValue,
                 RealDamage = myValue,
                 IsAbilityCauseDamage = false,
-                Tendency = t
+                Tendency = tendency
             };
             return eval;
         }
