@@ -83,8 +83,9 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.BattleAbilities {
             var initialDamage = DamageArbitrator.CalculateInGameAbilityDamage(Unit, IsRangeAttack, DamageMultiplier,
                 GetElement());
             var criticalDamage = DamageArbitrator.CheckCriticalHit(Unit, initialDamage, out isCriticalHit);
-            // Only the normal attack rolls for a critical here; as a special ability the roll
-            // happens per target at impact inside DoAttackAndReturnMotion.
+            // The critical is rolled here either way, but only the normal attack uses it; as a
+            // special ability the roll that counts happens per target at impact inside
+            // DoAttackAndReturnMotion.
             if (this == Unit.NormalAbility) {
                 return UseInternal(Target, criticalDamage, isCriticalHit, true);
             }
