@@ -91,11 +91,11 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.PassiveAbilities
                     }
                     break;
                 case AbilityTriggerType.BeforeTurnStartsAndHpBelowPercentage:
-                    OnHpDownToPercentageArgs HpDownArg1 = args as OnHpDownToPercentageArgs;
-                    float TargetPercentage1 = BuffTriggerTypeValue / 100f;
+                    OnHpDownToPercentageArgs HpBelowArg = args as OnHpDownToPercentageArgs;
+                    float HpBelowTargetPercentage = BuffTriggerTypeValue / 100f;
                     // Unlike HpDownToPercentage, this can fire every turn start while hp stays
                     // below the threshold.
-                    triggered = HpDownArg1.CurrentHpPercentage < TargetPercentage1 &&
+                    triggered = HpBelowArg.CurrentHpPercentage < HpBelowTargetPercentage &&
                        Random.IsTrigger(BuffTriggeredChancePercentage);
                     if (triggered == true)
                     {
