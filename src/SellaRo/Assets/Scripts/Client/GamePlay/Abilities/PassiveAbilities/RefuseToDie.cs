@@ -25,11 +25,11 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.PassiveAbilities
         {
             onlineArgs = null;
             // args must be a boxed int, the incoming damage. Any other type makes this cast throw.
-            var data = (int)args;
+            var incomingDamage = (int)args;
             // The threshold is rounded up. For example, 1000 health at 25% gives 250, so a hit of
             // 250 or more triggers.
             var bar = Mathf.CeilToInt(Unit.FinalHealth * (TriggerHealthPercentage/100f));
-            if (data >= bar)
+            if (incomingDamage >= bar)
             {
                 Unit.CurrentHealth = 1;
                 triggered = true;
