@@ -35,7 +35,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs
         protected override string Description
         {
             // Custom format shows the sign, e.g. 20 gives "+20%" and -15 gives "-15%"; a value of
-            // 0 prints as "%".
+            // 0 prints as "+%".
             get { return string.Format("Attack value {0:+#;-#}%", EnhancePercentage); }
         }
 
