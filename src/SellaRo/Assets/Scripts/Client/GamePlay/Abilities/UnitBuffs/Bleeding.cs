@@ -43,8 +43,8 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Abilities.UnitBuffs
         /// </summary>
         public override void OnRemoved()
         {
-            var bs = GetComponentInParent<BattleUnit>();
-            if (bs.GetAllBuffs().Count(b => b is Bleeding) == 0)
+            var unit = GetComponentInParent<BattleUnit>();
+            if (unit.GetAllBuffs().Count(b => b is Bleeding) == 0)
             {
                 GetComponentInParent<HeroCard>().BleedingLayer.SetActive(false);
             }
