@@ -50,20 +50,20 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay
                 {
                     this.TotalComboCount++;
 
-                    int buffLevelUp, totalRequiredCombos;
+                    int newLevel, comboCountInCurrentLevel;
 
-                    bool needLevelUp = BattleFormationBuff.CheckBattleFormationBuffLevelUp(this.TotalComboCount, out buffLevelUp, out totalRequiredCombos);
+                    bool needLevelUp = BattleFormationBuff.CheckBattleFormationBuffLevelUp(this.TotalComboCount, out newLevel, out comboCountInCurrentLevel);
                     if (needLevelUp)
                     {
                         // The gate closes before the buff fires, so further combos in the same
                         // turn cannot stack a second level-up.
                         this._canComboAccumulated = false;
-                        GamePlayContext.Instance.ActivateBattleFormationBuff(true, UsedFormationType, buffLevelUp);
+                        GamePlayContext.Instance.ActivateBattleFormationBuff(true, UsedFormationType, newLevel);
                     }
 
-                    // On a level-up the event gets the level just left, for example buffLevelUp 3
-                    // is reported as 2; otherwise buffLevelUp is passed unchanged.
-                    GamePlayContext.Instance.FirePlayerComboCountAccumulatedEvent(true, needLevelUp, needLevelUp ? buffLevelUp - 1 : buffLevelUp, totalRequiredCombos);
+                    // On a level-up the event gets the level just left, for example newLevel 3
+                    // is reported as 2; otherwise newLevel is passed unchanged.
+                    GamePlayContext.Instance.FirePlayerComboCountAccumulatedEvent(true, needLevelUp, needLevelUp ? newLevel - 1 : newLevel, comboCountInCurrentLevel);
                 }
             };
 

@@ -253,21 +253,21 @@ namespace SellaRo.Assets.Scripts.Client.Network {
         [ClientRpc] void RpcComboAccumulated() {
             TotalComboCount++;
             
-            int setCount, resetBuffLevel;
-            var isBuffLevelUp = BattleFormationBuff.CheckBattleFormationBuffLevelUp(TotalComboCount, out setCount, out resetBuffLevel);
+            int newLevel, comboCountInCurrentLevel;
+            var isBuffLevelUp = BattleFormationBuff.CheckBattleFormationBuffLevelUp(TotalComboCount, out newLevel, out comboCountInCurrentLevel);
             if (isBuffLevelUp) {
                 _canComboAccumulated = false;
                 var buffType = isLocalPlayer ?
                     GamePlayContext.Instance.LocalPlayer.UsedFormationType :
                     GamePlayContext.Instance.Opponent.UsedFormationType;
-                GamePlayContext.Instance.ActivateBattleFormationBuff(isLocalPlayer, buffType, setCount);
+                GamePlayContext.Instance.ActivateBattleFormationBuff(isLocalPlayer, buffType, newLevel);
             }
 
             GamePlayContext.Instance.FirePlayerComboCountAccumulatedEvent(
                 isLocalPlayer,
                 isBuffLevelUp,
-                isBuffLevelUp ? setCount - 1 : setCount,
-                resetBuffLevel);
+                isBuffLevelUp ? newLevel - 1 : newLevel,
+                comboCountInCurrentLevel);
         }
 
         private byte[] SerializeEquippedArmy()
