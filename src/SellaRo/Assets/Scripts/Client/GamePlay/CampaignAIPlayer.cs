@@ -96,8 +96,8 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay {
             {
                 LevelMonsterData monsterData = frontRowMonsterDatas[i];
                 var heroPrefab = monsterData.IsBoss ? HeroCardBossPrefab : HeroCardPrefab;
-                GameObject gameObject = Instantiate(heroPrefab.gameObject);
-                HeroCard hero = gameObject.GetComponent<HeroCard>();
+                GameObject heroCardObject = Instantiate(heroPrefab.gameObject);
+                HeroCard hero = heroCardObject.GetComponent<HeroCard>();
 
                 if (Race >= CommonGlobal.CampaignRace.DailyMonday)
                 {
@@ -110,7 +110,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay {
                         totalIndexInThisWave: i);
                 }
 
-                BattleUnit battleUnit = HeroFactory.Instance.CreatePresetHeroCard(gameObject, monsterData, true);
+                BattleUnit battleUnit = HeroFactory.Instance.CreatePresetHeroCard(heroCardObject, monsterData, true);
                 // Each AI unit gets a random action priority.
                 battleUnit.ActionPriority = Random.Next(0, int.MaxValue, false);
                 battleUnit.IsAI = true;
@@ -130,8 +130,8 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay {
             {
                 LevelMonsterData monsterData = backRowMonsterDatas[i];
                 var heroPrefab = monsterData.IsBoss ? HeroCardBossPrefab : HeroCardPrefab;
-                GameObject gameObject = Instantiate(heroPrefab.gameObject);
-                HeroCard hero = gameObject.GetComponent<HeroCard>();
+                GameObject heroCardObject = Instantiate(heroPrefab.gameObject);
+                HeroCard hero = heroCardObject.GetComponent<HeroCard>();
 
                 if (Race >= CommonGlobal.CampaignRace.DailyMonday)
                 {
@@ -144,7 +144,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay {
                         totalIndexInThisWave: i + frontRowMonsterDatas.Count);
                 }
 
-                BattleUnit battleUnit = HeroFactory.Instance.CreatePresetHeroCard(gameObject, monsterData, true);
+                BattleUnit battleUnit = HeroFactory.Instance.CreatePresetHeroCard(heroCardObject, monsterData, true);
                 battleUnit.ActionPriority = Random.Next(0, int.MaxValue, false);
                 battleUnit.IsAI = true;
                 battleUnit.IsBoss = monsterData.IsBoss;
@@ -161,11 +161,11 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay {
             // position counts must not exceed the row sizes, or indexing frontRow or backRow
             // throws.
             string prefabName = String.Format("EnemyBattleFormationF{0}B{1}", frontRow.Count, backRow.Count);
-            GameObject prefab = (GameObject)Instantiate(ResourceManager.LoadAsset<UnityEngine.Object>("GamePlay", "Common/Prefabs/BattleFormations/" + prefabName));
-            prefab.transform.SetParent(armyParent);
-            prefab.transform.localPosition = Vector3.zero;
+            GameObject battleFormationObject = (GameObject)Instantiate(ResourceManager.LoadAsset<UnityEngine.Object>("GamePlay", "Common/Prefabs/BattleFormations/" + prefabName));
+            battleFormationObject.transform.SetParent(armyParent);
+            battleFormationObject.transform.localPosition = Vector3.zero;
 
-            BattleFormation battleFormation = prefab.GetComponent<BattleFormation>();
+            BattleFormation battleFormation = battleFormationObject.GetComponent<BattleFormation>();
 
             for (int i = 0; i < battleFormation.FrontRow.Count; ++i)
             {
