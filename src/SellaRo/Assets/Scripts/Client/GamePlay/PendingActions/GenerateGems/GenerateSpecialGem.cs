@@ -17,7 +17,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.PendingActions.GenerateGems
 
             // Creates the special gem at LogicLocation on the board; the returned gem is not used
             // here.
-            var newGem = GamePlayContext.Instance.GemBoard.CreateSpecialGem(IsColumnDestroyer, Element, LogicLocation, 1f,
+            GamePlayContext.Instance.GemBoard.CreateSpecialGem(IsColumnDestroyer, Element, LogicLocation, 1f,
                 0f);
         }
     }

@@ -13,7 +13,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.PendingActions.GenerateGems
             // A one-frame delay, the same as in GenerateSpecialGem.
             yield return null;
 
-            var newGem = GamePlayContext.Instance.GemBoard.CreateSuperGem(IsCrossLineExplosion, LogicLocation, 1f, 0f);
+            GamePlayContext.Instance.GemBoard.CreateSuperGem(IsCrossLineExplosion, LogicLocation, 1f, 0f);
         }
     }
 }
