@@ -96,7 +96,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.PendingActions
         /// </summary>
         public static OnlineFightTransition StartTransition(string loadingScreenPrefabPath)
         {
-            var action = CreateNew<OnlineFightTransition>("Online Fight Transition", null) as OnlineFightTransition;
+            var action = CreateNew<OnlineFightTransition>("Online Fight Transition", null);
             action.ScreenPrefabPath = loadingScreenPrefabPath;
             return action;
         }
