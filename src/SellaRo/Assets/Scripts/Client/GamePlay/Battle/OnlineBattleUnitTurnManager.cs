@@ -65,15 +65,15 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle {
 			List<BattleUnit> enemyUnits = GamePlayContext.Instance.EnemyUnits;
 			_units.AddRange(myUnits);
 			_units.AddRange(enemyUnits);
-			foreach (BattleUnit bu in myUnits) {
-				InGameDebugManager.Instance.Append("Add my unit " + bu.Id + " to unit map");
+			foreach (BattleUnit unit in myUnits) {
+				InGameDebugManager.Instance.Append("Add my unit " + unit.Id + " to unit map");
 				// Dictionary.Add throws on a duplicate Id, so unit Ids must be unique across both
 				// teams.
-				_unitsMap.Add(bu.Id, bu);
+				_unitsMap.Add(unit.Id, unit);
 			}
-			foreach (BattleUnit bu in enemyUnits) {
-				InGameDebugManager.Instance.Append("Add enemy unit " + bu.Id + " to unit map");
-				_unitsMap.Add(bu.Id, bu);
+			foreach (BattleUnit unit in enemyUnits) {
+				InGameDebugManager.Instance.Append("Add enemy unit " + unit.Id + " to unit map");
+				_unitsMap.Add(unit.Id, unit);
 			}
 
 			_myUnits.AddRange(myUnits);
@@ -158,8 +158,8 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle {
 			// null check.
 			CurrentTurn.Unit.OnBurstingGem(gem);
 
-			foreach (PassiveAbility pa in CurrentTurn.Unit.Abilities.OfType<PassiveAbility>().MyWhere(pa => pa.TriggerType == PassiveAbility.AbilityTriggerType.OnBurstingGem)) {
-				pa.Use(new OnHeroBurstingGemArgs(gem));
+			foreach (PassiveAbility passiveAbility in CurrentTurn.Unit.Abilities.OfType<PassiveAbility>().MyWhere(pa => pa.TriggerType == PassiveAbility.AbilityTriggerType.OnBurstingGem)) {
+				passiveAbility.Use(new OnHeroBurstingGemArgs(gem));
 			}
 
 
@@ -167,9 +167,9 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle {
 			BattleFormation ourFormation = GamePlayContext.Instance.GetFriendTeamFormation(CurrentTurn.Unit);
 			// The bursting unit is excluded here because its own OnBurstingGem passives already
 			// fired above.
-			foreach (BattleUnit bu in ourFormation.GetBattleUnits().MyWhere(bu => bu != CurrentTurn.Unit && bu.Alive)) {
-				foreach (PassiveAbility pa in bu.Abilities.OfType<PassiveAbility>().MyWhere(pa => pa.TriggerType == PassiveAbility.AbilityTriggerType.OnAllyHeroBurstingGem)) {
-					pa.Use(new OnHeroBurstingGemArgs(gem));
+			foreach (BattleUnit unit in ourFormation.GetBattleUnits().MyWhere(bu => bu != CurrentTurn.Unit && bu.Alive)) {
+				foreach (PassiveAbility passiveAbility in unit.Abilities.OfType<PassiveAbility>().MyWhere(pa => pa.TriggerType == PassiveAbility.AbilityTriggerType.OnAllyHeroBurstingGem)) {
+					passiveAbility.Use(new OnHeroBurstingGemArgs(gem));
 				}
 			}
 		}
