@@ -126,13 +126,13 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle {
 			Debug.LogWarning("Action unit is " + actionUnit.Name);
 			// Units at or past 1000 progress act at once and keep the surplus, e.g. 1250 becomes
 			// 250, and no other unit advances.
-			if (actionUnit.ActionProgress > 1000f) {
-				actionUnit.ActionProgress -= 1000f;
+			if (actionUnit.ActionProgress > BattleUnit.MaxActionProgress) {
+				actionUnit.ActionProgress -= BattleUnit.MaxActionProgress;
 			} else {
 				// Otherwise time is advanced until this unit reaches 1000. Every living unit gains
 				// that time times its own speed. Example: progress 600 and speed 200 give 2 time
 				// units, so a speed 150 unit gains 300.
-				float actionProgressLeft = 1000f - actionUnit.ActionProgress;
+				float actionProgressLeft = BattleUnit.MaxActionProgress - actionUnit.ActionProgress;
 				float progressCostTime = actionProgressLeft / actionUnit.FinalSpeed;
 				foreach (BattleUnit unit in _units.MyWhere(u => u.Alive)) {
 					unit.ActionProgress += progressCostTime * unit.FinalSpeed;
