@@ -69,7 +69,7 @@ namespace SellaRo.Assets.Scripts.Client.Network {
                 GamePlayContext.Instance.Opponent = this;
             }
 
-            MyNetworkManager.Instance.client.Send((short)48,new MyNetworkMsgs.MsgPlayerCreated()
+            MyNetworkManager.Instance.client.Send((short)MyNetworkMsgs.MyMsgType.PlayerCreated,new MyNetworkMsgs.MsgPlayerCreated()
             {
                 IsServerPlayer = MyNetworkManager.IsServer == isLocalPlayer,
                 OnLocal = isLocalPlayer
@@ -206,7 +206,7 @@ namespace SellaRo.Assets.Scripts.Client.Network {
                 IsServerPlayer = MyNetworkManager.IsServer == isLocalPlayer,
                 OnLocal = isLocalPlayer
             };
-            MyNetworkManager.Instance.client.Send((short)50, msgPlayerCreatedArmy);
+            MyNetworkManager.Instance.client.Send((short)MyNetworkMsgs.MyMsgType.PlayerCreatedArmy, msgPlayerCreatedArmy);
         }
 
         [ClientRpc]
@@ -253,21 +253,21 @@ namespace SellaRo.Assets.Scripts.Client.Network {
         [ClientRpc] void RpcComboAccumulated() {
             TotalComboCount++;
             
-            int setCount, resetBuffLevel;
-            var isBuffLevelUp = BattleFormationBuff.CheckBattleFormationBuffLevelUp(TotalComboCount, out setCount, out resetBuffLevel);
+            int newLevel, comboCountInCurrentLevel;
+            var isBuffLevelUp = BattleFormationBuff.CheckBattleFormationBuffLevelUp(TotalComboCount, out newLevel, out comboCountInCurrentLevel);
             if (isBuffLevelUp) {
                 _canComboAccumulated = false;
                 var buffType = isLocalPlayer ?
                     GamePlayContext.Instance.LocalPlayer.UsedFormationType :
                     GamePlayContext.Instance.Opponent.UsedFormationType;
-                GamePlayContext.Instance.ActivateBattleFormationBuff(isLocalPlayer, buffType, setCount);
+                GamePlayContext.Instance.ActivateBattleFormationBuff(isLocalPlayer, buffType, newLevel);
             }
 
             GamePlayContext.Instance.FirePlayerComboCountAccumulatedEvent(
                 isLocalPlayer,
                 isBuffLevelUp,
-                isBuffLevelUp ? setCount - 1 : setCount,
-                resetBuffLevel);
+                isBuffLevelUp ? newLevel - 1 : newLevel,
+                comboCountInCurrentLevel);
         }
 
         private byte[] SerializeEquippedArmy()
@@ -294,9 +294,9 @@ namespace SellaRo.Assets.Scripts.Client.Network {
             return bytes;
         }
 
-        private void DeserializeEquippedArmy(object obj)
+        private void DeserializeEquippedArmy(object data)
         {
-            byte[] bytes = (byte[])obj;
+            byte[] bytes = (byte[])data;
             FrontRowHeroes.Clear();
             BackRowHeroes.Clear();
 
@@ -384,10 +384,10 @@ namespace SellaRo.Assets.Scripts.Client.Network {
                 return teamFormationObj.GetComponent<BattleFormation>();
             }
 
-            var formationName2 = "Enemy" + GetTeamFormationPrefabName(frontRowUnits, backRowUnits);
-            var newTeamFormation2 = ResourceManager.LoadAsset<Object>("GamePlay", "Common/Prefabs/BattleFormations/" + formationName2);
-            var teamFormationObj2 = (GameObject)Instantiate(newTeamFormation2);
-            return teamFormationObj2.GetComponent<BattleFormation>();
+            var enemyFormationName = "Enemy" + GetTeamFormationPrefabName(frontRowUnits, backRowUnits);
+            var newEnemyTeamFormation = ResourceManager.LoadAsset<Object>("GamePlay", "Common/Prefabs/BattleFormations/" + enemyFormationName);
+            var enemyTeamFormationObj = (GameObject)Instantiate(newEnemyTeamFormation);
+            return enemyTeamFormationObj.GetComponent<BattleFormation>();
         }
 
         private static string GetTeamFormationPrefabName(Dictionary<int, BattleUnit> frontRowUnits,

@@ -34,7 +34,7 @@ namespace SellaRo.Assets.Scripts.Client.Network
 			InGameDebugManager.Instance.Append("Random seed set to " + RandomSeed);
 
 			var msg = new MyNetworkMsgs.MsgPlayerCreatedSyncData { IsOnServer = isServer };
-			MyNetworkManager.Instance.client.Send(52, msg);
+			MyNetworkManager.Instance.client.Send((short)MyNetworkMsgs.MyMsgType.PlayerCreatedSyncData, msg);
 		}
 
 		private static void OnNewValueGenerated(bool onlineSyncedRandom, string value)
@@ -94,8 +94,8 @@ namespace SellaRo.Assets.Scripts.Client.Network
 			}
 			// This mask is the one OnSerialize writes first. Bit 1 means a seed follows, so both
 			// methods must keep the same order.
-			var num = (int)reader.ReadPackedUInt32();
-			if ((num & 1) != 0)
+			var dirtyBits = (int)reader.ReadPackedUInt32();
+			if ((dirtyBits & 1) != 0)
 			{
 				RandomSeed = (int)reader.ReadPackedUInt32();
 			}

@@ -59,46 +59,46 @@ namespace SellaRo.Assets.Scripts.Common.User
 		{
 			// Only the first inventory card with this occupation name is credited; other cards of
 			// the same occupation are left unchanged.
-			UserHeroData d = InventoryHeroes.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
-			if( d != null)
+			UserHeroData inventoryHero = InventoryHeroes.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
+			if( inventoryHero != null)
 			{
-				d.Experience += count;
+				inventoryHero.Experience += count;
 			}
 			
 			// Set entries are separate copies (EquipHero stores new instances), so each set and
 			// row must be credited on its own to stay in step with the inventory.
-			UserHeroData d2 = Set1FrontRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
-			UserHeroData d3 = Set1BackRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
+			UserHeroData set1FrontRowHero = Set1FrontRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
+			UserHeroData set1BackRowHero = Set1BackRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
 			
-			UserHeroData d4 = Set2FrontRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
-			UserHeroData d5 = Set2BackRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
+			UserHeroData set2FrontRowHero = Set2FrontRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
+			UserHeroData set2BackRowHero = Set2BackRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
 			
-			UserHeroData d6 = Set3FrontRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
-			UserHeroData d7 = Set3BackRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
+			UserHeroData set3FrontRowHero = Set3FrontRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
+			UserHeroData set3BackRowHero = Set3BackRowHeroes.Values.FirstOrDefault( (uh) => uh.OccupationName == occupationName);
 			
-			if( d2 != null)
+			if( set1FrontRowHero != null)
 			{
-				d2.Experience += count;
+				set1FrontRowHero.Experience += count;
 			}
-			if( d3 != null)
+			if( set1BackRowHero != null)
 			{
-				d3.Experience += count;
+				set1BackRowHero.Experience += count;
 			}
-			if( d4 != null)
+			if( set2FrontRowHero != null)
 			{
-				d4.Experience += count;
+				set2FrontRowHero.Experience += count;
 			}
-			if( d5 != null)
+			if( set2BackRowHero != null)
 			{
-				d5.Experience += count;
+				set2BackRowHero.Experience += count;
 			}
-			if( d6 != null)
+			if( set3FrontRowHero != null)
 			{
-				d6.Experience += count;
+				set3FrontRowHero.Experience += count;
 			}
-			if( d7 != null)
+			if( set3BackRowHero != null)
 			{
-				d7.Experience += count;
+				set3BackRowHero.Experience += count;
 			}
 		}
 
@@ -116,14 +116,14 @@ namespace SellaRo.Assets.Scripts.Common.User
         {
             // Heroes are matched by HeroId, not by reference, because set entries are copies of
             // the inventory card.
-            UserHeroData hd = InventoryHeroes.FirstOrDefault(u => u.HeroId == newHeroData.HeroId);
-            if (hd == null)
+            UserHeroData inventoryHero = InventoryHeroes.FirstOrDefault(u => u.HeroId == newHeroData.HeroId);
+            if (inventoryHero == null)
             {
                 throw new Exception("Update Hero data failed because you don't own this hero!");
             }
 
             // Replace the inventory one.
-            hd.Set(newHeroData);
+            inventoryHero.Set(newHeroData);
 
             // Also update any one in any set.
             foreach (KeyValuePair<int, UserHeroData> kvp in Set1FrontRowHeroes)
@@ -180,19 +180,18 @@ namespace SellaRo.Assets.Scripts.Common.User
 		/// </summary>
 		public void DeleteHero(UserHeroData heroData)
 		{
-			long hid = heroData.HeroId;
-			DeleteHero( hid);
+			DeleteHero( heroData.HeroId);
 		}
 
 		public void DeleteHero(long heroId)
 		{
-			UserHeroData hd = InventoryHeroes.FirstOrDefault( (uh) => uh.HeroId == heroId);
-			if( hd == null)
+			UserHeroData inventoryHero = InventoryHeroes.FirstOrDefault( (uh) => uh.HeroId == heroId);
+			if( inventoryHero == null)
 			{
 				throw new Exception( string.Format( "Delete Hero {0} failed as the hero doesn't exist!", heroId));
 			}
 
-			InventoryHeroes.Remove( hd);
+			InventoryHeroes.Remove( inventoryHero);
 
 			// The break both stops after the first match and ends the enumeration before the
 			// removal would invalidate the live Where over the dictionary.
@@ -241,16 +240,14 @@ namespace SellaRo.Assets.Scripts.Common.User
 		/// <param name="position">Position.</param>
         public void EquipHero(UserHeroData heroData, int setIndex, bool isFrontRow, int position)
 		{
-            // Names are swapped relative to meaning: twoRowHeroes receives the back row and
-            // heroMap the front row from GetHeroesMapBySetIndex.
-            Dictionary<int, UserHeroData> twoRowHeroes; // Back row.
-            Dictionary<int, UserHeroData> heroMap; // Front row.
-            GetHeroesMapBySetIndex( setIndex, out heroMap, out twoRowHeroes);
+            Dictionary<int, UserHeroData> backRowHeroes;
+            Dictionary<int, UserHeroData> frontRowHeroes;
+            GetHeroesMapBySetIndex( setIndex, out frontRowHeroes, out backRowHeroes);
 			
             UserHeroData heroInPosition;
 			if( isFrontRow)
 			{
-				heroMap.TryGetValue( position, out heroInPosition);
+				frontRowHeroes.TryGetValue( position, out heroInPosition);
 				// This is a reference check; since set entries are copies, passing the inventory
 				// card for a slot holding its copy does not trigger it.
 				if( heroInPosition == heroData)
@@ -260,7 +257,7 @@ namespace SellaRo.Assets.Scripts.Common.User
 			}
 			else
 			{
-				twoRowHeroes.TryGetValue( position, out heroInPosition);
+				backRowHeroes.TryGetValue( position, out heroInPosition);
 				if( heroInPosition == heroData)
 				{
 					throw new Exception("You can't equip this hero as it's currently being equipped!");
@@ -273,11 +270,11 @@ namespace SellaRo.Assets.Scripts.Common.User
 				// Remove current hero occupying the position.
 				if( isFrontRow)
 				{
-					heroMap.Remove( position);
+					frontRowHeroes.Remove( position);
 				}
 				else
 				{
-					twoRowHeroes.Remove( position);
+					backRowHeroes.Remove( position);
 				}
 			}
 			
@@ -286,11 +283,11 @@ namespace SellaRo.Assets.Scripts.Common.User
 			{
                 // Stores a copy, not the inventory instance; later inventory changes reach it only
                 // through UpdateHero or IncrementExistingHeroCount.
-                heroMap.Add(position, new UserHeroData(heroData));
+                frontRowHeroes.Add(position, new UserHeroData(heroData));
 			}
 			else
 			{
-                twoRowHeroes.Add(position, new UserHeroData(heroData));
+                backRowHeroes.Add(position, new UserHeroData(heroData));
 			}
 		}
 
@@ -301,21 +298,21 @@ namespace SellaRo.Assets.Scripts.Common.User
 		/// <param name="setIndex">Set index.</param>
         public void UnequipHero(UserHeroData heroData, int setIndex)
 		{
-			Dictionary<int, UserHeroData> twoRowHeroes;
-			Dictionary<int, UserHeroData> heroMap;
-			GetHeroesMapBySetIndex( setIndex, out heroMap, out twoRowHeroes);
+			Dictionary<int, UserHeroData> backRowHeroes;
+			Dictionary<int, UserHeroData> frontRowHeroes;
+			GetHeroesMapBySetIndex( setIndex, out frontRowHeroes, out backRowHeroes);
 
             // Front row is searched first; if the hero sits in both rows of the set, only the
             // front row entry is removed per call.
-            if (heroMap.Any(h => h.Value.HeroId == heroData.HeroId))
+            if (frontRowHeroes.Any(h => h.Value.HeroId == heroData.HeroId))
 			{
-				KeyValuePair<int, UserHeroData> kvp = heroMap.FirstOrDefault( (kvp2) => kvp2.Value.HeroId == heroData.HeroId);
-				heroMap.Remove( kvp.Key);
+				KeyValuePair<int, UserHeroData> kvp = frontRowHeroes.FirstOrDefault( (kvp2) => kvp2.Value.HeroId == heroData.HeroId);
+				frontRowHeroes.Remove( kvp.Key);
 			}
-			else if( twoRowHeroes.Any( (h) => h.Value.HeroId == heroData.HeroId))
+			else if( backRowHeroes.Any( (h) => h.Value.HeroId == heroData.HeroId))
 			{
-				KeyValuePair<int, UserHeroData> kvp = twoRowHeroes.FirstOrDefault( (kvp2) => kvp2.Value.HeroId == heroData.HeroId);
-				twoRowHeroes.Remove( kvp.Key);
+				KeyValuePair<int, UserHeroData> kvp = backRowHeroes.FirstOrDefault( (kvp2) => kvp2.Value.HeroId == heroData.HeroId);
+				backRowHeroes.Remove( kvp.Key);
 			}
 			else
 			{
@@ -350,20 +347,20 @@ namespace SellaRo.Assets.Scripts.Common.User
         /// </summary>
         public UserHeroData GetHeroData(int setIndex, bool isFrontRow, int position)
 		{
-            Dictionary<int, UserHeroData> twoRowHeroes;
-            Dictionary<int, UserHeroData> heroMap;
-			GetHeroesMapBySetIndex( setIndex, out heroMap, out twoRowHeroes);
+            Dictionary<int, UserHeroData> backRowHeroes;
+            Dictionary<int, UserHeroData> frontRowHeroes;
+			GetHeroesMapBySetIndex( setIndex, out frontRowHeroes, out backRowHeroes);
 
             UserHeroData hero;
 			if( isFrontRow)
 			{
-				bool r = heroMap.TryGetValue( position, out hero);
-				return r ? hero : null;
+				bool found = frontRowHeroes.TryGetValue( position, out hero);
+				return found ? hero : null;
 			}
 			else
 			{
-				bool r = twoRowHeroes.TryGetValue( position, out hero);
-				return r ? hero : null;
+				bool found = backRowHeroes.TryGetValue( position, out hero);
+				return found ? hero : null;
 			}
 		}
 
@@ -372,30 +369,30 @@ namespace SellaRo.Assets.Scripts.Common.User
         /// </summary>
         private void SetHeroData(UserHeroData hero, int setIndex, bool isFrontRow, int position)
 		{
-            Dictionary<int, UserHeroData> twoRowHeroes;
-            Dictionary<int, UserHeroData> heroMap;
-			GetHeroesMapBySetIndex( setIndex, out heroMap, out twoRowHeroes);
+            Dictionary<int, UserHeroData> backRowHeroes;
+            Dictionary<int, UserHeroData> frontRowHeroes;
+			GetHeroesMapBySetIndex( setIndex, out frontRowHeroes, out backRowHeroes);
 
 			if( isFrontRow)
 			{
                 if (hero != null)
 				{
-                    heroMap[position] = hero;
+                    frontRowHeroes[position] = hero;
 				}
 				else
 				{
-					heroMap.Remove( position);
+					frontRowHeroes.Remove( position);
 				}
 			}
 			else
 			{
                 if (hero != null)
 				{
-                    twoRowHeroes[position] = hero;
+                    backRowHeroes[position] = hero;
 				}
 				else
 				{
-					twoRowHeroes.Remove( position);
+					backRowHeroes.Remove( position);
 				}
 			}
 		}
@@ -518,9 +515,9 @@ namespace SellaRo.Assets.Scripts.Common.User
             writer.Write( FreeGiftCountDown.Ticks);
 
             writer.Write(UserPendingRewards.Count);
-            foreach (UserPendingRewardData rd in UserPendingRewards)
+            foreach (UserPendingRewardData pendingReward in UserPendingRewards)
 			{
-                rd.Serialize( writer);
+                pendingReward.Serialize( writer);
 			}
 		}
 
@@ -545,9 +542,9 @@ namespace SellaRo.Assets.Scripts.Common.User
             InventoryHeroes.Clear();
             for (int i = 0; i < heroCount; i++)
             {
-                UserHeroData d = new UserHeroData();
-                d.Deserialize(reader);
-				AddHero( d);
+                UserHeroData hero = new UserHeroData();
+                hero.Deserialize(reader);
+				AddHero( hero);
             }
 
             Set1FrontRowHeroes.Clear();
@@ -555,10 +552,10 @@ namespace SellaRo.Assets.Scripts.Common.User
             for (int i = 0; i < count; i++)
             {
                 int index = reader.ReadInt32();
-                UserHeroData d = new UserHeroData();
-                d.Deserialize(reader);
+                UserHeroData hero = new UserHeroData();
+                hero.Deserialize(reader);
                 // Add throws if a position appears twice in the stored data.
-                Set1FrontRowHeroes.Add(index, d);
+                Set1FrontRowHeroes.Add(index, hero);
             }
 
             Set1BackRowHeroes.Clear();
@@ -566,9 +563,9 @@ namespace SellaRo.Assets.Scripts.Common.User
             for (int i = 0; i < count; i++)
             {
                 int index = reader.ReadInt32();
-                UserHeroData d = new UserHeroData();
-                d.Deserialize(reader);
-                Set1BackRowHeroes.Add(index, d);
+                UserHeroData hero = new UserHeroData();
+                hero.Deserialize(reader);
+                Set1BackRowHeroes.Add(index, hero);
             }
 
             Set2FrontRowHeroes.Clear();
@@ -576,9 +573,9 @@ namespace SellaRo.Assets.Scripts.Common.User
             for (int i = 0; i < count; i++)
             {
                 int index = reader.ReadInt32();
-                UserHeroData d = new UserHeroData();
-                d.Deserialize(reader);
-                Set2FrontRowHeroes.Add(index, d);
+                UserHeroData hero = new UserHeroData();
+                hero.Deserialize(reader);
+                Set2FrontRowHeroes.Add(index, hero);
             }
 
             Set2BackRowHeroes.Clear();
@@ -586,9 +583,9 @@ namespace SellaRo.Assets.Scripts.Common.User
             for (int i = 0; i < count; i++)
             {
                 int index = reader.ReadInt32();
-                UserHeroData d = new UserHeroData();
-                d.Deserialize(reader);
-                Set2BackRowHeroes.Add(index, d);
+                UserHeroData hero = new UserHeroData();
+                hero.Deserialize(reader);
+                Set2BackRowHeroes.Add(index, hero);
             }
 
             Set3FrontRowHeroes.Clear();
@@ -596,9 +593,9 @@ namespace SellaRo.Assets.Scripts.Common.User
             for (int i = 0; i < count; i++)
             {
                 int index = reader.ReadInt32();
-                UserHeroData d = new UserHeroData();
-                d.Deserialize(reader);
-                Set3FrontRowHeroes.Add(index, d);
+                UserHeroData hero = new UserHeroData();
+                hero.Deserialize(reader);
+                Set3FrontRowHeroes.Add(index, hero);
             }
 
             Set3BackRowHeroes.Clear();
@@ -606,9 +603,9 @@ namespace SellaRo.Assets.Scripts.Common.User
             for (int i = 0; i < count; i++)
             {
                 int index = reader.ReadInt32();
-                UserHeroData d = new UserHeroData();
-                d.Deserialize(reader);
-                Set3BackRowHeroes.Add(index, d);
+                UserHeroData hero = new UserHeroData();
+                hero.Deserialize(reader);
+                Set3BackRowHeroes.Add(index, hero);
             }
 
 			Campaign = new UserCampaignData();
@@ -634,9 +631,9 @@ namespace SellaRo.Assets.Scripts.Common.User
 			int rCount = reader.ReadInt32();
 			for( int i = 0; i < rCount; i++)
 			{
-                UserPendingRewardData rd = new UserPendingRewardData();
-                rd.Deserialize( reader);
-                UserPendingRewards.Add( rd);
+                UserPendingRewardData pendingReward = new UserPendingRewardData();
+                pendingReward.Deserialize( reader);
+                UserPendingRewards.Add( pendingReward);
 			}
 		}
 

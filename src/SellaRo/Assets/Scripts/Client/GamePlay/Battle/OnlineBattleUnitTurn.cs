@@ -220,22 +220,20 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			{
 				this.PlayerFinishedTheTurn = true;
 			}
-			OnlinePlayerController onlinePlayerController = this.Controller as OnlinePlayerController;
-			onlinePlayerController.OnlineUseBattleAbility(targetUnitId, abilityIndex);
+			(this.Controller as OnlinePlayerController).OnlineUseBattleAbility(targetUnitId, abilityIndex);
 		}
 
 		[ClientRpc]
 		private void RpcSetUserNormalAbility(long targetUnitId, float initialDamage, byte[] energyChargeAndGemItemsData)
 		{
-			OnlinePlayerController onlinePlayerController = this.Controller as OnlinePlayerController;
-			onlinePlayerController.OnlineUseNormalAbility(targetUnitId, initialDamage, energyChargeAndGemItemsData);
+			(this.Controller as OnlinePlayerController).OnlineUseNormalAbility(targetUnitId, initialDamage, energyChargeAndGemItemsData);
 		}
 
 		[ClientRpc]
 		private void RpcSetUnitTarget(long unitId, long targetUnitId)
 		{
 			BattleUnit battleUnit = GamePlayContext.Instance.TurnManager.GetBattleUnit(unitId);
-			BattleUnit battleUnit2 = GamePlayContext.Instance.TurnManager.GetBattleUnit(targetUnitId);
+			BattleUnit targetUnit = GamePlayContext.Instance.TurnManager.GetBattleUnit(targetUnitId);
 			if (battleUnit == null)
 			{
 				return;
@@ -244,7 +242,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			{
 				GamePlayContext.Instance.FireUnitSetAsTarget(battleUnit.TargetUnit, false);
 			}
-			battleUnit.TargetUnit = battleUnit2;
+			battleUnit.TargetUnit = targetUnit;
 			if (!base.hasAuthority)
 			{
 				GamePlayContext.Instance.FireUnitSetAsTarget(battleUnit.TargetUnit, true);
@@ -291,9 +289,9 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 				return;
 			}
 			Unit.PrepareAttack((int)comboCount);
-			int num = Math.Min((int)(comboCount + 1), 10);
+			int comboClipNumber = Math.Min(comboCount + 1, 10);
 			PlaySFX playSFX = PendingAction.CreateNew<PlaySFX>("Play burst gem group sfx", null);
-			playSFX.ClipName = "BurstCombo" + num;
+			playSFX.ClipName = "BurstCombo" + comboClipNumber;
 			this.PlayerFinishedTheTurn = true;
 		}
 
@@ -344,8 +342,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 
 		private void ForceStopController()
 		{
-			OnlinePlayerController onlinePlayerController = this.Controller as OnlinePlayerController;
-			onlinePlayerController.ForceStop = true;
+			(this.Controller as OnlinePlayerController).ForceStop = true;
 		}
 
 		private void Start()
@@ -361,7 +358,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			GamePlayContext.Instance.ComboCountChanged += this.OnComboCountChanged;
 			this.NetworkFinishedOnRemote = false;
 			this.PlayerFinishedTheTurn = false;
-			this._clock = Instantiate(this.ClockPrefab.gameObject, ((Component)this.Unit).transform.position + this._clockOffsetFromHeroCard, Quaternion.identity).GetComponent<CountDownClock>();
+			this._clock = Instantiate(this.ClockPrefab.gameObject, this.Unit.transform.position + this._clockOffsetFromHeroCard, Quaternion.identity).GetComponent<CountDownClock>();
 			this._clock.TotalSecondsLeft = BattleSettings.Instance.SecondsInEachTurn;
 		}
 
@@ -376,7 +373,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 
 		public override void OnStartServer()
 		{
-			NetworkServer.RegisterHandler(57, delegate(NetworkMessage msg)
+			NetworkServer.RegisterHandler((short)MyNetworkMsgs.MyMsgType.BattleUnitTurnFinishedOnRemote, delegate(NetworkMessage msg)
 			{
 				this.NetworkFinishedOnRemote = true;
 			});
@@ -460,7 +457,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			else
 			{
-				MyNetworkManager.Instance.client.Send(57, new EmptyMessage());
+				MyNetworkManager.Instance.client.Send((short)MyNetworkMsgs.MyMsgType.BattleUnitTurnFinishedOnRemote, new EmptyMessage());
 				InGameDebugManager.Instance.Append(string.Format("Battle Unit Turn for unit {0} finished! IsLocal is {1}", this.Unit.Id, this.Unit.IsLocalPlayer));
 				GamePlayContext.Instance.FireTurnEndedEvent(this);
 			}
@@ -480,30 +477,30 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 
 		private PendingAction HealthChangedBeforeTurnStarted()
 		{
-			List<BattleUnit.HealthChangedArgs> list = new List<BattleUnit.HealthChangedArgs>();
-			IEnumerable<IInflictDamageEachTurnBeforeActionBuff> enumerable = from effect in this.Unit.StatusEffects.MyWhere((StatusEffect effect) => effect is IInflictDamageEachTurnBeforeActionBuff)
+			List<BattleUnit.HealthChangedArgs> healthChanges = new List<BattleUnit.HealthChangedArgs>();
+			IEnumerable<IInflictDamageEachTurnBeforeActionBuff> damageBuffs = from effect in this.Unit.StatusEffects.MyWhere((StatusEffect effect) => effect is IInflictDamageEachTurnBeforeActionBuff)
 				select effect as IInflictDamageEachTurnBeforeActionBuff;
-			foreach (IInflictDamageEachTurnBeforeActionBuff inflictDamageEachTurnBeforeActionBuff in enumerable)
+			foreach (IInflictDamageEachTurnBeforeActionBuff inflictDamageEachTurnBeforeActionBuff in damageBuffs)
 			{
-				list.Add(new BattleUnit.HealthChangedArgs(-inflictDamageEachTurnBeforeActionBuff.DamageEachTurn, inflictDamageEachTurnBeforeActionBuff.GemElement, false, false, false,
+				healthChanges.Add(new BattleUnit.HealthChangedArgs(-inflictDamageEachTurnBeforeActionBuff.DamageEachTurn, inflictDamageEachTurnBeforeActionBuff.GemElement, false, false, false,
 				                                          BattleAbility.GetHitEffectTypeFromElement(inflictDamageEachTurnBeforeActionBuff.GemElement), false));
 			}
 			List<GainHPEachTurnBeforeActionBuff> bufflist = (from effect in this.Unit.StatusEffects.MyWhere((StatusEffect effect) => effect is GainHPEachTurnBeforeActionBuff)
 			                                                 select effect as GainHPEachTurnBeforeActionBuff).MyToList<GainHPEachTurnBeforeActionBuff>();
 			foreach (GainHPEachTurnBeforeActionBuff gainHPEachTurnBeforeActionBuff in bufflist)
 			{
-				int num = Mathf.Max(1, (int)((float)this.Unit.FinalHealth * gainHPEachTurnBeforeActionBuff.GainHPPercentage / 100f));
-				list.Add(new BattleUnit.HealthChangedArgs(num, gainHPEachTurnBeforeActionBuff.GemElement, false, false, false,
+				int healAmount = Mathf.Max(1, (int)((float)this.Unit.FinalHealth * gainHPEachTurnBeforeActionBuff.GainHPPercentage / 100f));
+				healthChanges.Add(new BattleUnit.HealthChangedArgs(healAmount, gainHPEachTurnBeforeActionBuff.GemElement, false, false, false,
 				                                          BattleAbility.HitEffectType.Heal, false));
 			}
-			return this.Unit.HealthChange(list, false);
+			return this.Unit.HealthChange(healthChanges, false);
 		}
 
 		private void UpdateBuffs(BattleUnit unit)
 		{
-			List<UnitBuff> list = (from effect in unit.StatusEffects.MyWhere((StatusEffect effect) => effect is UnitBuff)
+			List<UnitBuff> unitBuffs = (from effect in unit.StatusEffects.MyWhere((StatusEffect effect) => effect is UnitBuff)
 			                       select effect as UnitBuff).MyToList<UnitBuff>();
-			foreach (UnitBuff unitBuff in list)
+			foreach (UnitBuff unitBuff in unitBuffs)
 			{
 				if (unitBuff.ShouldSkipTurnCount > 0)
 				{
@@ -668,7 +665,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)5);
+			networkWriter.Write(MsgType.Command);
 			networkWriter.WritePackedUInt32((uint)kCmdCmdSetUseBattleAbility);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt64((ulong)targetUnitId);
@@ -691,7 +688,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)5);
+			networkWriter.Write(MsgType.Command);
 			networkWriter.WritePackedUInt32((uint)kCmdCmdSetUserNormalAbility);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt64((ulong)targetUnitId);
@@ -714,7 +711,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)5);
+			networkWriter.Write(MsgType.Command);
 			networkWriter.WritePackedUInt32((uint)kCmdCmdSetUnitTarget);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt64((ulong)unitId);
@@ -736,7 +733,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)5);
+			networkWriter.Write(MsgType.Command);
 			networkWriter.WritePackedUInt32((uint)kCmdCmdComboCountChanged);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt32((uint)comboCount);
@@ -757,7 +754,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)5);
+			networkWriter.Write(MsgType.Command);
 			networkWriter.WritePackedUInt32((uint)kCmdCmdRemoteUnitBurstGem);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt32((uint)element);
@@ -780,7 +777,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)5);
+			networkWriter.Write(MsgType.Command);
 			networkWriter.WritePackedUInt32((uint)kCmdCmdRemoteUnitPassiveAbilityTriggered);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt64((ulong)unitId);
@@ -803,7 +800,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)5);
+			networkWriter.Write(MsgType.Command);
 			networkWriter.WritePackedUInt32((uint)kCmdCmdSetCountDownTime);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt32((uint)value);
@@ -824,7 +821,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)5);
+			networkWriter.Write(MsgType.Command);
 			networkWriter.WritePackedUInt32((uint)kCmdCmdForceStopController);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			base.SendCommandInternal(networkWriter, 0, "CmdForceStopController");
@@ -919,7 +916,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)2);
+			networkWriter.Write(MsgType.Rpc);
 			networkWriter.WritePackedUInt32((uint)kRpcRpcSetUseBattleAbility);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt64((ulong)targetUnitId);
@@ -937,7 +934,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)2);
+			networkWriter.Write(MsgType.Rpc);
 			networkWriter.WritePackedUInt32((uint)kRpcRpcSetUserNormalAbility);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt64((ulong)targetUnitId);
@@ -955,7 +952,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)2);
+			networkWriter.Write(MsgType.Rpc);
 			networkWriter.WritePackedUInt32((uint)kRpcRpcSetUnitTarget);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt64((ulong)unitId);
@@ -972,7 +969,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)2);
+			networkWriter.Write(MsgType.Rpc);
 			networkWriter.WritePackedUInt32((uint)kRpcRpcRemoteUnitPassiveAbilityTriggered);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt64((ulong)unitId);
@@ -990,7 +987,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)2);
+			networkWriter.Write(MsgType.Rpc);
 			networkWriter.WritePackedUInt32((uint)kRpcRpcRemoteUnitBurstGem);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt32((uint)element);
@@ -1008,7 +1005,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)2);
+			networkWriter.Write(MsgType.Rpc);
 			networkWriter.WritePackedUInt32((uint)kRpcRpcComboCountChanged);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt32((uint)comboCount);
@@ -1024,7 +1021,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)2);
+			networkWriter.Write(MsgType.Rpc);
 			networkWriter.WritePackedUInt32((uint)kRpcRpcSetCountDownTime);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			networkWriter.WritePackedUInt32((uint)value);
@@ -1040,7 +1037,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 			}
 			NetworkWriter networkWriter = new NetworkWriter();
 			networkWriter.Write((short)0);
-			networkWriter.Write((short)2);
+			networkWriter.Write(MsgType.Rpc);
 			networkWriter.WritePackedUInt32((uint)kRpcRpcForceStopController);
 			networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
 			this.SendRPCInternal(networkWriter, 0, "RpcForceStopController");
@@ -1136,16 +1133,16 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle
 				this.FieldIsFirstTurn = reader.ReadBoolean();
 				return;
 			}
-			int num = (int)reader.ReadPackedUInt32();
-			if ((num & 1) != 0)
+			int dirtyBits = (int)reader.ReadPackedUInt32();
+			if ((dirtyBits & 1) != 0)
 			{
 				this.FinishedOnRemote = reader.ReadBoolean();
 			}
-			if ((num & 2) != 0)
+			if ((dirtyBits & 2) != 0)
 			{
 				this.UnitId = (long)reader.ReadPackedUInt64();
 			}
-			if ((num & 4) != 0)
+			if ((dirtyBits & 4) != 0)
 			{
 				this.FieldIsFirstTurn = reader.ReadBoolean();
 			}

@@ -39,7 +39,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle {
 
 			// Tells the server this player's manager exists. It runs in Start so the event hooks
 			// above are in place first.
-			MyNetworkManager.Instance.client.Send(54, new MyNetworkMsgs.MsgPlayerCreatedTurnManager {IsOnServer = isServer});
+			MyNetworkManager.Instance.client.Send((short)MyNetworkMsgs.MyMsgType.PlayerCreatedTurnManager, new MyNetworkMsgs.MsgPlayerCreatedTurnManager {IsOnServer = isServer});
 		}
 
 		public IBattleUnitTurn CurrentTurn { get; set; }
@@ -65,15 +65,15 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle {
 			List<BattleUnit> enemyUnits = GamePlayContext.Instance.EnemyUnits;
 			_units.AddRange(myUnits);
 			_units.AddRange(enemyUnits);
-			foreach (BattleUnit bu in myUnits) {
-				InGameDebugManager.Instance.Append("Add my unit " + bu.Id + " to unit map");
+			foreach (BattleUnit unit in myUnits) {
+				InGameDebugManager.Instance.Append("Add my unit " + unit.Id + " to unit map");
 				// Dictionary.Add throws on a duplicate Id, so unit Ids must be unique across both
 				// teams.
-				_unitsMap.Add(bu.Id, bu);
+				_unitsMap.Add(unit.Id, unit);
 			}
-			foreach (BattleUnit bu in enemyUnits) {
-				InGameDebugManager.Instance.Append("Add enemy unit " + bu.Id + " to unit map");
-				_unitsMap.Add(bu.Id, bu);
+			foreach (BattleUnit unit in enemyUnits) {
+				InGameDebugManager.Instance.Append("Add enemy unit " + unit.Id + " to unit map");
+				_unitsMap.Add(unit.Id, unit);
 			}
 
 			_myUnits.AddRange(myUnits);
@@ -126,13 +126,13 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle {
 			Debug.LogWarning("Action unit is " + actionUnit.Name);
 			// Units at or past 1000 progress act at once and keep the surplus, e.g. 1250 becomes
 			// 250, and no other unit advances.
-			if (actionUnit.ActionProgress > 1000f) {
-				actionUnit.ActionProgress -= 1000f;
+			if (actionUnit.ActionProgress > BattleUnit.MaxActionProgress) {
+				actionUnit.ActionProgress -= BattleUnit.MaxActionProgress;
 			} else {
 				// Otherwise time is advanced until this unit reaches 1000. Every living unit gains
 				// that time times its own speed. Example: progress 600 and speed 200 give 2 time
 				// units, so a speed 150 unit gains 300.
-				float actionProgressLeft = 1000f - actionUnit.ActionProgress;
+				float actionProgressLeft = BattleUnit.MaxActionProgress - actionUnit.ActionProgress;
 				float progressCostTime = actionProgressLeft / actionUnit.FinalSpeed;
 				foreach (BattleUnit unit in _units.MyWhere(u => u.Alive)) {
 					unit.ActionProgress += progressCostTime * unit.FinalSpeed;
@@ -158,8 +158,8 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle {
 			// null check.
 			CurrentTurn.Unit.OnBurstingGem(gem);
 
-			foreach (PassiveAbility pa in CurrentTurn.Unit.Abilities.OfType<PassiveAbility>().MyWhere(pa => pa.TriggerType == PassiveAbility.AbilityTriggerType.OnBurstingGem)) {
-				pa.Use(new OnHeroBurstingGemArgs(gem));
+			foreach (PassiveAbility passiveAbility in CurrentTurn.Unit.Abilities.OfType<PassiveAbility>().MyWhere(pa => pa.TriggerType == PassiveAbility.AbilityTriggerType.OnBurstingGem)) {
+				passiveAbility.Use(new OnHeroBurstingGemArgs(gem));
 			}
 
 
@@ -167,9 +167,9 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.Battle {
 			BattleFormation ourFormation = GamePlayContext.Instance.GetFriendTeamFormation(CurrentTurn.Unit);
 			// The bursting unit is excluded here because its own OnBurstingGem passives already
 			// fired above.
-			foreach (BattleUnit bu in ourFormation.GetBattleUnits().MyWhere(bu => bu != CurrentTurn.Unit && bu.Alive)) {
-				foreach (PassiveAbility pa in bu.Abilities.OfType<PassiveAbility>().MyWhere(pa => pa.TriggerType == PassiveAbility.AbilityTriggerType.OnAllyHeroBurstingGem)) {
-					pa.Use(new OnHeroBurstingGemArgs(gem));
+			foreach (BattleUnit unit in ourFormation.GetBattleUnits().MyWhere(bu => bu != CurrentTurn.Unit && bu.Alive)) {
+				foreach (PassiveAbility passiveAbility in unit.Abilities.OfType<PassiveAbility>().MyWhere(pa => pa.TriggerType == PassiveAbility.AbilityTriggerType.OnAllyHeroBurstingGem)) {
+					passiveAbility.Use(new OnHeroBurstingGemArgs(gem));
 				}
 			}
 		}
