@@ -120,9 +120,9 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
             {
                 CancelAllOperations(true);
             });
-            foreach (var t in CancelOperationTouchAreas)
+            foreach (var touchArea in CancelOperationTouchAreas)
             {
-                t.onClick.AddListener(() =>
+                touchArea.onClick.AddListener(() =>
                 {
                     CancelAllOperations(false);
                 });
@@ -144,29 +144,29 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
         /// </summary>
         private void OnUserHeroDataRefreshed()
         {
-            foreach (var a in Set1FrontRow)
+            foreach (var slot in Set1FrontRow)
             {
-                a.RefreshHero();
+                slot.RefreshHero();
             }
-            foreach (var a in Set1BackRow)
+            foreach (var slot in Set1BackRow)
             {
-                a.RefreshHero();
+                slot.RefreshHero();
             }
-            foreach (var a in Set2FrontRow)
+            foreach (var slot in Set2FrontRow)
             {
-                a.RefreshHero();
+                slot.RefreshHero();
             }
-            foreach (var a in Set2BackRow)
+            foreach (var slot in Set2BackRow)
             {
-                a.RefreshHero();
+                slot.RefreshHero();
             }
-            foreach (var a in Set3FrontRow)
+            foreach (var slot in Set3FrontRow)
             {
-                a.RefreshHero();
+                slot.RefreshHero();
             }
-            foreach (var a in Set3BackRow)
+            foreach (var slot in Set3BackRow)
             {
-                a.RefreshHero();
+                slot.RefreshHero();
             }
             SelectArmySet(ClientUserDataManager.Instance.UserData.EquippedSetIndex);
         }
@@ -180,25 +180,25 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
             allDropSlots.AddRange(Set2BackRow);
             allDropSlots.AddRange(Set3FrontRow);
             allDropSlots.AddRange(Set3BackRow);
-            foreach (var h in allDropSlots)
+            foreach (var dropSlot in allDropSlots)
             {
                 // Empty slots are skipped; EquippedHero is read only when a card is present.
-                if (h.EquippedCard != null && h.EquippedHero.OccupationName == heroOccupationName)
+                if (dropSlot.EquippedCard != null && dropSlot.EquippedHero.OccupationName == heroOccupationName)
                 {
-                    h.EquippedCard.HeroCardUICommon.NewIcon.SetActive(false);
-                    h.EquippedCard.ExpBar.gameObject.SetActive(true);
-                    h.EquippedCard.HeroCardUICommon.LevelText.gameObject.SetActive(true);
+                    dropSlot.EquippedCard.HeroCardUICommon.NewIcon.SetActive(false);
+                    dropSlot.EquippedCard.ExpBar.gameObject.SetActive(true);
+                    dropSlot.EquippedCard.HeroCardUICommon.LevelText.gameObject.SetActive(true);
                 }
             }
             var allSlots = new List<InventorySlot>();
             allSlots.AddRange(InventoryPanel.Slots);
-            foreach (var s in allSlots)
+            foreach (var inventorySlot in allSlots)
             {
-                if (s.ItemHero.HeroData.OccupationName == heroOccupationName)
+                if (inventorySlot.ItemHero.HeroData.OccupationName == heroOccupationName)
                 {
-                    s.ItemHero.HeroCardUICommon.NewIcon.SetActive(false);
-                    s.ItemHero.ExpBar.gameObject.SetActive(true);
-                    s.ItemHero.HeroCardUICommon.LevelText.gameObject.SetActive(true);
+                    inventorySlot.ItemHero.HeroCardUICommon.NewIcon.SetActive(false);
+                    inventorySlot.ItemHero.ExpBar.gameObject.SetActive(true);
+                    inventorySlot.ItemHero.HeroCardUICommon.LevelText.gameObject.SetActive(true);
                 }
             }
         }
@@ -224,8 +224,8 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
 
             // A separate copy of the card is shown in the equip panel as the pending hero. It is
             // destroyed when the equip finishes or is cancelled.
-            var prefab = ResourceManager.InstantiateRectTransformPrefab("Menu", "Common/Controls/HeroCardUINew", TargetHeroCardAnchor, Vector2.zero);
-            WaitingForEquipHeroCard = prefab.GetComponent<HeroCardUINew>();
+            var cardObject = ResourceManager.InstantiateRectTransformPrefab("Menu", "Common/Controls/HeroCardUINew", TargetHeroCardAnchor, Vector2.zero);
+            WaitingForEquipHeroCard = cardObject.GetComponent<HeroCardUINew>();
             WaitingForEquipHeroCard.LoadUserHeroData(targetCard.HeroData, false, HeroCardUINew.Usage.EquipTargetHeroCard);
 
             EquipCardPanel.gameObject.SetActive(true);
@@ -701,7 +701,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
         private IEnumerable<HeroDropSlot> GetHeroDropSlots(int setIndex)
         {
             foreach (var frontSlot in GetHeroDropSlots(setIndex, true)) yield return frontSlot;
-            foreach (var frontSlot in GetHeroDropSlots(setIndex, false)) yield return frontSlot;
+            foreach (var backSlot in GetHeroDropSlots(setIndex, false)) yield return backSlot;
         }
 
         private IEnumerable<HeroDropSlot> GetHeroDropSlots(int setIndex, bool frontRow)
