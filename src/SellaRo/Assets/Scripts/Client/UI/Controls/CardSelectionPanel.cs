@@ -230,8 +230,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
 
             EquipCardPanel.gameObject.SetActive(true);
             var rt = EquipCardPanel.GetComponent<RectTransform>();
-            var d1 = rt.sizeDelta;
-            rt.sizeDelta = new Vector2(d1.x, EquipCardPanelHeight);
+            rt.sizeDelta = new Vector2(rt.sizeDelta.x, EquipCardPanelHeight);
             NextStepDescription.text = "Click a slot to equip the hero card";
 
             InventoryPanelClickBlocker.SetActive(true);
@@ -258,8 +257,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
 
             EquipCardPanel.gameObject.SetActive(true);
             var rt = EquipCardPanel.GetComponent<RectTransform>();
-            var d1 = rt.sizeDelta;
-            rt.sizeDelta = new Vector2(d1.x, ChangePositionPanelHeight);
+            rt.sizeDelta = new Vector2(rt.sizeDelta.x, ChangePositionPanelHeight);
 
             InventoryPanelClickBlocker.SetActive(true);
 
