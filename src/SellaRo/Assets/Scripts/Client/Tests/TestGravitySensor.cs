@@ -45,10 +45,9 @@ namespace SellaRo.Assets.Scripts.Client.Tests
             var currentMovementY = -MaxCameraMovementY * (AverageGravityVectorY - currentGravityVectorY);
             // Gravity Y drives the camera's z, not its y.
             var finalPosition = _cameraStartupPosition + new Vector3(currentMovementX, 0, currentMovementY);
-            var finalPos = Vector3.SmoothDamp(MainCamera.transform.position, finalPosition,
+            MainCamera.transform.position = Vector3.SmoothDamp(MainCamera.transform.position, finalPosition,
                 ref _currentVelocity,
                 SmoothTime);
-            MainCamera.transform.position = finalPos;
 
             // Inside FixedUpdate, deltaTime is the fixed step. At 0.02 with LerpSpeed 3, the
             // average closes 6 percent of the gap each step.
