@@ -73,12 +73,12 @@ namespace Player
 			}
 
 			// The game's data, as the player ships it: src/Resources and src/Bundles.
-			foreach (AssemblyMetadataAttribute a in typeof(Program).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>())
+			foreach (AssemblyMetadataAttribute metadata in typeof(Program).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>())
 			{
-				if (a.Key == "SrcDirectory" && Directory.Exists(a.Value))
+				if (metadata.Key == "SrcDirectory" && Directory.Exists(metadata.Value))
 				{
-					PlayerHost.ResourcesRoot = Path.Combine(a.Value, "Resources");
-					PlayerHost.BundlesRoot = Path.Combine(a.Value, "Bundles");
+					PlayerHost.ResourcesRoot = Path.Combine(metadata.Value, "Resources");
+					PlayerHost.BundlesRoot = Path.Combine(metadata.Value, "Bundles");
 				}
 			}
 			Directory.CreateDirectory(dataPath);

@@ -41,10 +41,10 @@ namespace SellaRo.Assets.Scripts.Client.Common
             // The resource must hold at least three lines of integers: major, minor, build. A
             // missing line throws IndexOutOfRange and a non-number throws FormatException. A
             // trailing '\r' is accepted, because int.Parse allows surrounding white space.
-            var str = text.text.Split('\n');
-            MajorVersion = int.Parse(str[0]);
-            MinorVersion = int.Parse(str[1]);
-            BuildNumber = int.Parse(str[2]);
+            var lines = text.text.Split('\n');
+            MajorVersion = int.Parse(lines[0]);
+            MinorVersion = int.Parse(lines[1]);
+            BuildNumber = int.Parse(lines[2]);
         }
 
         #endregion

@@ -183,14 +183,14 @@ namespace SellaRo.Assets.Scripts.Client.Common
         {
             float delay = 1.0f / wordPerSecond;
             textBox.text = string.Empty;
-            var str = new StringBuilder();
+            var shownText = new StringBuilder();
 
             // Letters appear one at a time, but the coroutine pauses only at word breaks, so each
             // word shows at once.
             foreach (char letter in message.ToCharArray())
             {
-                str.Append(letter);
-                textBox.text = str.ToString();
+                shownText.Append(letter);
+                textBox.text = shownText.ToString();
                 if (letter == ' ' || letter == '\n')
                 {
                     yield return new WaitForSeconds(delay);

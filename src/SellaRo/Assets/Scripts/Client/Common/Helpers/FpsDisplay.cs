@@ -15,15 +15,15 @@ namespace SellaRo.Assets.Scripts.Client.Common.Helpers
 
         void OnGUI()
         {
-            int w = Screen.width, h = Screen.height;
+            int width = Screen.width, height = Screen.height;
 
             GUIStyle style = new GUIStyle();
 
             // Label height is 2 percent of the screen, e.g. 21 pixels on a 1080 high screen.
-            Rect rect = new Rect(0, 0, w, h * 2 / 100);
+            Rect rect = new Rect(0, 0, width, height * 2 / 100);
             style.alignment = TextAnchor.UpperRight;
-            // Font size is h*2/80 in integer maths, e.g. 27 on a 1080 high screen.
-            style.fontSize = h * 2 / 80;
+            // Font size is height*2/80 in integer maths, e.g. 27 on a 1080 high screen.
+            style.fontSize = height * 2 / 80;
             style.normal.textColor = Color.magenta;
             float msec = deltaTime * 1000.0f;
             float fps = 1.0f / deltaTime;
