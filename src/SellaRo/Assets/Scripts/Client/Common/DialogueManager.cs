@@ -152,11 +152,11 @@ namespace SellaRo.Assets.Scripts.Client.Common
             {
                 _textAnimation.Stop(false);
             }
-            // 25 here is words per second. AnimateText waits 1/25 = 0.04 s after each space or
-            // newline.
+            // DialogueTextSpeed (25) is words per second. AnimateText waits 1/25 = 0.04 s after
+            // each space or newline.
             _textAnimation =
                 GamePlay.PendingActions.PendingAction.CreateNewWithGenericArg<TMP_Text, string, int>("Animate Text", AnimateText, null, Contents,
-                    nodeData.npcComment[nodeData.npcCommentIndex], 25);
+                    nodeData.npcComment[nodeData.npcCommentIndex], InterfaceConstants.DialogueTextSpeed);
             HeroNameText.text = nodeData.tag;
         }
 
