@@ -59,8 +59,7 @@ namespace SellaRo.Assets.Scripts.Client.Common.Helpers
 	        float deltaGY = -MaxCameraMovementY*(this._averageGravityVectorY - newGravityVectorY);
 
 	        // SmoothDamp eases toward the target over about 0.15 seconds, not snapping to it.
-	        Vector3 newCameraPosition = Vector3.SmoothDamp(this._camera.transform.position, this._cameraStartupPosition + new Vector3(deltaGX, 0f, deltaGY), ref this._currentVelocity, SmoothTime);
-            this._camera.transform.position = newCameraPosition;
+	        this._camera.transform.position = Vector3.SmoothDamp(this._camera.transform.position, this._cameraStartupPosition + new Vector3(deltaGX, 0f, deltaGY), ref this._currentVelocity, SmoothTime);
 
             // As the average catches up with the present tilt, the offset shrinks and the camera
             // drifts back to its start.
