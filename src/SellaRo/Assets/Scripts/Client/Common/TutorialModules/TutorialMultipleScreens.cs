@@ -51,8 +51,8 @@ namespace SellaRo.Assets.Scripts.Client.Common.TutorialModules
         private void MoveToScreen(int index)
         {
             _currentScreenIndex = index;
-            // The cast makes a MyButton's own interactable member be set rather than the base
-            // Button one.
+            // MyButton has no interactable member of its own, so both branches set the same
+            // Selectable.interactable.
             if (ButtonNext is MyButton)
                 (ButtonNext as MyButton).interactable = _currentScreenIndex < Screens.Count - 1;
             else
