@@ -86,18 +86,18 @@ namespace SellaRo.Assets.Scripts.Client.Tests
 			var request = ResourceManager.LoadAssetBundle("GamePlay");
 			yield return request.Coroutine;
 
-			var req2= ResourceManager.InstantiatePrefabAsync("GamePlay", "Common/Prefabs/Gems/GemEarth", null, Vector3.zero);
-			yield return req2.Coroutine;
+			var gemRequest= ResourceManager.InstantiatePrefabAsync("GamePlay", "Common/Prefabs/Gems/GemEarth", null, Vector3.zero);
+			yield return gemRequest.Coroutine;
 		}
 
 		IEnumerator TestLoadEnergyStream()
 		{
 			// The callback places the loaded prefab at the world origin with no rotation.
-			var req1= ResourceManager.LoadAssetAsync<GameObject>("GamePlay", "Common/Prefabs/ParticleEffects/EnergyStreamGold", o =>
+			var request= ResourceManager.LoadAssetAsync<GameObject>("GamePlay", "Common/Prefabs/ParticleEffects/EnergyStreamGold", o =>
 			{
 				Instantiate(o, Vector3.zero, Quaternion.identity);
 			});
-			yield return req1.Coroutine;
+			yield return request.Coroutine;
 		}
 	}
 }

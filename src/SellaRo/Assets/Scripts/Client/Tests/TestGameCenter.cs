@@ -60,10 +60,10 @@ namespace SellaRo.Assets.Scripts.Client.Tests
             }
         }
 
-        private void Log(string str)
+        private void Log(string message)
         {
             // Each entry is appended on its own line, so the log text keeps growing.
-            LogBox.text += str + "\n"; ;
+            LogBox.text += message + "\n"; ;
         }
     }
 }

@@ -201,9 +201,9 @@ namespace SellaRo.Assets.Scripts.Client.Tests
                 {
                     if (success)
                     {
-                        var matchInfo = listedMatches.FirstOrDefault(md => md.name == matchName);
+                        var namedMatch = listedMatches.FirstOrDefault(md => md.name == matchName);
                         // onMatchFound is called only when the listing succeeds.
-                        onMatchFound(matchInfo != null);
+                        onMatchFound(namedMatch != null);
                     }
 
                     // This is set whether or not the listing succeeded, so the wait below always

@@ -59,9 +59,9 @@ namespace SellaRo.Assets.Scripts.Client.Tests
 			Debug.Log("Purchase success for " + product);
 
 			Debug.Log("You got:");
-			foreach (ClientRewardBase i in items)
+			foreach (ClientRewardBase item in items)
 			{
-				Debug.Log(i.ToString());
+				Debug.Log(item.ToString());
 			}
 		}
 

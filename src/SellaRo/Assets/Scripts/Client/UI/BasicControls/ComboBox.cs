@@ -91,16 +91,16 @@ namespace SellaRo.Assets.Scripts.Client.UI.BasicControls
 
 		public void AddItems(IEnumerable<string> items)
 		{
-			foreach (string i in items)
+			foreach (string item in items)
 			{
-				AddItem(i);
+				AddItem(item);
 				// Only the first item ever added becomes the selection. Later batches leave the
 				// selection alone.
 				if (Items.Count == 1)
 				{
-					CurrentItem = i;
+					CurrentItem = item;
 					CurrentIndex = 0;
-					GetComponentInChildren<Text>().text = i;
+					GetComponentInChildren<Text>().text = item;
 				}
 			}
 		}
