@@ -30,8 +30,7 @@ namespace SellaRo.Assets.Scripts.Client.SceneStartup
 
 		public override PendingAction DoThings()
 		{
-			var action = PendingAction.CreateNew("Do start up", DoStartup);
-			return action;
+			return PendingAction.CreateNew("Do start up", DoStartup);
 		}
 	}
 }

@@ -45,9 +45,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.BasicControls
             if (NetworkProblemIcon.Instance == null)
             {
                 GameObject go = ResourceManager.InstantiatePrefab(assetBundleName, prefabPath, parent:null, dontDestroyOnLoad:true);
-                NetworkProblemIcon networkProblemIcon = go.GetComponent<NetworkProblemIcon>();
-				
-			    return networkProblemIcon;
+                return go.GetComponent<NetworkProblemIcon>();
             }
             else
             {
