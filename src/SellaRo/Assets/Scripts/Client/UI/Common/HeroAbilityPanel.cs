@@ -341,12 +341,11 @@ namespace SellaRo.Assets.Scripts.Client.UI.Common
         #endregion
         
         /// <summary>
-        /// Takes the one-based ability level despite the parameter name. Values outside 1 to 3 get
-        /// no suffix.
+        /// Takes the one-based ability level. Values outside 1 to 3 get no suffix.
         /// </summary>
-        private string GetAbilityLevelSuffix(int heroLevel)
+        private string GetAbilityLevelSuffix(int abilityLevel)
         {
-            switch (heroLevel)
+            switch (abilityLevel)
             {
                 case 1:
                     return " I";
