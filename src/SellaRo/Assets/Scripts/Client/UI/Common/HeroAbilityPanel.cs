@@ -251,8 +251,8 @@ namespace SellaRo.Assets.Scripts.Client.UI.Common
             if (_inGamePlay || _undiscovered) return;
 
             int abilityLevel = _heroData.AbilityLevels[_abilityIndex];
-            // Uses the stored one-based level, so 3 means maxed.
-            if (abilityLevel == 3)
+            // Uses the stored one-based level, so MaxHeroAbilityLevel (3) means maxed.
+            if (abilityLevel == GlobalCommon.MaxHeroAbilityLevel)
             {
                 EntirePanelButton.interactable = false;
                 ScreenStack.Instance.PopupNoCloseButton("This skill level is already maxed out.", "OK",
