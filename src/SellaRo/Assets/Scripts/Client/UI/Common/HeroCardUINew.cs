@@ -311,9 +311,9 @@ namespace SellaRo.Assets.Scripts.Client.UI.Common
             {
                 ExpBar.gameObject.SetActive(isNew ? false: true);
 
-                // Level 30 is treated as the cap. It shows only the experience past that level's
-                // requirement.
-                if (data.HeroLevel == 30)
+                // MaxHeroLevel (30) is treated as the cap. It shows only the experience past that
+                // level's requirement.
+                if (data.HeroLevel == HeroConstants.MaxHeroLevel)
                 {
                     int lastExpRequired = UserHeroExperienceManager.Instance.GetRequiredExpForLevel(data.HeroLevel);
                     int xpProgress = data.Experience - lastExpRequired;
@@ -336,7 +336,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Common
 
                 // The bar is full at the cap or when a level-up is pending, and otherwise shows
                 // the fraction within the level, e.g. 60/150 = 0.4.
-                if (data.HeroLevel == 30)
+                if (data.HeroLevel == HeroConstants.MaxHeroLevel)
                 {
                     slotScale = 1;
 
