@@ -62,12 +62,12 @@ namespace SellaRo.Assets.Scripts.Client.UI.Common
                 return;
 
             var popupObject = ResourceManager.InstantiateRectTransformPrefab(assetBundleName, prefabPath, null, Vector2.zero);
-            var constructor = popupObject.GetComponent<ToolTipPopup>();
-            constructor.SetText(title, description);
+            var popup = popupObject.GetComponent<ToolTipPopup>();
+            popup.SetText(title, description);
 
             if (desiredWidth > 0)
             {
-                constructor.DesiredWidth = desiredWidth;
+                popup.DesiredWidth = desiredWidth;
             }
 
             var viewPosition = parent.ToViewPosition(canvas.worldCamera);
@@ -75,9 +75,9 @@ namespace SellaRo.Assets.Scripts.Client.UI.Common
             // 1080-pixel-high canvas at scale 2 gives 270.
             var anchoredPositionY = viewPosition.y * canvas.pixelRect.height / canvas.scaleFactor;
             var anchoredPositionX = viewPosition.x * canvas.pixelRect.width / canvas.scaleFactor;
-            constructor.PopupPanelParent.anchoredPosition = new Vector2(anchoredPositionX, anchoredPositionY) + offset;
+            popup.PopupPanelParent.anchoredPosition = new Vector2(anchoredPositionX, anchoredPositionY) + offset;
 
-            ThePopup = constructor;
+            ThePopup = popup;
         }
     }
 }

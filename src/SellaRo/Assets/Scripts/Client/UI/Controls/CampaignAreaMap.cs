@@ -48,10 +48,10 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
                     // First throws if no anchor has the current level order.
                     var currentLevelAnchor = _levelAnchors.First(item => item.LevelOrder ==
                         global::Assets.Scripts.Client.Common.User.ClientUserDataManager.Instance.UserData.DailyCampaign.LevelOrder);
-                    var y = currentLevelAnchor.GetComponent<RectTransform>().anchoredPosition.y;
+                    var anchorY = currentLevelAnchor.GetComponent<RectTransform>().anchoredPosition.y;
                     // The fog's top follows the current level, e.g. anchor y 400 with offset 50
                     // puts it at 450.
-                    Fog1.anchoredPosition = new Vector2(Fog1.anchoredPosition.x, y + Fog1OffsetY);
+                    Fog1.anchoredPosition = new Vector2(Fog1.anchoredPosition.x, anchorY + Fog1OffsetY);
                 }
             }
             else
@@ -66,8 +66,8 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
                 {
                     var currentLevelAnchor = _levelAnchors.First(item => item.LevelOrder ==
                         global::Assets.Scripts.Client.Common.User.ClientUserDataManager.Instance.UserData.Campaign.LevelOrder);
-                    var y = currentLevelAnchor.GetComponent<RectTransform>().anchoredPosition.y;
-                    Fog1.anchoredPosition = new Vector2(Fog1.anchoredPosition.x, y + Fog1OffsetY);
+                    var anchorY = currentLevelAnchor.GetComponent<RectTransform>().anchoredPosition.y;
+                    Fog1.anchoredPosition = new Vector2(Fog1.anchoredPosition.x, anchorY + Fog1OffsetY);
                 }
             }
         }
