@@ -94,8 +94,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
                 }
                 else
                 {
-                    var starCount = campaignData.StarCountMap[area][levelOrder];
-                    SetStars(starCount);
+                    SetStars(campaignData.StarCountMap[area][levelOrder]);
                 }
             }
             else if (campaignData.Race == area && campaignData.LevelOrder == levelOrder)
@@ -325,8 +324,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
             var hero = HeroFactory.Instance.GetHeroOccupation(lastMonsterConfig.OccupationName);
             // Only the file name of the full portrait path is kept and looked up under Thumbnails.
             // For example, "A/B/x" becomes "Thumbnails/x".
-            var bossPortraitPath = hero.PortriatSpritePath.Split('/').Last();
-            return "Thumbnails/" + bossPortraitPath;
+            return "Thumbnails/" + hero.PortriatSpritePath.Split('/').Last();
         }
     }
 }
