@@ -185,12 +185,12 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
 
             if ((int) area >= 100)
             {
-                var mapLevBtns = newArea.GetComponentsInChildren<CampaignLevelAnchor>().ToList();
-                foreach (var mapLevBtn in mapLevBtns)
+                var levelAnchors = newArea.GetComponentsInChildren<CampaignLevelAnchor>().ToList();
+                foreach (var levelAnchor in levelAnchors)
                 {
                     // Daily anchors are shared across daily races, so each one is told which daily
                     // area it belongs to.
-                    mapLevBtn.Area = area;
+                    levelAnchor.Area = area;
                 }
             }
             
