@@ -80,7 +80,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls.DailyBonus
                 reward.transform.localScale = Vector3.one;
                 // The component may sit on a child of the prefab root, so children are searched
                 // too.
-                var rewardItem = reward.GetComponentInChildren<DailyBonusItem>() as DailyBonusItem;
+                var rewardItem = reward.GetComponentInChildren<DailyBonusItem>();
 
                 rewardItem.Setup(dailyBonusInfo.Item1, dailyBonusInfo.Item2);
             }
