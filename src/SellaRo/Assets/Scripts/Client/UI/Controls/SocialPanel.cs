@@ -144,13 +144,13 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
             LeaderboardName.text = LeaderboardNames[leaderboardType];
             LeaderboardValueTypeText.text = LeaderboardNames[leaderboardType];
             LeaderboardParent.DestroyAllChildren();
-            PendingAction _pendingActionGrantUserRewards = PendingAction.CreateNewWithGenericArg<LeaderboardType>("Fetch leaderboard data", DoFetchLeaderboardData, pendingAction =>
+            PendingAction fetchLeaderboardDataAction = PendingAction.CreateNewWithGenericArg<LeaderboardType>("Fetch leaderboard data", DoFetchLeaderboardData, pendingAction =>
             {
                 PopupPendingRewards();
             }, leaderboardType);
-            LoadingCircle.Create("Menu", "Common/Controls/LoadingCircle", _pendingActionGrantUserRewards);
+            LoadingCircle.Create("Menu", "Common/Controls/LoadingCircle", fetchLeaderboardDataAction);
 
-            return _pendingActionGrantUserRewards;
+            return fetchLeaderboardDataAction;
         }
 
         /// <summary>
@@ -331,9 +331,9 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
                 GameObject go = ResourceManager.InstantiateRectTransformPrefab("Menu", "Screens/MainScreen/Controls/LeaderboardScorePanel", LeaderboardParent, Vector2.zero);
                 LeaderboardScorePanel lsp = go.GetComponent<LeaderboardScorePanel>();
                 // User may be null when no profile matches; SetData receives it as is.
-                User u = Users.ContainsKey(leaderboardType) ? Users[leaderboardType].FirstOrDefault(u1 => u1.userName == score.GetUserName()) : null;
+                User user = Users.ContainsKey(leaderboardType) ? Users[leaderboardType].FirstOrDefault(u1 => u1.userName == score.GetUserName()) : null;
                 bool isMe = score.userName == GetUserName(ClientUserDataManager.Instance.UserData.UserId);
-                lsp.SetData(score, u, i + 1, isMe);
+                lsp.SetData(score, user, i + 1, isMe);
             }
             if (!meOnLeaderboard && MyScore.ContainsKey(leaderboardType))
             {
