@@ -197,8 +197,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
             if (_timeInterval >= 1)
             {
                 _timeInterval = 0f;
-                DateTime nextTime = GetNextLeaderboardPayoutTime();
-                TimeSpan timeToNext = nextTime - DateTime.UtcNow;
+                TimeSpan timeToNext = GetNextLeaderboardPayoutTime() - DateTime.UtcNow;
                 // Above 25 hours the day count is shown; TimeSpan.Hours then holds only the
                 // remainder. For 2 days 3 h 4 min 5 s it shows "Payout in 2 Days 3:04:05".
                 if (timeToNext.TotalHours > 25)

@@ -75,9 +75,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls.MarketPlace
         /// </summary>
         private void OnLockClicked()
         {
-            var text = "Unlocked after finishing campaign level 1-6.";
-
-            ScreenStack.Instance.PopupNoCloseButton(text, "OK");
+            ScreenStack.Instance.PopupNoCloseButton("Unlocked after finishing campaign level 1-6.", "OK");
         }
     }
 }
