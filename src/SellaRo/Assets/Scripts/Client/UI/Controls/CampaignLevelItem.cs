@@ -290,10 +290,10 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
         {
             var heroCardCount = ClientUserDataManager.Instance.UserData.InventoryHeroes.Count;
             var equippedHeroSetIndex = ClientUserDataManager.Instance.UserData.EquippedSetIndex;
-            Dictionary<int, UserHeroData> startUserHeroDataMap, reserveUserHeroDataMap;
-            // The start and reserve maps of the equipped set are counted together as one team.
-            ClientUserDataManager.Instance.UserData.GetHeroesMapBySetIndex(equippedHeroSetIndex, out startUserHeroDataMap, out reserveUserHeroDataMap);
-            var equippedHeroCount = startUserHeroDataMap.Count + reserveUserHeroDataMap.Count;
+            Dictionary<int, UserHeroData> frontRowHeroes, backRowHeroes;
+            // The front and back row maps of the equipped set are counted together as one team.
+            ClientUserDataManager.Instance.UserData.GetHeroesMapBySetIndex(equippedHeroSetIndex, out frontRowHeroes, out backRowHeroes);
+            var equippedHeroCount = frontRowHeroes.Count + backRowHeroes.Count;
             
             var allowedEquippedHeroesCount = Mathf.Min(heroCardCount, BattleSettings.Instance.AllowedEquippedHeroCount);
 

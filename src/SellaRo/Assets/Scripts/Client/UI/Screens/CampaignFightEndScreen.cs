@@ -496,9 +496,9 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 	    {
 	        SFXPlayer.Instance.PlayOneShot(SFXPlayer.SfxGroup.UI, "ItemRewarded");
 
-            var ps = ResourceManager.InstantiatePrefab("UICommon", "Particles/GoldSplash", rewardAnchor, Vector3.zero, Quaternion.identity);
+            var splash = ResourceManager.InstantiatePrefab("UICommon", "Particles/GoldSplash", rewardAnchor, Vector3.zero, Quaternion.identity);
 
-            var setter = ps.AddComponent<SetParticleSystemRendererSortingLayer>();
+            var setter = splash.AddComponent<SetParticleSystemRendererSortingLayer>();
             setter.SortingLayerName = Screen.SortingLayerName;
             setter.SortingOrder = 1;
         }

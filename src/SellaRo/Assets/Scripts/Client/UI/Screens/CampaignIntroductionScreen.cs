@@ -62,9 +62,9 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 
         private void StartFight()
         {
-            Dictionary<int, UserHeroData> myPlayerPuzzles, myPlayerSupportPuzzles;
-            ClientUserDataManager.Instance.UserData.GetHeroesMapBySetIndex(0, out myPlayerPuzzles, out myPlayerSupportPuzzles);
-            PendingAction action = OnlineUserDataAdapter.JoinCampaignFight(Race, LevelOrder, 0, myPlayerPuzzles, myPlayerSupportPuzzles,
+            Dictionary<int, UserHeroData> frontRowHeroes, backRowHeroes;
+            ClientUserDataManager.Instance.UserData.GetHeroesMapBySetIndex(0, out frontRowHeroes, out backRowHeroes);
+            PendingAction action = OnlineUserDataAdapter.JoinCampaignFight(Race, LevelOrder, 0, frontRowHeroes, backRowHeroes,
                 (response) =>
                 {
                     CampaignLevelDetailsScreen.OnJoinFightSuccess(response, Race, LevelOrder);
