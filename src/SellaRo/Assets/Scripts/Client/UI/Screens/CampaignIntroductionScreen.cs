@@ -46,9 +46,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             // Subscribe before BeginDialogue so a dialogue that finishes at once still reaches
             // OnDialogueFinished.
             DialogueManager.Instance.DialogueFinishedHandler += OnDialogueFinished;
-            // Uses Area1 and 1 directly; if Race or LevelOrder change, this dialogue no longer
-            // matches the fight it leads into.
-            DialogueManager.Instance.BeginDialogue(DialogueManager.GetDialogueName(GlobalCommon.CampaignRace.Area1, 1, DialogueManager.DialogueType.BeforeBattle));
+            DialogueManager.Instance.BeginDialogue(DialogueManager.GetDialogueName(Race, LevelOrder, DialogueManager.DialogueType.BeforeBattle));
         }
 
         private void OnDialogueFinished()
