@@ -101,10 +101,10 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             // leaves the latest panel index at 0.
             for (var ri = 1; ri <= DailyBonusTable.Count; ri++)
             {
-                var obj = Instantiate(DailyBonusPanelPrefab, PanelsParent.transform);
-                obj.transform.localPosition = Vector3.zero;
-                obj.transform.localScale = Vector3.one;
-                var panel = obj.GetComponent<DailyBonusPanel>();
+                var panelObject = Instantiate(DailyBonusPanelPrefab, PanelsParent.transform);
+                panelObject.transform.localPosition = Vector3.zero;
+                panelObject.transform.localScale = Vector3.one;
+                var panel = panelObject.GetComponent<DailyBonusPanel>();
                 panel.Setup(ri, ri <= _consequtiveLoginDayCount);
                 _panels.Add(panel);
                 if(ri == _consequtiveLoginDayCount)

@@ -205,12 +205,12 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                 var count = monsterConfigs.Count - MaxDisplayMonster;
                 for (var i = 0; i < count; ++i)
                 {
-                    var s = monsterConfigs.FirstOrDefault(m => !m.IsBoss);
-                    if (s == null)
+                    var weakestMonster = monsterConfigs.FirstOrDefault(m => !m.IsBoss);
+                    if (weakestMonster == null)
                     {
                         break;
                     }
-                    monsterConfigs.Remove(s);
+                    monsterConfigs.Remove(weakestMonster);
                 }
             }
             
