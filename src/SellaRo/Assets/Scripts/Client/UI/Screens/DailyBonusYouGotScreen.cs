@@ -30,8 +30,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                 // The prefab path comes from the reward's runtime type name, so each reward class
                 // needs a matching prefab under Screens/DailyBonusScreen.
                 var itemObj = ResourceManager.InstantiateRectTransformPrefab("Menu", $"Screens/DailyBonusScreen/{rewards[ri].GetType().Name}", RewardsAnchor);
-                var item = itemObj.GetComponent<DailyBonusItem>();
-                item.Setup(rewards[ri]);
+                itemObj.GetComponent<DailyBonusItem>().Setup(rewards[ri]);
             }
         }
     }

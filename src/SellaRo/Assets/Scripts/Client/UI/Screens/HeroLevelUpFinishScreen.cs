@@ -137,9 +137,8 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 
             // Put hero card to anchor
             var heroCard = ResourceManager.InstantiateRectTransformPrefab("Menu", "Common/Controls/HeroCardUICommon", HeroCardAnchor);
-            var heroCardUi = heroCard.GetComponent<HeroCardUICommon>();
             // The hero card is built fresh under the anchor on every Setup call.
-            heroCardUi.Setup(occupationName, -1, tier, false, false, false, false, false);
+            heroCard.GetComponent<HeroCardUICommon>().Setup(occupationName, -1, tier, false, false, false, false, false);
 
             var fromAtts = HeroFactory.Instance.GetHeroAttributes(occupationName, toLevel - 1, tier);
             var toAtts = HeroFactory.Instance.GetHeroAttributes(occupationName, toLevel, tier);

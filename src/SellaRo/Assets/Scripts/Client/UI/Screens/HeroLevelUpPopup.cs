@@ -144,8 +144,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 
 
             var heroCard = ResourceManager.InstantiateRectTransformPrefab("Menu", "Common/Controls/HeroCardUICommon", HeroCardAnchor);
-            var heroCardUi = heroCard.GetComponent<HeroCardUICommon>();
-            heroCardUi.Setup(heroData.OccupationName, -1, heroData.Tier, false, false, false, false, false);
+            heroCard.GetComponent<HeroCardUICommon>().Setup(heroData.OccupationName, -1, heroData.Tier, false, false, false, false, false);
 
 
             var heroLevel = heroData.HeroLevel;
