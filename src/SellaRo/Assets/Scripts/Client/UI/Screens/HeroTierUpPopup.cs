@@ -233,7 +233,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 			bool notEnoughLevel = heroData.HeroLevel < requiredLevel;
 			_notEnoughElementShard = gotElementShards < requiredElementShards;
 
-			RequiredHeroLevelText.text = ((int)requiredLevel).ToString();
+			RequiredHeroLevelText.text = requiredLevel.ToString();
 			RequiredHeroLevelText.color = notEnoughLevel ? ErrorColor : OriginalTextColor;
 
 			GlobalCommon.EnumDescription elementDescAttr = heroOccupation.Element.GetAttributeOfType<GlobalCommon.EnumDescription>();
