@@ -44,8 +44,8 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens.InGameHUD
             // Race values of 100 and above are logged with the per-race level order and a fixed
             // true flag. Lower values are logged with the total level order, and with whether this
             // level matches the saved campaign progress.
-            int nonRiftRaceEnumInt = 100;
-            if ((int)GamePlayContext.CurrentFightRace >= nonRiftRaceEnumInt)
+            int firstRiftRaceValue = 100;
+            if ((int)GamePlayContext.CurrentFightRace >= firstRiftRaceValue)
             {
                 AnalyticsEventHelper.LevelQuit(GamePlayContext.CurrentFightRace, GamePlayContext.CurrentFightLevelOrder, true);
             }
