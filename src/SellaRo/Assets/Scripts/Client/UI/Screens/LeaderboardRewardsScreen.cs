@@ -39,7 +39,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                     continue;
                 }
 
-                LeaderboardRewardPanel rewardPanelObj = Instantiate(RewardPanelPrefab, RewardPanelParent.transform) as LeaderboardRewardPanel;
+                LeaderboardRewardPanel rewardPanelObj = Instantiate(RewardPanelPrefab, RewardPanelParent.transform);
                 // Position and scale are reset after parenting, so every panel starts at the
                 // parent's origin at unit size.
                 rewardPanelObj.transform.localPosition = Vector3.zero;
