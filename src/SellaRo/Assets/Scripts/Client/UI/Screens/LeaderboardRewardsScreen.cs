@@ -45,9 +45,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                 rewardPanelObj.transform.localPosition = Vector3.zero;
                 rewardPanelObj.transform.localScale = Vector3.one;
 
-                LeaderboardRewardPanel rewardPanel = rewardPanelObj.GetComponent<LeaderboardRewardPanel>();
-
-                rewardPanel.Setup(tier);
+                rewardPanelObj.GetComponent<LeaderboardRewardPanel>().Setup(tier);
             }
         }
     }
