@@ -36,15 +36,15 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
       {
          base.OnAfterFadeout();
 
-         string loadingScene = "TitleScene";
-         string mask = "LoadingScene";
-         List<string> packages = new List<string>()
+         string sceneName = "TitleScene";
+         string loadingSceneName = "LoadingScene";
+         List<string> destroyAssetGroups = new List<string>()
          {
             "GamePlay",
             "InGameHUD",
          };
          // After the popup fades out, leaves through the loading scene with a 3000 delay argument.
-         LevelTransition.LoadLevel(loadingScene, mask, packages, new List<string>(){"Menu"}, 3000, true);
+         LevelTransition.LoadLevel(sceneName, loadingSceneName, destroyAssetGroups, new List<string>(){"Menu"}, 3000, true);
       }
    }
 }
