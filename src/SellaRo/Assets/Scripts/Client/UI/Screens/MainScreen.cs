@@ -381,14 +381,15 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
       void SetStaminaData(UserData userData)
       {
          // When stamina is 0 the refill countdown shows as MM:SS, for example 4 min 7 s shows as
-         // "04:07"; otherwise it shows current stamina over a fixed 10, for example "7/10".
+         // "04:07"; otherwise it shows current stamina over UserFullStamina (10), for example
+         // "7/10".
          if(userData.CurrentStamina == 0)
          {
             StaminaCount.text = string.Format("{0:D2}:{1:D2}", userData.StaminaRefillCountDown.Minutes, userData.StaminaRefillCountDown.Seconds);
          }
          else
          {
-            StaminaCount.text = string.Format("{0}/{1}", userData.CurrentStamina, 10);
+            StaminaCount.text = string.Format("{0}/{1}", userData.CurrentStamina, GlobalCommon.UserFullStamina);
          }
       }
 
