@@ -48,7 +48,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
 
             panel.GetComponent<Button>().onClick.AddListener(() =>
                                                              {
-                                                                 // Index 0 starts the tutorial from its first step.
+                                                                 // A delay of 0 shows the tutorial at once.
                                                                  TutorialManager.Instance.DisplayTutorial(type, 0);
                                                              });
         }
