@@ -52,9 +52,9 @@ namespace SellaRo.Assets.Scripts.Client.UI
 
         private static void ShowBars(bool show)
         {
-            foreach (Image t in Bars)
+            foreach (Image bar in Bars)
             {
-                t.gameObject.SetActive(show);
+                bar.gameObject.SetActive(show);
             }
         }
     }
