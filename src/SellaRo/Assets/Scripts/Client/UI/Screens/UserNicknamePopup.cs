@@ -23,8 +23,8 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
         {
             ButtonOk.onClick.AddListener(OnButtonOkClicked);
             ButtonClose.onClick.AddListener(() => ScreenStack.Instance.RemoveScreen(this));
-            // Caps typed nickname length at 15 characters in the field.
-            InputField.characterLimit = 15;
+            // Caps typed nickname length at MaxNicknameLength (15) characters in the field.
+            InputField.characterLimit = global::Common.Assets.Scripts.Common.GlobalCommon.MaxNicknameLength;
         }
 
         private void OnButtonOkClicked()
