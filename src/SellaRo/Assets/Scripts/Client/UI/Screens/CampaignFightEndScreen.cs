@@ -153,7 +153,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             // Rewards are granted locally here. The screen below only animates them.
             ClientUserDataManager.Instance.ObtainRewards(responseData.Rewards);
 
-            // Water level 2 raises every Original-tier inventory hero by one tier.
+            // Area1 level 2 raises every Original-tier inventory hero by one tier.
             if (GamePlayContext.CurrentFightRace == GlobalCommon.CampaignRace.Area1 && GamePlayContext.CurrentFightLevelOrder == 2)
             {
                 foreach (var hero in ClientUserDataManager.Instance.UserData.InventoryHeroes.Where(h => h.Tier == HeroTier.Original))
@@ -164,7 +164,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
             }
             else if (GamePlayContext.CurrentFightRace == GlobalCommon.CampaignRace.Area1 && GamePlayContext.CurrentFightLevelOrder == 3)
             {
-                // Water levels 3 and 6 put the story hero from the rewards into a fixed back-row
+                // Area1 levels 3 and 6 put the story hero from the rewards into a fixed back-row
                 // slot, 0 or 1. The slot is left untouched if it is already filled or the card is
                 // absent, so a replay adds nothing twice.
                 var yiCard = responseData.Rewards.FirstOrDefault(r => r is ClientRewardHeroCard
