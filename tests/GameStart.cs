@@ -63,11 +63,10 @@ namespace Tests
 				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				.Where(f => !f.IsLiteral))
 			{
-				var f = field;
-				object value = f.GetValue(null);
-				if (!f.IsInitOnly)
+				object value = field.GetValue(null);
+				if (!field.IsInitOnly)
 				{
-					s_Restore.Add(() => f.SetValue(null, value));
+					s_Restore.Add(() => field.SetValue(null, value));
 				}
 				var dictionary = value as IDictionary;
 				var list = value as IList;
