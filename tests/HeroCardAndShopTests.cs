@@ -19,7 +19,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Jobs 5 and 6: a hero's details and its upgrades, and the shop, through the screens' buttons.
+	/// A hero's details and its upgrades, and the shop, through the screens' buttons.
 	/// </summary>
 	[Collection("Engine")]
 	public class HeroCardAndShopTests
