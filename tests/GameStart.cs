@@ -204,9 +204,9 @@ namespace Tests
 		/// </summary>
 		public static void DragGem(GemBoard board, GemLocation from, GemLocation to)
 		{
-			Vector3 a = PlayerHost.ScreenPoint(board[from.X, from.Y].gameObject);
-			Vector3 b = PlayerHost.ScreenPoint(board[to.X, to.Y].gameObject);
-			Xunit.Assert.True(PlayerHost.Drag(a.x + "," + a.y, b.x + "," + b.y));
+			Vector3 fromPoint = PlayerHost.ScreenPoint(board[from.X, from.Y].gameObject);
+			Vector3 toPoint = PlayerHost.ScreenPoint(board[to.X, to.Y].gameObject);
+			Xunit.Assert.True(PlayerHost.Drag(fromPoint.x + "," + fromPoint.y, toPoint.x + "," + toPoint.y));
 		}
 
 		public static GameServer.Server Server(out GameServer.UserStore store)
