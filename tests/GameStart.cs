@@ -63,11 +63,10 @@ namespace Tests
 				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				.Where(f => !f.IsLiteral))
 			{
-				var f = field;
-				object value = f.GetValue(null);
-				if (!f.IsInitOnly)
+				object value = field.GetValue(null);
+				if (!field.IsInitOnly)
 				{
-					s_Restore.Add(() => f.SetValue(null, value));
+					s_Restore.Add(() => field.SetValue(null, value));
 				}
 				var dictionary = value as IDictionary;
 				var list = value as IList;
@@ -205,9 +204,9 @@ namespace Tests
 		/// </summary>
 		public static void DragGem(GemBoard board, GemLocation from, GemLocation to)
 		{
-			Vector3 a = PlayerHost.ScreenPoint(board[from.X, from.Y].gameObject);
-			Vector3 b = PlayerHost.ScreenPoint(board[to.X, to.Y].gameObject);
-			Xunit.Assert.True(PlayerHost.Drag(a.x + "," + a.y, b.x + "," + b.y));
+			Vector3 fromPoint = PlayerHost.ScreenPoint(board[from.X, from.Y].gameObject);
+			Vector3 toPoint = PlayerHost.ScreenPoint(board[to.X, to.Y].gameObject);
+			Xunit.Assert.True(PlayerHost.Drag(fromPoint.x + "," + fromPoint.y, toPoint.x + "," + toPoint.y));
 		}
 
 		public static GameServer.Server Server(out GameServer.UserStore store)

@@ -152,11 +152,11 @@ namespace SellaRo.Assets.Scripts.Client.Common
             {
                 _textAnimation.Stop(false);
             }
-            // 25 here is words per second. AnimateText waits 1/25 = 0.04 s after each space or
-            // newline.
+            // DialogueTextSpeed (25) is words per second. AnimateText waits 1/25 = 0.04 s after
+            // each space or newline.
             _textAnimation =
                 GamePlay.PendingActions.PendingAction.CreateNewWithGenericArg<TMP_Text, string, int>("Animate Text", AnimateText, null, Contents,
-                    nodeData.npcComment[nodeData.npcCommentIndex], 25);
+                    nodeData.npcComment[nodeData.npcCommentIndex], InterfaceConstants.DialogueTextSpeed);
             HeroNameText.text = nodeData.tag;
         }
 
@@ -183,14 +183,14 @@ namespace SellaRo.Assets.Scripts.Client.Common
         {
             float delay = 1.0f / wordPerSecond;
             textBox.text = string.Empty;
-            var str = new StringBuilder();
+            var shownText = new StringBuilder();
 
             // Letters appear one at a time, but the coroutine pauses only at word breaks, so each
             // word shows at once.
             foreach (char letter in message.ToCharArray())
             {
-                str.Append(letter);
-                textBox.text = str.ToString();
+                shownText.Append(letter);
+                textBox.text = shownText.ToString();
                 if (letter == ' ' || letter == '\n')
                 {
                     yield return new WaitForSeconds(delay);

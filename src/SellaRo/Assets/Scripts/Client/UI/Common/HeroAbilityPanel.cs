@@ -251,8 +251,8 @@ namespace SellaRo.Assets.Scripts.Client.UI.Common
             if (_inGamePlay || _undiscovered) return;
 
             int abilityLevel = _heroData.AbilityLevels[_abilityIndex];
-            // Uses the stored one-based level, so 3 means maxed.
-            if (abilityLevel == 3)
+            // Uses the stored one-based level, so MaxHeroAbilityLevel (3) means maxed.
+            if (abilityLevel == GlobalCommon.MaxHeroAbilityLevel)
             {
                 EntirePanelButton.interactable = false;
                 ScreenStack.Instance.PopupNoCloseButton("This skill level is already maxed out.", "OK",
@@ -341,12 +341,11 @@ namespace SellaRo.Assets.Scripts.Client.UI.Common
         #endregion
         
         /// <summary>
-        /// Takes the one-based ability level despite the parameter name. Values outside 1 to 3 get
-        /// no suffix.
+        /// Takes the one-based ability level. Values outside 1 to 3 get no suffix.
         /// </summary>
-        private string GetAbilityLevelSuffix(int heroLevel)
+        private string GetAbilityLevelSuffix(int abilityLevel)
         {
-            switch (heroLevel)
+            switch (abilityLevel)
             {
                 case 1:
                     return " I";

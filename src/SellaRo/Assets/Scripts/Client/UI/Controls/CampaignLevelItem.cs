@@ -94,8 +94,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
                 }
                 else
                 {
-                    var starCount = campaignData.StarCountMap[area][levelOrder];
-                    SetStars(starCount);
+                    SetStars(campaignData.StarCountMap[area][levelOrder]);
                 }
             }
             else if (campaignData.Race == area && campaignData.LevelOrder == levelOrder)
@@ -291,10 +290,10 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
         {
             var heroCardCount = ClientUserDataManager.Instance.UserData.InventoryHeroes.Count;
             var equippedHeroSetIndex = ClientUserDataManager.Instance.UserData.EquippedSetIndex;
-            Dictionary<int, UserHeroData> startUserHeroDataMap, reserveUserHeroDataMap;
-            // The start and reserve maps of the equipped set are counted together as one team.
-            ClientUserDataManager.Instance.UserData.GetHeroesMapBySetIndex(equippedHeroSetIndex, out startUserHeroDataMap, out reserveUserHeroDataMap);
-            var equippedHeroCount = startUserHeroDataMap.Count + reserveUserHeroDataMap.Count;
+            Dictionary<int, UserHeroData> frontRowHeroes, backRowHeroes;
+            // The front and back row maps of the equipped set are counted together as one team.
+            ClientUserDataManager.Instance.UserData.GetHeroesMapBySetIndex(equippedHeroSetIndex, out frontRowHeroes, out backRowHeroes);
+            var equippedHeroCount = frontRowHeroes.Count + backRowHeroes.Count;
             
             var allowedEquippedHeroesCount = Mathf.Min(heroCardCount, BattleSettings.Instance.AllowedEquippedHeroCount);
 
@@ -325,8 +324,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
             var hero = HeroFactory.Instance.GetHeroOccupation(lastMonsterConfig.OccupationName);
             // Only the file name of the full portrait path is kept and looked up under Thumbnails.
             // For example, "A/B/x" becomes "Thumbnails/x".
-            var bossPortraitPath = hero.PortriatSpritePath.Split('/').Last();
-            return "Thumbnails/" + bossPortraitPath;
+            return "Thumbnails/" + hero.PortriatSpritePath.Split('/').Last();
         }
     }
 }

@@ -39,15 +39,13 @@ namespace SellaRo.Assets.Scripts.Client.UI.Screens
                     continue;
                 }
 
-                LeaderboardRewardPanel rewardPanelObj = Instantiate(RewardPanelPrefab, RewardPanelParent.transform) as LeaderboardRewardPanel;
+                LeaderboardRewardPanel rewardPanelObj = Instantiate(RewardPanelPrefab, RewardPanelParent.transform);
                 // Position and scale are reset after parenting, so every panel starts at the
                 // parent's origin at unit size.
                 rewardPanelObj.transform.localPosition = Vector3.zero;
                 rewardPanelObj.transform.localScale = Vector3.one;
 
-                LeaderboardRewardPanel rewardPanel = rewardPanelObj.GetComponent<LeaderboardRewardPanel>();
-
-                rewardPanel.Setup(tier);
+                rewardPanelObj.GetComponent<LeaderboardRewardPanel>().Setup(tier);
             }
         }
     }
