@@ -23,6 +23,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.PendingActions
         private bool _connectionConstructed;
         private bool _networkSetupReady;
         private OnlineFightWaitingScreen _waitingScreen;
+        private GameObject _transition;
         
         protected override IEnumerator DoThings()
         {
@@ -34,6 +35,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.PendingActions
             var transitionPrefab = ResourceManager.LoadAsset<UnityEngine.Object>("GlobalCommon", PrefabPath);
 
             var transition = (GameObject) Instantiate(transitionPrefab);
+            _transition = transition;
 
             // The transition root survives scene loads, so the loading screen stays up while the
             // match scene loads.
@@ -54,8 +56,8 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.PendingActions
                 yield return null;
             }
 
-            // These loops have no timeout; if either event never fires, the action never finishes
-            // and stays subscribed.
+            // These loops have no timeout; if either event never fires, the action waits until
+            // Cancel ends it.
             while (!_connectionConstructed)
             {
                 yield return null;
@@ -68,7 +70,7 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.PendingActions
                 yield return null;
             }
 
-            // Handlers are removed only on this path; stopping or destroying the action earlier
+            // Handlers are removed here or in Cancel; stopping or destroying the action otherwise
             // leaves them attached.
             MyNetworkManager.Instance.NetworkSetupReady -= OnNetworkSetupReady;
             MyNetworkManager.Instance.ConnectionConstructed -= OnConnectionConstructed;
@@ -78,6 +80,20 @@ namespace SellaRo.Assets.Scripts.Client.GamePlay.PendingActions
             yield return loadingScreen.Fadeout(ScreenFade.FadeoutTypes.Transparency, false, null);
 
             Destroy(transition.gameObject);
+        }
+
+        /// <summary>
+        /// Ends a transition whose match failed: the loading screen goes, and no handler is left.
+        /// </summary>
+        public void Cancel()
+        {
+            MyNetworkManager.Instance.NetworkSetupReady -= OnNetworkSetupReady;
+            MyNetworkManager.Instance.ConnectionConstructed -= OnConnectionConstructed;
+            if (_transition != null)
+            {
+                Destroy(_transition);
+            }
+            Stop();
         }
 
         private void OnNetworkSetupReady()

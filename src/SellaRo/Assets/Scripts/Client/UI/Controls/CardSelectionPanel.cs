@@ -56,6 +56,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
         private Button ButtonOnlineLocalHost;
         private Button ButtonOnlineLocalClient;
         private ComboBox GamePlaySceneSelectBox;
+        private OnlineFightTransition _onlineFightTransition;
         public Text FormationLabel;
         private string _battleFormationDescription;
         public ToolTipPopup ToolTipPrefab;
@@ -576,7 +577,7 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
             // pending.
             ButtonFight.interactable = false;
             MyNetworkManager.Instance.CreateOrJoinMatch(OnOnlineMatchCreated, OnOnlineMatchJoined, OnError);
-            OnlineFightTransition.StartTransition("Screens/OnlineFightWaitingScreen/Screen");
+            _onlineFightTransition = OnlineFightTransition.StartTransition("Screens/OnlineFightWaitingScreen/Screen");
         }
 
         private void OnOnlineMatchCreated(MatchInfo matchInfo)
@@ -592,6 +593,10 @@ namespace SellaRo.Assets.Scripts.Client.UI.Controls
         private void OnError(string error)
         {
             InGameDebugManager.Instance.Append(error);
+            // No match to wait for: the waiting screen goes and the fight button works again.
+            _onlineFightTransition.Cancel();
+            ButtonFight.interactable = true;
+            ScreenStack.Instance.PopupNoCloseButton(error, "OK", null, null, null);
         }
 
         private void OnMatchList(bool success, string extendedInfo, List<MatchInfoSnapshot> matches)
